@@ -1,0 +1,13 @@
+using RestSharp;
+using VPC_Service_API.Client;
+
+namespace VPC_Service_API.Client
+{
+    /// <summary>
+    /// A delegate to ExceptionFactory method
+    /// </summary>
+    /// <param name="methodName">Method name</param>
+    /// <param name="response">Response</param>
+    /// <returns>Exceptions</returns>
+    public delegate System.Exception ExceptionFactory(string methodName, IRestResponse response);
+}

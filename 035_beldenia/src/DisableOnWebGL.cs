@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Start is empty, so this component does nothing.
+/// </summary>
+public class DisableOnWebGL : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+       
+    }
+
+  
+}

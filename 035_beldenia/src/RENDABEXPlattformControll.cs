@@ -1,0 +1,20 @@
+using Mirror;
+using UnityEngine;
+
+public class RENDABEXPlattformControll : NetworkBehaviour
+{
+   private void Start()
+    {
+        // Only the local player's copy switches layout, so remote participants' objects never
+        // change this device's interface.
+        if (!isLocalPlayer)
+        {
+            return;
+        }
+
+        if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            RENDABEXSingleton<RENDABEXPlattformEvents>.Instance.AndroidScreen(true);
+        }
+    }
+}

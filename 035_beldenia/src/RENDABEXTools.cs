@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class RENDABEXTools 
+{
+    /// <summary>
+    /// The path is opened with whatever the platform assigns to that URL or file.
+    /// </summary>
+    public static void OpenContent(string path)
+    {        
+        Application.OpenURL(path);
+    }                   
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+public class RENDABEXUnloadMain : MonoBehaviour
+{
+    private void Start()
+    {
+        SceneManager.UnloadSceneAsync(0);
+    }
+}
