@@ -33,6 +33,10 @@ namespace RENDABEX.I4.Deeplinking {
         /// <returns>The URL string sent in from the OS.</returns>
         public static string ReadUriStringFromDeepLink() {
             var args = Environment.GetCommandLineArgs();
+            // A link handed in at run time through Deeplink comes before the command line.
+            if (!String.IsNullOrEmpty(_url)) {
+                return _url;
+            }
             
             // Element 0 is the program path, so only the exact form "<program> --url <link>"
             // counts; any other argument count yields null.
@@ -50,8 +54,8 @@ namespace RENDABEX.I4.Deeplinking {
         public static Uri ReadUriFromDeepLink() {
             var args = Environment.GetCommandLineArgs();
             
-            String uriStr = null;
-            if (args.Length == 3 && args[1] == "--url") {
+            String uriStr = _url;
+            if (String.IsNullOrEmpty(uriStr) && args.Length == 3 && args[1] == "--url") {
                 uriStr = args[2];
             }
             

@@ -1,0 +1,16 @@
+// Stand-in for the game engine's CertificateHandler: a web request asks it whether a server's
+// certificate is accepted (the default accepts none that the system does not trust).
+using System;
+
+namespace UnityEngine.Networking
+{
+    public class CertificateHandler : IDisposable
+    {
+        protected virtual bool ValidateCertificate(byte[] certificateData) => false;
+
+        /// <summary>Called by the web request stand-in with the server's certificate.</summary>
+        internal bool Validate(byte[] certificateData) => ValidateCertificate(certificateData);
+
+        public void Dispose() { }
+    }
+}
