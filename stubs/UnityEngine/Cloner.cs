@@ -2,7 +2,8 @@
 // As the engine does, a component's serialized fields (public or [SerializeField], not
 // [NonSerialized]) are copied: references to objects inside the copied hierarchy point at their
 // copies, lists, arrays and [Serializable] classes are copied by value; other fields keep what
-// the component's constructor gave them. Awake and OnEnable run once the copy is complete.
+// the component's constructor gave them (a plain Transform copies its position, rotation and
+// scale; a RectTransform its serialized fields too). Awake and OnEnable run once the copy is complete.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,7 +27,7 @@ namespace UnityEngine
             GameObject copy = CopyTree(source, map, true);
             copy.name = source.name + "(Clone)";
             foreach (var pair in map.ToArray())
-                if (pair.Key is Component from && !(from is Transform))
+                if (pair.Key is Component from && from.GetType() != typeof(Transform))
                     CopyFields(pair.Key, pair.Value, map, 0);
 
             if (position != null)
