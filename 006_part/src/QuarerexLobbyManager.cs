@@ -8,7 +8,7 @@ using RENDABEX.i4MEETING.UI.Lobby;
 using Mirror;
 using System;
 using System.Collections.Specialized;
-using RestSharp.Contrib;
+using System.Web;
 using RENDABEX.I4.Deeplinking;
 
 /// <summary>

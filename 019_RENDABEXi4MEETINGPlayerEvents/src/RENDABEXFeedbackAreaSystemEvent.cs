@@ -5,6 +5,20 @@ using UnityEngine;
 namespace RENDABEX.i4MEETING.PlayerEvents
 {
     /// <summary>
+    /// Kinds of status texts; each is shown for the default time.
+    /// </summary>
+    public enum RENDABEXNetworkStatus
+    {
+        Error
+    }
+
+    public enum RENDABEXSystemMessageType
+    {
+        Error,
+        DownloadError
+    }
+
+    /// <summary>
     /// Static hub for connection and network status texts shown to the user.
     /// </summary>
     public static class RENDABEXFeedbackAreaSystemEvent
@@ -30,6 +44,8 @@ namespace RENDABEX.i4MEETING.PlayerEvents
         /// timer defaults to 3 when omitted; its unit is decided by subscribers.
         /// </summary>
         public static void NetworkStatusChanged(string text, int timer = 3) { onNetworkStatusChanged?.Invoke(text, timer); }
+        public static void NetworkStatusChanged(string text, RENDABEXNetworkStatus status) { NetworkStatusChanged(text); }
+        public static void NetworkStatusChanged(string text, RENDABEXSystemMessageType type) { NetworkStatusChanged(text); }
         public static void NetworkStatusChangedRemoveAllListeners()
         {
             if (onNetworkStatusChanged != null)

@@ -2,7 +2,7 @@ using RENDABEX.I4.Deeplinking;
 using RENDABEX.i4MEETING.Interface;
 using RENDABEX.i4MEETING.Network.Core;
 using RENDABEX.i4MEETING.Utility;
-using RestSharp.Contrib;
+using System.Web;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -29,3 +29,13 @@ public static class RENDABEXDeviceCheck
         return device;
     }
 }
+
+/// <summary>
+/// The kind of device the program runs on; Mobile is the name the lobby uses for a phone.
+/// </summary>
+public enum device_Type
+{
+    Phone,
+    Tablet,
+    Mobile = Phone
+}

@@ -89,7 +89,7 @@ namespace UnityEngine
 
         public static ILogger unityLogger { get; } = new Logger(new DebugLogHandler());
 
-        public static bool isDebugBuild => true;
+        public static bool isDebugBuild { get; set; }
 
         public static void Log(object message) => unityLogger.Log(LogType.Log, message);
         public static void Log(object message, Object context) => unityLogger.LogFormat(LogType.Log, context, "{0}", Logger.Text(message));

@@ -181,7 +181,7 @@ namespace RENDABEX.I4.UI.Dialogs {
         }
 
         public override void Close () {
-            base.Open ();
+            base.Close ();
             gameObject.SetActive (false);
         }
 

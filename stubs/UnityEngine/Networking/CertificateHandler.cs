@@ -1,5 +1,5 @@
-// Stand-in for the game engine's CertificateHandler: a web request asks it whether a server's
-// certificate is accepted (the default accepts none that the system does not trust).
+// Stand-in for the game engine's CertificateHandler: a web request that has one asks it, instead
+// of the system, whether a server's certificate is accepted; the default accepts none.
 using System;
 
 namespace UnityEngine.Networking

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using System;
 using Mirror;
 using VPC_AuthService_API.Model;
-using VPC_AuthService_API.Dto;
 using Mirror.SimpleWeb;
 using UnityEngine.Networking;
 using RENDABEX.i4MEETING.Network.Utility;

@@ -775,7 +775,7 @@ namespace RENDABEX.i4MEETING.MeetingInfo
             using (HashAlgorithm hashAlgorithm = new SHA512Managed())
             {
                 var hash = hashAlgorithm.ComputeHash(inputBytes);
-                return Convert.ToBase64String(hash);
+                return System.Convert.ToBase64String(hash);
             }
         }
 
