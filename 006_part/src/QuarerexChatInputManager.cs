@@ -1,7 +1,7 @@
-using RENDABEX.sytaVia.Network.Core;
-using RENDABEX.sytaVia.Network.Messages;
-using RENDABEX.sytaVia.Player.Manager;
-using RENDABEX.sytaVia.Utility;
+using RENDABEX.i4MEETING.Network.Core;
+using RENDABEX.i4MEETING.Network.Messages;
+using RENDABEX.i4MEETING.Player.Manager;
+using RENDABEX.i4MEETING.Utility;
 using Mirror;
 using Rewired;
 using TMPro;
@@ -51,7 +51,7 @@ public class QuarerexChatInputManager : MonoBehaviour
 
     }
 
-    private void sendChatMessage(string message, RENDABEX.sytaVia.Network.Messages.chatMessageType type)
+    private void sendChatMessage(string message, RENDABEX.i4MEETING.Network.Messages.chatMessageType type)
     {
         NetworkClient.Send(new RENDABEXChatMessage
         {

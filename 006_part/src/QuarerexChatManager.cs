@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using RENDABEX.sytaVia.Interface;
-using RENDABEX.sytaVia.Network.Messages;
-using RENDABEX.sytaVia.PlatformHelper;
-using RENDABEX.sytaVia.PlayerEvents;
+using RENDABEX.i4MEETING.Interface;
+using RENDABEX.i4MEETING.Network.Messages;
+using RENDABEX.i4MEETING.PlatformHelper;
+using RENDABEX.i4MEETING.PlayerEvents;
 using Mirror;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using RENDABEX.sytaVia.Network.Player;
+using RENDABEX.i4MEETING.Network.Player;
 using UnityEngine;
 
 /// <summary>

@@ -1,12 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
-using RENDABEX.sytaVia.PlatformHelper;
-using RENDABEX.sytaVia.PlayerEvents;
-using RENDABEX.sytaVia.Utility;
+using RENDABEX.i4MEETING.PlatformHelper;
+using RENDABEX.i4MEETING.PlayerEvents;
+using RENDABEX.i4MEETING.Utility;
 using UnityEngine;
 using Rewired;
-using RENDABEX.sytaVia.Network.Core;
-using RENDABEX.sytaVia.RadialMenu;
+using RENDABEX.i4MEETING.Network.Core;
+using RENDABEX.i4MEETING.RadialMenu;
 
 /// <summary>
 /// Quarerex scene setup: spawns prefabs, hides the floor after a delay, resets falling players and

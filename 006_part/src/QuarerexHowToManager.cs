@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using RENDABEX.sytaVia.PlatformHelper;
+using RENDABEX.i4MEETING.PlatformHelper;
 using UnityEngine;
 
 /// <summary>

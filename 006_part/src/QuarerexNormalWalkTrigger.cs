@@ -1,7 +1,5 @@
 using RENDABEX.i4MEETING.Network.Player;
-using RENDABEX.i4MEETING.Player.Controller;
 using RENDABEX.i4MEETING.PlatformHelper;
-using RENDABEX.i4MEETING.Rewired;
 using Mirror;
 using UnityEngine;
 

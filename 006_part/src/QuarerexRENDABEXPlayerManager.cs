@@ -1,7 +1,7 @@
-using RENDABEX.sytaVia.PlatformHelper;
-using RENDABEX.sytaVia.PlayerEvents;
+using RENDABEX.i4MEETING.PlatformHelper;
+using RENDABEX.i4MEETING.PlayerEvents;
 using Mirror;
-using RENDABEX.sytaVia.Network.Player;
+using RENDABEX.i4MEETING.Network.Player;
 using Rewired;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using System;
-using RENDABEX.sytaVia.Utility;
+using RENDABEX.i4MEETING.Utility;
 using UnityEngine;
 
 public class RENDABEXQuarerexStreamActivator : RENDABEXSingleton<RENDABEXQuarerexStreamActivator>

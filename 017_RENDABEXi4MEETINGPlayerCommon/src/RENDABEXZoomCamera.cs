@@ -1,6 +1,6 @@
 using RENDABEX.i4MEETING.PlatformHelper;
 using RENDABEX.i4MEETING.PlayerEvents;
-using RENDABEX.i4MEETING.CustomLean;
+using Lean.Touch;
 using Rewired;
 using System.Collections.Generic;
 using UnityEngine;

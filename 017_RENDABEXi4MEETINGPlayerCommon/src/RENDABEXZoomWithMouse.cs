@@ -1,4 +1,4 @@
-using RENDABEX.i4MEETING.CustomLean;
+using Lean.Touch;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;

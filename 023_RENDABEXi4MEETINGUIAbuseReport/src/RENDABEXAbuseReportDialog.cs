@@ -149,7 +149,7 @@ namespace RENDABEX.i4MEETING.UI.AbuseReport
             string screenShotString = "";
             if (pngScreenshot != null)
             {
-                screenShotString = Convert.ToBase64String(pngScreenshot);
+                screenShotString = System.Convert.ToBase64String(pngScreenshot);
             }
             
             string serializedMsg = "AbuseReport:" +RENDABEXServiceAPIHelper.AbuseReportAsJson(Email,RENDABEXNetworkManager.RENDABEXSingelton.MeetingID, whatToReport, screenShotString);

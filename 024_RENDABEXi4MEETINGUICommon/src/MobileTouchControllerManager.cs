@@ -1,4 +1,3 @@
-using RENDABEX.i4MEETING.ProgressDialog;
 using RENDABEX.i4MEETING.PlayerEvents;
 using System;
 using UnityEngine;

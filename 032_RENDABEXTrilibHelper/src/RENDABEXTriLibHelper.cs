@@ -11,7 +11,7 @@ namespace RENDABEX.Trilib.Helper
         /// Gets the MetaData from GameObject and write it to a dictionary
         /// </summary>
         /// <returns>Dictionary</returns>
-        public static Dictionary<string, string> MetaDataAsDictionaryFromGameObject(GameObject InfoGameObject)
+        public static Dictionary<string, string> MetaDataAsDictionaryFromGameObject(this GameObject InfoGameObject)
         {
             var myDict = new Dictionary<string, string>();
             // Without an AssimpMetadataCollection component the result is an empty dictionary.

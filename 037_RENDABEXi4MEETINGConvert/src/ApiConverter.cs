@@ -1,11 +1,11 @@
-using RENDABEX.VPC_Service_API.Model;
+using VPC_Service_API.Model;
 using System;
 using UnityEngine;
 namespace RENDABEX.i4MEETING.Convert
 {
 	public static class ApiConverter
 	{
-		public static Vector3 DefVecToVector3(DefVector3 defVector)
+		public static Vector3 DefVecToVector3(this DefVector3 defVector)
 		{
 
 			// A missing service vector maps to the origin instead of throwing.

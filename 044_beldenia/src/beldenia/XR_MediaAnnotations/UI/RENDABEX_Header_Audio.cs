@@ -8,7 +8,7 @@ using RENDABEX.i4MEETING.Network.Placeholder;
 using RENDABEX.i4MEETING.PlatformHelper;
 using RENDABEX.i4MEETING.Player.Manager;
 using RENDABEX.i4MEETING.Utility;
-using RENDABEX.PlayerEvent;
+using RENDABEX.i4MEETING.PlayerEvents;
 using Rewired;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using Placeholder;
+using RENDABEX.i4MEETING.Network.Placeholder;
 using System;
 using System.Collections;
 using TMPro;

@@ -6,7 +6,7 @@ using RENDABEX.i4MEETING.Utility;
 using Lean.Localization;
 using Mirror;
 using Newtonsoft.Json;
-using Placeholder;
+using RENDABEX.i4MEETING.Network.Placeholder;
 using System;
 using System.Collections;
 using System.Collections.Generic;

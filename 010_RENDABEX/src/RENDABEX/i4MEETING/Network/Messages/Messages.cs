@@ -14,6 +14,13 @@ namespace RENDABEX.i4MEETING.Network.Messages
         public string Reason;
     }
 
+    /// <summary>
+    /// Tells a client that the server removes it from the meeting; it carries nothing.
+    /// </summary>
+    public struct KickMessage : NetworkMessage
+    {
+    }
+
     public struct TeleportMessage : NetworkMessage
     {
         public Vector3 location;
