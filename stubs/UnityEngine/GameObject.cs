@@ -311,9 +311,22 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag)
             => EngineLoop.AllGameObjects(false).Where(g => g.tag == tag).ToArray();
 
+        /// <summary>A primitive: its mesh (a box of the primitive's size), a renderer and the matching collider.</summary>
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
-            return new GameObject(type.ToString());
+            var go = new GameObject(type.ToString());
+            Mesh mesh = Mesh.Primitive(type);
+            go.AddComponent<MeshFilter>().sharedMesh = mesh;
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Default-Material" };
+            switch (type)
+            {
+                case PrimitiveType.Cube: go.AddComponent<BoxCollider>(); break;
+                case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
+                case PrimitiveType.Capsule:
+                case PrimitiveType.Cylinder: go.AddComponent<CapsuleCollider>(); break;
+                default: go.AddComponent<MeshCollider>().sharedMesh = mesh; break;
+            }
+            return go;
         }
 
         #endregion

@@ -1,0 +1,343 @@
+// Stand-in for the game engine's physics: colliders (with world-space bounds from their transform
+// and shape), Rigidbody and CharacterController as holders, layer masks with a small name table,
+// Bounds, and Physics.Raycast doing real ray tests against the enabled colliders of active objects
+// in the layers asked (boxes, meshes and capsules as boxes in the collider's own space, spheres as
+// spheres), nearest first. Nothing is simulated: no forces, no contacts; collision and trigger
+// messages are sent by tests.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+    [Serializable]
+    public struct LayerMask
+    {
+        private static readonly Dictionary<int, string> names = new Dictionary<int, string>
+        {
+            { 0, "Default" }, { 1, "TransparentFX" }, { 2, "Ignore Raycast" }, { 4, "Water" }, { 5, "UI" }
+        };
+
+        [SerializeField] private int m_Mask;
+
+        public int value { get => m_Mask; set => m_Mask = value; }
+
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+
+        /// <summary>Stand-in: names a layer (0..31), as the project's layer settings would.</summary>
+        public static void SetLayerName(int layer, string name)
+        {
+            if (layer < 0 || layer > 31)
+                throw new ArgumentOutOfRangeException(nameof(layer));
+            lock (names)
+            {
+                if (string.IsNullOrEmpty(name))
+                    names.Remove(layer);
+                else
+                    names[layer] = name;
+            }
+        }
+
+        public static int NameToLayer(string layerName)
+        {
+            lock (names)
+                foreach (var pair in names)
+                    if (pair.Value == layerName)
+                        return pair.Key;
+            return -1;
+        }
+
+        public static string LayerToName(int layer)
+        {
+            lock (names)
+                return names.TryGetValue(layer, out string n) ? n : "";
+        }
+
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string n in layerNames)
+            {
+                int layer = NameToLayer(n);
+                if (layer >= 0)
+                    mask |= 1 << layer;
+            }
+            return mask;
+        }
+    }
+
+    [Serializable]
+    public struct Bounds
+    {
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            m_Center = center;
+            m_Extents = size * 0.5f;
+        }
+
+        public Vector3 center => m_Center;
+        public Vector3 size => m_Extents * 2f;
+        public Vector3 extents => m_Extents;
+        public Vector3 min => m_Center - m_Extents;
+        public Vector3 max => m_Center + m_Extents;
+
+        public void Encapsulate(Vector3 point)
+        {
+            Vector3 lo = Vector3.Min(min, point), hi = Vector3.Max(max, point);
+            m_Extents = (hi - lo) * 0.5f;
+            m_Center = lo + m_Extents;
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.min);
+            Encapsulate(bounds.max);
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
+
+        public bool IntersectRay(Ray ray, out float distance)
+            => PhysicsMath.RaySlab(ray.origin, ray.direction, min, max, out distance);
+
+        public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
+    }
+
+    internal static class PhysicsMath
+    {
+        /// <summary>Ray against an axis-aligned box; distance 0 when the origin is inside.</summary>
+        internal static bool RaySlab(Vector3 origin, Vector3 dir, Vector3 lo, Vector3 hi, out float distance)
+        {
+            float tMin = 0f, tMax = float.PositiveInfinity;
+            distance = 0f;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float o = origin[axis], d = dir[axis];
+                if (Mathf.Abs(d) < 1e-12f)
+                {
+                    if (o < lo[axis] || o > hi[axis])
+                        return false;
+                    continue;
+                }
+                float t1 = (lo[axis] - o) / d, t2 = (hi[axis] - o) / d;
+                tMin = Mathf.Max(tMin, Mathf.Min(t1, t2));
+                tMax = Mathf.Min(tMax, Mathf.Max(t1, t2));
+                if (tMin > tMax)
+                    return false;
+            }
+            distance = tMin;
+            return true;
+        }
+
+        /// <summary>The world-space axis-aligned box around a box in a transform's local space.</summary>
+        internal static Bounds WorldBounds(Transform t, Vector3 localCenter, Vector3 localSize)
+        {
+            Vector3 e = localSize * 0.5f;
+            var b = new Bounds(t.TransformPoint(localCenter), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+                b.Encapsulate(t.TransformPoint(localCenter + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+            return b;
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+        public Transform transform => collider != null ? collider.transform : null;
+        public Vector3 point { get; internal set; }
+        public float distance { get; internal set; }
+    }
+
+    /// <summary>What a collision message carries; tests build one and send it with SendMessage.</summary>
+    public class Collision
+    {
+        public Collider collider { get; set; }
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
+        public Transform transform => collider != null ? collider.transform : null;
+    }
+
+    public class Collider : Component
+    {
+        [field: SerializeField] public bool enabled { get; set; } = true;
+        [field: SerializeField] public bool isTrigger { get; set; }
+
+        /// <summary>The world-space axis-aligned box around the collider.</summary>
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+
+        /// <summary>World-space ray test (the direction normalized): the distance to the first point hit.</summary>
+        internal virtual bool TestRay(Vector3 origin, Vector3 dir, out float distance)
+            => TestLocalBox(origin, dir, Vector3.zero, Vector3.zero, out distance);
+
+        /// <summary>Ray against a box in the collider's local space (the transform's rotation and scale).</summary>
+        internal bool TestLocalBox(Vector3 origin, Vector3 dir, Vector3 localCenter, Vector3 localSize, out float distance)
+        {
+            Transform t = transform;
+            Vector3 e = localSize * 0.5f;
+            // The local ray runs along the mapped direction with the same parameter as the world ray.
+            return PhysicsMath.RaySlab(t.InverseTransformPoint(origin), t.InverseTransformVector(dir), localCenter - e, localCenter + e, out distance);
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        [field: SerializeField] public Vector3 center { get; set; }
+        [field: SerializeField] public Vector3 size { get; set; } = Vector3.one;
+
+        public override Bounds bounds => PhysicsMath.WorldBounds(transform, center, size);
+
+        internal override bool TestRay(Vector3 origin, Vector3 dir, out float distance)
+            => TestLocalBox(origin, dir, center, size, out distance);
+    }
+
+    public class SphereCollider : Collider
+    {
+        [field: SerializeField] public Vector3 center { get; set; }
+        [field: SerializeField] public float radius { get; set; } = 0.5f;
+
+        private float WorldRadius
+        {
+            get
+            {
+                Vector3 s = transform.lossyScale;
+                return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+            }
+        }
+
+        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * (2f * WorldRadius));
+
+        internal override bool TestRay(Vector3 origin, Vector3 dir, out float distance)
+        {
+            Vector3 oc = origin - transform.TransformPoint(center);
+            float r = WorldRadius;
+            float b = Vector3.Dot(oc, dir);
+            float q = oc.sqrMagnitude - r * r;
+            distance = 0f;
+            if (q <= 0f)
+                return true;
+            float disc = b * b - q;
+            if (b > 0f || disc < 0f)
+                return false;
+            distance = -b - Mathf.Sqrt(disc);
+            return true;
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        [field: SerializeField] public Vector3 center { get; set; }
+        [field: SerializeField] public float radius { get; set; } = 0.5f;
+        [field: SerializeField] public float height { get; set; } = 2f;
+        /// <summary>The axis of the capsule: 0 = x, 1 = y, 2 = z.</summary>
+        [field: SerializeField] public int direction { get; set; } = 1;
+
+        private Vector3 LocalSize
+        {
+            get
+            {
+                Vector3 s = Vector3.one * (2f * radius);
+                s[direction] = Mathf.Max(height, 2f * radius);
+                return s;
+            }
+        }
+
+        public override Bounds bounds => PhysicsMath.WorldBounds(transform, center, LocalSize);
+
+        internal override bool TestRay(Vector3 origin, Vector3 dir, out float distance)
+            => TestLocalBox(origin, dir, center, LocalSize, out distance);
+    }
+
+    public class MeshCollider : Collider
+    {
+        [field: SerializeField] public Mesh sharedMesh { get; set; }
+        [field: SerializeField] public bool convex { get; set; }
+
+        public override Bounds bounds
+            => sharedMesh != null ? PhysicsMath.WorldBounds(transform, sharedMesh.bounds.center, sharedMesh.bounds.size) : base.bounds;
+
+        /// <summary>Against the mesh's box.</summary>
+        internal override bool TestRay(Vector3 origin, Vector3 dir, out float distance)
+        {
+            distance = 0f;
+            return sharedMesh != null && TestLocalBox(origin, dir, sharedMesh.bounds.center, sharedMesh.bounds.size, out distance);
+        }
+    }
+
+    /// <summary>A holder of the body's velocity; nothing moves by itself.</summary>
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+    }
+
+    /// <summary>Move changes the position by the motion asked; isGrounded is what the test sets.</summary>
+    public class CharacterController : Collider
+    {
+        [field: SerializeField] public Vector3 center { get; set; }
+        [field: SerializeField] public float radius { get; set; } = 0.5f;
+        [field: SerializeField] public float height { get; set; } = 2f;
+        [field: SerializeField] public float slopeLimit { get; set; } = 45f;
+        [field: SerializeField] public float stepOffset { get; set; } = 0.3f;
+        [field: SerializeField] public float skinWidth { get; set; } = 0.08f;
+        [field: SerializeField] public float minMoveDistance { get; set; } = 0.001f;
+
+        /// <summary>Stand-in setter: whether the controller stands on something.</summary>
+        public bool isGrounded { get; set; }
+
+        public CollisionFlags Move(Vector3 motion)
+        {
+            transform.position += motion;
+            return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
+        }
+
+        private Vector3 LocalSize => new Vector3(2f * radius, Mathf.Max(height, 2f * radius), 2f * radius);
+
+        public override Bounds bounds => PhysicsMath.WorldBounds(transform, center, LocalSize);
+
+        internal override bool TestRay(Vector3 origin, Vector3 dir, out float distance)
+            => TestLocalBox(origin, dir, center, LocalSize, out distance);
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+
+        /// <summary>Nothing is simulated either way; the setting is kept.</summary>
+        public static bool autoSimulation { get; set; } = true;
+
+        /// <summary>The nearest hit of an enabled collider (triggers included) on an active object in the layers asked.</summary>
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        {
+            RaycastHit[] hits = Hits(origin, direction, maxDistance, layerMask);
+            hitInfo = hits.Length > 0 ? hits[0] : default;
+            return hits.Length > 0;
+        }
+
+        /// <summary>All hits along the ray, nearest first.</summary>
+        private static RaycastHit[] Hits(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+        {
+            var hits = new List<RaycastHit>();
+            if (direction.sqrMagnitude < 1e-12f)
+                return hits.ToArray();
+            Vector3 dir = direction.normalized;
+            foreach (GameObject g in EngineLoop.AllGameObjects(false))
+            {
+                if ((layerMask & (1 << g.layer)) == 0)
+                    continue;
+                foreach (Collider c in g.GetComponents<Collider>())
+                    if (c.enabled && c.TestRay(origin, dir, out float d) && d <= maxDistance)
+                        hits.Add(new RaycastHit { collider = c, distance = d, point = origin + dir * d });
+            }
+            return hits.OrderBy(h => h.distance).ToArray();
+        }
+    }
+}
