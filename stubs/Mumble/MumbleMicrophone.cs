@@ -3,7 +3,6 @@
 // list), whether it is sending (talking), the sample rate and bitrate. The input level and a lost
 // device are device state, set by the host or a test (MicLevel, DisconnectDevice).
 using System;
-using System.Reflection;
 using UnityEngine;
 
 namespace Mumble
@@ -86,17 +85,6 @@ namespace Mumble
             OnMicDisconnect?.Invoke();
         }
 
-        /// <summary>
-        /// The engine's microphone list (UnityEngine.Microphone.devices). Read by reflection because
-        /// the engine stand-in's Microphone is written by another hand; once it is in the build this
-        /// is simply Microphone.devices.
-        /// </summary>
-        private static string[] Devices()
-        {
-            Type microphone = typeof(GameObject).Assembly.GetType("UnityEngine.Microphone");
-            const BindingFlags flags = BindingFlags.Public | BindingFlags.Static;
-            object devices = microphone?.GetProperty("devices", flags)?.GetValue(null) ?? microphone?.GetField("devices", flags)?.GetValue(null);
-            return devices as string[] ?? Array.Empty<string>();
-        }
+        private static string[] Devices() => Microphone.devices ?? Array.Empty<string>();
     }
 }

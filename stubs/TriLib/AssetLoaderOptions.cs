@@ -38,6 +38,7 @@ namespace TriLib
         public bool DontLoadAnimations;
         public bool DontApplyAnimations;
         public bool DontLoadLights;
+        public WrapMode AnimationWrapMode;
 
         /// <summary>The loaded model's root is scaled by this.</summary>
         public float Scale = 1f;

@@ -19,6 +19,7 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public bool overrideSorting { get; set; }
+        public Camera worldCamera { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour
