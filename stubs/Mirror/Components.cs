@@ -1,0 +1,33 @@
+// Stand-in for the networking library Mirror's ready-made components used by the project:
+// NetworkTeam (the meeting an object belongs to, synced to the clients) and NetworkAnimator.
+using UnityEngine;
+
+namespace Mirror
+{
+    [DisallowMultipleComponent]
+    public class NetworkTeam : NetworkBehaviour
+    {
+        [SyncVar] public string teamId = string.Empty;
+
+        /// <summary>Shown to every observer whatever its team (kept; the stand-in shows everything to everyone).</summary>
+        public bool forceShown;
+
+        /// <summary>The project's name for setting teamId.</summary>
+        public string setTeamID
+        {
+            get => teamId;
+            set => teamId = value;
+        }
+    }
+
+    /// <summary>
+    /// Stand-in: the engine's Animator is not part of the stand-in library yet, so the animator
+    /// field is left out and triggers are only kept.
+    /// </summary>
+    public class NetworkAnimator : NetworkBehaviour
+    {
+        public string lastTrigger { get; private set; }
+
+        public void SetTrigger(string triggerName) => lastTrigger = triggerName;
+    }
+}

@@ -1,0 +1,406 @@
+// Stand-in for the networking library Mirror's NetworkServer: listens through Transport.active,
+// keeps the client connections and the spawned objects, dispatches messages to the registered
+// handlers, sends spawns (full state) to ready clients, runs Commands, and each frame sends the
+// spawned objects' changed SyncVars and SyncObject operations to the ready clients.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Mirror
+{
+    public static class NetworkServer
+    {
+        private static readonly Dictionary<ushort, MessagePacking.Handler> handlers = new Dictionary<ushort, MessagePacking.Handler>();
+        private static Transport transport;
+        private static uint nextNetworkId = 1;
+
+        public static bool active { get; private set; }
+        public static int maxConnections;
+        public static readonly Dictionary<int, NetworkConnectionToClient> connections = new Dictionary<int, NetworkConnectionToClient>();
+        public static readonly Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
+
+        public static Action<NetworkConnectionToClient> OnConnectedEvent;
+        public static Action<NetworkConnectionToClient> OnDisconnectedEvent;
+        public static Action<NetworkConnectionToClient, TransportError, string> OnErrorEvent;
+
+        // Stand-in: NetworkManager's handlers, called before the public events above.
+        internal static Action<NetworkConnectionToClient> managerConnected;
+        internal static Action<NetworkConnectionToClient> managerDisconnected;
+        internal static Action<NetworkConnectionToClient> managerReady;
+        internal static Action<NetworkConnectionToClient> managerAddPlayer;
+        internal static Action<NetworkConnectionToClient, TransportError, string> managerError;
+
+        public static void Listen(int maxConns)
+        {
+            if (active)
+                return;
+            transport = Transport.active;
+            if (transport == null)
+            {
+                Debug.LogError("NetworkServer.Listen: Transport.active is not set");
+                return;
+            }
+            ValueSerializer.InitGeneratedCode();
+            NetworkLoop.Ensure();
+            maxConnections = maxConns;
+            ReplaceHandler<ReadyMessage>((conn, msg) => Guard(() => { if (managerReady != null) managerReady(conn); else SetClientReady(conn); }), false);
+            ReplaceHandler<AddPlayerMessage>((conn, msg) => Guard(() => managerAddPlayer?.Invoke(conn)), false);
+            ReplaceHandler<CommandMessage>(OnCommandMessage, false);
+            transport.OnServerConnected += OnTransportConnected;
+            transport.OnServerDataReceived += OnTransportData;
+            transport.OnServerError += OnTransportError;
+            transport.OnServerDisconnected += OnTransportDisconnected;
+            try
+            {
+                transport.ServerStart();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("NetworkServer: could not listen on port " + transport.port + ": " + e.Message);
+                RemoveTransportHandlers();
+                return;
+            }
+            active = true;
+        }
+
+        /// <summary>Disconnects everyone, destroys the spawned objects (scene objects are reset and hidden), stops listening.</summary>
+        public static void Shutdown()
+        {
+            if (active)
+                foreach (NetworkConnectionToClient conn in connections.Values.ToList())
+                    conn.Disconnect();
+            foreach (NetworkIdentity identity in spawned.Values.ToList())
+            {
+                if (identity == null)
+                    continue;
+                identity.CallStopServer();
+                identity.ResetState();
+                if (identity.sceneId != 0)
+                    identity.gameObject.SetActive(false);
+                else
+                    UnityEngine.Object.Destroy(identity.gameObject);
+            }
+            if (active)
+                transport.ServerStop();
+            RemoveTransportHandlers();
+            connections.Clear();
+            spawned.Clear();
+            handlers.Clear();
+            active = false;
+            nextNetworkId = 1;
+            OnConnectedEvent = null;
+            OnDisconnectedEvent = null;
+            OnErrorEvent = null;
+        }
+
+        private static void RemoveTransportHandlers()
+        {
+            if (transport == null)
+                return;
+            transport.OnServerConnected -= OnTransportConnected;
+            transport.OnServerDataReceived -= OnTransportData;
+            transport.OnServerError -= OnTransportError;
+            transport.OnServerDisconnected -= OnTransportDisconnected;
+        }
+
+        private static void Guard(Action action)
+        {
+            try
+            {
+                action?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
+        #region Handlers
+
+        public static void RegisterHandler<T>(Action<NetworkConnectionToClient, T> handler, bool requireAuthentication = true) where T : struct, NetworkMessage
+        {
+            if (handlers.ContainsKey(NetworkMessageId<T>.Id))
+                Debug.LogWarning("NetworkServer.RegisterHandler replacing handler for " + typeof(T).FullName + ". If replacement is intentional, use ReplaceHandler instead to avoid this warning.");
+            handlers[NetworkMessageId<T>.Id] = MessagePacking.Wrap(handler);
+        }
+
+        public static void ReplaceHandler<T>(Action<NetworkConnectionToClient, T> handler, bool requireAuthentication = true) where T : struct, NetworkMessage
+            => handlers[NetworkMessageId<T>.Id] = MessagePacking.Wrap(handler);
+
+        public static bool UnregisterHandler<T>() where T : struct, NetworkMessage => handlers.Remove(NetworkMessageId<T>.Id);
+
+        #endregion
+
+        #region Transport events
+
+        private static void OnTransportConnected(int connectionId)
+        {
+            if (connections.ContainsKey(connectionId) || connections.Count >= maxConnections)
+            {
+                Debug.LogWarning("NetworkServer: connection " + connectionId + " refused (" + connections.Count + " of " + maxConnections + " connections in use)");
+                transport.ServerDisconnect(connectionId);
+                return;
+            }
+            var conn = new NetworkConnectionToClient(connectionId, transport.ServerGetClientAddress(connectionId)) { isAuthenticated = true };
+            connections[connectionId] = conn;
+            Guard(() => managerConnected?.Invoke(conn));
+            Guard(() => OnConnectedEvent?.Invoke(conn));
+        }
+
+        private static void OnTransportData(int connectionId, ArraySegment<byte> data, int channelId)
+        {
+            if (connections.TryGetValue(connectionId, out NetworkConnectionToClient conn))
+                MessagePacking.Dispatch(handlers, conn, data);
+        }
+
+        private static void OnTransportError(int connectionId, TransportError error, string reason)
+        {
+            connections.TryGetValue(connectionId, out NetworkConnectionToClient conn);
+            Guard(() => managerError?.Invoke(conn, error, reason));
+            Guard(() => OnErrorEvent?.Invoke(conn, error, reason));
+        }
+
+        private static void OnTransportDisconnected(int connectionId)
+        {
+            if (!connections.TryGetValue(connectionId, out NetworkConnectionToClient conn))
+                return;
+            connections.Remove(connectionId);
+            conn.isReady = false;
+            if (managerDisconnected != null)
+                Guard(() => managerDisconnected(conn));
+            else
+                DestroyPlayerForConnection(conn);
+            Guard(() => OnDisconnectedEvent?.Invoke(conn));
+        }
+
+        #endregion
+
+        #region Sending
+
+        public static void SendToAll<T>(T message, int channelId = Channels.Reliable, bool sendToReadyOnly = false) where T : struct, NetworkMessage
+        {
+            if (!active)
+            {
+                Debug.LogWarning("Can not send using NetworkServer.SendToAll<T>(T msg) because NetworkServer is not active");
+                return;
+            }
+            var writer = new NetworkWriter();
+            MessagePacking.Pack(message, writer);
+            foreach (NetworkConnectionToClient conn in connections.Values.ToList())
+                if (!sendToReadyOnly || conn.isReady)
+                    conn.SendBytes(writer, channelId);
+        }
+
+        public static void SendToReady<T>(T message, int channelId = Channels.Reliable) where T : struct, NetworkMessage
+            => SendToAll(message, channelId, true);
+
+        #endregion
+
+        #region Ready and players
+
+        /// <summary>Sends the connection every spawned object (after flushing pending changes to the others).</summary>
+        public static void SetClientReady(NetworkConnectionToClient conn)
+        {
+            Broadcast();
+            conn.isReady = true;
+            conn.Send(new ObjectSpawnStartedMessage());
+            foreach (NetworkIdentity identity in spawned.Values.OrderBy(i => i.netId).ToList())
+                if (identity != null)
+                    SendSpawn(identity, conn, identity.WriteFullState());
+            conn.Send(new ObjectSpawnFinishedMessage());
+        }
+
+        public static void SetAllClientsNotReady()
+        {
+            foreach (NetworkConnectionToClient conn in connections.Values)
+            {
+                conn.isReady = false;
+                conn.Send(new NotReadyMessage());
+            }
+        }
+
+        public static bool AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
+        {
+            NetworkIdentity identity = player == null ? null : player.GetComponent<NetworkIdentity>();
+            if (identity == null)
+            {
+                Debug.LogWarning("AddPlayer: player GameObject has no NetworkIdentity. Please add a NetworkIdentity to " + player);
+                return false;
+            }
+            if (conn.identity != null)
+            {
+                Debug.Log("AddPlayer: player object already exists");
+                return false;
+            }
+            conn.identity = identity;
+            if (!conn.isReady)
+                SetClientReady(conn);
+            Spawn(player, conn);
+            return true;
+        }
+
+        /// <summary>Destroys every object the connection owns (its player among them).</summary>
+        public static void DestroyPlayerForConnection(NetworkConnectionToClient conn)
+        {
+            foreach (NetworkIdentity identity in conn.owned.ToList())
+                if (identity != null)
+                    Destroy(identity.gameObject);
+            conn.owned.Clear();
+            conn.identity = null;
+        }
+
+        #endregion
+
+        #region Spawning
+
+        public static void Spawn(GameObject obj, NetworkConnectionToClient ownerConnection = null)
+        {
+            if (!active)
+            {
+                Debug.LogError("SpawnObject for " + obj + ", NetworkServer is not active. Cannot spawn objects without an active server.");
+                return;
+            }
+            NetworkIdentity identity = obj == null ? null : obj.GetComponent<NetworkIdentity>();
+            if (identity == null)
+            {
+                Debug.LogError("SpawnObject " + obj + " has no NetworkIdentity. Please add a NetworkIdentity to " + obj);
+                return;
+            }
+            if (identity.isServer && spawned.ContainsKey(identity.netId))
+            {
+                Debug.LogWarning(obj.name + " [netId=" + identity.netId + "] was already spawned.");
+                return;
+            }
+            if (identity.assetId == 0 && identity.sceneId == 0)
+            {
+                identity.AssetIdFromInstanceName();
+                Debug.LogWarning("NetworkServer.Spawn: " + obj.name + " was not made from a registered prefab; its asset id comes from its name. Add the prefab to NetworkManager.spawnPrefabs.");
+            }
+            identity.netId = nextNetworkId++;
+            identity.isServer = true;
+            identity.connectionToClient = ownerConnection;
+            ownerConnection?.owned.Add(identity);
+            spawned[identity.netId] = identity;
+            identity.InitSyncState();
+            identity.CallStartServer();
+            if (!identity.isServer)
+                return;
+            byte[] payload = identity.WriteFullState();
+            foreach (NetworkConnectionToClient conn in connections.Values.ToList())
+                if (conn.isReady)
+                    SendSpawn(identity, conn, payload);
+        }
+
+        private static void SendSpawn(NetworkIdentity identity, NetworkConnectionToClient conn, byte[] payload)
+        {
+            Transform t = identity.transform;
+            conn.Send(new SpawnMessage
+            {
+                netId = identity.netId,
+                isLocalPlayer = conn.identity == identity,
+                isOwner = identity.connectionToClient == conn,
+                sceneId = identity.sceneId,
+                assetId = identity.assetId,
+                position = t.localPosition,
+                rotation = t.localRotation,
+                scale = t.localScale,
+                payload = new ArraySegment<byte>(payload)
+            });
+        }
+
+        /// <summary>Spawns the scene's objects that have a NetworkIdentity and are not spawned yet (activating them).</summary>
+        public static void SpawnObjects()
+        {
+            if (!active)
+                return;
+            foreach (NetworkIdentity identity in UnityEngine.Object.FindObjectsOfType<NetworkIdentity>(true))
+            {
+                if (identity.netId != 0 || identity.isServer)
+                    continue;
+                identity.sceneId = identity.SceneIdFromPath();
+                if (!identity.gameObject.activeSelf)
+                    identity.gameObject.SetActive(true);
+                Spawn(identity.gameObject);
+            }
+        }
+
+        /// <summary>Unspawns the object on the clients and here, then destroys it.</summary>
+        public static void Destroy(GameObject obj)
+        {
+            if (obj == null)
+                return;
+            NetworkIdentity identity = obj.GetComponent<NetworkIdentity>();
+            if (identity != null)
+                UnSpawnInternal(identity);
+            UnityEngine.Object.Destroy(obj);
+        }
+
+        internal static void UnSpawnInternal(NetworkIdentity identity)
+        {
+            if (!active)
+            {
+                Debug.LogWarning("NetworkServer.Unspawn() called without an active server. Servers can only destroy while active, clients can only ask the server to destroy (for example, with a [Command]), after which the server may decide to destroy the object and broadcast the change to all clients.");
+                return;
+            }
+            if (!spawned.TryGetValue(identity.netId, out NetworkIdentity found) || found != identity)
+                return;
+            spawned.Remove(identity.netId);
+            NetworkConnectionToClient owner = identity.connectionToClient;
+            if (owner != null)
+            {
+                owner.owned.Remove(identity);
+                if (owner.identity == identity)
+                    owner.identity = null;
+            }
+            SendToReady(new ObjectDestroyMessage { netId = identity.netId });
+            identity.CallStopServer();
+            identity.ResetState();
+        }
+
+        #endregion
+
+        #region Commands and the frame
+
+        private static void OnCommandMessage(NetworkConnectionToClient conn, CommandMessage msg)
+        {
+            if (!spawned.TryGetValue(msg.netId, out NetworkIdentity identity) || identity == null)
+            {
+                Debug.LogWarning("Spawned object not found when handling Command message netId=" + msg.netId);
+                return;
+            }
+            NetworkBehaviour[] behaviours = identity.NetworkBehaviours;
+            if (msg.componentIndex >= behaviours.Length)
+            {
+                Debug.LogWarning("Command for component " + msg.componentIndex + " of " + identity.name + ", which has " + behaviours.Length);
+                return;
+            }
+            behaviours[msg.componentIndex].InvokeRemote(msg.functionHash, msg.payload, conn, true);
+        }
+
+        internal static void NetworkEarlyUpdate()
+        {
+            if (active)
+                transport.ServerEarlyUpdate();
+        }
+
+        internal static void NetworkLateUpdate() => Broadcast();
+
+        /// <summary>Sends each spawned object's changes since the last call to the ready connections.</summary>
+        internal static void Broadcast()
+        {
+            if (!active)
+                return;
+            foreach (NetworkIdentity identity in spawned.Values.ToList())
+            {
+                if (identity == null)
+                    continue;
+                byte[] changes = identity.WriteChanges();
+                if (changes != null)
+                    SendToReady(new EntityStateMessage { netId = identity.netId, payload = new ArraySegment<byte>(changes) });
+            }
+        }
+
+        #endregion
+    }
+}
