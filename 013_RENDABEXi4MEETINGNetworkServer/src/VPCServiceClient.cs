@@ -322,7 +322,7 @@ namespace RENDABEX.i4MEETING.Network.Server
             string dataString;
             try
             {
-                dataString = Encoding.UTF8.GetString(arg0.Array, 0, arg0.Count);
+                dataString = Encoding.UTF8.GetString(arg0.Array, arg0.Offset, arg0.Count);
             }
             catch (Exception e)
             {
@@ -603,7 +603,7 @@ namespace RENDABEX.i4MEETING.Network.Server
 
             try
             {
-                MeetingInfo MeetingConfigChanged = JsonConvert.DeserializeObject<MeetingInfo>(message);
+                VPC_Service_API.Model.MeetingInfo MeetingConfigChanged = JsonConvert.DeserializeObject<VPC_Service_API.Model.MeetingInfo>(message);
                 // Configuration changes also create the meeting's managers on first sight. The
                 // lookups below can then find them in the same pass.
                 AddMeetingIfNotExist(MeetingConfigChanged.MeetingId);
@@ -617,7 +617,7 @@ namespace RENDABEX.i4MEETING.Network.Server
                 {
                     // Chat is enabled only when ChatMode is present and equals enabled. A missing
                     // value turns chat off.
-                    if ((MeetingConfigChanged.ChatMode != null) && ((MeetingInfo.ChatModeEnum)MeetingConfigChanged.ChatMode == MeetingInfo.ChatModeEnum.enabled))
+                    if ((MeetingConfigChanged.ChatMode != null) && ((VPC_Service_API.Model.MeetingInfo.ChatModeEnum)MeetingConfigChanged.ChatMode == VPC_Service_API.Model.MeetingInfo.ChatModeEnum.enabled))
                     {
                         chatManager.SetChatEnabled(true);
                     }
@@ -637,7 +637,7 @@ namespace RENDABEX.i4MEETING.Network.Server
                         voiceMode = VoiceMode.Off;
 
                     voiceManager.SetMeetingVoiceMode(voiceMode);
-                    voiceManager.SetSpecialBlend(MeetingConfigChanged.VoiceMode3D / 10);
+                    voiceManager.SetSpecialBlend(MeetingConfigChanged.VoiceMode3D / 10f);
                 }
 
                 if (MeetingConfigChanged.Clients != null)

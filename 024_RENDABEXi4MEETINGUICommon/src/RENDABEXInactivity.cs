@@ -14,7 +14,7 @@ namespace RENDABEX.i4MEETING.UI.Common
         private bool isFocusPanelOpen = false;
         private CursorLockMode CursorlockMode;
         private bool CursorVisiblity;
-        private Player player;
+        private Rewired.Player player;
         private bool escapePressed;
         /// <summary>
         /// Only active when no XR device is in use.

@@ -37,7 +37,7 @@ namespace RENDABEX.i4MEETING.VR.Common
         private Toggle showOnStart;
 
         public Action OnClose;
-        private Player player;
+        private Rewired.Player player;
         [SerializeField] private GameObject layoutCanvas;
         [SerializeField] private LeanLocalizedTextMeshProUGUI ButtonText;
 

@@ -20,14 +20,11 @@ namespace Mirror
         }
     }
 
-    /// <summary>
-    /// Stand-in: the engine's Animator is not part of the stand-in library yet, so the animator
-    /// field is left out and triggers are only kept.
-    /// </summary>
     public class NetworkAnimator : NetworkBehaviour
     {
-        public string lastTrigger { get; private set; }
+        public Animator animator;
 
-        public void SetTrigger(string triggerName) => lastTrigger = triggerName;
+        /// <summary>Sets the trigger on the animator (the animation state itself is not sent).</summary>
+        public void SetTrigger(string triggerName) => animator?.SetTrigger(triggerName);
     }
 }
