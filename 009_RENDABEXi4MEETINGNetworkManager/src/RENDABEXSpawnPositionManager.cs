@@ -100,6 +100,7 @@ namespace RENDABEX.i4MEETING.Network.Manager {
             // Only the yaw is kept, so the spawn point stays upright whatever pitch or roll is
             // passed.
             NewSpawnPoint.transform.rotation = Quaternion.Euler(new Vector3(0, Rotation.y, 0));
+            Core.RENDABEXNetworkManager.RegisterStartPosition(NewSpawnPoint.transform);
         }
 
         [Server]

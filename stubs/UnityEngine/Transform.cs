@@ -273,6 +273,8 @@ namespace UnityEngine
 
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
 
+        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
+
         public void Translate(Vector3 translation, Transform relativeTo)
         {
             position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation;

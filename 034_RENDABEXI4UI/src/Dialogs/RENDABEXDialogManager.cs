@@ -3,6 +3,7 @@ namespace RENDABEX.I4.UI.Dialogs {
     using System.Collections.Generic;
     using TMPro;
     using UnityEngine;
+    using UnityEngine.Events;
 
     /// <summary>
     /// Shows the program's dialogs: each Show call makes a dialog from its template under the
@@ -55,31 +56,37 @@ namespace RENDABEX.I4.UI.Dialogs {
             return dialog;
         }
 
+        private static Action Handler (UnityAction action) => action != null ? action.Invoke : null;
+
+        private static Action<string> Handler (UnityAction<string> action) => action != null ? action.Invoke : null;
+
+        private static Action<string, string, bool> Handler (UnityAction<string, string, bool> action) => action != null ? action.Invoke : null;
+
         private static void SetPlaceholder (TMP_InputField field, string placeholder) {
             if (field.placeholder is TMP_Text text) {
                 text.text = placeholder;
             }
         }
 
-        public void ShowOkDialog (string title, string message, string ok = "OK", Action onOk = null, Action onExit = null, RENDABEXDialogType type = RENDABEXDialogType.DEFAULT) {
+        public void ShowOkDialog (string title, string message, string ok = "OK", UnityAction onOk = null, UnityAction onExit = null, RENDABEXDialogType type = RENDABEXDialogType.DEFAULT) {
             var dialog = Create (OkDialogPrefab, title, message, type);
             dialog.OKButtonLabel.text = ok;
-            dialog.OnOK += onOk;
-            dialog.OnExit += onExit;
+            dialog.OnOK += Handler (onOk);
+            dialog.OnExit += Handler (onExit);
             dialog.Open ();
         }
 
-        public void ShowOkCancelDialog (string title, string message, string ok, string cancel, Action onOk, Action onCancel = null, Action onExit = null, RENDABEXDialogType type = RENDABEXDialogType.DEFAULT) {
+        public void ShowOkCancelDialog (string title, string message, string ok, string cancel, UnityAction onOk, UnityAction onCancel = null, UnityAction onExit = null, RENDABEXDialogType type = RENDABEXDialogType.DEFAULT) {
             var dialog = Create (OkCancelDialogPrefab, title, message, type);
             dialog.OKButtonLabel.text = ok;
             dialog.CancelButtonLabel.text = cancel;
-            dialog.OnOK += onOk;
-            dialog.OnCancel += onCancel;
-            dialog.OnExit += onExit;
+            dialog.OnOK += Handler (onOk);
+            dialog.OnCancel += Handler (onCancel);
+            dialog.OnExit += Handler (onExit);
             dialog.Open ();
         }
 
-        public void ShowTextInputDialog (string title, string message, string placeholder, string ok, string cancel, Action<string> onOk, Action onCancel, Action onExit,
+        public void ShowTextInputDialog (string title, string message, string placeholder, string ok, string cancel, UnityAction<string> onOk, UnityAction onCancel, UnityAction onExit,
             RENDABEXDialogType type = RENDABEXDialogType.DEFAULT, TMP_InputField.ContentType contentType = TMP_InputField.ContentType.Standard) {
             var dialog = Create (TextInputDialogPrefab, title, message, type);
             dialog.OKButtonLabel.text = ok;
@@ -87,22 +94,22 @@ namespace RENDABEX.I4.UI.Dialogs {
             dialog.InputField.contentType = contentType;
             dialog.InputField.text = "";
             SetPlaceholder (dialog.InputField, placeholder);
-            dialog.OnTextOK += onOk;
-            dialog.OnCancel += onCancel;
-            dialog.OnExit += onExit;
+            dialog.OnTextOK += Handler (onOk);
+            dialog.OnCancel += Handler (onCancel);
+            dialog.OnExit += Handler (onExit);
             dialog.Open ();
         }
 
         public void ShowPasswordInputDialog (string title, string usernamePlaceholder, string passwordPlaceholder, string ok, string cancel,
-            Action<string, string, bool> onOk, Action onCancel, Action onExit, RENDABEXDialogType type = RENDABEXDialogType.DEFAULT) {
+            UnityAction<string, string, bool> onOk, UnityAction onCancel, UnityAction onExit, RENDABEXDialogType type = RENDABEXDialogType.DEFAULT) {
             var dialog = Create (PasswordInputDialogPrefab, title, "", type);
             dialog.OKButtonLabel.text = ok;
             dialog.CancelButtonLabel.text = cancel;
             SetPlaceholder (dialog.UsernameInputFieldComponent, usernamePlaceholder);
             SetPlaceholder (dialog.PasswordInputFieldComponent, passwordPlaceholder);
-            dialog.OnOK += onOk;
-            dialog.OnCancel += onCancel;
-            dialog.OnExit += onExit;
+            dialog.OnOK += Handler (onOk);
+            dialog.OnCancel += Handler (onCancel);
+            dialog.OnExit += Handler (onExit);
             dialog.Open ();
         }
 
@@ -110,23 +117,23 @@ namespace RENDABEX.I4.UI.Dialogs {
         /// The close button carries closeLabel and calls onOk, or onExit when there is no onOk;
         /// onExit also runs when a list button or the exit button closes the dialog.
         /// </summary>
-        public void ShowButtonListDialog (string title, string message, string closeLabel, Action onExit, Action onOk,
+        public void ShowButtonListDialog (string title, string message, string closeLabel, UnityAction onExit, UnityAction onOk,
             Dictionary<string, RENDABEXButtonListDialogBase.RENDABEXButtonListObject> buttons, RENDABEXDialogType type = RENDABEXDialogType.DEFAULT) {
             var dialog = Create (ButtonListDialogPrefab, title, message, type);
             dialog.SetDialogMessageText (message);
             dialog.OKButtonLabel.text = closeLabel;
-            dialog.OnOK += onOk ?? onExit;
-            dialog.OnExit += onExit;
+            dialog.OnOK += Handler (onOk ?? onExit);
+            dialog.OnExit += Handler (onExit);
             dialog.SetButtonListObjects (buttons);
             dialog.Open ();
         }
 
-        public void ShowProgressDialog (string title, string message, string cancelLabel, string progressLabel, Action onExit, Action onCancel) {
+        public void ShowProgressDialog (string title, string message, string cancelLabel, string progressLabel, UnityAction onExit, UnityAction onCancel) {
             CloseProgressDialog ();
             progressDialog = Create (ProgressDialogPrefab, title, message, RENDABEXDialogType.DEFAULT);
             progressDialog.CancelButtonLabel.text = cancelLabel;
-            progressDialog.OnExit += onExit;
-            progressDialog.OnCancel += onCancel;
+            progressDialog.OnExit += Handler (onExit);
+            progressDialog.OnCancel += Handler (onCancel);
             progressDialog.SetProgress (0f, progressLabel);
             progressDialog.Open ();
         }

@@ -6,7 +6,7 @@ using RENDABEX.i4MEETING.Globals;
 using RENDABEX.i4MEETING.Network.Placeholder;
 using RENDABEX.I4.UI.Dialogs;
 using beldenia.XR_MediaAnnotations.Core;
-using beldenia.XR_MediaAnnotations.Utility;
+using beldenia.XR_MediaAnnotations;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
