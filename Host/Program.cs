@@ -18,10 +18,13 @@ namespace Host
             bool server = args.Any(a => string.Equals(a.TrimStart('-'), "server", StringComparison.OrdinalIgnoreCase));
             if (server)
             {
+                Application.platform = RuntimePlatform.LinuxServer;
+                Application.isBatchMode = true;
                 Scenes.StartServer();
             }
             else
             {
+                Application.platform = RuntimePlatform.LinuxPlayer;
                 Scenes.StartClient();
             }
             while (!Application.QuitRequested)

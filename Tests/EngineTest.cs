@@ -20,6 +20,8 @@ namespace Tests
             EngineLoop.Reset();
             DataRoot = Path.Combine(Path.GetTempPath(), "i4meeting-tests", Guid.NewGuid().ToString("N"));
             Application.RootFolder = DataRoot;
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            Application.isBatchMode = false;
             Lean.Localization.LeanLocalization.ClearPhrases();
         }
 

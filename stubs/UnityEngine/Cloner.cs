@@ -71,6 +71,7 @@ namespace UnityEngine
                     continue;
                 var nc = (Component)Activator.CreateInstance(c.GetType(), true);
                 go.Attach(nc);
+                EngineLoop.ComponentAdded(nc);
                 if (c is Behaviour b && !b.enabled)
                     ((Behaviour)nc).enabled = false;
                 map[c] = nc;

@@ -984,7 +984,7 @@ namespace RENDABEX.i4MEETING.MeetingInfo
                     }
                     else if (UpdateVersion[j] < appVersion[j])
                     {
-                        checkNextNumber = false;
+                        return false;
                     }
                 }
             }
