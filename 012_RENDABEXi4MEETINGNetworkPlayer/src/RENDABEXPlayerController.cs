@@ -1,6 +1,7 @@
 using RENDABEX.i4MEETING.Interface;
 using RENDABEX.i4MEETING.Network.Core;
 using RENDABEX.i4MEETING.Network.Manager;
+using RENDABEX.i4MEETING.Optionsmenu;
 using RENDABEX.i4MEETING.PlayerEvents;
 using Mirror;
 using Rewired;
@@ -118,6 +119,10 @@ namespace RENDABEX.i4MEETING.Network.Player
             }
             input = ReInput.players.GetPlayer(0);
             jumpheight = PlayerPrefs.GetInt("JumpStrength", (int)jumpheight);
+            if (PlayerPrefs.HasKey("MoveSpeed"))
+            {
+                moveSpeed = RENDABEXPlayerMoveSpeed.SpeedFromStep(PlayerPrefs.GetFloat("MoveSpeed"));
+            }
 
             RENDABEXNetworkManager manager = RENDABEXNetworkManager.RENDABEXSingelton;
             manager.localPlayer = gameObject;
@@ -263,6 +268,14 @@ namespace RENDABEX.i4MEETING.Network.Player
                 return;
             }
 
+            // The eye height chosen in the options menu (metres above the player's feet).
+            if (head != null)
+            {
+                Vector3 eyes = head.localPosition;
+                eyes.y = PlayerPrefs.GetFloat("PlayerHight", eyes.y);
+                head.localPosition = eyes;
+            }
+
             horizontal = input.GetAxis("SHIFT");
             vertical = input.GetAxis("WALK");
             running = input.GetButton("SPRINT");
@@ -273,6 +286,7 @@ namespace RENDABEX.i4MEETING.Network.Player
             if (input.GetButtonDown("JUMP") && (isGrounded || !doublejumped))
             {
                 doublejumped = !isGrounded;
+                jumpheight = PlayerPrefs.GetInt("JumpStrength", (int)jumpheight);
                 velocity.y = Mathf.Sqrt(jumpheight * -2f * gravity);
             }
             if (isGrounded && velocity.y < 0f)

@@ -32,10 +32,10 @@ namespace RENDABEX.i4MEETING.Optionsmenu {
                 // Comparing against the truncated minimum lets partial entries such as "1" for a
                 // 1.5 minimum survive while typing.
                 if (value < (int) MinHeight) {
-                    Highttext.text = value.ToString("0.00");
+                    Highttext.text = Default.ToString("0.00");
                 }
                 else if (value > MaxHeight + 0.01) {
-                    Highttext.text = value.ToString("0.00");
+                    Highttext.text = Default.ToString("0.00");
                 }
             }
             else {

@@ -150,6 +150,8 @@ namespace RENDABEX.i4MEETING.Optionsmenu
 			{
 				if (RENDABEXPlatformHelper.IsMobilePlatform)
 					RENDABEXPlatformEvents.AndroidScreen(true);
+				if (RENDABEXCursorManager.Instance != null)
+					RENDABEXCursorManager.Instance.HideDialog(gameObject);
 				// Destroys only this object. On VR the parent is not affected, because Update
 				// never runs there.
 				Destroy(gameObject);

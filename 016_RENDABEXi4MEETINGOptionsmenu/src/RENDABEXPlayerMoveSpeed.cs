@@ -20,11 +20,19 @@ namespace RENDABEX.i4MEETING.Optionsmenu
 		/// Index is slider value minus 1, so the slider must run from 1 to 7. Value 3 gives 2 × 3 =
 		/// 6.
 		/// </summary>
-		private float[] speedrange = { 0.5f, 1f, 2f, 3f, 4f, 6f, 8f };
+		private static float[] speedrange = { 0.5f, 1f, 2f, 3f, 4f, 6f, 8f };
+
+		/// <summary>
+		/// The walking speed for a slider step; the player applies the saved step with it at start.
+		/// </summary>
+		public static float SpeedFromStep(float value, float sliderMultiplier = 3f)
+		{
+			return speedrange[(int)value-1] * sliderMultiplier;
+		}
 
 		public void OnValueChanged(float value)
 		{
-			float newSpeed = speedrange[(int)value-1] * sliderMultiplier;
+			float newSpeed = SpeedFromStep(value, sliderMultiplier);
 
 			GameObject player = RENDABEXNetworkManager.RENDABEXSingelton.localPlayer;
 
@@ -46,8 +54,7 @@ namespace RENDABEX.i4MEETING.Optionsmenu
 		private void OnEnable()
 		{
 			moveSpeedSlider.value =
-										PlayerPrefs.GetFloat("MoveSpeed", 4f)
-											/ sliderMultiplier;
+										PlayerPrefs.GetFloat("MoveSpeed", 4f);
 		}
 
 		

@@ -192,7 +192,7 @@ namespace RENDABEX.i4MEETING.Optionsmenu
 			qualityDropdown.options.Clear();
 			foreach (var quality in QualitySettings.names)
 			{
-				qualityDropdown.options.Add(new TMP_Dropdown.OptionData(LeanLocalization.GetTranslationText("SCREEN/QUALITIES/"+quality.ToUpper(),quality,true)));
+				qualityDropdown.options.Add(new TMP_Dropdown.OptionData(LeanLocalization.GetTranslationText("SCREEN/QUALITY/"+quality.ToUpper(),quality,true)));
 			}
 
 			QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("Quality", QualitySettings.GetQualityLevel()));

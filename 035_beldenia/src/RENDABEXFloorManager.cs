@@ -8,7 +8,7 @@ public class RENDABEXFloorManager : MonoBehaviour
         {
             // A saved 1 shows the floor and any other saved value hides it; without a saved key
             // the renderer keeps its current state.
-            r.enabled = (PlayerPrefs.GetInt("iGroundToggle", r.enabled ?1:0)==1?true:false);
+            r.enabled = (PlayerPrefs.GetInt("GroundToggle", r.enabled ?1:0)==1?true:false);
         }
     }
 
