@@ -466,7 +466,7 @@ namespace RENDABEX.i4MEETING.Voice
                 value = voiceEnum.disabled;
             }
             
-            if(this.SyncVoiceMode != (int)value && RENDABEXNetworkManager.RENDABEXSingelton != null)
+            if(this.isLocalPlayer && this.SyncVoiceMode != (int)value && RENDABEXNetworkManager.RENDABEXSingelton != null)
             {
                 RENDABEXNetworkManager.RENDABEXSingelton.sendClientConnectMessage(
                     false,

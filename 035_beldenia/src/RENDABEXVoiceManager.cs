@@ -7,6 +7,8 @@ using System;
 using RENDABEX.I4.UI.Dialogs;
 using Mumble;
 using System.Collections;
+using RENDABEX.i4MEETING.Globals;
+using RENDABEX.i4MEETING.PlayerEvents;
 
 /// <summary>
 /// Verwaltet den Mumble Communciation - Wechsel , Eingabe, Ausgabe,....
@@ -206,6 +208,28 @@ public class RENDABEXVoiceManager : MonoBehaviour
     /// </summary>
     public VoiceMode VoiceMode { get; set; }
 
+    /// <summary>
+    /// Whether the local user may talk (the player's voice handle sets it from the meeting's voice
+    /// mode and the user's right); held in <see cref="VoiceMode"/>: defaultOn may talk, defaultOff
+    /// is muted.
+    /// </summary>
+    public bool CanTalk
+    {
+        get { return VoiceMode == VoiceMode.defaultOn; }
+        set { VoiceMode = value ? VoiceMode.defaultOn : VoiceMode.defaultOff; }
+    }
+
+    /// <summary>
+    /// Talking switched on by the VR controller's voice button.
+    /// </summary>
+    private bool isTalkingInVR;
+
+    /// <summary>
+    /// The frame of the last VR voice button press (the controller reports one press through both
+    /// its click and its value event).
+    /// </summary>
+    private int lastPushToTalkInVRFrame = -1;
+
     void Start()
     {
         mumbleUser = GetComponentInChildren<MumbleUser>();
@@ -258,6 +282,8 @@ public class RENDABEXVoiceManager : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
+        RENDABEXVoiceEvents.OnPlayerPushToTalkInVR += PlayerPushToTalkInVR;
+
         // Subscribes only if the dialog exists when this object is enabled. If a load is already
         // running, other users are muted straight away.
         if (RENDABEXProgressDialog.Instance != null)
@@ -277,6 +303,8 @@ public class RENDABEXVoiceManager : MonoBehaviour
     /// </summary>
     private void OnDisable()
     {
+        RENDABEXVoiceEvents.OnPlayerPushToTalkInVR -= PlayerPushToTalkInVR;
+
         if (RENDABEXProgressDialog.Instance != null)
         {
             RENDABEXProgressDialog.shown -= Instance_ProgressDialogShown;
@@ -347,6 +375,12 @@ public class RENDABEXVoiceManager : MonoBehaviour
             this.VoiceLevel.fillAmount = this.mumbleUser.MyMumbleMic.MicLevel;
         }
 
+        // the HUD's level bar
+        if (this.mumbleUser != null && this.mumbleUser.MyMumbleMic != null)
+        {
+            RENDABEXVoiceEvents.VoiceLevelChange(this.mumbleUser.MyMumbleMic.MicLevel);
+        }
+
         if (player == null)
         {
             return;
@@ -409,6 +443,42 @@ public class RENDABEXVoiceManager : MonoBehaviour
             }
         }
 
+    }
+
+    /// <summary>
+    /// VR controller voice button: the controller reports only the press, so each press switches
+    /// talking on or off.
+    /// </summary>
+    private void PlayerPushToTalkInVR()
+    {
+        if (lastPushToTalkInVRFrame == Time.frameCount)
+        {
+            return;
+        }
+        lastPushToTalkInVRFrame = Time.frameCount;
+
+        if (isTalkingInVR)
+        {
+            isTalkingInVR = false;
+            this.TalkChanged(false);
+            this.VoiceIsTalking.enabled = false;
+
+            if (this.mumbleUser != null && this.mumbleUser.MyMumbleMic != null)
+            {
+                this.mumbleUser.MyMumbleMic.StopSendingAudio();
+            }
+        }
+        else if (!isLoadingModels && CanTalk)
+        {
+            isTalkingInVR = true;
+            this.TalkChanged(true);
+            this.VoiceIsTalking.enabled = true;
+
+            if (this.mumbleUser != null && this.mumbleUser.MyMumbleMic != null)
+            {
+                this.mumbleUser.MyMumbleMic.StartSendingAudio();
+            }
+        }
     }
 
     private void OnDestroy()
