@@ -22,7 +22,16 @@ namespace Tests
             Application.RootFolder = DataRoot;
             Application.platform = RuntimePlatform.LinuxPlayer;
             Application.isBatchMode = false;
+            Application.version = "1.0.0";
             Lean.Localization.LeanLocalization.ClearPhrases();
+            Lean.Localization.LeanLocalization.ClearLanguages();
+            Lean.Localization.LeanLocalization.ClearTokens();
+            Lean.Localization.LeanLocalization.CurrentLanguage = "English";
+            Rewired.ReInput.Reset();
+            UnityEngine.XR.InputDevices.Reset();
+            UnityEngine.XR.XRSettings.enabled = false;
+            Microsoft.MixedReality.Toolkit.MixedRealityServiceRegistry.Reset();
+            Mumble.MumbleClient.ConnectionFails = false;
         }
 
         public virtual void Dispose()
