@@ -50,6 +50,7 @@ namespace RENDABEX.i4MEETING.VR.Base
 
         void Start()
         {
+            OnDisable();
             RENDABEXControllerEvent.OnPrimaryAxisValue += Teleport;
             RENDABEXControllerEvent.OnSecondaryAxisValue += TeleportOnTouch;
             RENDABEXControllerEvent.OnSecondaryAxisClick += ClickTeleport;
@@ -71,8 +72,7 @@ namespace RENDABEX.i4MEETING.VR.Base
         private void OnEnable()
         {
             // Calls Start to subscribe again after a disable. Unity also calls Start after the
-            // first OnEnable, so on the first enable the input handlers are subscribed twice and
-            // each input fires its handler twice until OnDisable removes them.
+            // first OnEnable; Start removes the handlers first, so each is subscribed once.
             Start();
         }
 
@@ -461,6 +461,8 @@ namespace RENDABEX.i4MEETING.VR.Base
                     if (ray)
                     {
                         xrOrigin.transform.position = hit.point;
+                        // The screen dips to black while the rig jumps (RENDABEXCameraFader).
+                        RENDABEXCharacterEvents.FadeOutCamera(0.5f);
                         // Blocks aiming from starting again for one frame plus 0.25 seconds, so a
                         // stick still pushed up after the click does not reopen the curve at once.
                         isCancelingTeleport = true;
@@ -602,6 +604,8 @@ namespace RENDABEX.i4MEETING.VR.Base
                     if (ray)
                     {
                         xrOrigin.transform.position = hit.point;
+                        // The screen dips to black while the rig jumps (RENDABEXCameraFader).
+                        RENDABEXCharacterEvents.FadeOutCamera(0.5f);
                         if (teleportSpot != null)
                         {
                             DestroyImmediate(teleportSpot.gameObject);

@@ -34,8 +34,13 @@ namespace RENDABEX.i4MEETING.VR.Base
         private void Awake()
         {
             // Subscribed in Awake so a layout change is heard even before Start has run or while
-            // the component is disabled. Nothing shown removes this subscription.
+            // the component is disabled. OnDestroy removes it.
             RENDABEXControllerEvent.OnControllerLayoutChanged += ControllerChange;
+        }
+
+        private void OnDestroy()
+        {
+            RENDABEXControllerEvent.OnControllerLayoutChanged -= ControllerChange;
         }
 
         
@@ -51,6 +56,10 @@ namespace RENDABEX.i4MEETING.VR.Base
             // A manager with no layout assigned stays silent. It neither enables actions nor
             // subscribes, and OnEnable and OnDisable skip it the same way.
             if (layout == null) return;
+
+            // Unity runs Start after the first OnEnable, so the handlers OnEnable added are taken
+            // off first and each one is subscribed once.
+            OnDisable();
 
             // Each binding is optional in the layout. A missing one is skipped, so a controller
             // without, for example, a Y button still works for the rest.
@@ -145,11 +154,11 @@ namespace RENDABEX.i4MEETING.VR.Base
                 layout.AButton.action.canceled += GetPrimaryAButtonClick;
             }
 
-            if (layout.AButton != null)
+            if (layout.AButtonValue != null)
             {
-                layout.AButton.action.Enable();
-                layout.AButton.action.performed += GetPrimaryAButtonValue;
-                layout.AButton.action.canceled += GetPrimaryAButtonValue;
+                layout.AButtonValue.action.Enable();
+                layout.AButtonValue.action.performed += GetPrimaryAButtonValue;
+                layout.AButtonValue.action.canceled += GetPrimaryAButtonValue;
             }
 
             if (layout.BButton != null)
@@ -449,10 +458,22 @@ namespace RENDABEX.i4MEETING.VR.Base
                 layout.XButton.action.canceled += GetPrimaryXButtonClick;
             }
 
+            if (layout.XButtonValue != null)
+            {
+                layout.XButtonValue.action.performed += GetPrimaryXButtonValue;
+                layout.XButtonValue.action.canceled += GetPrimaryXButtonValue;
+            }
+
             if (layout.YButton != null)
             {
                 layout.YButton.action.performed += GetSecondaryYButtonClick;
                 layout.YButton.action.canceled += GetSecondaryYButtonClick;
+            }
+
+            if (layout.YButtonValue != null)
+            {
+                layout.YButtonValue.action.performed += GetSecondaryYButtonValue;
+                layout.YButtonValue.action.canceled += GetSecondaryYButtonValue;
             }
 
             if (layout.AButton != null)
@@ -461,10 +482,22 @@ namespace RENDABEX.i4MEETING.VR.Base
                 layout.AButton.action.canceled += GetPrimaryAButtonClick;
             }
 
+            if (layout.AButtonValue != null)
+            {
+                layout.AButtonValue.action.performed += GetPrimaryAButtonValue;
+                layout.AButtonValue.action.canceled += GetPrimaryAButtonValue;
+            }
+
             if (layout.BButton != null)
             {
                 layout.BButton.action.performed += GetSecondaryBButtonClick;
                 layout.BButton.action.canceled += GetSecondaryBButtonClick;
+            }
+
+            if (layout.BButtonValue != null)
+            {
+                layout.BButtonValue.action.performed += GetSecondaryBButtonValue;
+                layout.BButtonValue.action.canceled += GetSecondaryBButtonValue;
             }
             
         }
@@ -535,10 +568,22 @@ namespace RENDABEX.i4MEETING.VR.Base
                 layout.XButton.action.canceled -= GetPrimaryXButtonClick;
             }
 
+            if (layout.XButtonValue != null)
+            {
+                layout.XButtonValue.action.performed -= GetPrimaryXButtonValue;
+                layout.XButtonValue.action.canceled -= GetPrimaryXButtonValue;
+            }
+
             if (layout.YButton != null)
             {
                 layout.YButton.action.performed -= GetSecondaryYButtonClick;
                 layout.YButton.action.canceled -= GetSecondaryYButtonClick;
+            }
+
+            if (layout.YButtonValue != null)
+            {
+                layout.YButtonValue.action.performed -= GetSecondaryYButtonValue;
+                layout.YButtonValue.action.canceled -= GetSecondaryYButtonValue;
             }
 
             if (layout.AButton != null)
@@ -547,10 +592,22 @@ namespace RENDABEX.i4MEETING.VR.Base
                 layout.AButton.action.canceled -= GetPrimaryAButtonClick;
             }
 
+            if (layout.AButtonValue != null)
+            {
+                layout.AButtonValue.action.performed -= GetPrimaryAButtonValue;
+                layout.AButtonValue.action.canceled -= GetPrimaryAButtonValue;
+            }
+
             if (layout.BButton != null)
             {
                 layout.BButton.action.performed -= GetSecondaryBButtonClick;
                 layout.BButton.action.canceled -= GetSecondaryBButtonClick;
+            }
+
+            if (layout.BButtonValue != null)
+            {
+                layout.BButtonValue.action.performed -= GetSecondaryBButtonValue;
+                layout.BButtonValue.action.canceled -= GetSecondaryBButtonValue;
             }
 
         }

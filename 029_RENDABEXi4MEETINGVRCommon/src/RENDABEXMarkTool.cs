@@ -14,6 +14,17 @@ namespace RENDABEX.i4MEETING.VR.Common
 
         private GameObject instantiatedMarker;
 
+        private void OnEnable()
+        {
+            // The marker event raised by VRMarkerEvent toggles the marker.
+            RENDABEXRadialEvents.onTriggerMarker += VRMarkerTrigger;
+        }
+
+        private void OnDisable()
+        {
+            RENDABEXRadialEvents.onTriggerMarker -= VRMarkerTrigger;
+        }
+
         public void VRMarkerTrigger()
         {
             if (instantiatedMarker != null)

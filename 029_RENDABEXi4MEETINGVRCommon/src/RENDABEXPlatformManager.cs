@@ -23,7 +23,7 @@ namespace RENDABEX.i4MEETING.VR.Common
             if (RENDABEXPlatformHelper.IsServerPlatform)
                 return;
 
-            var cameraMain = Camera.main.gameObject;
+            var cameraMain = Camera.main != null ? Camera.main.gameObject : null;
             if (RENDABEXPlatformHelper.IsVR)
             {
                 if (SceneManager.GetActiveScene().name == "main" && vrCanvas != null)

@@ -11,6 +11,7 @@ namespace Microsoft.MixedReality.Toolkit.XRSDK.OpenXR
     /// <summary>
     /// Represents an Vive wand controller
     /// </summary>
+    [MixedRealityController(SupportedControllerType.ViveWand, new[] { Handedness.Left, Handedness.Right })]
     public class RENDABEXViveWandController : GenericXRSDKController
     {
         /// <summary>

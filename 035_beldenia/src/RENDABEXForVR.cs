@@ -63,9 +63,7 @@ public class RENDABEXForVR : MonoBehaviour
 
 
                    
-        // Camera.main returns null when no camera is tagged MainCamera, so .gameObject throws
-        // before the null check below.
-        GameObject MainCamera = Camera.main.gameObject;
+        GameObject MainCamera = Camera.main != null ? Camera.main.gameObject : null;
         if (MainCamera != null)
         {
             // These MRTK and event system components are removed from the main camera on every

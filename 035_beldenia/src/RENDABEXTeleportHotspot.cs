@@ -1,3 +1,4 @@
+using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Teleport;
 using UnityEngine;

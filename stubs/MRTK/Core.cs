@@ -1,6 +1,6 @@
 // Stand-in for the Mixed Reality Toolkit's core: its service registry and CoreServices. The
 // registry starts with the input system (as the toolkit's profile would add it); other services
-// (teleport, spatial awareness) are added with the stand-in AddService.
+// (teleport, spatial awareness, the device manager) are added with the stand-in AddService.
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.MixedReality.Toolkit.Input;
@@ -23,6 +23,9 @@ namespace Microsoft.MixedReality.Toolkit
 
         /// <summary>Stand-in: registers a service.</summary>
         public static void AddService(IMixedRealityService service) => services.Add(service);
+
+        /// <summary>Stand-in: unregisters a service.</summary>
+        public static void RemoveService(IMixedRealityService service) => services.Remove(service);
 
         /// <summary>Stand-in: back to a fresh input system alone (between test runs).</summary>
         public static void Reset()
