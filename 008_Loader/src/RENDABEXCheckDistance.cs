@@ -18,7 +18,7 @@ public class RENDABEXCheckDistance : MonoBehaviour
             size = meshrenderer.bounds.size.sqrMagnitude;
 
         }
-        else if (GetComponentsInChildren<MeshRenderer>().Length < 1)
+        else if (GetComponentsInChildren<MeshRenderer>().Length == 1)
         {
             meshrenderer = GetComponentInChildren<MeshRenderer>();
             size = meshrenderer.bounds.size.sqrMagnitude;

@@ -311,7 +311,7 @@ public class SingleDoor : MonoBehaviour
                     Transform exit_left  =  exit_handle.transform.Find("exit_handle_left");
                     Transform exit_right = exit_handle.transform.Find("exit_handle_right");
                     Transform exit_tube  =  exit_handle.transform.Find("Cylinder");
-                    if (exit_left != null || exit_right != null)
+                    if (exit_left != null && exit_right != null)
                     {
                         exit_left.localPosition =  new  Vector3( extra, 0.0f, 0.0f);
                         exit_right.localPosition = new  Vector3(-extra, 0.0f, 0.0f);

@@ -3,7 +3,7 @@ using System.Linq;
 using TriLib;
 using System.Globalization;
 using System;
-using PrireTo.Vivisection.DataHandler;
+using CSVConfiguration;
 using System.IO;
 
 using UnityEngine;
@@ -123,7 +123,7 @@ public class ReadMetaData : MonoBehaviour
                                 // Only the segment after a "VFM" or "VFP" '#'-segment is returned,
                                 // e.g. "VFM#steel" gives "steel"; without such a segment the
                                 // result is null and the entry is ignored.
-                                name = ReturnMappingString(aname);
+                                string name = ReturnMappingString(aname);
                                 if (name != null && name != "")
                                 {
                                     Debug.Log("  ANAME, " + name);
@@ -192,7 +192,7 @@ public class ReadMetaData : MonoBehaviour
                             if (metaDataCollection.TryGetValue(metaKey, out AssimpMetadata assimpMetaData))
                             {
                                 string aname = assimpMetaData.MetadataValue.ToString();
-                                name = ReturnMappingString(aname);
+                                string name = ReturnMappingString(aname);
                                 if (name != null && name != "")
                                 {
                                     Debug.Log("  ASBSYS, " + name);
@@ -300,7 +300,7 @@ public class ReadMetaData : MonoBehaviour
                             }
                         }
 
-                        else if (metaKey.ToUpper() == "VF ROTATE" || metaKey.ToUpper() == "VF ROTATE" || metaKey.ToUpper() == "VF-ROTATE")
+                        else if (metaKey.ToUpper() == "VF ROTATE" || metaKey.ToUpper() == "VF_ROTATE" || metaKey.ToUpper() == "VF-ROTATE")
                         {
 
                             if (metaDataCollection.TryGetValue(metaKey, out AssimpMetadata assimpMetaData))
@@ -517,7 +517,7 @@ public class ReadMetaData : MonoBehaviour
             for (int i = 1; i <= intParam; i++)
             {
 
-                string strTmpKey = "VFP00" + i.ToString();
+                string strTmpKey = "VFP" + i.ToString("000");
 
                 // Missing chunk keys are skipped without error, so gaps in the numbering just
                 // shorten the text.

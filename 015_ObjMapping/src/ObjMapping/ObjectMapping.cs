@@ -55,13 +55,12 @@ namespace ObjMapping {
         /// <returns></returns>
         private string GetCommonMappingFile(string filePath)
         {
-            // The separator is a backslash, so the lookup matches only Windows paths.
-            string workSpacemappingFile = Directory.GetCurrentDirectory() + "\\VirtualFactory.csv";
+            string workSpacemappingFile = Path.Combine(Directory.GetCurrentDirectory(), "VirtualFactory.csv");
             if (File.Exists(workSpacemappingFile))
             {
                 return workSpacemappingFile;
             }
-            workSpacemappingFile = filePath + "\\VirtualFactory.csv";
+            workSpacemappingFile = Path.Combine(Path.GetDirectoryName(filePath) ?? "", "VirtualFactory.csv");
             if (File.Exists(workSpacemappingFile))
             {
                 return workSpacemappingFile;

@@ -120,7 +120,7 @@ namespace RENDABEX.i4MEETING.Network.Loader
 
         private IEnumerator downloadFile(string url, bool SSL, int Mode)
         {
-            new WaitForSeconds(1);
+            yield return new WaitForSeconds(1);
 
             try
             {
@@ -237,6 +237,7 @@ namespace RENDABEX.i4MEETING.Network.Loader
 
         public void LoadAssetBundle(string assetBundleJsonString)
         {
+            RpcLoadAsset(assetBundleJsonString);
             LoadModelAssetBundleInternal(assetBundleJsonString);
         }
     }

@@ -120,8 +120,8 @@ namespace RENDABEX.i4MEETING.Network.Loader
                 m_assetAWSPath = deserializedAsset.StgRelPath.Trim();
                 m_assetCheckSum = deserializedAsset.StgChecksum;
                 m_assetPosition = ApiConverter.DefVecToVector3(deserializedAsset.Position);
-                m_assetScale = ApiConverter.DefVecToVector3(deserializedAsset.Rotation);
-                m_assetRotation = ApiConverter.DefVecToVector3(deserializedAsset.Scale);
+                m_assetScale = ApiConverter.DefVecToVector3(deserializedAsset.Scale);
+                m_assetRotation = ApiConverter.DefVecToVector3(deserializedAsset.Rotation);
                 if (deserializedAsset.StgCredentials != null)
                 {
                     m_AssetCredentialsUsername = deserializedAsset.StgCredentials.User;
@@ -235,7 +235,7 @@ namespace RENDABEX.i4MEETING.Network.Loader
 
         private bool CheckIfFileAlreadyExists(string VPCAssetName)
         {
-            if (RENDABEXSingleton<Utility.CommandLine>.Instance.TryGet_NoCaching(out bool flag) && flag)
+            if (RENDABEXSingleton<RENDABEX.i4MEETING.Utility.CommandLine>.Instance.TryGet_NoCaching(out bool flag) && flag)
             {
                 return false;
             }
@@ -726,7 +726,7 @@ private void GameObjectLoadedCallback(GameObject loadedGameObject, string VPCAss
                         metaRecord.CopyTo(newMetaRecord, 0);
 
                         RENDABEXAnnotationsSyncManager annotationManager = default;
-                        if (newMetaRecord[6].Contains("presenter:true") && ManagerService<RENDABEXAnnotationsSyncManager>.TryGetManager(RENDABEXNetworkManager.RENDABEXSingelton.MeetingID, ref annotationManager))
+                        if (newMetaRecord[6].Contains("presenter:true") && ManagerService<RENDABEXAnnotationsSyncManager>.TryGetManager(RENDABEXNetworkManager.RENDABEXSingelton.MeetingID, out annotationManager))
                         {
                             annotationManager.SpawnAnnotation(newMetaRecord[0], gameObject);
                         }
