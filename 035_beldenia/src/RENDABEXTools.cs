@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class RENDABEXTools 
+public class RENDABEXContentTools
 {
     /// <summary>
     /// The path is opened with whatever the platform assigns to that URL or file.

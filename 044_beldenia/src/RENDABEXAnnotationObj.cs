@@ -12,9 +12,11 @@ public class RENDABEXAnnotationObj : NetworkBehaviour
     /// </summary>
     [SyncVar(hook = nameof(SetName))]
     public string parentName;
+    public string NetworkparentName { get => parentName; set => parentName = value; }
 
     [SyncVar(hook = nameof(SetTimeStamp))]
     public int timestamp;
+    public int Networktimestamp { get => timestamp; set => timestamp = value; }
     /// <summary>
     /// Receives both old and new timestamp, unlike the other callbacks, which only get the new
     /// value.
@@ -23,11 +25,13 @@ public class RENDABEXAnnotationObj : NetworkBehaviour
 
     [SyncVar(hook = nameof(SetInformation))]
     public float information = 0;
+    public float Networkinformation { get => information; set => information = value; }
 
     public Action<float> UpdatedInformation;
 
     [SyncVar(hook = nameof(SetContentID))]
     public float contentID;
+    public float NetworkcontentID { get => contentID; set => contentID = value; }
 
     public Action<float> UpdatedContentID;
 

@@ -47,11 +47,11 @@ namespace beldenia.XR_MediaAnnotations.Core
         private static AnnotationContainer createAnnotationContainer()
         {
             Anchor _anchor = new Anchor(Vector3.up, Quaternion.identity);
-            Content[] _contents = { new Content(Content_Types.ScrollableTextContentTypes.Body, Source.Internal, "", "<color=#FCF77A>Test Body</color>") };
+            Content[] _contents = { new Content(Content_Types.ScrollableTextContentTypes.Body, Source.Internal, "", "<color=#FCF77A>Test Body</color>", 0) };
             AnnotationObject[] _annotObjs = { new AnnotationObject(PrefabTypes.RENDABEX_Scrollable_Text, _contents, _anchor, new string[]{"BodyBackgroundColor:8491B8","HeaderBackgroundColor:#FCF77A"}) };
 
-            Content[] _contents2 = { new Content(Content_Types.ScrollableTextContentTypes.Body, Source.Internal, "", "<color=#c1EA75>Test Body</color>") ,
-                                     new Content(Content_Types.ScrollableTextContentTypes.Header, Source.Internal, "", "<color=#C1EA75>Test Header</color>")};
+            Content[] _contents2 = { new Content(Content_Types.ScrollableTextContentTypes.Body, Source.Internal, "", "<color=#c1EA75>Test Body</color>", 0) ,
+                                     new Content(Content_Types.ScrollableTextContentTypes.Header, Source.Internal, "", "<color=#C1EA75>Test Header</color>", 0)};
             AnnotationObject[] _annotObjs2 = { new AnnotationObject(PrefabTypes.RENDABEX_Scrollable_Text, _contents2, _anchor, new string[] { "BodyBackgroundColor:#2C3F27", "HeaderBackgroundColor:#162469" }) };
             
             AnnotationGroup _group = new AnnotationGroup("TestObject 01", _annotObjs);
