@@ -12,9 +12,9 @@ public partial class TestStart
 
     public static TestStart instance;
 
-    [SerializeField] public string jsonFilePath;
-    [SerializeField] public GameObject rootObject;
-    [SerializeField] public PrefabSetSCO annotationTemplates;
+    public string jsonFilePath;
+    public GameObject rootObject;
+    public PrefabSetSCO annotationTemplates;
 
     #endregion Fields
 

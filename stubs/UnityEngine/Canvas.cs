@@ -15,16 +15,16 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool overrideSorting { get; set; }
-        public Camera worldCamera { get; set; }
+        [field: SerializeField] public RenderMode renderMode { get; set; }
+        [field: SerializeField] public int sortingOrder { get; set; }
+        [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
+        [field: SerializeField] public bool overrideSorting { get; set; }
+        [field: SerializeField] public Camera worldCamera { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
-        private float m_Alpha = 1f;
+        [SerializeField] private float m_Alpha = 1f;
 
         public float alpha
         {
@@ -32,9 +32,9 @@ namespace UnityEngine
             set => m_Alpha = Mathf.Clamp01(value);
         }
 
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
+        [field: SerializeField] public bool interactable { get; set; } = true;
+        [field: SerializeField] public bool blocksRaycasts { get; set; } = true;
+        [field: SerializeField] public bool ignoreParentGroups { get; set; }
     }
 
     [Serializable]

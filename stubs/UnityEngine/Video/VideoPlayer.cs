@@ -1,8 +1,8 @@
 // Stand-in for the game engine's UnityEngine.Video: VideoPlayer and VideoClip as plain holders of
-// what is set (source, url or clip, target texture, play state, time). Prepare completes on the
-// next frame (the events run on the main thread as in the engine); no frame is decoded, and no time
-// passes in the video by itself. A clip's length and size, or for a url the stand-in setters on the
-// player, give what the engine would read from the file.
+// what is set (source, url or clip, target texture, play state, time). Prepare completes in the
+// frame after next (the events run on the main thread as in the engine); no frame is decoded, and
+// no time passes in the video by itself. A clip's length and size, or for a url the stand-in
+// setters on the player, give what the engine would read from the file.
 using System.Collections.Generic;
 
 namespace UnityEngine.Video
@@ -68,13 +68,14 @@ namespace UnityEngine.Video
         {
             if (isPrepared)
                 return;
-            EngineLoop.Post(() =>
+            // Not before the next frame's Start calls, as a file or download is never ready sooner.
+            EngineLoop.Post(() => EngineLoop.Post(() =>
             {
                 if (isPrepared || !HasMedia)
                     return;
                 isPrepared = true;
                 prepareCompleted?.Invoke(this);
-            });
+            }));
         }
 
         public void Play()

@@ -278,6 +278,7 @@ namespace beldenia.XR_Input
 
         public static void SetPointer(WorldSpaceInput _pointer)
         {
+            instance.currentPointer = _pointer;
         }
 
         public override float GetAxisRaw(string axisName)

@@ -60,9 +60,7 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         internal override void Toggle(bool _enable, float _animationTime)
         {
-            // The base Toggle is called without arguments, so _enable and _animationTime only
-            // decide whether scrolling is reset here.
-            base.Toggle();
+            base.Toggle(_enable, _animationTime);
             if (_enable)
             {
                 resetScroll();

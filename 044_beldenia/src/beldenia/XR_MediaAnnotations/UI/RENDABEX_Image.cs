@@ -232,7 +232,7 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         internal override void Toggle(bool _enable, float _animationTime)
         {
-            base.Toggle();
+            base.Toggle(_enable, _animationTime);
             if (_enable)
             {
                 resetScroll();

@@ -49,7 +49,7 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         internal override void Toggle(bool _enable = true, float _animationTime = 0.5F)
         {
-            base.Toggle();
+            base.Toggle(_enable, _animationTime);
             if (_enable) resetScroll();
         }
 

@@ -322,7 +322,7 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         internal override void Toggle(bool _enable, float _animationTime)
         {
-            base.Toggle();
+            base.Toggle(_enable, _animationTime);
             if (_enable)
                 resetScroll();
 
@@ -709,10 +709,10 @@ namespace beldenia.XR_MediaAnnotations.UI
                     // 3 by 2 give a max distance of 3.
                     sourceElement.maxDistance = _mesh.bounds.extents.x > _mesh.bounds.extents.y ? _mesh.bounds.extents.x : _mesh.bounds.extents.y;
                 }
-                else if (setCollider_OP_Fade)
-                {
-                    sourceElement.maxDistance = objRange.size.x > objRange.size.y ? objRange.size.x / 2 : objRange.size.y / 2;
-                }
+            }
+            else if (setCollider_OP_Fade)
+            {
+                sourceElement.maxDistance = objRange.size.x > objRange.size.y ? objRange.size.x / 2 : objRange.size.y / 2;
             }
             // The audio source sits at the parent's position so falloff is measured from the
             // panel's anchor.
