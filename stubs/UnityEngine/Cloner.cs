@@ -127,11 +127,24 @@ namespace UnityEngine
             }
         }
 
+        private static bool IsSerializableClass(Type type)
+            => type.IsClass && !type.IsAbstract && !(type.Namespace ?? "").StartsWith("System") && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && type != typeof(string)
+               && type.IsDefined(typeof(SerializableAttribute), false)
+               && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+
         private static bool TryCopyValue(object value, Type declared, Dictionary<Object, Object> map, int depth, out object copied)
         {
             copied = value;
             if (value == null)
-                return !declared.IsValueType;
+            {
+                // As the engine's serializer does, a serialized list, array or [Serializable] class
+                // is never null in a copy.
+                if (depth <= 10 && (declared.IsArray || declared.IsGenericType && declared.GetGenericTypeDefinition() == typeof(List<>)
+                    || IsSerializableClass(declared)))
+                    value = declared.IsArray ? Array.CreateInstance(declared.GetElementType(), 0) : Activator.CreateInstance(declared, true);
+                else
+                    return !declared.IsValueType;
+            }
             Type type = value.GetType();
             if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal))
                 return true;
@@ -170,8 +183,7 @@ namespace UnityEngine
             }
             if (type.IsValueType)
                 return true;
-            if (type.IsDefined(typeof(SerializableAttribute)) && !typeof(Delegate).IsAssignableFrom(type)
-                && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            if (IsSerializableClass(type))
             {
                 object nc = Activator.CreateInstance(type, true);
                 CopyFields(value, nc, map, depth + 1);
