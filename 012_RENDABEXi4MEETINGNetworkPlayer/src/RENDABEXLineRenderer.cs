@@ -110,6 +110,7 @@ namespace RENDABEX.i4MEETING.Network.Player
                 RENDABEXToolEvents.OnInactivSelectTool += onModeChanged;
 
                 RENDABEXCharacterEvents.OnChangeCharColor += ChangeLaserColor;
+                RENDABEXCharacterEvents.onVRCheckForObject += VRCheckForObject;
             }
             else
             {
@@ -759,6 +760,12 @@ namespace RENDABEX.i4MEETING.Network.Player
             }
         }
 
+        // The VR controllers ask while the button is held (preview) and once on release (final).
+        private void VRCheckForObject(Vector3 origin, Vector3 direction, bool held)
+        {
+            CheckForObject(origin, direction, held ? MarkingMode.Preview : MarkingMode.Final);
+        }
+
         //reset game and info Canvas, because user selected object again
         private void UnselectObject()
         {
@@ -901,7 +908,8 @@ namespace RENDABEX.i4MEETING.Network.Player
         {
             try
             {
-                if (ManagerService<RENDABEXHighligthStructsManager>.TryGetManager(RENDABEXNetworkManager.RENDABEXSingelton.MeetingID, out var manager))
+                // On the server the meeting is the player's, not the network manager's.
+                if (ManagerService<RENDABEXHighligthStructsManager>.TryGetManager(GetComponent<RENDABEXPlayerController>().PlayerMeetingID, out var manager))
                 {
                     hightlightedObj theHightObj;
                     if (hightlightedObj.Name == null)
@@ -945,6 +953,7 @@ namespace RENDABEX.i4MEETING.Network.Player
                 RENDABEXToolEvents.OnInactivLaserpointer -= onModeChanged;
                 RENDABEXToolEvents.OnInactivSelectTool -= onModeChanged;
                 RENDABEXCharacterEvents.OnChangeCharColor -= ChangeLaserColor;
+                RENDABEXCharacterEvents.onVRCheckForObject -= VRCheckForObject;
 
                 RENDABEXHighligthStructsEvents.OnHighligthManager_Mark -= UpdateMarker;
                 RENDABEXHighligthStructsEvents.OnHighligthInfoManager_Mark -= UpdateMarker;

@@ -15,7 +15,7 @@ namespace RENDABEX.i4MEETING.Network.Player
     /// and the local one makes the handshake with the server.
     /// </summary>
     [RequireComponent(typeof(CharacterController))]
-    public class RENDABEXPlayerController : NetworkBehaviour, IPlayer
+    public partial class RENDABEXPlayerController : NetworkBehaviour, IPlayer
     {
         #region Fields
 
@@ -129,6 +129,7 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXVisitPointsEvents.OnTeleportToVisitPoint += TeleportToVisitPoint;
             RENDABEXCharacterEvents.OnShowMyName += ShowMyName;
             RENDABEXCharacterEvents.OnChangeCharColor += ChangeCharColor;
+            StartMeeting();
         }
 
         public override void OnStopLocalPlayer()
@@ -138,6 +139,7 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXVisitPointsEvents.OnTeleportToVisitPoint -= TeleportToVisitPoint;
             RENDABEXCharacterEvents.OnShowMyName -= ShowMyName;
             RENDABEXCharacterEvents.OnChangeCharColor -= ChangeCharColor;
+            StopMeeting();
         }
 
         #endregion
@@ -258,6 +260,10 @@ namespace RENDABEX.i4MEETING.Network.Player
 
         private void Update()
         {
+            if (isLocalPlayer && input != null)
+            {
+                UpdateTools();
+            }
             if (!isLocalPlayer || input == null || characterController == null || !characterController.enabled)
             {
                 return;

@@ -73,11 +73,14 @@ namespace RENDABEX.i4MEETING.Player.Common
         private void Instance_OnZoomLevelDown()
         {
             ZoomLevelDown();
+            // Update derives the step from currentPov, so the button's step is kept there too.
+            currentPov = currentPovInt;
         }
 
         private void Instance_OnZoomLevelUp()
         {
             ZoomLevelUp();
+            currentPov = currentPovInt;
         }
 
         /// <summary>

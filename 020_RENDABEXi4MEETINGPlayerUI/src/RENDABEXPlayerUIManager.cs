@@ -1,6 +1,9 @@
+using RENDABEX.I4.UI.Dialogs;
+using RENDABEX.i4MEETING.Optionsmenu;
 using RENDABEX.i4MEETING.PlatformHelper;
 using RENDABEX.i4MEETING.PlayerEvents;
 using RENDABEX.i4MEETING.Utility;
+using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -21,6 +24,9 @@ namespace RENDABEX.i4MEETING.PlayerUI
         [SerializeField]
         private GameObject TooltipManagerPrefab;
 
+        [SerializeField]
+        private GameObject OptionsMenuPrefab;
+
         private GameObject PlayerUI_2_0_GameObject;
 
 		private GameObject HowTo_2_0_GameObject;
@@ -33,12 +39,16 @@ namespace RENDABEX.i4MEETING.PlayerUI
 		{
 			RENDABEXUiEvents.OnInitPlayerUi += InitPlayerUI;
 			RENDABEXUiEvents.OnInitHowTo += InitHowTo;
+			RENDABEXUiEvents.OnOpenMenu += OpenMenu;
+			RENDABEXRadialEvents.onMessageReceive += MessageReceive;
 		}
 
 		private void OnDisable()
 		{
 			RENDABEXUiEvents.OnInitPlayerUi -= InitPlayerUI;
 			RENDABEXUiEvents.OnInitHowTo -= InitHowTo;
+			RENDABEXUiEvents.OnOpenMenu -= OpenMenu;
+			RENDABEXRadialEvents.onMessageReceive -= MessageReceive;
 		}
 
 		#region PlayerUI
@@ -95,6 +105,50 @@ namespace RENDABEX.i4MEETING.PlayerUI
                 ToolWindow_GameObject = null;
             }
         }
+
+		#endregion
+
+		#region Options menu and messages
+
+		private Rewired.Player player;
+
+		private void Start()
+		{
+			// Server and VR builds get no Rewired player; VR opens the menu through OpenMenu.
+			if (!RENDABEXPlatformHelper.IsVR && !RENDABEXPlatformHelper.IsServerPlatform)
+			{
+				player = ReInput.players.GetPlayer(0);
+			}
+		}
+
+		private void Update()
+		{
+			// The MAINMENU button opens the menu in the meeting; the open menu closes itself on it.
+			if (player != null && !RENDABEXManueCanvas.MenuIsShown && player.GetButtonDown("MAINMENU"))
+			{
+				RENDABEXUiEvents.OpenMenu();
+			}
+		}
+
+		/// <summary>
+		/// Opens the options menu in the meeting; an open menu closes itself on the same event in VR.
+		/// </summary>
+		private void OpenMenu()
+		{
+			if (SceneManager.GetActiveScene().name != "GamePlay" || RENDABEXManueCanvas.MenuIsShown)
+			{
+				return;
+			}
+			Instantiate(OptionsMenuPrefab);
+		}
+
+		/// <summary>
+		/// A message from the server (e.g. the meeting service's "sendmessage") in a dialog.
+		/// </summary>
+		private void MessageReceive(string fensterTyp, string bodyText)
+		{
+			RENDABEXDialogManager.Instance?.ShowOkDialog(fensterTyp, bodyText);
+		}
 
 		#endregion
 

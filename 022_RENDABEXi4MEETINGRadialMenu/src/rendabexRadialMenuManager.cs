@@ -189,6 +189,11 @@ namespace RENDABEX.i4MEETING.RadialMenu
                 RENDABEXUiEvents.OnOpenMenu += RENDABEXUiEvents_OnOpenMenu;
                 RENDABEXUserRightsManager.Instance.UserRightsUpdated += this.updateUserRights;
 
+                RENDABEXToolEvents.OnActivLaserpointer += LaserpointerActivMode;
+                RENDABEXToolEvents.OnActivSelectTool += SelectToolActivMode;
+                RENDABEXToolEvents.OnInactivLaserpointer += LaserpointerInactivMode;
+                RENDABEXToolEvents.OnInactivSelectTool += SelectToolInactivMode;
+
                 RENDABEXToolEvents.OnActivLaserpointer += RebuildMenuDelayed;
                 RENDABEXToolEvents.OnActivSelectTool += RebuildMenuDelayed;
                 RENDABEXToolEvents.OnInactivLaserpointer += RebuildMenuDelayed;
@@ -221,6 +226,11 @@ namespace RENDABEX.i4MEETING.RadialMenu
             RENDABEXUiEvents.OnOpenMenu -= RENDABEXUiEvents_OnOpenMenu;
             LeanLocalization.OnLocalizationChanged -= this.LeanLocalization_OnLocalizationChanged;
 
+            RENDABEXToolEvents.OnActivLaserpointer -= LaserpointerActivMode;
+            RENDABEXToolEvents.OnActivSelectTool -= SelectToolActivMode;
+            RENDABEXToolEvents.OnInactivLaserpointer -= LaserpointerInactivMode;
+            RENDABEXToolEvents.OnInactivSelectTool -= SelectToolInactivMode;
+
             RENDABEXToolEvents.OnActivLaserpointer -= RebuildMenuDelayed;
             RENDABEXToolEvents.OnActivSelectTool -= RebuildMenuDelayed;
             RENDABEXToolEvents.OnInactivLaserpointer -= RebuildMenuDelayed;
@@ -241,6 +251,34 @@ namespace RENDABEX.i4MEETING.RadialMenu
         {
             yield return new WaitForEndOfFrame();
             this.RebuildMenu();
+        }
+
+        // The tool chosen here or on the HUD is the current mode; switching a tool off leaves no
+        // mode unless the other tool has already taken over.
+        private void LaserpointerActivMode()
+        {
+            currentMode = RENDABEXRadialElementFunktion.laserPointer;
+        }
+
+        private void SelectToolActivMode()
+        {
+            currentMode = RENDABEXRadialElementFunktion.information;
+        }
+
+        private void LaserpointerInactivMode()
+        {
+            if (currentMode == RENDABEXRadialElementFunktion.laserPointer)
+            {
+                currentMode = RENDABEXRadialElementFunktion.empty;
+            }
+        }
+
+        private void SelectToolInactivMode()
+        {
+            if (currentMode == RENDABEXRadialElementFunktion.information)
+            {
+                currentMode = RENDABEXRadialElementFunktion.empty;
+            }
         }
 
         private void RENDABEXUiEvents_OnOpenMenu()
@@ -383,7 +421,7 @@ namespace RENDABEX.i4MEETING.RadialMenu
                         {
                             if (but.isOn)
                             {
-                                but.OnInactiv?.Invoke(ButtonDict[key].Button);
+                                but.OnInactiv?.Invoke(but.Button);
                             }
                             try
                             {

@@ -164,9 +164,9 @@ namespace RENDABEX.i4MEETING.UI.AbuseReport
                     {
                         Message = wrappedMessage
                     };
-                    // Pieces go on the unreliable channel, so one may be lost or arrive out of
-                    // order.
-                    NetworkClient.Send(msg, Channels.DefaultUnreliable);
+                    // Pieces go on the reliable channel: the server needs every piece to join
+                    // the report.
+                    NetworkClient.Send(msg, Channels.Reliable);
                 }
             }
         }

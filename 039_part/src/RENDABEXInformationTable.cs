@@ -48,6 +48,8 @@ public class RENDABEXInformationTable : MonoBehaviour
         value.Clear();
 
         _stck.Clear();
+        // The parent's metadata is searched for the INF_SELECT key list.
+        _stck.Push(transform.parent.GetComponent<AssimpMetadataCollection>());
 
         game = this.gameObject;
         AssimpMetadataCollection _metaData;
