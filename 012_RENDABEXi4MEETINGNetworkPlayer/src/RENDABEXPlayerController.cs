@@ -16,7 +16,7 @@ namespace RENDABEX.i4MEETING.Network.Player
     /// and the local one makes the handshake with the server.
     /// </summary>
     [RequireComponent(typeof(CharacterController))]
-    public class RENDABEXPlayerController : NetworkBehaviour, IPlayer
+    public partial class RENDABEXPlayerController : NetworkBehaviour, IPlayer
     {
         #region Fields
 
@@ -134,6 +134,7 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXVisitPointsEvents.OnTeleportToVisitPoint += TeleportToVisitPoint;
             RENDABEXCharacterEvents.OnShowMyName += ShowMyName;
             RENDABEXCharacterEvents.OnChangeCharColor += ChangeCharColor;
+            StartMeeting();
         }
 
         public override void OnStopLocalPlayer()
@@ -143,6 +144,7 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXVisitPointsEvents.OnTeleportToVisitPoint -= TeleportToVisitPoint;
             RENDABEXCharacterEvents.OnShowMyName -= ShowMyName;
             RENDABEXCharacterEvents.OnChangeCharColor -= ChangeCharColor;
+            StopMeeting();
         }
 
         #endregion
@@ -263,6 +265,10 @@ namespace RENDABEX.i4MEETING.Network.Player
 
         private void Update()
         {
+            if (isLocalPlayer && input != null)
+            {
+                UpdateTools();
+            }
             if (!isLocalPlayer || input == null || characterController == null || !characterController.enabled)
             {
                 return;
