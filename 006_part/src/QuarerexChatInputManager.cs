@@ -36,7 +36,7 @@ public class QuarerexChatInputManager : MonoBehaviour
                 // Empty text closes the dialog without sending anything.
                 if (!string.IsNullOrEmpty(val))
                 {
-                    sendChatMessage(val, chatMessageType.CHAT_MESSAGE_SERVER_ALL);
+                    sendChatMessage(val, chatMessageType.say);
                 }
 
                 Destroy(gameObject);

@@ -39,10 +39,9 @@ public class QuarerexGameManager : RENDABEXSingleton<QuarerexGameManager>
 
     private bool isHealthWarningVisible;
     /// <summary>
-    /// All-zero quaternion; Unity's rotation setters normalise it, which ends as the identity
-    /// rotation.
+    /// The rotation a reset returns to: none (the identity rotation).
     /// </summary>
-    Quaternion ZeroZeroZero = new Quaternion(0, 0, 0, 0);
+    Quaternion ZeroZeroZero = Quaternion.identity;
     Player player;
     bool isLoaded;
 

@@ -113,6 +113,11 @@ public class QuarerexLobbyManager : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        TaltaRen.onDeeplink -= ReadDeeplink;
+    }
+
     void ReadDeeplink()
     {
         StartCoroutine(ReadDeeplinkCoroutine());

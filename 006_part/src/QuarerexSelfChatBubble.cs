@@ -112,4 +112,12 @@ public class QuarerexSelfChatBubble : MonoBehaviour
 
         yield return null;
     }
+
+    /// <summary>
+    /// Removes the event subscription made in Start.
+    /// </summary>
+    private void OnDestroy()
+    {
+        RENDABEXCharacterEvents.OnQuarerexChatMessage -= ShowChatMessage;
+    }
 }

@@ -263,7 +263,23 @@ namespace RENDABEX.i4MEETING.Network.Player
 
         private void Update()
         {
-            if (!isLocalPlayer || input == null || characterController == null || !characterController.enabled)
+            if (!isLocalPlayer || input == null || characterController == null)
+            {
+                return;
+            }
+
+            // Read also while the character controller is off (free flight steers by them).
+            horizontal = input.GetAxis("SHIFT");
+            vertical = input.GetAxis("WALK");
+            running = input.GetButton("SPRINT");
+
+            // Fallen out of the world: whoever handles it puts the player back.
+            if (transform.position.y < -10f)
+            {
+                RENDABEXCharacterEvents.FallingInfinite();
+            }
+
+            if (!characterController.enabled)
             {
                 return;
             }
@@ -275,10 +291,6 @@ namespace RENDABEX.i4MEETING.Network.Player
                 eyes.y = PlayerPrefs.GetFloat("PlayerHight", eyes.y);
                 head.localPosition = eyes;
             }
-
-            horizontal = input.GetAxis("SHIFT");
-            vertical = input.GetAxis("WALK");
-            running = input.GetButton("SPRINT");
 
             bool isGrounded = characterController.isGrounded;
             Vector3 direction = transform.forward * vertical * moveSpeed * (running ? 3f : 1f) + transform.right * horizontal * moveSpeed;
