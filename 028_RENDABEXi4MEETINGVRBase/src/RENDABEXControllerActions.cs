@@ -40,11 +40,13 @@ namespace RENDABEX.i4MEETING.VR.Base
         private RENDABEXControllerLayout leftLayout;
         private RENDABEXControllerLayout rightLayout;
         private bool isCancelingTeleport;
+        private bool menuPressed;
+        private bool voicePressed;
 
         private void Awake()
         {
-            // Subscribed in Awake and never removed, so layout changes are still recorded while
-            // the component is disabled.
+            // Subscribed in Awake and removed in OnDestroy, so layout changes are still recorded
+            // while the component is disabled.
             RENDABEXControllerEvent.OnControllerLayoutChanged += ControllerLayoutChanged;
         }
 
@@ -114,6 +116,7 @@ namespace RENDABEX.i4MEETING.VR.Base
             RENDABEXControllerEvent.OnTriggerValue -= TriggerSelectValue;
             RENDABEXControllerEvent.OnGripValue -= GripValue;
             RENDABEXControllerEvent.OnGripClick -= GripClick;
+            RENDABEXControllerEvent.OnControllerLayoutChanged -= ControllerLayoutChanged;
         }
 
         private void Update()
@@ -634,10 +637,16 @@ namespace RENDABEX.i4MEETING.VR.Base
             }
 
             // Only a full press (value exactly 1) triggers push-to-talk; partial button values are
-            // ignored.
-            if (value == 1)
+            // ignored. A press arrives through both the button's click and its value action, so it
+            // is raised once until the button is back at rest.
+            if (value == 1 && !voicePressed)
             {
+                voicePressed = true;
                 RENDABEXVoiceEvents.PlayerPushToTalkInVR();
+            }
+            else if (value == 0)
+            {
+                voicePressed = false;
             }
         }
 
@@ -704,9 +713,16 @@ namespace RENDABEX.i4MEETING.VR.Base
                 return;
             }
 
-            if (value == 1)
+            // A press arrives through both the button's click and its value action, and the menu
+            // toggles on each call, so it is opened once until the button is back at rest.
+            if (value == 1 && !menuPressed)
             {
+                menuPressed = true;
                 RENDABEXUiEvents.OpenMenu();
+            }
+            else if (value == 0)
+            {
+                menuPressed = false;
             }
         }
 
