@@ -390,8 +390,12 @@ public class RENDABEXVoiceManager : MonoBehaviour
         // end.
         if (player.GetButtonUp("PUSH2TALK"))
         {
-            // Throws if nobody has subscribed to TalkChanged.
-            this.TalkChanged(false);
+            // Throws if nobody has subscribed to TalkChanged. A muted user never started talking,
+            // so only a user who may talk reports the end.
+            if (VoiceMode == VoiceMode.defaultOn)
+            {
+                this.TalkChanged(false);
+            }
             this.VoiceIsTalking.enabled = false;
 
             if (this.mumbleUser != null)
@@ -460,7 +464,10 @@ public class RENDABEXVoiceManager : MonoBehaviour
         if (isTalkingInVR)
         {
             isTalkingInVR = false;
-            this.TalkChanged(false);
+            if (CanTalk)
+            {
+                this.TalkChanged(false);
+            }
             this.VoiceIsTalking.enabled = false;
 
             if (this.mumbleUser != null && this.mumbleUser.MyMumbleMic != null)
