@@ -59,14 +59,24 @@ namespace Tests
         /// <summary>The meeting service on this machine's usual ports, with the users and meetings given.</summary>
         public static ChildProcess StartService(string dataRoot, string arguments)
         {
-            ChildProcess service = Start(ProgramPath("stubs/MeetingService", "MeetingService.dll"), arguments, dataRoot);
-            if (!service.WaitForLine(l => l.StartsWith("MeetingService ready"), 30))
+            var watch = Stopwatch.StartNew();
+            while (true)
             {
+                ChildProcess service = Start(ProgramPath("stubs/MeetingService", "MeetingService.dll"), arguments, dataRoot);
+                if (service.WaitForLine(l => l.StartsWith("MeetingService ready") || l.Contains("Address already in use"), 30)
+                    && service.lines.Any(l => l.StartsWith("MeetingService ready")))
+                {
+                    return service;
+                }
                 string output = service.Output;
                 service.Dispose();
-                throw new InvalidOperationException("The meeting service did not start:\n" + output);
+                // The ports are fixed by the client's code: wait while another run still holds them.
+                if (!output.Contains("Address already in use") || watch.Elapsed.TotalSeconds > 120)
+                {
+                    throw new InvalidOperationException("The meeting service did not start:\n" + output);
+                }
+                Thread.Sleep(2000);
             }
-            return service;
         }
 
         /// <summary>The dedicated server (the host program's server mode) linked to the meeting service.</summary>
