@@ -24,6 +24,9 @@ namespace RENDABEX.i4MEETING.Network.Player
         [SerializeField] private Transform head;
         public CharacterController characterController;
 
+        [Header("Avatar")]
+        [SerializeField] private GameObject[] characterModels = new GameObject[0];
+
         [Header("Movement Settings")]
         public float moveSpeed = 3f;
         public float jumpheight = 1f;
@@ -41,6 +44,9 @@ namespace RENDABEX.i4MEETING.Network.Player
 
         [SyncVar(hook = nameof(SkinColorChanged))]
         private Color skinColor = Color.white;
+
+        [SyncVar(hook = nameof(CharacterModelChanged))]
+        private int characterModel;
 
         [SyncVar]
         private string meetingID = "";
@@ -62,6 +68,7 @@ namespace RENDABEX.i4MEETING.Network.Player
         public uint PlayerUnetID => netId;
         public string PlayerMeetingID => meetingID;
         public Color PlayerSkinColor => skinColor;
+        public int PlayerCharacterModel => characterModel;
         public bool IsPresenter => GetComponent<RENDABEXUserModeSync>() != null && GetComponent<RENDABEXUserModeSync>().IsPresenter;
         public bool PlayerIsLocalPlayer => isLocalPlayer;
         public float PlayerSpeed { get => moveSpeed; set => moveSpeed = value; }
@@ -95,6 +102,7 @@ namespace RENDABEX.i4MEETING.Network.Player
         public override void OnStartClient()
         {
             base.OnStartClient();
+            ShowCharacterModel(characterModel);
             if (!isLocalPlayer)
             {
                 RENDABEXCharacterEvents.NewUserJoined();
@@ -128,12 +136,15 @@ namespace RENDABEX.i4MEETING.Network.Player
             manager.localPlayer = gameObject;
             Color color = new Color(PlayerPrefs.GetFloat("PlayerColorRed", 0.887f), PlayerPrefs.GetFloat("PlayerColorGreen", 0.615f), PlayerPrefs.GetFloat("PlayerColorBlue", 0.213f));
             CmdSetPlayer(manager.playername, manager.MeetingID, color);
+            CmdSetModel(PlayerPrefs.GetInt("CharacterGender", 0));
             manager.sendClientConnectMessage(true);
 
             RENDABEXCharacterEvents.OnTeleportToPosition += TeleportToPosition;
             RENDABEXVisitPointsEvents.OnTeleportToVisitPoint += TeleportToVisitPoint;
             RENDABEXCharacterEvents.OnShowMyName += ShowMyName;
             RENDABEXCharacterEvents.OnChangeCharColor += ChangeCharColor;
+            RENDABEXCharacterEvents.OnChangeCharModel += CmdSetModel;
+            RENDABEXCharacterEvents.OnReloadModel += ReloadModel;
         }
 
         public override void OnStopLocalPlayer()
@@ -143,6 +154,8 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXVisitPointsEvents.OnTeleportToVisitPoint -= TeleportToVisitPoint;
             RENDABEXCharacterEvents.OnShowMyName -= ShowMyName;
             RENDABEXCharacterEvents.OnChangeCharColor -= ChangeCharColor;
+            RENDABEXCharacterEvents.OnChangeCharModel -= CmdSetModel;
+            RENDABEXCharacterEvents.OnReloadModel -= ReloadModel;
         }
 
         #endregion
@@ -188,6 +201,13 @@ namespace RENDABEX.i4MEETING.Network.Player
             skinColor = color;
         }
 
+        /// <summary>The avatar model chosen in the lobby or the options menu (PlayerPrefs "CharacterGender").</summary>
+        [Command]
+        private void CmdSetModel(int model)
+        {
+            characterModel = model;
+        }
+
         [Command]
         private void CmdSetHeadRotation(Vector3 euler)
         {
@@ -213,6 +233,30 @@ namespace RENDABEX.i4MEETING.Network.Player
             {
                 RENDABEXCharacterEvents.OtherUserChangedColor();
             }
+        }
+
+        private void CharacterModelChanged(int oldValue, int newValue)
+        {
+            ShowCharacterModel(newValue);
+        }
+
+        /// <summary>Shows the avatar model with that number and hides the others.</summary>
+        private void ShowCharacterModel(int model)
+        {
+            for (int i = 0; i < characterModels.Length; i++)
+            {
+                if (characterModels[i] != null)
+                {
+                    characterModels[i].SetActive(i == model);
+                }
+            }
+        }
+
+        /// <summary>After a factory reset: the saved (default) model and colour again.</summary>
+        private void ReloadModel()
+        {
+            CmdSetModel(PlayerPrefs.GetInt("CharacterGender", 0));
+            CmdSetColor(new Color(PlayerPrefs.GetFloat("PlayerColorRed", 0.887f), PlayerPrefs.GetFloat("PlayerColorGreen", 0.615f), PlayerPrefs.GetFloat("PlayerColorBlue", 0.213f)));
         }
 
         private void ShowMyName(string name)

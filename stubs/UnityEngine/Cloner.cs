@@ -1,9 +1,10 @@
 // Stand-in for the game engine's Instantiate: copies a GameObject hierarchy with its components.
 // As the engine does, a component's serialized fields (public or [SerializeField], not
 // [NonSerialized]) are copied: references to objects inside the copied hierarchy point at their
-// copies, lists, arrays and [Serializable] classes are copied by value; other fields keep what
-// the component's constructor gave them (a plain Transform copies its position, rotation and
-// scale; a RectTransform its serialized fields too). Awake and OnEnable run once the copy is complete.
+// copies (so do the events' listeners on them), lists, arrays and [Serializable] classes are
+// copied by value; other fields keep what the component's constructor gave them (a plain
+// Transform copies its position, rotation and scale; a RectTransform its serialized fields too).
+// Awake and OnEnable run once the copy is complete.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -146,6 +147,11 @@ namespace UnityEngine
             {
                 var ne = (UnityEventBase)Activator.CreateInstance(type, true);
                 ev.CopyListenersTo(ne);
+                // As the engine's inspector (persistent) listeners do, a listener on an object of
+                // the copied hierarchy calls that object's copy.
+                for (int i = 0; i < ne.listeners.Count; i++)
+                    if (ne.listeners[i].Target is Object target && map.TryGetValue(target, out Object mappedTarget))
+                        ne.listeners[i] = Delegate.CreateDelegate(ne.listeners[i].GetType(), mappedTarget, ne.listeners[i].Method);
                 copied = ne;
                 return true;
             }
