@@ -42,12 +42,14 @@ namespace RENDABEX.i4MEETING.Network.Player
             base.OnStartLocalPlayer();
             CmdSetCharModel(PlayerPrefs.GetInt("CharacterGender", 0));
             RENDABEXCharacterEvents.OnChangeCharModel += ChangeCharModel;
+            RENDABEXCharacterEvents.OnReloadModel += ReloadModel;
         }
 
         public override void OnStopLocalPlayer()
         {
             base.OnStopLocalPlayer();
             RENDABEXCharacterEvents.OnChangeCharModel -= ChangeCharModel;
+            RENDABEXCharacterEvents.OnReloadModel -= ReloadModel;
         }
 
         #endregion
@@ -55,6 +57,12 @@ namespace RENDABEX.i4MEETING.Network.Player
         private void ChangeCharModel(int index)
         {
             CmdSetCharModel(index);
+        }
+
+        /// <summary>After a factory reset: the saved (default) model again.</summary>
+        private void ReloadModel()
+        {
+            CmdSetCharModel(PlayerPrefs.GetInt("CharacterGender", 0));
         }
 
         [Command]

@@ -134,6 +134,7 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXVisitPointsEvents.OnTeleportToVisitPoint += TeleportToVisitPoint;
             RENDABEXCharacterEvents.OnShowMyName += ShowMyName;
             RENDABEXCharacterEvents.OnChangeCharColor += ChangeCharColor;
+            RENDABEXCharacterEvents.OnReloadModel += ReloadModel;
             StartMeeting();
         }
 
@@ -144,6 +145,7 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXVisitPointsEvents.OnTeleportToVisitPoint -= TeleportToVisitPoint;
             RENDABEXCharacterEvents.OnShowMyName -= ShowMyName;
             RENDABEXCharacterEvents.OnChangeCharColor -= ChangeCharColor;
+            RENDABEXCharacterEvents.OnReloadModel -= ReloadModel;
             StopMeeting();
         }
 
@@ -215,6 +217,12 @@ namespace RENDABEX.i4MEETING.Network.Player
             {
                 RENDABEXCharacterEvents.OtherUserChangedColor();
             }
+        }
+
+        /// <summary>After a factory reset: the saved (default) colour again.</summary>
+        private void ReloadModel()
+        {
+            CmdSetColor(new Color(PlayerPrefs.GetFloat("PlayerColorRed", 0.887f), PlayerPrefs.GetFloat("PlayerColorGreen", 0.615f), PlayerPrefs.GetFloat("PlayerColorBlue", 0.213f)));
         }
 
         private void ShowMyName(string name)
