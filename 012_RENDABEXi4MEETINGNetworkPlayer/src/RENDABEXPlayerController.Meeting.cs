@@ -41,10 +41,6 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXRadialEvents.onGetAskedForPort += AnswerTeleportCall;
 
             RENDABEXUiEvents.InitPlayerUI();
-            if (PlayerPrefs.GetInt("HowToEnabled", 1) == 1)
-            {
-                RENDABEXUiEvents.InitHowTo();
-            }
         }
 
         private void StopMeeting()
