@@ -1,6 +1,9 @@
 using Lean.Localization;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using Mirror;
+using RENDABEX.i4MEETING.MeetingInfo;
+using RENDABEX.i4MEETING.PlayerEvents;
+using RENDABEX.i4MEETING.UI.Lobby;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -45,7 +48,7 @@ public class RENDABEXAndroidPanel : MonoBehaviour
   
     public void findMirrerServer()
     {
-        _meeintInfoClient.findMirrorServer();
+        _meeintInfoClient.FindMirrorServer();
     }
 
     public void OpenOptionsUi()
@@ -59,13 +62,13 @@ public class RENDABEXAndroidPanel : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.onChangeCharColor += ColorChanged;
-        RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.onChangeCharModel += ModelChanged;
-        RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.onReloadModel += UpdateModel;
+        RENDABEXCharacterEvents.OnChangeCharColor += ColorChanged;
+        RENDABEXCharacterEvents.OnChangeCharModel += ModelChanged;
+        RENDABEXCharacterEvents.OnReloadModel += UpdateModel;
 
-        _meeintInfoClient.OnLoggedInWithCredientialsSuccess += OnLoginWithCredentialsSuccess;
-        _meeintInfoClient.OnLoggedInWithCredientalsError += OnLoginWithCredentialsError;
-        _meeintInfoClient.OnLoggedOutWithCredientalsSuccess += OnLogoutWithCredentialsSuccess;
+        PrireToInfoEvents.OnLoggedInWithCredientialsSuccess += OnLoginWithCredentialsSuccess;
+        PrireToInfoEvents.OnLoggedInWithCredientalsError += OnLoginWithCredentialsError;
+        PrireToInfoEvents.OnLoggedOutWithCredientalsSuccess += OnLogoutWithCredentialsSuccess;
 
         // Draws the stored avatar once, because the events above only report later changes.
         UpdateModel();
@@ -73,18 +76,13 @@ public class RENDABEXAndroidPanel : MonoBehaviour
 
     private void OnDisable()
     {
-        // The singleton can already be gone while the scene is being torn down; the client
-        // unsubscriptions are skipped in that case too.
-        if (RENDABEXSingleton<RENDABEXCharacterEvents>.Instance != null)
-        {
-            RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.onChangeCharColor -= ColorChanged;
-            RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.onChangeCharModel -= ModelChanged;
-            RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.onReloadModel -= UpdateModel;
+        RENDABEXCharacterEvents.OnChangeCharColor -= ColorChanged;
+        RENDABEXCharacterEvents.OnChangeCharModel -= ModelChanged;
+        RENDABEXCharacterEvents.OnReloadModel -= UpdateModel;
 
-            _meeintInfoClient.OnLoggedInWithCredientialsSuccess -= OnLoginWithCredentialsSuccess;
-            _meeintInfoClient.OnLoggedInWithCredientalsError -= OnLoginWithCredentialsError;
-            _meeintInfoClient.OnLoggedOutWithCredientalsSuccess -= OnLogoutWithCredentialsSuccess;
-        }
+        PrireToInfoEvents.OnLoggedInWithCredientialsSuccess -= OnLoginWithCredentialsSuccess;
+        PrireToInfoEvents.OnLoggedInWithCredientalsError -= OnLoginWithCredentialsError;
+        PrireToInfoEvents.OnLoggedOutWithCredientalsSuccess -= OnLogoutWithCredentialsSuccess;
     }
     public void OnConnect()
     {

@@ -1,3 +1,4 @@
+using RENDABEX.i4MEETING.PlayerEvents;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,7 +32,7 @@ public class RENDABEXAnfrageFenster : MonoBehaviour
     {
         // The answer must already be set at this point; the Request buttons register AnswerYes or
         // AnswerNo before this handler, and listeners run in the order they were added.
-        RENDABEXSingleton<RENDABEX_RadialEvents>.Instance.GetAskedForPort(answer);
+        RENDABEXRadialEvents.GetAskedForPort(answer);
         // destroy window after answer 
         Cursor.lockState = CursorLockMode.Locked;
         Cursor.visible = false;

@@ -5,6 +5,7 @@ public class  RENDABEXBulletSpwan : NetworkBehaviour
 {
     [SyncVar(hook = nameof(OnbulletColor))]
     Color bulletColor;
+    Color NetworkbulletColor { get => bulletColor; set => bulletColor = value; }
 
     /// <summary>
     /// Runs on clients when the server changes the colour, tinting this instance's material.

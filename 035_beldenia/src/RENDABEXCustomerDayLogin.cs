@@ -1,4 +1,5 @@
 using System.Collections;
+using RENDABEX.i4MEETING.MeetingInfo;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -30,7 +31,7 @@ public class RENDABEXCustomerDayLogin : MonoBehaviour
 
     void Start()
     {
-
+        StartCoroutine(SetMeetingAndId());
     }
 
     void Update()

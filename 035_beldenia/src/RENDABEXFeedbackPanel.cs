@@ -1,4 +1,6 @@
 using Rewired;
+using RENDABEX.i4MEETING.MeetingInfo;
+using RENDABEX.i4MEETING.PlayerEvents;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,7 +63,7 @@ public class RENDABEXFeedbackPanel : MonoBehaviour
         {
             Player1.controllers.maps.LoadDefaultMaps(controller.type);
         }
-        RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.ReloadModel();
+        RENDABEXCharacterEvents.ReloadModel();
         Destroy(OptionsMenue);
     }
 

@@ -1,4 +1,5 @@
 using System;
+using RENDABEX.i4MEETING.Globals;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,3 +1,4 @@
+using RENDABEX.i4MEETING.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using System;

@@ -1,4 +1,5 @@
 using Mirror;
+using RENDABEX.i4MEETING.PlayerEvents;
 using UnityEngine;
 
 public class RENDABEXPlattformControll : NetworkBehaviour
@@ -14,7 +15,7 @@ public class RENDABEXPlattformControll : NetworkBehaviour
 
         if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            RENDABEXSingleton<RENDABEXPlattformEvents>.Instance.AndroidScreen(true);
+            RENDABEXPlatformEvents.AndroidScreen(true);
         }
     }
 }

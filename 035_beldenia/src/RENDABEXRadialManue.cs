@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Rewired;
+using RENDABEX.i4MEETING.RadialMenu;
+using RENDABEX.i4MEETING.Utility;
 using beldenia.XR_MediaAnnotations;
 
 /// <summary>

@@ -1,6 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Rewired;
+using RENDABEX.i4MEETING.Network.Core;
+using RENDABEX.i4MEETING.Player.Common;
 
 /*
  * Selector for our VR tool. Note:

@@ -1,4 +1,5 @@
 using RENDABEX.I4.UI.Dialogs;
+using RENDABEX.i4MEETING.MeetingInfo;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;

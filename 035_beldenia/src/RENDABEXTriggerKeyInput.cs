@@ -1,4 +1,5 @@
 using TMPro;
+using RENDABEX.i4MEETING.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 

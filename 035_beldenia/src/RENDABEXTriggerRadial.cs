@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RENDABEX.i4MEETING.PlayerEvents;
+using RENDABEX.i4MEETING.RadialMenu;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -105,20 +107,12 @@ public class RENDABEXTriggerRadial : MonoBehaviour
     }
     void OnEnable()
     {
-        // Subscribing is skipped when the events singleton is absent at enable time, and there is
-        // no later retry.
-        if (RENDABEXSingleton<RENDABEX_RadialEvents>.Instance != null)
-        {
-            RENDABEXSingleton<RENDABEX_RadialEvents>.Instance.onTriggerGroundEvent += FloorToggle;
-        }
+        RENDABEXRadialEvents.onTriggerGroundEvent += FloorToggle;
     }
 
     void OnDisable()
     {
-        if (RENDABEXSingleton<RENDABEX_RadialEvents>.Instance != null)
-        {
-            RENDABEXSingleton<RENDABEX_RadialEvents>.Instance.onTriggerGroundEvent -= FloorToggle;
-        }
+        RENDABEXRadialEvents.onTriggerGroundEvent -= FloorToggle;
     }
     /// <summary>
     /// Uses ren from Start, so an event that fires before Start throws.

@@ -1,3 +1,4 @@
+using RENDABEX.i4MEETING.PlayerEvents;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,7 +27,7 @@ public class RENDABEXTriggerShowNameInManue : MonoBehaviour
     {
         PlayerPrefs.SetString("PlayerName", name);
         PlayerPrefs.Save();
-        RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.ShowMyName(name);
+        RENDABEXCharacterEvents.ShowMyName(name);
     }
 
 }

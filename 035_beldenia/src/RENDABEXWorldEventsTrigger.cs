@@ -1,3 +1,4 @@
+using RENDABEX.i4MEETING.PlayerEvents;
 using UnityEngine;
 
 /// <summary>
@@ -34,19 +35,12 @@ public class RENDABEXWorldEventsTrigger : MonoBehaviour
 
     void OnEnable()
     {
-        // Subscribing is skipped when the events singleton is absent at enable time.
-        if (RENDABEXSingleton<RENDABEXWorldEvents>.Instance != null)
-        {
-            RENDABEXSingleton<RENDABEXWorldEvents>.Instance.onSetGroundState += SetGroundState;
-        }
+        RENDABEXWorldEvents.onSetGroundState += SetGroundState;
     }
 
     void OnDisable()
     {
-        if (RENDABEXSingleton<RENDABEXWorldEvents>.Instance != null)
-        {
-            RENDABEXSingleton<RENDABEXWorldEvents>.Instance.onSetGroundState -= SetGroundState;
-        }
+        RENDABEXWorldEvents.onSetGroundState -= SetGroundState;
     }
 
     void SetGroundState(bool state)

@@ -1,4 +1,5 @@
 using Mirror;
+using RENDABEX.i4MEETING.Utility;
 using UnityEngine;
 
 /// <summary>

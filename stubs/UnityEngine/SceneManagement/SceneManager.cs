@@ -67,5 +67,27 @@ namespace UnityEngine.SceneManagement
             op.Complete();
             return op;
         }
+
+        // By build index: the scenes in the order the host registered them (the build's scene
+        // list); an index not in it is refused with an error, as the engine does.
+        public static void LoadScene(int sceneBuildIndex)
+        {
+            if (HasScene(sceneBuildIndex))
+                LoadScene(builders.Keys.ElementAt(sceneBuildIndex));
+        }
+
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
+            => HasScene(sceneBuildIndex) ? LoadSceneAsync(builders.Keys.ElementAt(sceneBuildIndex), mode) : null;
+
+        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
+            => HasScene(sceneBuildIndex) ? UnloadSceneAsync(builders.Keys.ElementAt(sceneBuildIndex)) : null;
+
+        private static bool HasScene(int sceneBuildIndex)
+        {
+            if (sceneBuildIndex >= 0 && sceneBuildIndex < builders.Count)
+                return true;
+            Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded because it has not been added to the build settings");
+            return false;
+        }
     }
 }
