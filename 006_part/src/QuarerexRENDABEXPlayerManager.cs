@@ -102,7 +102,7 @@ public class QuarerexRENDABEXPlayerManager : MonoBehaviour
             }
 
             //Chatinput only when we have a viable player controller
-            if (player.GetButtonDown("CHAT"))
+            if (RENDABEXPlayerController.isLocalPlayer && player.GetButtonDown("CHAT"))
             {
                 // Each CHAT press creates another input dialog.
                 var inputfield = Instantiate(ChatInputPrefab);

@@ -1,0 +1,473 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Host;
+using Mirror;
+using RENDABEX.I4.Deeplinking;
+using RENDABEX.i4MEETING.Network.Manager;
+using RENDABEX.i4MEETING.Network.Messages;
+using RENDABEX.i4MEETING.Network.Player;
+using RENDABEX.i4MEETING.Network.Utility;
+using RENDABEX.i4MEETING.PlayerEvents;
+using RENDABEX.i4MEETING.RadialMenu;
+using RENDABEX.i4MEETING.UI.Lobby;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    /// <summary>
+    /// The Quarerex edition, chosen by the link the program is opened with: its lobby and intro
+    /// video, the world set up once the models are loaded, its avatars, the zones (flight,
+    /// gravity, teleports, ambience) and the chat bubbles.
+    /// </summary>
+    public class QuarerexTests : MeetingTest
+    {
+        private const string Link = "i4meeting://join?edition=quarerex&webservice=127.0.0.1";
+
+        /// <summary>The edition's room, with two visit points.</summary>
+        private const string Room = "{ \"meetingId\": \"4WVG\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777,"
+            + " \"spawnPoints\": [ { \"id\": 0, \"name\": \"Entrance\", \"position\": { \"x\": 0, \"y\": 0, \"z\": 0 }, \"rotation\": { \"x\": 0, \"y\": 0, \"z\": 0 } },"
+            + " { \"id\": 1, \"name\": \"Crater\", \"position\": { \"x\": 40, \"y\": 0, \"z\": 25 }, \"rotation\": { \"x\": 0, \"y\": 180, \"z\": 0 } } ] }";
+
+        private readonly TaltaRen link;
+
+        public QuarerexTests()
+        {
+            link = new GameObject("Deeplink").AddComponent<TaltaRen>();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            link.Deeplink(null);
+            Application.absoluteURL = "";
+        }
+
+        #region Helpers
+
+        private static Rewired.Player Keys => Rewired.ReInput.players.GetPlayer(0);
+
+        /// <summary>Bob joins the room in the Quarerex edition.</summary>
+        private GameObject JoinQuarerex()
+        {
+            link.Deeplink(Link);
+            StartMeetingServer(Room);
+            JoinAsClient("4WVG", "Bob");
+            Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
+            return Manager.localPlayer;
+        }
+
+        /// <summary>The meeting's radial menu, then the models reported loaded (as the loader does).</summary>
+        private static QuarerexGameManager LoadModels()
+        {
+            GameObject menu = Scenes.Inactive("RadialMenu");
+            Scenes.Child(menu.transform, "rendabexMenu").AddComponent<UltimateRadialMenu>().radialMenuName = "rendabexMenu";
+            Scenes.Child(menu.transform, "RadialMenuManager").AddComponent<RENDABEXRadialMenuManager>();
+            menu.SetActive(true);
+            EngineLoop.RunFrame();
+            RENDABEXCharacterEvents.LoadModelsDone();
+            return QuarerexGameManager.Instance;
+        }
+
+        /// <summary>A zone of the world: a box the zone turns into an invisible mesh trigger.</summary>
+        private static GameObject Zone<T>(string name, Action<T> fields = null) where T : Component
+        {
+            GameObject zone = Scenes.Inactive(name);
+            zone.AddComponent<MeshRenderer>();
+            zone.AddComponent<BoxCollider>();
+            T component = zone.AddComponent<T>();
+            fields?.Invoke(component);
+            zone.SetActive(true);
+            EngineLoop.RunFrame();
+            return zone;
+        }
+
+        private static void Enter(GameObject zone, GameObject player) => zone.SendMessage("OnTriggerEnter", Collider(player));
+
+        private static void Leave(GameObject zone, GameObject player) => zone.SendMessage("OnTriggerExit", Collider(player));
+
+        private static Collider Collider(GameObject player) => player.GetComponentInChildren<QuarerexCollider>().GetComponent<Collider>();
+
+        private static void Click()
+        {
+            Input.SetMouseButton(0, true);
+            EngineLoop.RunFrame();
+            Input.SetMouseButton(0, false);
+            EngineLoop.RunFrame();
+        }
+
+        private static Vector2 Ground(Vector3 v) => new Vector2(v.x, v.z);
+
+        #endregion
+
+        #region Lobby
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Lobby_SetsTheRoomTheAvatarsAndTheDefaults_AndTheSpecialAvatarFollowsTheLink(bool webGL)
+        {
+            if (webGL)
+            {
+                Application.platform = RuntimePlatform.WebGLPlayer;
+                Application.absoluteURL = "http://127.0.0.1/quarerex/index.html?meetingid=ROOM7";
+            }
+            PlayerPrefs.SetFloat("PlayerColorRed", 0.2f);
+            PlayerPrefs.SetInt("CharacterGender", 2);
+            PlayerPrefs.SetInt("JumpStrength", 8);
+            QualitySettings.SetQualityLevel(3);
+            link.Deeplink(Link + "&specialavatar=451");
+            Scenes.StartClient();
+            EngineLoop.RunFor(0.2f);
+
+            var lobby = Object.FindObjectOfType<QuarerexLobbyManager>();
+            var panel = Object.FindObjectOfType<RENDABEXLoginPanel>();
+            Transform meetingID = panel.transform.Find("MeetingIDInput");
+            Assert.Equal(webGL ? "ROOM7" : "4WVG", meetingID.GetComponent<TMP_InputField>().text);
+            Assert.Equal(webGL ? "ROOM7" : "4WVG", Client.MeetingID);
+            Assert.False(meetingID.gameObject.activeSelf);
+            Assert.NotNull(panel.transform.Find("QuarerexIntroVideo(Clone)"));
+
+            Assert.Equal(new[] { 1f, 1f, 1f }, new[] { "Red", "Green", "Blue" }.Select(c => PlayerPrefs.GetFloat("PlayerColor" + c)));
+            Assert.Equal(0, PlayerPrefs.GetInt("CharacterGender"));
+            Assert.Equal(5, PlayerPrefs.GetInt("JumpStrength"));
+            Assert.Equal(0, PlayerPrefs.GetInt("Quality"));
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
+            Assert.Equal(4, panel.GetComponent<RENDABEXAvatarSprites>().AvatarSprites.Length);
+            Assert.Equal("QuarerexAvatar0", panel.transform.Find("Avatar").GetComponent<Image>().sprite.name);
+            Assert.False(panel.transform.parent.Find("EventSystem").GetComponent<RENDABEXRadialMenuInputManager>().enabled);
+
+            GameObject loginLogout = panel.transform.Find("LoginLogout").gameObject;
+            Assert.True(lobby.isSpecialAvatar);
+            Assert.True(loginLogout.activeSelf);
+
+            // A later link with another value takes the special avatar away.
+            link.Deeplink(Link + "&specialavatar=450");
+            EngineLoop.RunFor(0.1f);
+            Assert.False(lobby.isSpecialAvatar);
+            Assert.False(loginLogout.activeSelf);
+        }
+
+        [Fact]
+        public void LobbyVideo_PlaysOnTheFirstClick()
+        {
+            link.Deeplink(Link);
+            Scenes.StartClient();
+            EngineLoop.RunFor(0.1f);
+
+            var intro = Object.FindObjectOfType<QuarerexVideoPlayer>();
+            var video = intro.GetComponentInChildren<VideoPlayer>();
+            var image = intro.transform.Find("VideoImage").GetComponent<RawImage>();
+            GameObject playSign = intro.transform.Find("PlayVideo").gameObject;
+            Assert.False(video.isPlaying);
+            Assert.False(image.enabled);
+
+            Click();
+            Assert.True(video.isPlaying);
+            Assert.True(image.enabled);
+            Assert.False(playSign.activeSelf);
+        }
+
+        #endregion
+
+        #region World
+
+        [Fact]
+        public void World_OnceTheModelsAreLoaded_IsSpawned_TheLightOff_TheFloorHiddenLater_AndAClickClosesTheFocusPanel()
+        {
+            JoinQuarerex();
+            var game = QuarerexGameManager.Instance;
+            var light = new GameObject("Sun");
+            light.AddComponent<Light>();
+            GameObject floor = GameObject.FindGameObjectWithTag("Floor") ?? new GameObject("Floor") { tag = "Floor" };
+            game.Set("StandardLight", light).Set("FloorHideTimer", 0.5f);
+            Assert.Equal(3000f, Camera.main.farClipPlane);
+            Assert.Null(GameObject.Find("QuarerexWorld(Clone)"));
+
+            LoadModels();
+            Assert.NotNull(GameObject.Find("QuarerexWorld(Clone)"));
+            Assert.Equal(0.1f, Camera.main.nearClipPlane);
+            Assert.False(light.activeSelf);
+            Assert.Equal(RENDABEXRadialElementFunktion.CAMERA_3RD_PERSON_VIEW, RENDABEXRadialMenuManager.Instance.currentMode);
+            Assert.True(floor.activeSelf);
+
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("QuarerexFocusLost(Clone)") != null, 1));
+            Cursor.lockState = CursorLockMode.Locked;
+            EngineLoop.RunFrame();
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+            Assert.True(Cursor.visible);
+            Click();
+            Assert.Null(GameObject.Find("QuarerexFocusLost(Clone)"));
+
+            Assert.True(EngineLoop.RunUntil(() => !floor.activeSelf, 2));
+        }
+
+        [Fact]
+        public void FallingPlayer_FlyingBelowTheWorld_IsPutBackUprightAtTheStart_WalkingAgain()
+        {
+            GameObject player = JoinQuarerex();
+            LoadModels();
+            var controller = player.GetComponent<RENDABEXPlayerController>();
+            GameObject fly = Zone<QuarerexFlyTrigger>("FlyZone");
+            Enter(fly, player);
+            player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            Camera.main.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+
+            Vector3? putAt = null;
+            Quaternion rotation = default;
+            bool walking = false;
+            Action fell = () =>
+            {
+                putAt ??= player.transform.position;
+                rotation = player.transform.rotation;
+                walking = controller.characterController.enabled;
+            };
+            RENDABEXCharacterEvents.OnFallingInfinite += fell;
+            try
+            {
+                // Flying along the view, which looks straight down.
+                Keys.SetAxis("WALK", 1f);
+                Assert.True(EngineLoop.RunUntil(() => putAt != null, 10));
+            }
+            finally
+            {
+                RENDABEXCharacterEvents.OnFallingInfinite -= fell;
+                Keys.SetAxis("WALK", 0f);
+            }
+            Assert.Equal(new Vector3(0f, 1f, 0f), putAt.Value);
+            Assert.Equal(Quaternion.identity, rotation);
+            Assert.Equal(Quaternion.identity, Camera.main.transform.localRotation);
+            Assert.True(walking);
+        }
+
+        #endregion
+
+        #region Avatars
+
+        [Fact]
+        public void Avatars_WearTheEditionsSkinsAndTheSpecialModel_TheChosenModelShownOnceTheServerSyncsIt()
+        {
+            GameObject player = JoinQuarerex();
+            GameObject[] models = player.GetComponent<RENDABEXChangeMyCharacter>().CharmodelGet();
+            Assert.Equal("Moerph", models[0].GetComponentInChildren<SkinnedMeshRenderer>(true).sharedMaterial.name);
+            Assert.Equal("Pyrill", models[1].GetComponentInChildren<SkinnedMeshRenderer>(true).sharedMaterial.name);
+            Assert.Equal("SpecialBlond(Clone)", models[3].name);
+            Assert.False(player.transform.Find("CharacterModel3").gameObject.activeSelf);
+            Assert.Equal(new[] { true, false, false, false }, models.Select(m => m.activeSelf));
+
+            RENDABEXCharacterEvents.ChangeCharModel(3);
+            Assert.True(EngineLoop.RunUntil(() => models[3].activeSelf, 10));
+            Assert.Equal(new[] { false, false, false, true }, models.Select(m => m.activeSelf));
+        }
+
+        #endregion
+
+        #region Zones
+
+        [Fact]
+        public void Zones_FlyAlongTheView_LunarAndNormalGravity()
+        {
+            GameObject player = JoinQuarerex();
+            LoadModels();
+            var controller = player.GetComponent<RENDABEXPlayerController>();
+            var collider = player.GetComponentInChildren<QuarerexCollider>();
+            GameObject fly = Zone<QuarerexFlyTrigger>("FlyZone");
+            GameObject lunar = Zone<QuarerexLunarLandscapeTrigger>("LunarLandscape");
+            GameObject normal = Zone<QuarerexNormalWalkTrigger>("NormalWalk");
+            Assert.All(new[] { fly, lunar, normal }, z =>
+            {
+                Assert.Null(z.GetComponent<BoxCollider>());
+                Assert.True(z.GetComponent<MeshCollider>().isTrigger && z.GetComponent<MeshCollider>().convex);
+                Assert.False(z.GetComponent<MeshRenderer>().enabled);
+            });
+
+            Enter(fly, player);
+            Assert.False(controller.characterController.enabled);
+            Assert.True(collider.isFlyMode);
+            // Free flight goes where the view looks (+x), at twice the walking speed, and up with JUMP.
+            Camera.main.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            Keys.SetAxis("WALK", 1f);
+            Vector3 start = player.transform.position;
+            float time = Time.time;
+            EngineLoop.RunFor(0.5f);
+            Keys.SetAxis("WALK", 0f);
+            Vector3 moved = player.transform.position - start;
+            Assert.InRange(moved.x / (Time.time - time), 1.8f * controller.moveSpeed, 2.2f * controller.moveSpeed);
+            Assert.InRange(moved.y, -0.01f, 0.01f);
+            Keys.SetButton("JUMP", true);
+            float height = player.transform.position.y;
+            EngineLoop.RunFor(0.2f);
+            Keys.SetButton("JUMP", false);
+            Assert.True(player.transform.position.y > height + 0.5f);
+
+            Enter(lunar, player);
+            Assert.Equal(10, PlayerPrefs.GetInt("JumpStrength"));
+            Assert.Equal(-5f, controller.gravity);
+            Assert.True(controller.characterController.enabled);
+            Assert.False(collider.isFlyMode);
+
+            Enter(fly, player);
+            Enter(normal, player);
+            Assert.Equal(5, PlayerPrefs.GetInt("JumpStrength"));
+            Assert.Equal(-19f, controller.gravity);
+            Assert.True(controller.characterController.enabled);
+            Assert.False(collider.isFlyMode);
+        }
+
+        [Fact]
+        public void Teleport_AfterTheWait_TakesThePlayerToTheVisitPoint_LeavingBeforeCancelsIt()
+        {
+            GameObject player = JoinQuarerex();
+            Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXSpawnPositionManager>.TryGetManager("4WVG", out var points) && points.GetVisitPoints().Length == 2, 10));
+            var cover = new GameObject("Cover");
+            Animation animation = null;
+            GameObject zone = Zone<QuarerexTeleport>("TeleportToCrater", t =>
+            {
+                animation = t.gameObject.AddComponent<Animation>();
+                animation.clip = new AnimationClip { name = "Beam" };
+                t.Set("TimeToTeleport", 0.5f).Set("TeleportAnimation", animation)
+                    .Set("ObjectsToHide", new[] { cover }).Set("SpawnPointIndex", 2);
+            });
+            Assert.False(cover.activeSelf);
+
+            Enter(zone, player);
+            Assert.True(cover.activeSelf);
+            Assert.True(animation.isPlaying);
+            EngineLoop.RunFor(0.2f);
+            Leave(zone, player);
+            Assert.False(cover.activeSelf);
+            Assert.False(animation.isPlaying);
+            EngineLoop.RunFor(0.6f);
+            Assert.NotEqual(new Vector2(40f, 25f), Ground(player.transform.position));
+
+            Enter(zone, player);
+            EngineLoop.RunFor(0.3f);
+            Assert.NotEqual(new Vector2(40f, 25f), Ground(player.transform.position));
+            Assert.True(EngineLoop.RunUntil(() => Ground(player.transform.position) == new Vector2(40f, 25f), 2));
+            Assert.Equal(180f, player.transform.eulerAngles.y, 3);
+        }
+
+        [Fact]
+        public void ZoneAudio_NamedAfterTheZone_FadesInOnEnteringAndOutOnLeaving()
+        {
+            var requested = new ConcurrentQueue<string>();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            using var files = new HttpListener();
+            files.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            files.Start();
+            Task.Run(() =>
+            {
+                while (files.IsListening)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = files.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    requested.Enqueue(context.Request.Url.AbsolutePath);
+                    byte[] body = Encoding.ASCII.GetBytes("OggS");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            });
+
+            GameObject player = JoinQuarerex();
+            GameObject zone = Zone<QuarerexAudioPlayer>("Birds", a =>
+            {
+                a.transform.localScale = new Vector3(10f, 4f, 20f);
+                a.Set("BaseURL", "http://127.0.0.1:" + port + "/audio/").Set("FadeTimer", 0.5f);
+            });
+            var source = zone.GetComponent<AudioSource>();
+            Assert.True(EngineLoop.RunUntil(() => source.clip != null, 10));
+            Assert.Contains("/audio/Birds", requested);
+            Assert.True(source.loop);
+            Assert.Equal(1f, source.spatialBlend);
+            Assert.Equal(30f, source.maxDistance);
+            Assert.False(source.isPlaying);
+
+            Enter(zone, player);
+            Assert.True(source.isPlaying);
+            EngineLoop.RunFrame();
+            Assert.InRange(source.volume, 0.01f, 0.99f);
+            Assert.True(EngineLoop.RunUntil(() => source.volume == 1f, 2));
+
+            Leave(zone, player);
+            EngineLoop.RunFrame();
+            Assert.True(source.isPlaying);
+            Assert.True(EngineLoop.RunUntil(() => !source.isPlaying, 2));
+            Assert.Equal(0f, source.volume);
+        }
+
+        #endregion
+
+        #region Chat
+
+        [Fact]
+        public void ChatBubbles_OverTheSendersAvatar_OnEveryClient_ThroughTheServer()
+        {
+            link.Deeplink(Link);
+            StartMeetingServer(Room);
+            // Ann's client, with its log shown, so that what it receives can be read.
+            string quiet = Environment.GetEnvironmentVariable("ENGINE_QUIET");
+            Environment.SetEnvironmentVariable("ENGINE_QUIET", "0");
+            using ChildProcess ann = ChildProcess.Start(ChildProcess.ProgramPath("Host", "Host.dll"),
+                "--url \"" + Link + "&meetingid=4WVG&username=Ann&autologin=true\"", Path.Combine(DataRoot, "ann"));
+            Environment.SetEnvironmentVariable("ENGINE_QUIET", quiet);
+            Assert.True(WaitFor(() => Call("GET", "meeting/4WVG/clients").Contains("Ann"), 30), ann.Output);
+            JoinAsClient("4WVG", "Bob");
+            Assert.True(JoinedWithPlayer());
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<RENDABEXPlayerController>().Length == 2, 10));
+            GameObject bob = Manager.localPlayer;
+            RENDABEXPlayerController annHere = Object.FindObjectsOfType<RENDABEXPlayerController>().Single(p => !p.isLocalPlayer);
+            var ownBubble = bob.GetComponentInChildren<QuarerexSelfChatBubble>();
+            GameObject ownBackground = ownBubble.transform.Find("Background").gameObject;
+            var annBubble = annHere.GetComponentInChildren<QuarerexChatManager>();
+            GameObject annBackground = annBubble.transform.Find("Background").gameObject;
+
+            // One CHAT press opens one dialog; Enter sends what was typed.
+            Keys.SetButton("CHAT", true);
+            EngineLoop.RunFrame();
+            Keys.SetButton("CHAT", false);
+            EngineLoop.RunFrame();
+            QuarerexChatInputManager dialog = Assert.Single(Object.FindObjectsOfType<QuarerexChatInputManager>());
+            var field = dialog.GetComponentInChildren<TMP_InputField>();
+            Input.SetKey(KeyCode.Return, true);
+            EngineLoop.RunFrame();
+            field.text = "Hello";
+            field.onEndEdit.Invoke("Hello");
+            Input.SetKey(KeyCode.Return, false);
+            EngineLoop.RunFrame();
+            Assert.Empty(Object.FindObjectsOfType<QuarerexChatInputManager>());
+
+            Assert.True(EngineLoop.RunUntil(() => ownBackground.activeSelf, 10));
+            Assert.Equal("Hello", ownBubble.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
+            Assert.False(annBackground.activeSelf);
+            Assert.True(ann.WaitForLine(l => l.Contains("ChatShowChatMessagessage: Hello"), 10), ann.Output);
+
+            // What Ann's client sends shows over Ann's avatar here.
+            NetworkClient.Send(new RENDABEXChatMessage { message = "Hi Bob", messageType = chatMessageType.say, from = annHere.netId.ToString() });
+            Assert.True(EngineLoop.RunUntil(() => annBackground.activeSelf, 10));
+            Assert.Equal("Hi Bob", annBubble.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Hello", ownBubble.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
+        }
+
+        #endregion
+    }
+}
