@@ -11,7 +11,7 @@ using UnityEngine.Video;
 namespace Host
 {
     /// <summary>
-    /// The avatar models every player carries, and the Quarerex edition's objects: the player's
+    /// The Quarerex edition's objects: the player's
     /// extras (its collider for the zones, free flight and chat, the chat bubbles), the lobby's
     /// set-up with its intro video, and the meeting's world manager.
     /// </summary>
@@ -19,22 +19,7 @@ namespace Host
     {
         static partial void AddToPlayer(GameObject player)
         {
-            // The avatar models chosen in the options (PlayerPrefs "CharacterGender"), each a
-            // skinned mesh.
-            var models = new GameObject[4];
-            for (int i = 0; i < models.Length; i++)
-            {
-                models[i] = AvatarModel(player.transform, "CharacterModel" + i);
-            }
-            player.AddComponent<RENDABEXChangeMyCharacter>().Set("charmodel", models);
             player.AddComponent<SpawnQuarerexPlayerStuff>().Set("ObjectToSpawnOnQuarerex", QuarerexPlayerStuff());
-        }
-
-        private static GameObject AvatarModel(Transform parent, string name)
-        {
-            GameObject model = Child(parent, name);
-            Child(model.transform, "Mesh").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = name };
-            return model;
         }
 
         /// <summary>
