@@ -94,6 +94,8 @@ namespace Tests
         {
             Resolution[] modes = Screen.resolutions;
             int highest = QualitySettings.names.Length - 1;
+            Screen.SetResolution(1920, 1080, true);
+            QualitySettings.SetQualityLevel(highest);
             Screen.resolutions = new[] { (800, 600, 60), (1280, 720, 60), (1280, 720, 75), (1920, 1080, 60) }
                 .Select(m => new Resolution { width = m.Item1, height = m.Item2, refreshRate = m.Item3 }).ToArray();
             try
