@@ -15,16 +15,18 @@ namespace Host
         private static GameObject modelLoaderTemplate;
         private static GameObject assetBundleLoaderTemplate;
 
-        /// <summary>The templates of a loaded model and of an asset bundle, known to the network manager.</summary>
+        /// <summary>The templates of a loaded model (with the annotation set) and of an asset bundle, known to the network manager.</summary>
         static partial void AddToNetworkManager(GameObject go, RENDABEXNetworkManager manager)
         {
             modelLoaderTemplate = NetworkTemplate<RENDABEXNetworkLoadModel>("ModelLoader");
             modelLoaderTemplate.tag = "RENDABEXModel";
             modelLoaderTemplate.AddComponent<NetworkTransform>();
+            modelLoaderTemplate.GetComponent<RENDABEXNetworkLoadModel>().Set("prefabSetSCO", AnnotationTemplates());
             assetBundleLoaderTemplate = NetworkTemplate<RENDABEXAssetBundleLoader>("AssetBundleLoader");
             assetBundleLoaderTemplate.tag = "RENDABEXAssetBundle";
             manager.spawnPrefabs.Add(modelLoaderTemplate);
             manager.spawnPrefabs.Add(assetBundleLoaderTemplate);
+            AddAnnotationNetworkTemplates(manager);
         }
 
         /// <summary>The model manager that the service's asset commands reach (found by its tag).</summary>
