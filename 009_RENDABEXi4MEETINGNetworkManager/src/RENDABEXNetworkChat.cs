@@ -129,6 +129,7 @@ namespace RENDABEX.i4MEETING.Network.Manager
         {
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(ChatFile));
                 File.WriteAllText(ChatFile, ChatMessagesToJsonString());
             }
             catch(Exception ex)

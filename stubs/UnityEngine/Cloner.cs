@@ -158,7 +158,7 @@ namespace UnityEngine
             if (value is UnityEventBase ev)
             {
                 var ne = (UnityEventBase)Activator.CreateInstance(type, true);
-                ev.CopyListenersTo(ne);
+                ev.CopyListenersTo(ne, o => map.TryGetValue(o, out Object m) ? m : o);
                 copied = ne;
                 return true;
             }

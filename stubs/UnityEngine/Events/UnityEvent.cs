@@ -43,11 +43,18 @@ namespace UnityEngine.Events
             }
         }
 
-        /// <summary>Stand-in for the engine's copy of the persistent (inspector) listeners.</summary>
-        internal void CopyListenersTo(UnityEventBase other)
+        /// <summary>
+        /// Stand-in for the engine's copy of the persistent (inspector) listeners: a listener on an
+        /// object that was copied too is pointed at the copy.
+        /// </summary>
+        internal void CopyListenersTo(UnityEventBase other, Func<Object, Object> copyOf = null)
         {
             other.listeners.Clear();
-            other.listeners.AddRange(listeners);
+            foreach (Delegate d in listeners)
+            {
+                Object copy = copyOf != null && d.Target is Object target ? copyOf(target) : null;
+                other.listeners.Add(copy != null && !ReferenceEquals(copy, d.Target) ? Delegate.CreateDelegate(d.GetType(), copy, d.Method) : d);
+            }
         }
     }
 
