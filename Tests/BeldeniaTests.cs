@@ -16,7 +16,7 @@ namespace Tests
 {
     /// <summary>
     /// The older 035 classes that still serve a job: the customer-day login, the virtual keyboard,
-    /// the settings panel, the platform switches, the old radial menu and the request window.
+    /// the settings panel, the window title, the platform switches, the old radial menu and the request window.
     /// Each test builds the objects the scene would hold.
     /// </summary>
     public class BeldeniaTests : MeetingTest
@@ -132,6 +132,25 @@ namespace Tests
                 Screen.resolutions = modes;
                 Screen.SetResolution(1920, 1080, true);
                 QualitySettings.SetQualityLevel(highest);
+            }
+        }
+
+        [Fact]
+        public void WindowTitle_WithoutTheWindowsApi_LogsTheErrorAndTheStartGoesOn()
+        {
+            var errors = new List<string>();
+            Action<string, string, LogType> onLog = (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
+            Application.logMessageReceived += onLog;
+            try
+            {
+                var title = new GameObject("WindowTitle").AddComponent<RENDABEXWindowTitleManager>();
+                EngineLoop.RunFrame();
+                Assert.True(title.enabled);
+                Assert.Contains(errors, e => e.StartsWith("Error at set Window Title : "));
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
             }
         }
 
