@@ -35,6 +35,13 @@ namespace Tests
             Service = ChildProcess.StartService(Path.Combine(DataRoot, "service"), "--quiet --config \"" + config + "\" " + serviceArguments);
             Server = ChildProcess.StartServer(Path.Combine(DataRoot, "server"), serverArguments);
             Assert.True(WaitFor(() => Call("GET", "servers").Contains("S1"), 30), "The server did not connect to the service:\n" + Server.Output);
+            // A command answered after the meetings, their configuration and assets that the
+            // service sends on connecting: the server has them all.
+            foreach (JToken meeting in JArray.Parse("[" + meetingsJson + "]"))
+            {
+                string id = (string)meeting["meetingId"];
+                Assert.True(WaitFor(() => Call("POST", "meeting/" + id + "/command/getmeetings").Contains(id), 10), Server.Output);
+            }
         }
 
         /// <summary>Calls the meeting service's REST interface and gives the body.</summary>
