@@ -159,6 +159,8 @@ namespace Tests
             }
             Assert.True(EngineLoop.RunUntil(() => Hud != null, 5), Server.Output);
             EngineLoop.RunFor(0.2f);
+            // The chat window shows the history the meeting's chat manager holds when it opens.
+            Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXNetworkChat>.TryGetManager("DEMO", out RENDABEXNetworkChat chat) && chat.ChatMessages().Length == 2, 10));
             OpenChat();
             Assert.Equal(new[] { "Bob: Hello all", "Bob: Second" }, ChatShown());
 
