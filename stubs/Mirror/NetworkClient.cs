@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using static Mirror.NetworkLoop;
 
 namespace Mirror
 {
@@ -116,18 +117,6 @@ namespace Mirror
             transport.OnClientDataReceived -= OnTransportData;
             transport.OnClientError -= OnTransportError;
             transport.OnClientDisconnected -= OnTransportDisconnected;
-        }
-
-        private static void Guard(Action action)
-        {
-            try
-            {
-                action?.Invoke();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
         }
 
         public static void Send<T>(T message, int channelId = Channels.Reliable) where T : struct, NetworkMessage

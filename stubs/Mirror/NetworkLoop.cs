@@ -23,6 +23,19 @@ namespace Mirror
             instance = go.AddComponent<NetworkLoop>();
         }
 
+        /// <summary>Runs a callback of the project's code; an exception is logged and the network goes on.</summary>
+        internal static void Guard(Action action)
+        {
+            try
+            {
+                action?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
         private void Update()
         {
             NetworkServer.NetworkEarlyUpdate();

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using static Mirror.NetworkLoop;
 
 namespace Mirror
 {
@@ -102,18 +103,6 @@ namespace Mirror
             transport.OnServerDataReceived -= OnTransportData;
             transport.OnServerError -= OnTransportError;
             transport.OnServerDisconnected -= OnTransportDisconnected;
-        }
-
-        private static void Guard(Action action)
-        {
-            try
-            {
-                action?.Invoke();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
         }
 
         #region Handlers
