@@ -1,13 +1,8 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using beldenia.XR_Input;
 using beldenia.XR_MediaAnnotations;
 using beldenia.XR_MediaAnnotations.Core;
@@ -497,62 +492,5 @@ namespace Tests
             sync.SpawnAnnotation(partName, model);
             return Annotator.AttachSingle(part, set, new[] { partName, type, "", "Server", "0", reference, "presenter:true", "nosignal" });
         }
-    }
-
-    /// <summary>The files the annotations fetch, served over HTTP on this machine (optionally after a delay).</summary>
-    internal sealed class MediaServer : IDisposable
-    {
-        private readonly HttpListener listener = new HttpListener();
-        private readonly ConcurrentDictionary<string, (byte[] body, int delay)> files = new ConcurrentDictionary<string, (byte[], int)>();
-        private readonly string root;
-
-        public MediaServer()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            root = "http://127.0.0.1:" + port + "/";
-            listener.Prefixes.Add(root);
-            listener.Start();
-            Task.Run(Serve);
-        }
-
-        public string Put(string name, byte[] body, int delayMilliseconds = 0)
-        {
-            files[name] = (body, delayMilliseconds);
-            return root + name;
-        }
-
-        public string Put(string name, string text) => Put(name, Encoding.UTF8.GetBytes(text));
-
-        private async Task Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                if (files.TryGetValue(context.Request.Url.AbsolutePath.TrimStart('/'), out var file))
-                {
-                    Thread.Sleep(file.delay);
-                    context.Response.ContentLength64 = file.body.Length;
-                    context.Response.OutputStream.Write(file.body);
-                }
-                else
-                {
-                    context.Response.StatusCode = 404;
-                }
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose() => listener.Close();
     }
 }

@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using beldenia.XR_MediaAnnotations;
 using ObjMapping;
 using PathCreation.FollowPath;
@@ -27,7 +23,7 @@ namespace Tests
     public class ModelTests : MeetingTest
     {
         private const string Demo = "{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777 }";
-        private FileServer files;
+        private MediaServer files;
 
         public override void Dispose()
         {
@@ -37,61 +33,6 @@ namespace Tests
         }
 
         #region Helpers
-
-        /// <summary>The files the storage would hold, over HTTP on this machine; counts the requests per path.</summary>
-        private sealed class FileServer : IDisposable
-        {
-            private readonly HttpListener listener = new HttpListener();
-            private readonly Dictionary<string, byte[]> bodies = new Dictionary<string, byte[]>();
-            private readonly Dictionary<string, int> requests = new Dictionary<string, int>();
-            public readonly string Url;
-
-            public FileServer()
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Url = "http://127.0.0.1:" + port + "/";
-                listener.Prefixes.Add(Url);
-                listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
-            }
-
-            private void Serve()
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = listener.GetContext(); }
-                    catch (Exception) { return; }
-                    string path = context.Request.Url.AbsolutePath.TrimStart('/');
-                    byte[] body;
-                    lock (bodies)
-                    {
-                        requests[path] = Count(path) + 1;
-                        bodies.TryGetValue(path, out body);
-                    }
-                    context.Response.StatusCode = body == null ? 404 : 200;
-                    context.Response.OutputStream.Write(body ?? Array.Empty<byte>());
-                    context.Response.Close();
-                }
-            }
-
-            public void Put(string path, byte[] body)
-            {
-                lock (bodies)
-                    bodies[path] = body;
-            }
-
-            public int Count(string path)
-            {
-                lock (bodies)
-                    return requests.TryGetValue(path, out int n) ? n : 0;
-            }
-
-            public void Dispose() => listener.Close();
-        }
 
         private static string AssetJson(int id, string name, string url, string checksum, string position, string rotation = "0,0,0", string scale = "1,1,1")
         {
@@ -130,7 +71,7 @@ namespace Tests
         [Fact]
         public void ServiceAsset_EveryClientLoadsItAtItsPose_MovesReloadsOnANewChecksumAndGoes()
         {
-            files = new FileServer();
+            files = new MediaServer();
             byte[] model = Encoding.ASCII.GetBytes("Kaydara FBX Binary  hall v1");
             files.Put("models/hall.fbx", model);
             JoinMeeting();
@@ -177,7 +118,7 @@ namespace Tests
         [Fact]
         public void ServiceAsset_FailedDownload_ShowsTheErrorToast()
         {
-            files = new FileServer();
+            files = new MediaServer();
             JoinMeeting();
             Call("POST", "meeting/DEMO/asset", AssetJson(1, "missing.fbx", files.Url + "models/missing.fbx", "A", "0,0,0"));
             Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RENDABEXFeedbackArea>()
@@ -219,7 +160,7 @@ namespace Tests
         [Fact]
         public void AssetBundle_ForThisPlatform_ItsPrefabsMaterialsAndTexturesFoundByName()
         {
-            files = new FileServer();
+            files = new MediaServer();
             byte[] bundle = Encoding.ASCII.GetBytes("UnityFS bundle " + Guid.NewGuid());
             files.Put("bundles/win.asb", bundle);
             GameObject machine = EngineLoop.NewPrefab("Machine");

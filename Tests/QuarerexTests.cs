@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using Host;
 using Mirror;
 using RENDABEX.I4.Deeplinking;
@@ -360,43 +356,18 @@ namespace Tests
         [Fact]
         public void ZoneAudio_NamedAfterTheZone_FadesInOnEnteringAndOutOnLeaving()
         {
-            var requested = new ConcurrentQueue<string>();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            using var files = new HttpListener();
-            files.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            files.Start();
-            Task.Run(() =>
-            {
-                while (files.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = files.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    requested.Enqueue(context.Request.Url.AbsolutePath);
-                    byte[] body = Encoding.ASCII.GetBytes("OggS");
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            });
+            using var files = new MediaServer();
+            files.Put("audio/Birds", Encoding.ASCII.GetBytes("OggS"));
 
             GameObject player = JoinQuarerex();
             GameObject zone = Zone<QuarerexAudioPlayer>("Birds", a =>
             {
                 a.transform.localScale = new Vector3(10f, 4f, 20f);
-                a.Set("BaseURL", "http://127.0.0.1:" + port + "/audio/").Set("FadeTimer", 0.5f);
+                a.Set("BaseURL", files.Url + "audio/").Set("FadeTimer", 0.5f);
             });
             var source = zone.GetComponent<AudioSource>();
             Assert.True(EngineLoop.RunUntil(() => source.clip != null, 10));
-            Assert.Contains("/audio/Birds", requested);
+            Assert.NotEqual(0, files.Count("audio/Birds"));
             Assert.True(source.loop);
             Assert.Equal(1f, source.spatialBlend);
             Assert.Equal(30f, source.maxDistance);
