@@ -1,3 +1,4 @@
+using System.IO;
 using Lean.Localization;
 using RENDABEX.i4MEETING.Globals;
 using RENDABEX.i4MEETING.Optionsmenu;
@@ -24,8 +25,7 @@ namespace Host
 
         static partial void AddToLobby(GameObject canvas, LobbyMenuManager menu, RENDABEXLoginPanel panel)
         {
-            LeanLocalization.AddLanguage("English", "en");
-            LeanLocalization.AddLanguage("German", "de");
+            Localization();
             menu.Set("OptionsUiPrefab", OptionsMenuTemplate());
 
             // The fields one under the other, so that Tab goes from the meeting ID to the name.
@@ -67,6 +67,24 @@ namespace Host
             go.AddComponent<ToggleShadows>();
             go.SetActive(true);
             return go;
+        }
+
+        /// <summary>
+        /// The scene's localisation: its languages, each with the phrase file shipped with the
+        /// scripts (Localization/&lt;language&gt;.txt beside the program).
+        /// </summary>
+        private static void Localization()
+        {
+            GameObject go = Inactive("LeanLocalization");
+            go.AddComponent<LeanLocalization>();
+            foreach (var (language, code) in new[] { ("English", "en"), ("German", "de") })
+            {
+                LeanLocalization.AddLanguage(language, code);
+                var phrases = go.AddComponent<LeanLanguageCSV>();
+                phrases.Language = language;
+                phrases.Source = new TextAsset(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Localization", language + ".txt"))) { name = language };
+            }
+            go.SetActive(true);
         }
 
         #endregion

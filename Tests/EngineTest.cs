@@ -32,6 +32,7 @@ namespace Tests
             UnityEngine.XR.XRSettings.enabled = false;
             Microsoft.MixedReality.Toolkit.MixedRealityServiceRegistry.Reset();
             Mumble.MumbleClient.ConnectionFails = false;
+            RENDABEX.i4MEETING.Network.Core.RENDABEXNetworkError.ShortNetworkError = RENDABEX.i4MEETING.Network.Core.RENDABEXShortNetworkError.Nothing;
         }
 
         public virtual void Dispose()

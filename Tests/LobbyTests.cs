@@ -7,9 +7,12 @@ using RENDABEX.I4.UI.Dialogs;
 using RENDABEX.i4MEETING.FeedbackArea;
 using RENDABEX.i4MEETING.MeetingInfo;
 using RENDABEX.i4MEETING.Network.Core;
+using RENDABEX.i4MEETING.Interface;
+using RENDABEX.i4MEETING.Optionsmenu;
 using RENDABEX.i4MEETING.PlayerEvents;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,13 +20,12 @@ namespace Tests
 {
     /// <summary>
     /// The lobby against the meeting service: sign-in, meeting look-up, service check, the
-    /// prefilled fields and the status toasts.
+    /// prefilled fields, the options, the reason of a disconnect, the languages and the status
+    /// toasts.
     /// </summary>
-    public class LobbyTests : EngineTest
+    public class LobbyTests : MeetingTest
     {
         private ChildProcess service;
-
-        private static PrireToInfoClient Client => Scenes.NetworkManagerObject.GetComponent<PrireToInfoClient>();
 
         private void StartLobby(string serviceArguments)
         {
@@ -36,6 +38,35 @@ namespace Tests
         private static T Dialog<T>(Func<T, bool> match = null) where T : RENDABEXDialogBase
             => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(d => match == null || match(d));
 
+        private static Button LobbyButton(string name) => GameObject.Find(name).GetComponent<Button>();
+
+        /// <summary>The lobby's sign-in button, then the dialog's fields, "remember" and OK.</summary>
+        private static void SignIn(string user, string password)
+        {
+            LobbyButton("LoginButton").onClick.Invoke();
+            EngineLoop.RunFrame();
+            RENDABEXPasswordInputDialog dialog = Dialog<RENDABEXPasswordInputDialog>();
+            dialog.UsernameInputFieldComponent.text = user;
+            dialog.PasswordInputFieldComponent.text = password;
+            dialog.RememberLoginToggle.isOn = true;
+            dialog.OKButton.onClick.Invoke();
+        }
+
+        /// <summary>The meeting ID and the name typed into the lobby, then its Connect.</summary>
+        private static void Connect(string meetingID, string name)
+        {
+            GameObject.Find("MeetingIDInput").GetComponent<TMP_InputField>().text = meetingID;
+            GameObject.Find("UsernameInput").GetComponent<TMP_InputField>().text = name;
+            LobbyButton("ConnectButton").onClick.Invoke();
+        }
+
+        private static RENDABEXManueCanvas OpenOptions()
+        {
+            LobbyButton("OptionsButton").onClick.Invoke();
+            EngineLoop.RunFrame();
+            return UnityEngine.Object.FindObjectOfType<RENDABEXManueCanvas>();
+        }
+
         public override void Dispose()
         {
             base.Dispose();
@@ -43,56 +74,34 @@ namespace Tests
         }
 
         [Fact]
-        public void SignIn_SavesCredentialsThatSignInAgainAtStart_AndSignOut()
+        public void SignIn_WithTheLobbyButtons_WrongThenRightPassword_SavedForTheNextStart_ThenSignOut()
         {
             StartLobby("--user alice:secret");
-            int signedIn = 0, signedOut = 0;
-            Action onIn = () => signedIn++, onOut = () => signedOut++;
-            PrireToInfoEvents.OnLoggedInWithCredientialsSuccess += onIn;
-            PrireToInfoEvents.OnLoggedOutWithCredientalsSuccess += onOut;
-            try
-            {
-                Client.LoginWithCredentials("alice", "secret", true);
-                Assert.True(EngineLoop.RunUntil(() => signedIn == 1, 10));
-                string saved = PlayerPrefs.GetString("CredentialsUsername");
-                Assert.NotEqual("", saved);
-                Assert.NotEqual("alice", saved);
-                Assert.Equal("alice", Client.LoggedInUserName);
+            GameObject login = GameObject.Find("LoginWithCredentials"), logout = GameObject.Find("LogoutWithCredentials");
 
-                // The next start signs in again with the saved credentials.
-                EngineLoop.UnloadScene(true);
-                Scenes.StartClient();
-                Assert.True(EngineLoop.RunUntil(() => signedIn == 2, 10));
+            SignIn("alice", "wrong");
+            Assert.True(EngineLoop.RunUntil(() => Dialog<RENDABEXOkDialog>(d => d.Title.text == "ERROR") != null, 10));
+            Assert.True(login.activeSelf && !logout.activeSelf);
+            Assert.Equal("", PlayerPrefs.GetString("CredentialsUsername"));
 
-                Client.LogoutFromVPC_Auth();
-                Assert.True(EngineLoop.RunUntil(() => signedOut == 1, 10));
-                Assert.Equal("", PlayerPrefs.GetString("CredentialsUsername"));
-            }
-            finally
-            {
-                PrireToInfoEvents.OnLoggedInWithCredientialsSuccess -= onIn;
-                PrireToInfoEvents.OnLoggedOutWithCredientalsSuccess -= onOut;
-            }
-        }
+            SignIn("alice", "secret");
+            Assert.True(EngineLoop.RunUntil(() => logout.activeSelf && !login.activeSelf, 10));
+            Assert.Equal("alice", logout.GetComponentInChildren<TMP_Text>().text);
+            string saved = PlayerPrefs.GetString("CredentialsUsername");
+            Assert.NotEqual("", saved);
+            Assert.NotEqual("alice", saved);
 
-        [Fact]
-        public void SignIn_WithWrongPassword_ShowsTheErrorAndSavesNothing()
-        {
-            StartLobby("--user alice:secret");
-            int failed = 0;
-            Action onError = () => failed++;
-            PrireToInfoEvents.OnLoggedInWithCredientalsError += onError;
-            try
-            {
-                Client.LoginWithCredentials("alice", "wrong", true);
-                Assert.True(EngineLoop.RunUntil(() => failed == 1, 10));
-                Assert.NotNull(Dialog<RENDABEXOkDialog>(d => d.Title.text == "ERROR"));
-                Assert.Equal("", PlayerPrefs.GetString("CredentialsUsername"));
-            }
-            finally
-            {
-                PrireToInfoEvents.OnLoggedInWithCredientalsError -= onError;
-            }
+            // The next start signs in again with the saved credentials; sign-out forgets them.
+            EngineLoop.UnloadScene(true);
+            Scenes.StartClient();
+            login = GameObject.Find("LoginWithCredentials");
+            logout = GameObject.Find("LogoutWithCredentials");
+            Assert.True(EngineLoop.RunUntil(() => !login.activeSelf, 10));
+            Assert.Equal("alice", logout.GetComponentInChildren<TMP_Text>().text);
+
+            LobbyButton("LogoutButton").onClick.Invoke();
+            Assert.True(EngineLoop.RunUntil(() => login.activeSelf && !logout.activeSelf, 10));
+            Assert.Equal("", PlayerPrefs.GetString("CredentialsUsername"));
         }
 
         [Fact]
@@ -186,13 +195,15 @@ namespace Tests
         }
 
         [Fact]
-        public void DeepLink_PrefillsTheLobby_AndConnectNeedsBothFields()
+        public void DeepLink_HandedInAtRunTime_RefillsTheLobby_ConnectNeedsBothFields_AutologinJoins()
         {
-            StartLobby("");
-            var link = new GameObject("Deeplink").AddComponent<TaltaRen>();
+            StartLobby("--meeting id=DEMO,port=7777");
+            // Where the system sends a link opened while the program runs.
+            GameObject deeplinking = GameObject.Find("Deeplinking");
+            TaltaRen link = deeplinking.GetComponent<TaltaRen>();
             try
             {
-                link.Deeplink("i4meeting://join?meetingid=abc1&username=Anna&webservice=127.0.0.1");
+                deeplinking.SendMessage("Deeplink", "i4meeting://join?meetingid=abc1&username=Anna&webservice=127.0.0.1");
                 EngineLoop.RunFor(0.2f);
 
                 var meetingID = GameObject.Find("MeetingIDInput").GetComponent<TMP_InputField>();
@@ -210,11 +221,81 @@ namespace Tests
                 Assert.False(connect.interactable);
                 meetingID.text = "xyz";
                 Assert.Equal("XYZ", meetingID.text);
+
+                // A link with autologin: the lobby is filled again and the meeting looked up and joined.
+                deeplinking.SendMessage("Deeplink", "i4meeting://join?meetingid=demo&username=Bob&webservice=127.0.0.1&autologin=true");
+                EngineLoop.RunFor(0.2f);
+                Assert.Equal("DEMO", meetingID.text);
+                Assert.Equal("Bob", userName.text);
+                Assert.True(EngineLoop.RunUntil(() => Manager.MeetingID == "DEMO", 10));
+                Assert.Equal("Bob", Manager.playername);
             }
             finally
             {
                 link.Deeplink(null);
             }
+        }
+
+        [Fact]
+        public void OptionsButton_OpensTheMenuInPlaceOfTheLobby_WithTheServiceHost()
+        {
+            StartLobby("");
+            RENDABEXManueCanvas menu = OpenOptions();
+            Assert.NotNull(menu);
+            Assert.False(GameObject.Find("LobbyCanvas").GetComponent<Canvas>().enabled);
+            menu.transform.Find("Tabs/ServiceTab").GetComponent<Toggle>().isOn = true;
+            EngineLoop.RunFrame();
+            Assert.Equal("127.0.0.1", menu.transform.Find("ServicePanel/ServerChangeRow/ServiceInput").GetComponent<TMP_InputField>().text);
+        }
+
+        [Fact]
+        public void Kicked_TheLobbyThatComesBack_ShowsTheReasonOnce()
+        {
+            StartMeetingServer("{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777 }");
+            PlayerPrefs.SetString("VPCServiceURL", "127.0.0.1");
+            Scenes.StartClient();
+            EngineLoop.RunFor(0.1f);
+            Connect("DEMO", "Bob");
+            Assert.True(JoinedWithPlayer(), Server.Output);
+            Assert.True(WaitFor(() => Call("GET", "meeting/DEMO/clients").Contains("Bob"), 10));
+
+            int connection = Manager.localPlayer.GetComponent<IPlayer>().PlayerConnectionID;
+            Call("POST", "meeting/DEMO/command/kickplayer", "{ \"params\": [\"" + connection + "\"] }");
+            Func<RENDABEXOkDialog, bool> kicked = d => d.Message.text == "Kicked from the Server";
+            Assert.True(EngineLoop.RunUntil(() => Dialog(kicked) != null, 15));
+            Assert.NotNull(GameObject.Find("LobbyCanvas"));
+
+            // The lobby loaded again without a new disconnect says nothing more.
+            SceneManager.LoadScene(Scenes.Lobby);
+            EngineLoop.RunFor(0.2f);
+            Assert.NotNull(GameObject.Find("LobbyCanvas"));
+            Assert.Null(Dialog(kicked));
+        }
+
+        [Fact]
+        public void Language_ChosenInTheOptions_TranslatesTheMenuTheSignInAndTheLookUpError()
+        {
+            StartLobby("");
+            RENDABEXManueCanvas menu = OpenOptions();
+            var settings = menu.transform.Find("Tabs/SettingsTab/Label").GetComponent<TMP_Text>();
+            Assert.Equal("Settings", settings.text);
+            settings.GetComponentInParent<Toggle>().isOn = true;
+            EngineLoop.RunFrame();
+            menu.transform.Find("SettingsPanel/Language/LanguageDropdown").GetComponent<TMP_Dropdown>().value = 1;
+            EngineLoop.RunFrame();
+            Assert.Equal("Einstellungen", settings.text);
+            menu.transform.Find("Buttons/ResumeButton").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrame();
+
+            LobbyButton("LoginButton").onClick.Invoke();
+            EngineLoop.RunFrame();
+            RENDABEXPasswordInputDialog signIn = Dialog<RENDABEXPasswordInputDialog>();
+            Assert.Equal("Anmelden", signIn.Title.text);
+            Assert.Equal("Benutzername", ((TMP_Text)signIn.UsernameInputFieldComponent.placeholder).text);
+            signIn.CancelButton.onClick.Invoke();
+
+            Connect("NOPE", "Bob");
+            Assert.True(EngineLoop.RunUntil(() => Dialog<RENDABEXOkDialog>(d => d.Message.text == "Verbindungsfehler: Das Meeting existiert nicht.") != null, 10));
         }
 
         [Fact]

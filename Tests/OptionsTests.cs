@@ -331,7 +331,7 @@ namespace Tests
                 RENDABEXManueCanvas menu = OpenFromLobby();
                 ShowTab(menu, "ControlsTab");
                 Transform rows = menu.transform.Find("ControlsPanel/Rows");
-                RENDABEXButtonRow jump = rows.GetComponentsInChildren<RENDABEXButtonRow>().Single(r => r.ActionName.text == "JUMP");
+                RENDABEXButtonRow jump = rows.GetComponentsInChildren<RENDABEXButtonRow>().Single(r => r.ActionName.text == "Jump");
                 Assert.Equal("Space", jump.ActionSetText.text);
 
                 jump.ActionSetButton.onClick.Invoke();

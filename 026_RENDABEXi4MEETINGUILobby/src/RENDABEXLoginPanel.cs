@@ -1,4 +1,6 @@
+using RENDABEX.I4.UI.Dialogs;
 using RENDABEX.i4MEETING.Interface;
+using RENDABEX.i4MEETING.Network.Core;
 using RENDABEX.i4MEETING.PlatformHelper;
 using Lean.Localization;
 using UnityEngine;
@@ -77,6 +79,13 @@ namespace RENDABEX.i4MEETING.UI.Lobby
 
             UpdateModel();
             _textMeshPro = _LogoutWithCredentialsGameObject.GetComponentInChildren<TMPro.TMP_Text>();
+
+            // Back in the lobby after a disconnect with a reason: it is shown once.
+            if (RENDABEXNetworkError.ShortNetworkError != RENDABEXShortNetworkError.Nothing)
+            {
+                RENDABEXDialogManager.Instance.ShowOkDialog("ERROR", RENDABEXNetworkError.DisconnectReason);
+                RENDABEXNetworkError.ShortNetworkError = RENDABEXShortNetworkError.Nothing;
+            }
         }
 
         private void OnDisable()
@@ -113,6 +122,22 @@ namespace RENDABEX.i4MEETING.UI.Lobby
                 return;
             }
             Application.Quit();
+        }
+
+        public void OnLoginWithCredentials()
+        {
+            // The second argument of each call is the text used when no translation exists.
+            string title = LeanLocalization.GetTranslationText("LOBBY/LOGIN", "Login", true);
+            string username = LeanLocalization.GetTranslationText("LOBBY/USERNAME", "Username", true);
+            string password = LeanLocalization.GetTranslationText("LOBBY/PASSWORD_DIALOG_PLACHOLDER", "Password", true);
+
+            RENDABEXDialogManager.Instance.ShowPasswordInputDialog(title, username, password, "OK", "CANCEL",
+                _meetingInfo.LoginWithCredentials, null, null);
+        }
+
+        public void OnLogoutWithCredentials()
+        {
+            _meetingInfo?.LogoutFromVPC_Auth();
         }
 
         private void OnLoginWithCredentialsSuccess()

@@ -24,6 +24,8 @@ namespace RENDABEX.i4MEETING.Interface
 
         void FindMirrorServer();
 
+        void LoginWithCredentials(string Username, string Password, bool SaveCredentails);
+
         void LogoutFromVPC_Auth();
 
         void ResetUsernameMeetingID();

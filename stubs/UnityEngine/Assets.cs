@@ -198,6 +198,17 @@ namespace UnityEngine
             => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
     }
 
+    /// <summary>A text file among the assets: the text it was made with.</summary>
+    public class TextAsset : Object
+    {
+        public TextAsset(string text)
+        {
+            this.text = text;
+        }
+
+        public string text { get; }
+    }
+
     [Serializable]
     public struct Rect
     {
