@@ -4,10 +4,13 @@ using beldenia.XR_Input;
 using beldenia.XR_MediaAnnotations;
 using beldenia.XR_MediaAnnotations.Core;
 using beldenia.XR_MediaAnnotations.UI;
+using beldenia.XR_MediaAnnotations.UI.Layout;
 using Mirror;
 using RENDABEX.i4MEETING.Network.Core;
+using RENDABEX.i4MEETING.Player.Common;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -171,7 +174,9 @@ namespace Host
         {
             GameObject go = EngineLoop.NewPrefab("InteractionCanvas");
             go.AddComponent<Canvas>();
-            Button(go.transform, "InteractButton", "E");
+            Button interact = Button(go.transform, "InteractButton", "E");
+            var textButton = interact.gameObject.AddComponent<RENDABEXTextButton>();
+            interact.onClick.AddListener(() => textButton.DebugMe("InteractButton"));
             return go;
         }
 
@@ -266,6 +271,16 @@ namespace Host
                 .Set("imageComponent", Child(scroll.transform, "Image").AddComponent<RawImage>())
                 .Set("interactionCanvas", InteractionCanvas())
                 .Set("mutliImagebuttons", pages);
+
+            // The scrolled area takes the picture's height; in full screen the picture zooms with the wheel.
+            var picture = (RectTransform)scroll.transform.Find("Image");
+            GameObject area = Child(scroll.transform, "Content");
+            scroll.content = area.AddComponent<RectTransform>();
+            area.AddComponent<VerticalContentFitter>().Set("contentRect", picture);
+            picture.SetParent(area.transform, false);
+            picture.gameObject.AddComponent<RENDABEXZoomWithMouse>()
+                .Set("image", picture.GetComponent<RawImage>())
+                .Set("canvas", root.GetComponentInChildren<Canvas>());
             return root;
         }
 
@@ -300,6 +315,14 @@ namespace Host
                 .Set("WorldBasedControls", worldControls)
                 .Set("WorldPlayButton", Button(worldControls.transform, "Play").GetComponent<Image>())
                 .Set("WorldPauseButton", Button(worldControls.transform, "Pause").GetComponent<Image>());
+            // Pressing the time slider holds the video there, releasing it goes on from the slider's time.
+            GameObject time = screenControls.transform.Find("Time").gameObject;
+            time.AddComponent<RENDABEXVideoSlider>();
+            time.AddComponent<EventTrigger>().triggers.AddRange(new[]
+            {
+                TriggerEntry(EventTriggerType.PointerDown, data => controls.UpdateSliderInteraction(true)),
+                TriggerEntry(EventTriggerType.PointerUp, data => controls.UpdateSliderInteraction(false)),
+            });
 
             panel.Set("sourceElement", audio)
                 .Set("scrollRect", scroll)
@@ -312,6 +335,13 @@ namespace Host
                 .Set("animationcurves", RolloffCurves());
             panel.audioSource = audio;
             return root;
+        }
+
+        private static EventTrigger.Entry TriggerEntry(EventTriggerType type, UnityAction<BaseEventData> call)
+        {
+            var entry = new EventTrigger.Entry { eventID = type };
+            entry.callback.AddListener(call);
+            return entry;
         }
 
         /// <summary>The audio: file name header, source, play/pause icons and sliders.</summary>

@@ -262,6 +262,7 @@ namespace Host
                 .Set("samplerateText", Text(debug.transform, "Samplerate"))
                 .Set("connectionQualityText", Text(debug.transform, "LostPackets"))
                 .Set("codecVersionText", Text(debug.transform, "Codec"));
+            AddToOptionsAudio(panel);
             return panel;
         }
 

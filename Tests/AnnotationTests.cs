@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using beldenia.XR_Input;
 using beldenia.XR_MediaAnnotations;
@@ -9,6 +10,7 @@ using beldenia.XR_MediaAnnotations.Core;
 using beldenia.XR_MediaAnnotations.UI;
 using Host;
 using RENDABEX.I4.UI.Dialogs;
+using RENDABEX.i4MEETING.Network.Loader;
 using RENDABEX.i4MEETING.Network.Manager;
 using RENDABEX.i4MEETING.Player.Manager;
 using Rewired;
@@ -403,6 +405,90 @@ namespace Tests
             EngineLoop.RunFrame();
             Assert.Equal(1, clicks);
             Assert.True(pointer.GetComponentInChildren<SpriteRenderer>(true).gameObject.activeSelf);
+        }
+
+        #endregion
+
+        #region The panels' controls in the host's meeting
+
+        /// <summary>
+        /// The client's meeting scene as the network manager loads it on joining, and a part with
+        /// the panel the model loader attaches from the annotation set the host gave it.
+        /// </summary>
+        private static T HostPanel<T>(string type, string reference, string properties = "") where T : BaseComponent
+        {
+            PlayerPrefs.SetString("VPCServiceURL", "127.0.0.1");
+            Scenes.StartClient();
+            SceneManager.LoadScene(Scenes.Game);
+            EngineLoop.RunFrame();
+            // Set by the local player's start in a meeting (RENDABEXPlayerController).
+            RENDABEXUserRightsManager.Instance.isClientStarted = true;
+            RENDABEXNetworkLoadModel loader = Scenes.NetworkManagerObject.GetComponent<RENDABEX.i4MEETING.Network.Core.RENDABEXNetworkManager>().spawnPrefabs
+                .Select(p => p.GetComponent<RENDABEXNetworkLoadModel>()).First(l => l != null);
+            var hostSet = (PrefabSetSCO)typeof(RENDABEXNetworkLoadModel).GetField("prefabSetSCO", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loader);
+            GameObject wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            wall.name = "Wall";
+            wall.transform.SetParent(new GameObject("Model").transform, false);
+            return (T)Annotator.AttachSingle(wall, hostSet, new[] { "Wall", type, "", "Server", "0", reference, properties, "" });
+        }
+
+        private static void Wheel(float turn)
+        {
+            UnityEngine.Input.mouseScrollDelta = new Vector2(0f, turn);
+            EngineLoop.RunFrame();
+            UnityEngine.Input.mouseScrollDelta = Vector2.zero;
+            EngineLoop.RunFrame();
+        }
+
+        [Fact]
+        public void Image_InFullScreen_ZoomsWithTheMouseWheel_TheScrolledAreaFollows_BackInTheWorldAtItsSize()
+        {
+            var image = HostPanel<RENDABEX_Image>("RENDABEX_Image", media.Put("plan.png", Png(80, 40)));
+            RawImage picture = image.GetComponentInChildren<RawImage>();
+            Assert.True(EngineLoop.RunUntil(() => picture.texture != null, 5));
+            EngineLoop.RunFor(0.1f);
+            var rect = (RectTransform)picture.transform;
+            Vector2 size = rect.sizeDelta;
+            Wheel(1f);
+            Assert.Equal(size, rect.sizeDelta);
+
+            image.objRange.GetComponent<RENDABEXWorldToScreenCanvas>().CanvasSpace();
+            EngineLoop.RunFrame();
+            size = rect.sizeDelta;
+            Wheel(1f);
+            Assert.Equal(size * 1.1f, rect.sizeDelta);
+            Wheel(-1f);
+            Assert.Equal(size * 1.1f * 0.9f, rect.sizeDelta);
+            Assert.Equal(rect.sizeDelta.y, ((RectTransform)rect.parent).sizeDelta.y);
+
+            UnityEngine.Input.SetKey(KeyCode.Escape, true);
+            EngineLoop.RunFrame();
+            UnityEngine.Input.SetKey(KeyCode.Escape, false);
+            EngineLoop.RunFrame();
+            Assert.Equal(size, rect.sizeDelta);
+        }
+
+        [Fact]
+        public void Video_TheTimeSliderFollowsThePlay_PressedItHoldsTheVideo_ReleasedItGoesOnFromThere()
+        {
+            var video = HostPanel<RENDABEX_Video>("RENDABEX_Video", media.Put("tour.mp4", new byte[] { 0, 0, 0, 24 }), "autostart:start");
+            VideoPlayer player = video.getVideoSource();
+            player.SetUrlMedia(60, 1280, 720);
+            Assert.True(EngineLoop.RunUntil(() => player.isPlaying && !video.VideoControls.videoStillLoading, 5));
+            Slider time = video.VideoControls.GetVideoTimeSlider();
+            Assert.Equal(60f, time.maxValue);
+            video.VideoControls.SecondsTo();
+            EngineLoop.RunFrame();
+            Assert.Equal(5f, time.value);
+
+            ExecuteEvents.Execute(time.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            Assert.False(player.isPlaying);
+            time.value = 42f;
+            EngineLoop.RunFrame();
+            Assert.Equal(42f, time.value);
+            ExecuteEvents.Execute(time.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+            Assert.Equal(42, player.time);
+            Assert.True(player.isPlaying);
         }
 
         #endregion

@@ -8,6 +8,7 @@ using RENDABEX.i4MEETING.PlayerEvents;
 using RENDABEX.i4MEETING.RadialMenu;
 using Rewired;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.XR;
 using Xunit;
@@ -16,7 +17,8 @@ namespace Tests
 {
     /// <summary>
     /// The older 035 classes that still serve a job: the customer-day login, the virtual keyboard,
-    /// the settings panel, the window title, the platform switches, the old radial menu and the request window.
+    /// the settings panel, the window title, the platform switches, the meeting's main-thread queue
+    /// and the development build's voice example.
     /// Each test builds the objects the scene would hold.
     /// </summary>
     public class BeldeniaTests : MeetingTest
@@ -193,85 +195,49 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void OldRadialMenu_TheStickPicksAnEntry_SelectSwitchesTheMode()
+        /// <summary>The client's meeting scene as the network manager loads it on joining.</summary>
+        private static void MeetingScene()
         {
-            new GameObject("RadialEvents").AddComponent<RENDABEX_RadialEvents>();
-            GameObject floor = new GameObject("Floor");
-            floor.AddComponent<MeshRenderer>();
-            var trigger = Scenes.Inactive("Player").AddComponent<RENDABEXTriggerRadial>().Set("floor", floor);
-            trigger.Images = Enum.GetValues<RENDABEXImageKategories>()
-                .Select(k => new RENDABEXIconImages { I_Kategories = k, I_Sprite = new Sprite { name = k.ToString() } }).ToArray();
-            trigger.gameObject.SetActive(true);
-            int changed = 0;
-            trigger.OnCurrentModeChanged += () => changed++;
-
-            GameObject element = EngineLoop.NewPrefab("RadialElement");
-            element.AddComponent<Toggle>();
-            var icon = element.AddComponent<RENDABEXImageReference>();
-            icon.image = Scenes.Child(element.transform, "Icon").AddComponent<Image>();
-            icon.other = new[] { Scenes.Child(element.transform, "Frame") };
-            GameObject menu = Scenes.Inactive("RadialMenu");
-            menu.AddComponent<RENDABEXRadialManue>()
-                .Set("radialPanel", Scenes.Child(menu.transform, "Panel"))
-                .Set("toggleGroup", Scenes.Child(menu.transform, "Toggles").AddComponent<ToggleGroup>())
-                .Set("radialElement", element)
-                .Set("radialSpacer", EngineLoop.NewPrefab("Spacer"))
-                .Set("buttonList", new List<GameObject>());
-            menu.SetActive(true);
+            PlayerPrefs.SetString("VPCServiceURL", "127.0.0.1");
+            Scenes.StartClient();
+            SceneManager.LoadScene(Scenes.Game);
             EngineLoop.RunFrame();
-            Assert.Equal("overview", GameObject.Find("b02").GetComponent<RENDABEXImageReference>().image.sprite.name);
-
-            // The stick to the right points at the second entry (clockwise from the top).
-            Player player = ReInput.players.GetPlayer(0);
-            Input.SetAxis("HorizontalView", 1f);
-            EngineLoop.RunFrame();
-            Input.SetAxis("HorizontalView", 0f);
-            player.SetButton("SELECT", true);
-            EngineLoop.RunFrame();
-            player.SetButton("SELECT", false);
-            EngineLoop.RunFrame();
-            EngineLoop.RunFrame();
-
-            Assert.Equal(RENDABEXRadialElementFunktion.highlight, trigger.currentMode);
-            Assert.Equal(1, changed);
-            Assert.Equal(new[] { false, true, false }, trigger.radialElements.Take(3).Select(e => e.Re_Toggled));
-            Assert.True(menu == null);
         }
 
-        [Theory]
-        [InlineData("YesButton", true)]
-        [InlineData("NoButton", false)]
-        public void RequestWindow_AsksYesOrNo_SendsTheAnswerAndCloses(string pressed, bool answer)
+        [Fact]
+        public void MeetingScene_WorkQueuedFromAnotherThread_RunsOnTheMainThreadInTheNextFrame()
         {
-            GameObject window = Scenes.Inactive("RequestWindow");
-            GameObject head = Scenes.Child(window.transform, "Head");
-            head.AddComponent<Image>();
-            var body = Scenes.Child(window.transform, "Body").AddComponent<Text>();
-            var request = window.AddComponent<RENDABEXAnfrageFenster>()
-                .Set("headText", Scenes.Child(head.transform, "HeadText").AddComponent<Text>())
-                .Set("bodyText", body)
-                .Set("okeyButton", Scenes.Button(window.transform, "OkButton").gameObject)
-                .Set("yesButton", Scenes.Button(window.transform, "YesButton").gameObject)
-                .Set("noButton", Scenes.Button(window.transform, "NoButton").gameObject);
-            window.SetActive(true);
-            bool? sent = null;
-            Action<bool> onAnswer = a => sent = a;
-            RENDABEXRadialEvents.onGetAskedForPort += onAnswer;
+            MeetingScene();
+            int mainThread = Environment.CurrentManagedThreadId;
+            var ran = new List<int>();
+            System.Threading.Tasks.Task.Run(() => EventProcessor.Instance.QueueEvent(() => ran.Add(Environment.CurrentManagedThreadId))).Wait();
+            Assert.Empty(ran);
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { mainThread }, ran);
+        }
+
+        [Fact]
+        public void DevelopmentBuild_TheVoiceExamplesMicrophone_BitrateUpAndDownOnTheKeys1And2()
+        {
+            Debug.isDebugBuild = true;
             try
             {
-                request.GenerateWindow("Request", "Anna asks you to come to her.");
-                Assert.Equal("Anna asks you to come to her.", body.text);
-                Assert.Null(GameObject.Find("OkButton"));
-
-                GameObject.Find(pressed).GetComponent<Button>().onClick.Invoke();
-                EngineLoop.RunFrame();
-                Assert.Equal(answer, sent);
-                Assert.True(window == null);
+                MeetingScene();
+                Mumble.MumbleMicrophone mic = UnityEngine.Object.FindObjectOfType<MumbleTester>().MyMumbleMic;
+                int bitrate = mic.GetBitrate();
+                foreach ((KeyCode key, int change) in new[] { (KeyCode.Alpha1, 5000), (KeyCode.Alpha2, -5000), (KeyCode.Alpha2, -5000) })
+                {
+                    UnityEngine.Input.SetKey(key, true);
+                    EngineLoop.RunFrame();
+                    UnityEngine.Input.SetKey(key, false);
+                    EngineLoop.RunFrame();
+                    bitrate += change;
+                    Assert.Equal(bitrate, mic.GetBitrate());
+                }
             }
             finally
             {
-                RENDABEXRadialEvents.onGetAskedForPort -= onAnswer;
+                Debug.isDebugBuild = false;
             }
         }
     }

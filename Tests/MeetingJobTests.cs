@@ -462,6 +462,64 @@ namespace Tests
             Assert.Equal("Besuchspunkte", label("open_poi_list"));
         }
 
+        [Fact]
+        public void Player_GesturesOnTheKeys_NameTagSetThroughTheServer_FacingTheCamera_ABulletSpawnedForEveryone()
+        {
+            Enter(Meeting());
+            GameObject bob = Manager.localPlayer;
+            Animator animator = bob.GetComponent<Animator>();
+
+            // Waving and dancing are triggers; crouching holds while the key is down.
+            Press("WAVE");
+            Press("DANCE");
+            Assert.True(animator.GetBool("wink") && animator.GetBool("dance"));
+            ReInput.players.GetPlayer(0).SetButton("DUCK", true);
+            EngineLoop.RunFor(0.05f);
+            Assert.True(animator.GetBool("Crouch"));
+            ReInput.players.GetPlayer(0).SetButton("DUCK", false);
+            EngineLoop.RunFor(0.05f);
+            Assert.False(animator.GetBool("Crouch"));
+
+            // The name typed into the player's input goes through the server onto its tag.
+            GameObject input = bob.transform.Find("NameInputPanel").gameObject;
+            Assert.True(input.activeSelf);
+            input.GetComponentInChildren<InputField>().TypeText("Bobby");
+            input.GetComponentInChildren<Button>().onClick.Invoke();
+            Text tag = bob.transform.Find("NameTag/NameTagText").GetComponent<Text>();
+            Assert.True(EngineLoop.RunUntil(() => tag.text == "Bobby", 10), Server.Output);
+            Assert.False(input.activeSelf);
+            Transform tagObject = tag.transform.parent;
+            Camera.main.transform.position = tagObject.position + new Vector3(0f, 0f, -4f);
+            EngineLoop.RunFrame();
+            Assert.Equal(0f, Vector3.Angle(tagObject.forward, Vector3.back), 1);
+
+            // A bullet: the server spawns it for everyone and gives it its colour.
+            bob.GetComponent<RENDABEXBulletSpawner>().SpawnNewBullet(new Vector3(5f, 1.5f, 4f), Quaternion.identity);
+            Func<Mirror.NetworkIdentity> bullet = () => Mirror.NetworkClient.spawned.Values.FirstOrDefault(i => i != null && i.name.StartsWith("Bullet"));
+            Assert.True(EngineLoop.RunUntil(() => bullet() != null, 10), Server.Output);
+            Renderer body = bullet().GetComponent<Renderer>();
+            Assert.True(EngineLoop.RunUntil(() => body.material.color != Color.white, 10), Server.Output);
+            Assert.Equal(new Vector3(0f, 0f, 20f), bullet().GetComponent<Rigidbody>().velocity);
+        }
+
+        [Fact]
+        public void OptionsMenu_AVolumeRowPerMixerGroup_SavedAndSetOnTheMixer()
+        {
+            Enter(Meeting());
+            Assert.True(EngineLoop.RunUntil(() => GameObject.FindGameObjectWithTag("RENDABEXVoiceManager") != null, 10));
+            RENDABEXUiEvents.OpenMenu();
+            EngineLoop.RunFor(0.1f);
+            Find<Toggle>("AudioTab").isOn = true;
+            EngineLoop.RunFrame();
+            RENDABEXVolumeSetterObj[] rows = UnityEngine.Object.FindObjectsOfType<RENDABEXVolumeSetterObj>();
+            Assert.Equal(new[] { "Master", "Mumble", "Annotations" }, rows.Select(r => r.GetComponentInChildren<TMPro.TMP_Text>().text));
+
+            rows[0].GetComponentInChildren<Slider>().value = 0.1f;
+            Assert.Equal(0.1f, PlayerPrefs.GetFloat("Master_Volume"));
+            Assert.True(Scenes.Mixer.GetFloat("Master_Volume", out float level));
+            Assert.Equal(-25f, level, 3);
+        }
+
         /// <summary>A loader as the model loaders report: progress, then done.</summary>
         private sealed class Load : IProgressLoad
         {

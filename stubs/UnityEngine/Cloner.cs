@@ -10,6 +10,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -128,6 +129,15 @@ namespace UnityEngine
             }
         }
 
+        private static object CopyClosure(object closure, Dictionary<Object, Object> map)
+        {
+            object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(closure, null);
+            foreach (FieldInfo f in copy.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (f.GetValue(copy) is Object obj && map.TryGetValue(obj, out Object mapped))
+                    f.SetValue(copy, mapped);
+            return copy;
+        }
+
         private static bool IsSerializableClass(Type type)
             => type.IsClass && !type.IsAbstract && !(type.Namespace ?? "").StartsWith("System") && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && type != typeof(string)
                && type.IsDefined(typeof(SerializableAttribute), false)
@@ -161,10 +171,13 @@ namespace UnityEngine
                 var ne = (UnityEventBase)Activator.CreateInstance(type, true);
                 ev.CopyListenersTo(ne);
                 // As the engine's inspector (persistent) listeners do, a listener on an object of
-                // the copied hierarchy calls that object's copy.
+                // the copied hierarchy calls that object's copy; so does one with a fixed argument
+                // (a lambda here) on the objects it names.
                 for (int i = 0; i < ne.listeners.Count; i++)
                     if (ne.listeners[i].Target is Object target && map.TryGetValue(target, out Object mappedTarget))
                         ne.listeners[i] = Delegate.CreateDelegate(ne.listeners[i].GetType(), mappedTarget, ne.listeners[i].Method);
+                    else if (ne.listeners[i].Target is object closure && closure.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false))
+                        ne.listeners[i] = Delegate.CreateDelegate(ne.listeners[i].GetType(), CopyClosure(closure, map), ne.listeners[i].Method);
                 copied = ne;
                 return true;
             }

@@ -89,6 +89,7 @@ namespace UnityEngine
                 keys.Clear();
             lock (axes)
                 axes.Clear();
+            mouseScrollDelta = Vector2.zero;
         }
 
         /// <summary>Stand-in setter: the names of the joysticks present.</summary>
@@ -99,6 +100,9 @@ namespace UnityEngine
 
         /// <summary>Stand-in setter: the pointer's position in pixels (origin at the bottom left).</summary>
         public static Vector3 mousePosition { get; set; }
+
+        /// <summary>Stand-in setter: how far the mouse wheel turned this frame (y: up is positive).</summary>
+        public static Vector2 mouseScrollDelta { get; set; }
 
         #endregion
 

@@ -1,6 +1,7 @@
 // Stand-in for the Lean Touch library: the fingers on the screen and the pinch gesture computed
 // from them. Touch input is a device: the host or a test sets LeanTouch.Fingers (each finger's
-// position now and in the last frame); nothing reads a real touch screen or the mouse wheel.
+// position now and in the last frame); nothing reads a real touch screen. The pinch gesture also
+// takes the mouse wheel (Input.mouseScrollDelta) when asked to.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -55,15 +56,23 @@ namespace Lean.Touch
         /// <summary>
         /// How much the fingers spread since the last frame: their mean distance from their centre
         /// now divided by the same in the last frame. 1 with fewer than two fingers or no spread.
-        /// The wheel is not read (no mouse here), so wheelSensitivity has no effect.
+        /// With a wheelSensitivity, a turn of the mouse wheel up scales by 1 + wheelSensitivity and
+        /// down by 1 - wheelSensitivity.
         /// </summary>
         public static float GetPinchScale(List<LeanFinger> fingers, float wheelSensitivity = 0f)
         {
-            if (fingers == null || fingers.Count < 2)
-                return 1f;
-            float last = Spread(fingers, true);
-            float now = Spread(fingers, false);
-            return last > 0f && now > 0f ? now / last : 1f;
+            float scale = 1f;
+            if (fingers != null && fingers.Count >= 2)
+            {
+                float last = Spread(fingers, true);
+                float now = Spread(fingers, false);
+                if (last > 0f && now > 0f)
+                    scale = now / last;
+            }
+            float wheel = Input.mouseScrollDelta.y;
+            if (wheelSensitivity != 0f && wheel != 0f)
+                scale *= wheel > 0f ? 1f + wheelSensitivity : 1f - wheelSensitivity;
+            return scale;
         }
 
         private static float Spread(List<LeanFinger> fingers, bool last)
