@@ -148,6 +148,11 @@ namespace Host
             toolGroup.allowSwitchOff = true;
             hud.Set("LaserTool", Toggle(tools, "LaserTool", toolGroup))
                 .Set("InfoTool", Toggle(tools, "InfoTool", toolGroup));
+            // Each tool's icon, which the tool events hand on (the phone's touch button shows it).
+            foreach (Toggle tool in tools.GetComponentsInChildren<Toggle>())
+            {
+                ((Image)tool.targetGraphic).sprite = Icon(tool.name + "Icon");
+            }
 
             GameObject zoom = Child(t, "Zoom");
             var pictogram = Child(zoom.transform, "ZoomLevelPiktogram").AddComponent<ZoomLevelPiktogram>();

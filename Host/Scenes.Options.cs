@@ -94,8 +94,10 @@ namespace Host
                 var toggle = go.AddComponent<Toggle>();
                 toggle.group = group;
                 toggle.onValueChanged.AddListener(panel.SetActive);
-                Text(go.transform, "Label", name).gameObject.AddComponent<RENDABEXLeanLocalizedTextMeshPro>()
+                GameObject label = Text(go.transform, "Label", name).gameObject;
+                label.AddComponent<RENDABEXLeanLocalizedTextMeshPro>()
                     .Set("translationName", phrase).Set("FallbackText", name);
+                toggle.onValueChanged.AddListener(label.AddComponent<RENDABEXTabButtonColorChangerTMPro>().SetColor);
                 return toggle;
             }
 

@@ -16,17 +16,11 @@ namespace Tests
 {
     /// <summary>
     /// The older 035 classes that still serve a job: the customer-day login, the virtual keyboard,
-    /// the settings panel, the window title, the platform switches, the old radial menu and the request window.
-    /// Each test builds the objects the scene would hold.
+    /// the window title, the platform switches, the old radial menu and the request window.
     /// </summary>
     public class BeldeniaTests : MeetingTest
     {
-        private static InputField Field(Transform parent, string name)
-        {
-            var field = Scenes.Child(parent, name).AddComponent<InputField>();
-            field.textComponent = Scenes.Child(field.transform, "Text").AddComponent<Text>();
-            return field;
-        }
+        private static void Click(string name) => GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
 
         [Fact]
         public void CustomerDayLogin_TheNameAloneJoinsTheFixedMeeting()
@@ -35,23 +29,20 @@ namespace Tests
             RENDABEXNetworkError.ShortNetworkError = RENDABEXShortNetworkError.Nothing;
             PlayerPrefs.SetString("VPCServiceURL", "127.0.0.1");
             Scenes.StartClient();
-
-            // The scene's login: the name field and Connect go to the meeting-info client.
-            GameObject go = Scenes.Inactive("CustomerDayLogin");
-            var login = go.AddComponent<RENDABEXCustomerDayLogin>();
-            login.meetingInfoClient = Client;
-            login.UserNameTextField = Field(go.transform, "UserName");
-            login.UserNameTextField.onValueChanged.AddListener(Client.UsernameChanged);
-            login.ConnectButton = Scenes.Button(go.transform, "Connect", "CONNECT");
-            login.ConnectButton.onClick.AddListener(Client.FindMirrorServer);
-            go.SetActive(true);
             EngineLoop.RunFor(0.1f);
-            Assert.False(login.ConnectButton.interactable);
 
-            login.UserNameTextField.TypeText("Bob");
+            // The lobby's customer-day button shows its login in place of the login panel.
+            Click("CustomerDayButton");
+            EngineLoop.RunFor(0.1f);
+            Assert.Null(GameObject.Find("LoginPanel"));
+            Assert.Equal("55", Client.MeetingID);
+            var connect = GameObject.Find("CustomerDayConnectButton").GetComponent<Button>();
+            Assert.False(connect.interactable);
+
+            GameObject.Find("CustomerDayUserName").GetComponent<InputField>().TypeText("Bob");
             EngineLoop.RunFrame();
-            Assert.True(login.ConnectButton.interactable);
-            login.ConnectButton.onClick.Invoke();
+            Assert.True(connect.interactable);
+            connect.onClick.Invoke();
 
             Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
             Assert.Equal("55", Manager.MeetingID);
@@ -61,78 +52,30 @@ namespace Tests
         [Fact]
         public void VirtualKeyboard_TypesIntoTheAddressField_WithShiftAndBackspace()
         {
-            new GameObject("NetworkManager").AddComponent<NetworkManager>().networkAddress = "127.0.0.1";
-            new GameObject("KeyInputEvents").AddComponent<RENDABEXKeyInputEvents>();
-            GameObject panel = Scenes.Inactive("KeyboardPanel");
-            InputField address = Field(panel.transform, "AddressInput");
-            GameObject keyboard = Scenes.Inactive("VRKeyboard", panel.transform);
-            Button keyA = Scenes.Button(keyboard.transform, "KeyA");
-            Scenes.Child(keyA.transform, "Label").AddComponent<Text>().text = "A";
-            keyA.onClick.AddListener(keyA.gameObject.AddComponent<RENDABEXTriggerKeyInput>().Set("uppercaseOption", true).KeyInput);
-            var extra = keyboard.AddComponent<RENDABEXTriggerKeyboardExtraButton>();
-            var trigger = panel.AddComponent<RENDABEXTriggerKeyboard>().Set("vrKeyboard", keyboard).Set("myInputfield", address.gameObject);
-            panel.SetActive(true);
+            Scenes.StartClient();
             EngineLoop.RunFrame();
-            Assert.Equal("127.0.0.1", address.text);
+            var address = GameObject.Find("AddressInput").GetComponent<InputField>();
+            Assert.Equal("localhost", address.text);
+            Assert.Null(GameObject.Find("VRKeyboard"));
 
-            trigger.triggerKeyboardstart();
+            Click("KeyboardButton");
             EngineLoop.RunFrame();
-            Assert.True(keyboard.activeSelf);
-            extra.BackSpaceButton();
-            keyA.onClick.Invoke();
-            extra.ShiftButton();
-            keyA.onClick.Invoke();
-            Assert.Equal("127.0.0.aA", address.text);
-            Assert.Equal("A", keyA.GetComponentInChildren<Text>().text);
+            GameObject keyboard = GameObject.Find("VRKeyboard");
+            Click("BackSpaceKey");
+            Click("KeyA");
+            var shift = GameObject.Find("ShiftKey").GetComponent<Toggle>();
+            shift.isOn = true;
+            Click("KeyA");
+            Click("Key7");
+            Assert.Equal("localhosaA7", address.text);
+            Assert.Equal("A", GameObject.Find("KeyA").GetComponentInChildren<Text>().text);
+            Assert.Equal(Color.black, shift.GetComponentInChildren<Text>().color);
+            shift.isOn = false;
+            Assert.Equal("a", GameObject.Find("KeyA").GetComponentInChildren<Text>().text);
+            Assert.Equal(Color.white, shift.GetComponentInChildren<Text>().color);
 
-            trigger.triggerKeyboardstart();
+            Click("KeyboardButton");
             Assert.False(keyboard.activeSelf);
-        }
-
-        [Fact]
-        public void SettingsPanel_SavesResolutionFullScreenAndQuality_AppliedAtTheNextStart()
-        {
-            Resolution[] modes = Screen.resolutions;
-            int highest = QualitySettings.names.Length - 1;
-            Screen.SetResolution(1920, 1080, true);
-            QualitySettings.SetQualityLevel(highest);
-            Screen.resolutions = new[] { (800, 600, 60), (1280, 720, 60), (1280, 720, 75), (1920, 1080, 60) }
-                .Select(m => new Resolution { width = m.Item1, height = m.Item2, refreshRate = m.Item3 }).ToArray();
-            try
-            {
-                GameObject go = Scenes.Inactive("SettingsPanel");
-                var resolution = Scenes.Child(go.transform, "Resolution").AddComponent<Dropdown>();
-                var fullScreen = Scenes.Child(go.transform, "FullScreen").AddComponent<Toggle>();
-                var quality = Scenes.Child(go.transform, "Quality").AddComponent<Dropdown>();
-                var panel = go.AddComponent<RENDABEX_SettingsPanel>()
-                    .Set("resolutionsDropdown", resolution).Set("fullscreen", fullScreen).Set("qualityDropdown", quality);
-                quality.onValueChanged.AddListener(panel.SetQuality);
-                go.SetActive(true);
-
-                Assert.Equal(new[] { "800 x 600", "1280 x 720", "1920 x 1080" }, resolution.options.Select(o => o.text));
-                Assert.Equal((2, true, highest), (resolution.value, fullScreen.isOn, quality.value));
-
-                resolution.value = 1;
-                fullScreen.isOn = false;
-                quality.value = 2;
-                Assert.Equal((1280, 720, false, 2), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.GetQualityLevel()));
-                go.SetActive(false);
-
-                // The next start: the display as it comes up, then the start-up components.
-                Screen.SetResolution(1920, 1080, true);
-                QualitySettings.SetQualityLevel(highest);
-                GameObject startup = new GameObject("Startup");
-                startup.AddComponent<rendabexResolutionManager>();
-                startup.AddComponent<RENDABEXInitPlayerPrefsStartup>();
-                EngineLoop.RunFrame();
-                Assert.Equal((1280, 720, false, 2), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.GetQualityLevel()));
-            }
-            finally
-            {
-                Screen.resolutions = modes;
-                Screen.SetResolution(1920, 1080, true);
-                QualitySettings.SetQualityLevel(highest);
-            }
         }
 
         [Fact]
@@ -143,10 +86,11 @@ namespace Tests
             Application.logMessageReceived += onLog;
             try
             {
-                var title = new GameObject("WindowTitle").AddComponent<RENDABEXWindowTitleManager>();
+                Scenes.StartClient();
                 EngineLoop.RunFrame();
-                Assert.True(title.enabled);
+                Assert.True(GameObject.Find("Startup").GetComponent<RENDABEXWindowTitleManager>().enabled);
                 Assert.Contains(errors, e => e.StartsWith("Error at set Window Title : "));
+                Assert.NotNull(GameObject.Find("ConnectButton"));
             }
             finally
             {
@@ -155,41 +99,52 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(RuntimePlatform.WindowsPlayer, false, "AndroidHidden RewiredInput ResolutionRow")]
-        [InlineData(RuntimePlatform.WebGLPlayer, false, "AndroidHidden RewiredInput")]
-        [InlineData(RuntimePlatform.Android, false, "MobileOnly RewiredInput")]
-        [InlineData(RuntimePlatform.WindowsPlayer, true, "AndroidHidden MixedRealityToolkit")]
-        public void PlatformSwitches_KeepOnlyTheObjectsOfTheirPlatform(RuntimePlatform platform, bool vr, string kept)
+        [InlineData(RuntimePlatform.WindowsPlayer, true, true)]
+        [InlineData(RuntimePlatform.WebGLPlayer, true, false)]
+        [InlineData(RuntimePlatform.Android, false, false)]
+        public void PlatformSwitches_TheLobbyKeepsOnlyTheObjectsOfItsPlatform(RuntimePlatform platform, bool quit, bool resolution)
         {
             Application.platform = platform;
-            XRSettings.LoadDeviceByName(vr ? "OpenXR" : "None");
+            Scenes.StartClient();
+            EngineLoop.RunFrame();
+            EngineLoop.RunFrame();
+            Assert.Equal(quit, GameObject.Find("QuitButton") != null);
+
+            UnityEngine.Object.FindObjectOfType<RENDABEX.i4MEETING.UI.Lobby.RENDABEXLoginPanel>().OpenOptionsUi();
+            EngineLoop.RunFrame();
+            var menu = UnityEngine.Object.FindObjectOfType<RENDABEX.i4MEETING.Optionsmenu.RENDABEXManueCanvas>();
+            Assert.Equal(resolution, menu.transform.Find("SettingsPanel/ResolutionSetting").gameObject.activeSelf);
+        }
+
+        [Theory]
+        [InlineData(RuntimePlatform.Android, true)]
+        [InlineData(RuntimePlatform.WindowsPlayer, false)]
+        public void PlatformSwitches_OnAPhone_TheMeetingHasTouchControlsShowingTheToolInUse(RuntimePlatform platform, bool phone)
+        {
+            Application.platform = platform;
+            bool? phoneScreen = null;
+            Action<bool> onScreen = on => phoneScreen = on;
+            RENDABEXPlatformEvents.onAndroidScreen += onScreen;
             try
             {
-                GameObject scene = Scenes.Inactive("Scene");
-                Scenes.Child(scene.transform, "AndroidHidden").AddComponent<DestoryOnAndroid>();
-                Scenes.Child(scene.transform, "MobileOnly").AddComponent<DestoryOnNonAndroid>();
-                Scenes.Child(scene.transform, "WindowsHidden").AddComponent<DisableOnWindows>();
-                scene.AddComponent<RENDABEXPlattformManager>()
-                    .Set("rewiredInputManager", Scenes.Child(scene.transform, "RewiredInput"))
-                    .Set("MixedRealityToolkit", Scenes.Child(scene.transform, "MixedRealityToolkit"))
-                    .Set("GameObjectsDeleteOnVR", new GameObject[0]);
-                GameObject menu = Scenes.Child(scene.transform, "OptionsMenu");
-                var options = menu.AddComponent<RENDABEXPlattformOptionsMenue>().Set("resolutionSetting", Scenes.Child(scene.transform, "ResolutionRow"));
-                foreach (string row in new[] { "logoutButton", "steuerungButton", "steuerungPanel", "playername", "augenHoehe", "laufgeschwindigkeit",
-                    "sprunghoehe", "fullscreenToggle", "grafikqualitaet", "enableMinimapButton", "MiniMap", "ServerChangeRow" })
+                StartMeetingServer("{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777 }");
+                JoinAsClient("DEMO", "Bob");
+                Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
+                EngineLoop.RunFor(0.2f);
+                Assert.Equal(phone ? true : null, phoneScreen);
+                GameObject touch = GameObject.Find("MobileTouchControls");
+                Assert.Equal(phone, touch != null);
+                if (phone)
                 {
-                    options.Set(row, Scenes.Child(menu.transform, row));
+                    GameObject.Find("LaserTool").GetComponent<Toggle>().isOn = true;
+                    Assert.Equal("LaserToolIcon", GameObject.Find("ToolButton").transform.Find("Icon").GetComponent<Image>().sprite.name);
+                    GameObject.Find("LaserTool").GetComponent<Toggle>().isOn = false;
+                    Assert.Null(GameObject.Find("ToolButton"));
                 }
-                scene.SetActive(true);
-                EngineLoop.RunFrame();
-                EngineLoop.RunFrame();
-
-                string[] switched = { "AndroidHidden", "MobileOnly", "WindowsHidden", "RewiredInput", "MixedRealityToolkit", "ResolutionRow" };
-                Assert.Equal(kept, string.Join(" ", switched.Where(name => GameObject.Find(name) != null)));
             }
             finally
             {
-                XRSettings.LoadDeviceByName("None");
+                RENDABEXPlatformEvents.onAndroidScreen -= onScreen;
             }
         }
 

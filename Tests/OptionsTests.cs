@@ -143,6 +143,7 @@ namespace Tests
             RENDABEXManueCanvas menu = OpenFromLobby();
             ShowTab(menu, "SettingsTab");
             EngineLoop.RunFrame();
+            Assert.Equal((Color.black, Color.white), (Part<TMP_Text>(menu, "Tabs/SettingsTab/Label").color, Part<TMP_Text>(menu, "Tabs/AvatarTab/Label").color));
             var language = Part<TMP_Dropdown>(menu, "SettingsPanel/Language/LanguageDropdown");
             Assert.Equal(new[] { "English", "German" }, Options(language));
             Assert.Contains("High", Options(Part<TMP_Dropdown>(menu, "SettingsPanel/Grafikqualitaet/QualityDropdown")));
@@ -193,6 +194,7 @@ namespace Tests
                 Screen.SetResolution(1920, 1080, true);
                 StartLobby();
                 Assert.Equal(LightShadows.Hard, GameObject.FindGameObjectWithTag("DirectionalLight").GetComponent<Light>().shadows);
+                Assert.Equal((1280, 720, false, 2), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.GetQualityLevel()));
                 menu = OpenFromLobby();
                 ShowTab(menu, "SettingsTab");
                 Assert.Equal(2, Part<TMP_Dropdown>(menu, "SettingsPanel/Grafikqualitaet/QualityDropdown").value);
@@ -280,6 +282,8 @@ namespace Tests
             PlayerPrefs.SetInt("CharacterGender", 1);
             Click(menu, "ServicePanel/FactoryResetButton");
             RENDABEXOkCancelDialog ask = Object.FindObjectOfType<RENDABEXOkCancelDialog>();
+            RENDABEX.I4.UI.Style.RENDABEXStyle style = ask.GetComponent<RENDABEX.I4.UI.Dialogs.Style.RENDABEXDialogStyleRuntimeHandler>().Style;
+            Assert.Equal((style.Dark, style.MiddleLight, style.Light), (ask.BackgroundImage.color, ask.OKButton.colors.normalColor, ask.Title.color));
             ask.CancelButton.onClick.Invoke();
             EngineLoop.RunFrame();
             Assert.Equal(1, PlayerPrefs.GetInt("CharacterGender"));
