@@ -98,6 +98,17 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void RewiredUiModule_TakesTheTaggedInputManager()
+        {
+            Scenes.StartClient();
+            EngineLoop.RunFrame();
+            EngineLoop.RunFrame();
+            var module = GameObject.Find("EventSystem").GetComponent<Rewired.Integration.UnityUI.RewiredStandaloneInputModule>();
+            Assert.NotNull(module.RewiredInputManager);
+            Assert.Same(GameObject.FindGameObjectWithTag("RewiredInputManager").GetComponent<InputManager>(), module.RewiredInputManager);
+        }
+
         [Theory]
         [InlineData(RuntimePlatform.WindowsPlayer, true, true)]
         [InlineData(RuntimePlatform.WebGLPlayer, true, false)]
