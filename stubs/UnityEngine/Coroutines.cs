@@ -41,11 +41,28 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
+    /// <summary>As the engine's: counted from the first wait, ready again once it has finished,
+    /// so an instance that is yielded on every pass waits its time on each.</summary>
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
-        private readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
+        private readonly float seconds;
+        private float until = -1;
+        public WaitForSecondsRealtime(float time) { seconds = time; }
+
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (until < 0)
+                    until = Time.realtimeSinceStartup + seconds;
+                bool wait = Time.realtimeSinceStartup < until;
+                if (!wait)
+                    Reset();
+                return wait;
+            }
+        }
+
+        public override void Reset() { until = -1; }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
