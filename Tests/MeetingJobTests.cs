@@ -104,14 +104,14 @@ namespace Tests
         }
 
         /// <summary>Another user in the meeting, a client of its own whose log the test reads.</summary>
-        private ChildProcess SecondUser(string name)
+        private ChildProcess SecondUser(string name, string meeting = "DEMO")
         {
             string quiet = Environment.GetEnvironmentVariable("ENGINE_QUIET");
             Environment.SetEnvironmentVariable("ENGINE_QUIET", "0");
             try
             {
                 return ChildProcess.Start(ChildProcess.ProgramPath("Host", "Host.dll"),
-                    "--url \"i4meeting://join?meetingid=DEMO&username=" + name + "&webservice=127.0.0.1&autologin=true\"", System.IO.Path.Combine(DataRoot, name));
+                    "--url \"i4meeting://join?meetingid=" + meeting + "&username=" + name + "&webservice=127.0.0.1&autologin=true\"", System.IO.Path.Combine(DataRoot, name));
             }
             finally
             {
@@ -127,12 +127,43 @@ namespace Tests
             EngineLoop.RunFor(0.1f);
         }
 
+        /// <summary>Another meeting on the same server, with a spawn point of its own (its chat history is written by the test).</summary>
+        private const string First = "{ \"meetingId\": \"FIRST\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777,"
+            + " \"spawnPoints\": [ { \"id\": 0, \"name\": \"Hall\", \"position\": { \"x\": -7, \"y\": 0, \"z\": -2 }, \"rotation\": { \"x\": 0, \"y\": 0, \"z\": 0 } } ] }";
+
+        private static string[] Dialogs() => UnityEngine.Object.FindObjectsOfType<RENDABEXOkDialog>().Select(d => d.Message.text).ToArray();
+
         [Fact]
-        public void Chat_SentFromTheToolWindow_ReachesTheMeeting_KeptOverARestart_OffHidesIt_CleanchatEmptiesIt()
+        public void Chat_SentFromTheToolWindow_ReachesTheMeeting_KeptOverARestart_OffHidesIt_CleanchatEmptiesIt_OtherMeetingApart()
         {
-            Enter(Meeting());
+            // The server also holds the meeting FIRST (added before DEMO), with Mia in it and a chat history of its own.
+            string chats = System.IO.Path.Combine(DataRoot, "server", "Persistent", "chat");
+            System.IO.Directory.CreateDirectory(chats);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(chats, "FIRST.chat"), "[ { \"Name\": \"Mia\", \"Message\": \"Only for FIRST\", \"UtcTimeStamp\": 0 } ]");
+            Enter(First + ", " + Meeting());
+            using ChildProcess mia = SecondUser("Mia", "FIRST");
             using ChildProcess ann = SecondUser("Ann");
+            Assert.True(WaitFor(() => Call("GET", "meeting/FIRST/clients").Contains("Mia"), 30), mia.Output);
             Assert.True(EngineLoop.RunUntil(() => GameObject.FindGameObjectsWithTag("Player").Length == 2, 30), ann.Output);
+            EngineLoop.RunFor(0.5f);
+            // Only this meeting's users, visit points and spawn.
+            Assert.Equal(new[] { "Ann", "Bob" }, GameObject.FindGameObjectsWithTag("Player").Select(p => p.GetComponent<IPlayer>().PlayerName).OrderBy(n => n));
+            Find<Toggle>("UserToolWindowToggle").isOn = true;
+            Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UserItem>().Length == 2, 5));
+            Assert.Equal(new[] { "Ann", "Bob" }, UnityEngine.Object.FindObjectsOfType<UserItem>().Select(u => u.UserNameTMP.text).OrderBy(n => n));
+            Find<Toggle>("PoiToolWindowToggle").isOn = true;
+            EngineLoop.RunFor(0.2f);
+            Assert.Equal(new[] { "Entrance", "Stage" }, UnityEngine.Object.FindObjectsOfType<PoiItem>().Select(p => p.POINameTMP.text).OrderBy(n => n));
+            Manager.localPlayer.GetComponent<RENDABEXPlayerController>().visitPointByNumber(1);
+            Assert.Equal(new Vector2(5f, 3f), Ground(Manager.localPlayer));
+
+            // The service's message to the other meeting is not shown here.
+            Call("POST", "meeting/FIRST/command/sendmessage", "{ \"params\": [\"For FIRST\"] }");
+            Call("POST", "meeting/DEMO/command/sendmessage", "{ \"params\": [\"For DEMO\"] }");
+            Assert.True(EngineLoop.RunUntil(() => Dialogs().Contains("For DEMO"), 10), Server.Output);
+            EngineLoop.RunFor(0.5f);
+            Assert.Equal(new[] { "For DEMO" }, Dialogs());
+            Click(Find<Button>("OKButton"));
 
             OpenChat();
             var field = UnityEngine.Object.FindObjectOfType<TMPro.TMP_InputField>();
@@ -144,8 +175,9 @@ namespace Tests
             field.TypeText("Second");
             field.SubmitText();
             Assert.True(EngineLoop.RunUntil(() => ChatShown().Contains("Bob: Second"), 10));
-            // The other user's client has it too.
+            // The other user's client has it too; the other meeting's has not.
             Assert.True(ann.WaitForLine(l => l.Contains("Instance_OnReceivedNewTextMessge"), 10), ann.Output);
+            Assert.False(mia.WaitForLine(l => l.Contains("Instance_OnReceivedNewTextMessge"), 1), mia.Output);
 
             // The server keeps the history of the meeting: after a restart it is there again.
             Server.Dispose();
@@ -159,7 +191,7 @@ namespace Tests
             }
             Assert.True(EngineLoop.RunUntil(() => Hud != null, 5), Server.Output);
             EngineLoop.RunFor(0.2f);
-            // The chat window shows the history the meeting's chat manager holds when it opens.
+            // The chat window shows the history the meeting's chat manager holds when it opens (not the other meeting's).
             Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXNetworkChat>.TryGetManager("DEMO", out RENDABEXNetworkChat chat) && chat.ChatMessages().Length == 2, 10));
             OpenChat();
             Assert.Equal(new[] { "Bob: Hello all", "Bob: Second" }, ChatShown());

@@ -1,5 +1,6 @@
 // Stand-in for the networking library Mirror's ready-made components used by the project:
-// NetworkTeam (the meeting an object belongs to, synced to the clients) and NetworkAnimator.
+// NetworkTeam (the meeting an object belongs to, synced to the clients; TeamInterestManagement
+// sends the object only to its team's clients) and NetworkAnimator.
 using UnityEngine;
 
 namespace Mirror
@@ -9,7 +10,7 @@ namespace Mirror
     {
         [SyncVar] public string teamId = string.Empty;
 
-        /// <summary>Shown to every observer whatever its team (kept; the stand-in shows everything to everyone).</summary>
+        /// <summary>Shown to every client whatever its team (TeamInterestManagement).</summary>
         public bool forceShown;
 
         /// <summary>The project's name for setting teamId.</summary>

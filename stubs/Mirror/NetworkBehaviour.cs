@@ -238,7 +238,7 @@ namespace Mirror
             }, channelId);
         }
 
-        /// <summary>Woven into a [ClientRpc] method: runs the moved body on every ready client.</summary>
+        /// <summary>Woven into a [ClientRpc] method: runs the moved body on every ready client that observes the object.</summary>
         protected void SendRPCInternal(string functionKey, object[] args, bool includeOwner, int channelId)
         {
             if (!NetworkServer.active)
@@ -252,7 +252,7 @@ namespace Mirror
                 return;
             }
             RpcMessage message = RpcFor(functionKey, args);
-            foreach (NetworkConnectionToClient conn in NetworkServer.connections.Values.ToList())
+            foreach (NetworkConnectionToClient conn in netIdentity.observers.Values.ToList())
                 if (conn.isReady && (includeOwner || conn != connectionToClient))
                     conn.Send(message, channelId);
         }

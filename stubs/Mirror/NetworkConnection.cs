@@ -1,5 +1,5 @@
 // Stand-in for the networking library Mirror's connections: the server's connection to one client
-// (NetworkConnectionToClient: id, address, player, owned objects) and the client's connection to
+// (NetworkConnectionToClient: id, address, player, owned and observed objects) and the client's connection to
 // the server. Send packs a message as its 2-byte id and its fields and hands it to the transport.
 using System.Collections.Generic;
 
@@ -35,6 +35,8 @@ namespace Mirror
     public class NetworkConnectionToClient : NetworkConnection
     {
         public readonly string address;
+        /// <summary>The spawned objects this connection has been sent (it is among their observers).</summary>
+        internal readonly HashSet<NetworkIdentity> observing = new HashSet<NetworkIdentity>();
 
         public NetworkConnectionToClient(int networkConnectionId, string clientAddress = "localhost") : base(networkConnectionId)
         {

@@ -27,6 +27,8 @@ namespace Mirror
         public bool isOwned { get; internal set; }
         /// <summary>On the server: the connection of the client that owns this object (its player's), else null.</summary>
         public NetworkConnectionToClient connectionToClient { get; internal set; }
+        /// <summary>On the server: the connections this object has been sent to, by connection id.</summary>
+        internal readonly Dictionary<int, NetworkConnectionToClient> observers = new Dictionary<int, NetworkConnectionToClient>();
 
         public NetworkBehaviour[] NetworkBehaviours
         {
@@ -78,6 +80,7 @@ namespace Mirror
             isLocalPlayer = false;
             isOwned = false;
             connectionToClient = null;
+            observers.Clear();
             serverStarted = false;
             clientStarted = false;
         }

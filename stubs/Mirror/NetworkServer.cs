@@ -1,7 +1,9 @@
 // Stand-in for the networking library Mirror's NetworkServer: listens through Transport.active,
 // keeps the client connections and the spawned objects, dispatches messages to the registered
-// handlers, sends spawns (full state) to ready clients, runs Commands, and each frame sends the
-// spawned objects' changed SyncVars and SyncObject operations to the ready clients.
+// handlers, sends spawns (full state) to the ready clients that observe each object (all of them,
+// or those the interest management `aoi` chooses), hides an object from those that no longer do,
+// runs Commands, and each frame sends the spawned objects' changed SyncVars and SyncObject
+// operations to their observers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +22,8 @@ namespace Mirror
         public static int maxConnections;
         public static readonly Dictionary<int, NetworkConnectionToClient> connections = new Dictionary<int, NetworkConnectionToClient>();
         public static readonly Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
+        /// <summary>The interest management on the network manager's object (it sets itself here), or none: everyone sees everything.</summary>
+        public static InterestManagement aoi;
 
         public static Action<NetworkConnectionToClient> OnConnectedEvent;
         public static Action<NetworkConnectionToClient> OnDisconnectedEvent;
@@ -87,6 +91,8 @@ namespace Mirror
             RemoveTransportHandlers();
             connections.Clear();
             spawned.Clear();
+            if (aoi != null)
+                aoi.ResetState();
             handlers.Clear();
             active = false;
             nextNetworkId = 1;
@@ -156,6 +162,7 @@ namespace Mirror
                 return;
             connections.Remove(connectionId);
             conn.isReady = false;
+            StopObserving(conn);
             if (managerDisconnected != null)
                 Guard(() => managerDisconnected(conn));
             else
@@ -188,15 +195,20 @@ namespace Mirror
 
         #region Ready and players
 
-        /// <summary>Sends the connection every spawned object (after flushing pending changes to the others).</summary>
+        /// <summary>
+        /// Once the connection has its player: sends it every spawned object it observes (after
+        /// flushing pending changes to the others).
+        /// </summary>
         public static void SetClientReady(NetworkConnectionToClient conn)
         {
-            Broadcast();
             conn.isReady = true;
+            if (conn.identity == null)
+                return;
+            Broadcast();
             conn.Send(new ObjectSpawnStartedMessage());
             foreach (NetworkIdentity identity in spawned.Values.OrderBy(i => i.netId).ToList())
-                if (identity != null)
-                    SendSpawn(identity, conn, identity.WriteFullState());
+                if (identity != null && (aoi == null || aoi.OnCheckObserver(identity, conn)))
+                    ShowForConnection(identity, conn, identity.WriteFullState());
             conn.Send(new ObjectSpawnFinishedMessage());
         }
 
@@ -205,8 +217,16 @@ namespace Mirror
             foreach (NetworkConnectionToClient conn in connections.Values)
             {
                 conn.isReady = false;
+                StopObserving(conn);
                 conn.Send(new NotReadyMessage());
             }
+        }
+
+        private static void StopObserving(NetworkConnectionToClient conn)
+        {
+            foreach (NetworkIdentity identity in conn.observing)
+                identity.observers.Remove(conn.connectionId);
+            conn.observing.Clear();
         }
 
         public static bool AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
@@ -223,8 +243,7 @@ namespace Mirror
                 return false;
             }
             conn.identity = identity;
-            if (!conn.isReady)
-                SetClientReady(conn);
+            SetClientReady(conn);
             Spawn(player, conn);
             return true;
         }
@@ -275,14 +294,46 @@ namespace Mirror
             identity.CallStartServer();
             if (!identity.isServer)
                 return;
-            byte[] payload = identity.WriteFullState();
-            foreach (NetworkConnectionToClient conn in connections.Values.ToList())
-                if (conn.isReady)
-                    SendSpawn(identity, conn, payload);
+            if (aoi != null)
+                aoi.OnSpawned(identity);
+            RebuildObservers(identity);
         }
 
-        private static void SendSpawn(NetworkIdentity identity, NetworkConnectionToClient conn, byte[] payload)
+        /// <summary>
+        /// Works out who observes the object now (the interest management's choice, else every
+        /// ready connection; its owner always): spawns it for the new ones, hides it from the others.
+        /// </summary>
+        internal static void RebuildObservers(NetworkIdentity identity)
         {
+            var newObservers = new HashSet<NetworkConnectionToClient>();
+            if (aoi != null)
+                aoi.OnRebuildObservers(identity, newObservers);
+            else
+                newObservers.UnionWith(connections.Values);
+            if (identity.connectionToClient != null)
+                newObservers.Add(identity.connectionToClient);
+            newObservers.RemoveWhere(conn => !conn.isReady);
+            foreach (NetworkConnectionToClient conn in identity.observers.Values.ToList())
+                if (!newObservers.Contains(conn))
+                {
+                    identity.observers.Remove(conn.connectionId);
+                    conn.observing.Remove(identity);
+                    conn.Send(new ObjectHideMessage { netId = identity.netId });
+                }
+            newObservers.RemoveWhere(conn => identity.observers.ContainsKey(conn.connectionId));
+            if (newObservers.Count == 0)
+                return;
+            // The full state below counts as sent: the observers so far get the changes first.
+            SendChanges(identity);
+            byte[] payload = identity.WriteFullState();
+            foreach (NetworkConnectionToClient conn in newObservers)
+                ShowForConnection(identity, conn, payload);
+        }
+
+        private static void ShowForConnection(NetworkIdentity identity, NetworkConnectionToClient conn, byte[] payload)
+        {
+            identity.observers[conn.connectionId] = conn;
+            conn.observing.Add(identity);
             Transform t = identity.transform;
             conn.Send(new SpawnMessage
             {
@@ -342,7 +393,14 @@ namespace Mirror
                 if (owner.identity == identity)
                     owner.identity = null;
             }
-            SendToReady(new ObjectDestroyMessage { netId = identity.netId });
+            foreach (NetworkConnectionToClient conn in identity.observers.Values.ToList())
+            {
+                conn.observing.Remove(identity);
+                conn.Send(new ObjectDestroyMessage { netId = identity.netId });
+            }
+            identity.observers.Clear();
+            if (aoi != null)
+                aoi.OnDestroyed(identity);
             identity.CallStopServer();
             identity.ResetState();
         }
@@ -375,19 +433,25 @@ namespace Mirror
 
         internal static void NetworkLateUpdate() => Broadcast();
 
-        /// <summary>Sends each spawned object's changes since the last call to the ready connections.</summary>
+        /// <summary>Sends each spawned object's changes since the last call to its observers.</summary>
         internal static void Broadcast()
         {
             if (!active)
                 return;
             foreach (NetworkIdentity identity in spawned.Values.ToList())
-            {
-                if (identity == null)
-                    continue;
-                byte[] changes = identity.WriteChanges();
-                if (changes != null)
-                    SendToReady(new EntityStateMessage { netId = identity.netId, payload = new ArraySegment<byte>(changes) });
-            }
+                if (identity != null)
+                    SendChanges(identity);
+        }
+
+        private static void SendChanges(NetworkIdentity identity)
+        {
+            byte[] changes = identity.WriteChanges();
+            if (changes == null)
+                return;
+            var message = new EntityStateMessage { netId = identity.netId, payload = new ArraySegment<byte>(changes) };
+            foreach (NetworkConnectionToClient conn in identity.observers.Values.ToList())
+                if (conn.isReady)
+                    conn.Send(message);
         }
 
         #endregion
