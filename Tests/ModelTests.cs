@@ -297,7 +297,7 @@ namespace Tests
             Resources.Register(prefab, prefab == "door_single"
                 ? Template(prefab, "leaf/doorleaf", "leaf/hinge", "frame/frame_left", "frame/frame_right", "frame/frame_upper")
                 : Template(prefab, "gate/rolling_gate", "frame/frame_left", "frame/frame_right", "frame/shutter_box"));
-            ((GameObject)Resources.Load(prefab)).AddComponent<BoxCollider>();
+            ((GameObject)Resources.Load(prefab)).AddComponent<BoxCollider>().isTrigger = true;
             var root = new GameObject("hall.fbx");
             GameObject part = Part(root, "Entrance", new Vector3(3, 0, 2), ("VF_PREFAB", prefab.ToUpper()), ("VFP000", "1"), ("VFP001", parameters));
             part.transform.rotation = Quaternion.Euler(0, 30, 0);
@@ -314,10 +314,10 @@ namespace Tests
             Assert.Equal(0f, Opening(), 2);
 
             var player = new GameObject("Player") { tag = "Player" };
-            var body = player.AddComponent<CapsuleCollider>();
-            door.SendMessage("OnTriggerEnter", body);
+            player.AddComponent<CharacterController>();
+            player.transform.position = door.transform.position;
             Assert.True(EngineLoop.RunUntil(() => Opening() > 0.98f, 5));
-            door.SendMessage("OnTriggerExit", body);
+            player.transform.position = new Vector3(10, 0, 2);
             Assert.True(EngineLoop.RunUntil(() => Opening() < 0.02f, 5));
         }
 

@@ -482,7 +482,7 @@ namespace UnityEngine
 
         #region Frame
 
-        /// <summary>Runs one frame: posted work, FixedUpdate, Start, Update, coroutines, timers, LateUpdate, destroys.</summary>
+        /// <summary>Runs one frame: posted work, FixedUpdate, the physics step's trigger messages, Start, Update, coroutines, timers, LateUpdate, destroys.</summary>
         public static void RunFrame()
         {
             if (SynchronizationContext.Current != context && IsMainThread)
@@ -507,6 +507,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in live)
                 if (mb.started && mb.isActiveAndEnabled)
                     Call(mb, "FixedUpdate");
+            Physics.TriggerStep();
             foreach (MonoBehaviour mb in live)
                 if (!mb.started && mb.isActiveAndEnabled && mb.awoken)
                 {

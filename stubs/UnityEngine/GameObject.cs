@@ -90,6 +90,9 @@ namespace UnityEngine
                 return ReplaceTransform(componentType);
             var c = (Component)Activator.CreateInstance(componentType, true);
             Attach(c);
+            // As in the engine, a mesh collider added beside a mesh filter takes its mesh.
+            if (c is MeshCollider meshCollider)
+                meshCollider.sharedMesh = GetComponent<MeshFilter>()?.sharedMesh;
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null)

@@ -2,8 +2,11 @@
 // and shape), Rigidbody and CharacterController as holders, layer masks with a small name table,
 // Bounds, and Physics.Raycast doing real ray tests against the enabled colliders of active objects
 // in the layers asked (boxes, meshes and capsules as boxes in the collider's own space, spheres as
-// spheres), nearest first. Nothing is simulated: no forces, no contacts; collision and trigger
-// messages are sent by tests.
+// spheres), nearest first. Trigger messages come from a plain overlap test once per physics step
+// (the frame loop's, after FixedUpdate): OnTriggerEnter / Stay / Exit between a trigger and
+// another enabled collider of an active object whose world bounds overlap it, where one of the
+// two has a Rigidbody or is a CharacterController. Nothing is simulated: no forces, no contacts,
+// no collision messages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -140,6 +143,13 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Whether two world-space boxes overlap (touching counts).</summary>
+        internal static bool Overlap(Bounds a, Bounds b)
+        {
+            Vector3 aLo = a.min, aHi = a.max, bLo = b.min, bHi = b.max;
+            return aLo.x <= bHi.x && bLo.x <= aHi.x && aLo.y <= bHi.y && bLo.y <= aHi.y && aLo.z <= bHi.z && bLo.z <= aHi.z;
+        }
+
         /// <summary>The world-space axis-aligned box around a box in a transform's local space.</summary>
         internal static Bounds WorldBounds(Transform t, Vector3 localCenter, Vector3 localSize)
         {
@@ -159,7 +169,7 @@ namespace UnityEngine
         public float distance { get; internal set; }
     }
 
-    /// <summary>What a collision message carries; tests build one and send it with SendMessage.</summary>
+    /// <summary>What a collision message carries (the stand-in sends none: nothing is simulated).</summary>
     public class Collision
     {
         public Collider collider { get; set; }
@@ -273,7 +283,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A holder of the body's velocity; nothing moves by itself.</summary>
+    /// <summary>A holder of the body's velocity; nothing moves by itself. The colliders on its object and below it are its own.</summary>
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
@@ -311,8 +321,11 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
 
-        /// <summary>Nothing is simulated either way; the setting is kept.</summary>
+        /// <summary>Off: no physics step, so no trigger messages (nothing else is simulated either way).</summary>
         public static bool autoSimulation { get; set; } = true;
+
+        /// <summary>The pairs of colliders (lower instance id first) that touched at the last physics step.</summary>
+        private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         /// <summary>The nearest hit of an enabled collider (triggers included) on an active object in the layers asked.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -339,5 +352,66 @@ namespace UnityEngine
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
+
+        #region Trigger messages
+
+        /// <summary>
+        /// The physics step's trigger messages (the frame loop calls it once a frame, after
+        /// FixedUpdate). A trigger and another enabled collider of an active object touch while
+        /// their world bounds overlap, if one of the two has a Rigidbody (on its object or above,
+        /// not the same one) or is a CharacterController. The behaviours of both objects get
+        /// OnTriggerEnter when they start touching, OnTriggerStay at each later step, and
+        /// OnTriggerExit once when they stop, also because one was disabled, deactivated or
+        /// destroyed (then the side still active gets it).
+        /// </summary>
+        internal static void TriggerStep()
+        {
+            if (!autoSimulation)
+                return;
+            var colliders = new List<Collider>();
+            foreach (GameObject g in EngineLoop.AllGameObjects(false))
+                foreach (Collider c in g.GetComponents<Collider>())
+                    if (c.enabled)
+                        colliders.Add(c);
+            var bodies = new Dictionary<Collider, Object>();
+            foreach (Collider c in colliders)
+            {
+                Object body = c is CharacterController ? c : c.GetComponentInParent<Rigidbody>();
+                if (body != null)
+                    bodies[c] = body;
+            }
+            var bounds = new Dictionary<Collider, Bounds>();
+            Bounds BoundsOf(Collider c) => bounds.TryGetValue(c, out Bounds b) ? b : bounds[c] = c.bounds;
+
+            var now = new HashSet<(Collider, Collider)>();
+            foreach (Collider trigger in colliders.Where(c => c.isTrigger))
+                foreach (Collider other in bodies.ContainsKey(trigger) ? colliders : (IEnumerable<Collider>)bodies.Keys)
+                {
+                    if (other.gameObject == trigger.gameObject
+                        || (bodies.TryGetValue(trigger, out Object triggerBody) && bodies.TryGetValue(other, out Object otherBody) && triggerBody == otherBody))
+                        continue;
+                    var pair = trigger.GetInstanceID() < other.GetInstanceID() ? (trigger, other) : (other, trigger);
+                    if (!now.Contains(pair) && PhysicsMath.Overlap(BoundsOf(trigger), BoundsOf(other)))
+                        now.Add(pair);
+                }
+
+            HashSet<(Collider, Collider)> before = touching;
+            touching = now;
+            foreach (var pair in before)
+                if (!now.Contains(pair))
+                    SendTrigger("OnTriggerExit", pair);
+            foreach (var pair in now)
+                SendTrigger(before.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter", pair);
+        }
+
+        /// <summary>To the behaviours (enabled or not, as the engine does) of each side's object that is still active.</summary>
+        private static void SendTrigger(string message, (Collider first, Collider second) pair)
+        {
+            foreach (var (to, other) in new[] { (pair.first, pair.second), (pair.second, pair.first) })
+                if (!to.isDestroyed && to.gameObject != null && to.gameObject.activeInHierarchy)
+                    to.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+        }
+
+        #endregion
     }
 }
