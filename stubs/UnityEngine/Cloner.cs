@@ -1,7 +1,7 @@
 // Stand-in for the game engine's Instantiate: copies a GameObject hierarchy with its components.
 // As the engine does, a component's serialized fields (public or [SerializeField], not
 // [NonSerialized]) are copied: references to objects inside the copied hierarchy point at their
-// copies (so do the events' listeners on them), lists, arrays and [Serializable] classes are
+// copies (so do the events' listeners on them), lists, arrays and [Serializable] classes and structs are
 // copied by value; other fields keep what the component's constructor gave them (a plain
 // Transform copies its position, rotation and scale; a RectTransform its serialized fields too).
 // Awake and OnEnable run once the copy is complete.
@@ -188,7 +188,16 @@ namespace UnityEngine
                 return true;
             }
             if (type.IsValueType)
+            {
+                // A [Serializable] struct's references into the copied hierarchy point at the copies too.
+                if (type.IsDefined(typeof(SerializableAttribute), false))
+                {
+                    object boxed = System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(value);
+                    CopyFields(value, boxed, map, depth + 1);
+                    copied = boxed;
+                }
                 return true;
+            }
             if (IsSerializableClass(type))
             {
                 object nc = Activator.CreateInstance(type, true);
