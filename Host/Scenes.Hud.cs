@@ -173,6 +173,7 @@ namespace Host
             GameObject miniMapCamera = Child(miniMap.transform, "MiniMapCamera");
             miniMapCamera.AddComponent<Camera>().orthographic = true;
             miniMapCamera.AddComponent<MiniMapCameraSettings>().Set("shader", Shader.Find("RENDABEX/MiniMap"));
+            AddToHudQuarerex(root);
             return root;
         }
 
@@ -259,6 +260,7 @@ namespace Host
             {
                 howTo.Set(key + "Text", Text(root.transform, key));
             }
+            AddToHowToQuarerex(root);
             return root;
         }
 

@@ -134,6 +134,7 @@ namespace Host
                 .Set("HelpButton", help.gameObject)
                 .Set("steuerungButton", controlsTab.gameObject)
                 .Set("steuerungPanel", controls);
+            AddToOptionsMenuQuarerex(root, character);
             return root;
         }
 

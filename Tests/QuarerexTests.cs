@@ -9,6 +9,8 @@ using RENDABEX.i4MEETING.Network.Manager;
 using RENDABEX.i4MEETING.Network.Messages;
 using RENDABEX.i4MEETING.Network.Player;
 using RENDABEX.i4MEETING.Network.Utility;
+using RENDABEX.i4MEETING.Optionsmenu;
+using RENDABEX.i4MEETING.PlayerUI;
 using RENDABEX.i4MEETING.PlayerEvents;
 using RENDABEX.i4MEETING.RadialMenu;
 using RENDABEX.i4MEETING.UI.Lobby;
@@ -60,6 +62,8 @@ namespace Tests
             StartMeetingServer(Room);
             JoinAsClient("4WVG", "Bob");
             Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
+            // Standing on the world's ground.
+            Manager.localPlayer.GetComponent<CharacterController>().isGrounded = true;
             return Manager.localPlayer;
         }
 
@@ -75,24 +79,15 @@ namespace Tests
             return QuarerexGameManager.Instance;
         }
 
-        /// <summary>A zone of the world: a box the zone turns into an invisible mesh trigger.</summary>
-        private static GameObject Zone<T>(string name, Action<T> fields = null) where T : Component
+        /// <summary>A zone (or other part) of the world the manager spawned.</summary>
+        private static GameObject World(string name) => GameObject.Find("QuarerexWorld(Clone)").transform.Find(name).gameObject;
+
+        /// <summary>Puts the player there (as its own teleport does) and runs the frame whose physics step sees it.</summary>
+        private static void MoveTo(GameObject player, Vector3 position)
         {
-            GameObject zone = Scenes.Inactive(name);
-            zone.AddComponent<MeshRenderer>();
-            zone.AddComponent<BoxCollider>();
-            T component = zone.AddComponent<T>();
-            fields?.Invoke(component);
-            zone.SetActive(true);
+            player.GetComponent<RENDABEXPlayerController>().TeleportToPosition(position, player.transform.rotation);
             EngineLoop.RunFrame();
-            return zone;
         }
-
-        private static void Enter(GameObject zone, GameObject player) => zone.SendMessage("OnTriggerEnter", Collider(player));
-
-        private static void Leave(GameObject zone, GameObject player) => zone.SendMessage("OnTriggerExit", Collider(player));
-
-        private static Collider Collider(GameObject player) => player.GetComponentInChildren<QuarerexCollider>().GetComponent<Collider>();
 
         private static void Click()
         {
@@ -147,6 +142,17 @@ namespace Tests
             Assert.True(lobby.isSpecialAvatar);
             Assert.True(loginLogout.activeSelf);
 
+            // The edition's options menu: its pictures, no colours, and the special avatar to choose.
+            panel.OpenOptionsUi();
+            EngineLoop.RunFrame();
+            Transform avatars = Object.FindObjectOfType<RENDABEXManueCanvas>().transform.Find("AvatarPanel");
+            Assert.Equal("QuarerexAvatar1", avatars.Find("Models/Model1/Image").GetComponent<Image>().sprite.name);
+            Assert.False(avatars.Find("Colors").gameObject.activeSelf);
+            GameObject special = avatars.Find("SpecialAvatar").gameObject;
+            Assert.True(special.activeSelf);
+            special.GetComponent<Toggle>().isOn = true;
+            Assert.Equal(3, PlayerPrefs.GetInt("CharacterGender"));
+
             // A later link with another value takes the special avatar away.
             link.Deeplink(Link + "&specialavatar=450");
             EngineLoop.RunFor(0.1f);
@@ -155,10 +161,12 @@ namespace Tests
         }
 
         [Fact]
-        public void LobbyVideo_PlaysOnTheFirstClick()
+        public void Lobby_WithoutTheSpecialLink_NeverShowsTheSignIn_AndTheVideoPlaysOnTheFirstClick()
         {
             link.Deeplink(Link);
             Scenes.StartClient();
+            EngineLoop.RunFrame();
+            Assert.False(Object.FindObjectOfType<RENDABEXLoginPanel>().transform.Find("LoginLogout").gameObject.activeSelf);
             EngineLoop.RunFor(0.1f);
 
             var intro = Object.FindObjectOfType<QuarerexVideoPlayer>();
@@ -209,13 +217,46 @@ namespace Tests
         }
 
         [Fact]
+        public void Meeting_TheHudNamesTheEdition_WithoutTheMeetingsTools_MenuAndTutorialTrimmed()
+        {
+            JoinQuarerex();
+            RENDABEXPlayerUI_2_0 hud = null;
+            Assert.True(EngineLoop.RunUntil(() => (hud = Object.FindObjectOfType<RENDABEXPlayerUI_2_0>()) != null, 5));
+            EngineLoop.RunFrame();
+            Transform label = hud.transform.Find("MeetingID");
+            Assert.Equal("QUAREREX", label.GetComponent<TMP_Text>().text);
+            Assert.Equal(200f, label.GetComponent<RectTransform>().rect.width);
+            Assert.False(hud.transform.Find("Tools").gameObject.activeSelf);
+            Assert.False(hud.transform.Find("ToolWindows").gameObject.activeSelf);
+
+            // The menu in the meeting: the colours hidden, no special avatar without the lobby's link.
+            Keys.SetButton("MAINMENU", true);
+            EngineLoop.RunFrame();
+            Keys.SetButton("MAINMENU", false);
+            EngineLoop.RunFrame();
+            var menu = Object.FindObjectOfType<RENDABEXManueCanvas>();
+            Assert.False(menu.transform.Find("AvatarPanel/Colors").gameObject.activeSelf);
+            Assert.False(menu.transform.Find("AvatarPanel/SpecialAvatar").gameObject.activeSelf);
+
+            // The tutorial it turns on shows no push-to-talk key.
+            var tutorial = menu.transform.Find("ExtrasPanel/HowTo/HowToToggle").GetComponent<Toggle>();
+            tutorial.isOn = false;
+            tutorial.isOn = true;
+            EngineLoop.RunFrame();
+            var howTo = Object.FindObjectOfType<RENDABEXHowToUi_2_0>();
+            Assert.False(howTo.transform.Find("Speak").gameObject.activeSelf);
+            Assert.True(howTo.transform.Find("Jump").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void FallingPlayer_FlyingBelowTheWorld_IsPutBackUprightAtTheStart_WalkingAgain()
         {
             GameObject player = JoinQuarerex();
             LoadModels();
             var controller = player.GetComponent<RENDABEXPlayerController>();
-            GameObject fly = Zone<QuarerexFlyTrigger>("FlyZone");
-            Enter(fly, player);
+            EngineLoop.RunFrame();
+            MoveTo(player, World("FlyZone").transform.position);
+            Assert.False(controller.characterController.enabled);
             player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
             Camera.main.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
 
@@ -277,17 +318,17 @@ namespace Tests
             LoadModels();
             var controller = player.GetComponent<RENDABEXPlayerController>();
             var collider = player.GetComponentInChildren<QuarerexCollider>();
-            GameObject fly = Zone<QuarerexFlyTrigger>("FlyZone");
-            GameObject lunar = Zone<QuarerexLunarLandscapeTrigger>("LunarLandscape");
-            GameObject normal = Zone<QuarerexNormalWalkTrigger>("NormalWalk");
+            GameObject fly = World("FlyZone"), lunar = World("LunarLandscape"), normal = World("NormalWalk");
+            EngineLoop.RunFrame();
             Assert.All(new[] { fly, lunar, normal }, z =>
             {
                 Assert.Null(z.GetComponent<BoxCollider>());
                 Assert.True(z.GetComponent<MeshCollider>().isTrigger && z.GetComponent<MeshCollider>().convex);
                 Assert.False(z.GetComponent<MeshRenderer>().enabled);
             });
+            Assert.True(controller.characterController.enabled);
 
-            Enter(fly, player);
+            MoveTo(player, fly.transform.position);
             Assert.False(controller.characterController.enabled);
             Assert.True(collider.isFlyMode);
             // Free flight goes where the view looks (+x), at twice the walking speed, and up with JUMP.
@@ -306,14 +347,18 @@ namespace Tests
             Keys.SetButton("JUMP", false);
             Assert.True(player.transform.position.y > height + 0.5f);
 
-            Enter(lunar, player);
+            // Flying on into the lunar landscape ends the flight there.
+            Camera.main.transform.rotation = Quaternion.LookRotation(lunar.transform.position - player.transform.position);
+            Keys.SetAxis("WALK", 1f);
+            Assert.True(EngineLoop.RunUntil(() => !collider.isFlyMode, 10));
+            Keys.SetAxis("WALK", 0f);
             Assert.Equal(10, PlayerPrefs.GetInt("JumpStrength"));
             Assert.Equal(-5f, controller.gravity);
             Assert.True(controller.characterController.enabled);
-            Assert.False(collider.isFlyMode);
 
-            Enter(fly, player);
-            Enter(normal, player);
+            MoveTo(player, fly.transform.position);
+            Assert.True(collider.isFlyMode);
+            MoveTo(player, normal.transform.position);
             Assert.Equal(5, PlayerPrefs.GetInt("JumpStrength"));
             Assert.Equal(-19f, controller.gravity);
             Assert.True(controller.characterController.enabled);
@@ -325,32 +370,31 @@ namespace Tests
         {
             GameObject player = JoinQuarerex();
             Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXSpawnPositionManager>.TryGetManager("4WVG", out var points) && points.GetVisitPoints().Length == 2, 10));
-            var cover = new GameObject("Cover");
-            Animation animation = null;
-            GameObject zone = Zone<QuarerexTeleport>("TeleportToCrater", t =>
-            {
-                animation = t.gameObject.AddComponent<Animation>();
-                animation.clip = new AnimationClip { name = "Beam" };
-                t.Set("TimeToTeleport", 0.5f).Set("TeleportAnimation", animation)
-                    .Set("ObjectsToHide", new[] { cover }).Set("SpawnPointIndex", 2);
-            });
+            LoadModels();
+            EngineLoop.RunFrame();
+            GameObject zone = World("Teleport"), cover = World("TeleportCover");
+            var beam = zone.GetComponentInChildren<Animation>();
+            zone.GetComponent<QuarerexTeleport>().Set("TimeToTeleport", 0.5f);
             Assert.False(cover.activeSelf);
 
-            Enter(zone, player);
+            MoveTo(player, zone.transform.position);
             Assert.True(cover.activeSelf);
-            Assert.True(animation.isPlaying);
+            Assert.True(beam.isPlaying);
             EngineLoop.RunFor(0.2f);
-            Leave(zone, player);
+            MoveTo(player, Vector3.zero);
             Assert.False(cover.activeSelf);
-            Assert.False(animation.isPlaying);
+            Assert.False(beam.isPlaying);
             EngineLoop.RunFor(0.6f);
             Assert.NotEqual(new Vector2(40f, 25f), Ground(player.transform.position));
 
-            Enter(zone, player);
+            MoveTo(player, zone.transform.position);
             EngineLoop.RunFor(0.3f);
             Assert.NotEqual(new Vector2(40f, 25f), Ground(player.transform.position));
             Assert.True(EngineLoop.RunUntil(() => Ground(player.transform.position) == new Vector2(40f, 25f), 2));
             Assert.Equal(180f, player.transform.eulerAngles.y, 3);
+            // Taken out of the zone: the cover goes.
+            EngineLoop.RunFrame();
+            Assert.False(cover.activeSelf);
         }
 
         [Fact]
@@ -360,11 +404,11 @@ namespace Tests
             files.Put("audio/Birds", Encoding.ASCII.GetBytes("OggS"));
 
             GameObject player = JoinQuarerex();
-            GameObject zone = Zone<QuarerexAudioPlayer>("Birds", a =>
-            {
-                a.transform.localScale = new Vector3(10f, 4f, 20f);
-                a.Set("BaseURL", files.Url + "audio/").Set("FadeTimer", 0.5f);
-            });
+            LoadModels();
+            GameObject zone = World("Birds");
+            // The clips from this test's server, before the zone starts.
+            zone.GetComponent<QuarerexAudioPlayer>().Set("BaseURL", files.Url + "audio/").Set("FadeTimer", 0.5f);
+            EngineLoop.RunFrame();
             var source = zone.GetComponent<AudioSource>();
             Assert.True(EngineLoop.RunUntil(() => source.clip != null, 10));
             Assert.NotEqual(0, files.Count("audio/Birds"));
@@ -373,13 +417,13 @@ namespace Tests
             Assert.Equal(30f, source.maxDistance);
             Assert.False(source.isPlaying);
 
-            Enter(zone, player);
+            MoveTo(player, zone.transform.position);
             Assert.True(source.isPlaying);
             EngineLoop.RunFrame();
             Assert.InRange(source.volume, 0.01f, 0.99f);
             Assert.True(EngineLoop.RunUntil(() => source.volume == 1f, 2));
 
-            Leave(zone, player);
+            MoveTo(player, Vector3.zero);
             EngineLoop.RunFrame();
             Assert.True(source.isPlaying);
             Assert.True(EngineLoop.RunUntil(() => !source.isPlaying, 2));
