@@ -58,8 +58,8 @@ namespace Tests
             Assert.Equal(new Vector2(5f, 3f), new Vector2(position.x, position.z));
 
             Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXSpawnPositionManager>.TryGetManager("DEMO", out var points) && points.GetVisitPoints().Length == 2, 10));
-            Assert.True(ManagerService<RENDABEXNetworkChat>.TryGetManager("DEMO", out var chat) && !chat.IsChatEnabled);
-            Assert.True(ManagerService<RENDABEXNetworkVoiceManager>.TryGetManager("DEMO", out var voice) && voice.MeetingVoiceMode == VoiceMode.Push2Talk);
+            Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXNetworkChat>.TryGetManager("DEMO", out var chat) && !chat.IsChatEnabled, 10));
+            Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXNetworkVoiceManager>.TryGetManager("DEMO", out var voice) && voice.MeetingVoiceMode == VoiceMode.Push2Talk, 10));
             Assert.True(EngineLoop.RunUntil(() => VersionManager.Instance != null && VersionManager.Instance.VPCServiceVersion == "4.2.1", 10));
 
             Assert.True(WaitFor(() => Call("GET", "meeting/DEMO/clients").Contains("Bob"), 10));
