@@ -1,9 +1,10 @@
-// Stand-in for the TriLib model importer's asynchronous loader. The importer itself (reading FBX
-// and the other model formats into meshes, materials and node metadata) is not rebuilt: a load
-// checks that there are bytes on a background thread, then on the main thread gives back a
-// GameObject named after the file name, placed under the wrapper object, scaled by the options'
-// Scale, with an empty AssimpMetadataCollection (no metadata is read, so OnMetadataProcessed is
-// not raised). No bytes make the load fail through the error callback.
+// Stand-in for the TriLib model importer's asynchronous loader. On a background thread a load
+// checks that there are bytes and reads a glTF or GLB file (GltfModel, with SharpGLTF); on the
+// main thread it reports the file's metadata through OnMetadataProcessed, builds the model's
+// nodes, and gives back a GameObject named after the file name, placed under the wrapper object,
+// scaled by the options' Scale, with an empty AssimpMetadataCollection. Other model formats (FBX
+// and the rest) are not read: they give that object without nodes. No bytes, or a glTF file that
+// cannot be read, make the load fail through the error callback.
 using System;
 using UnityEngine;
 
@@ -28,17 +29,20 @@ namespace TriLib
         public event MetadataProcessed OnMetadataProcessed;
 
         /// <summary>
-        /// Loads a model from the file's bytes. basePath, dataCallback and existsCallback find the
-        /// external texture files; the stand-in loads no textures and does not use them.
+        /// Loads a model from the file's bytes. dataCallback gives a glTF file's external buffers;
+        /// basePath and existsCallback (for external textures) are not used, as no textures are loaded.
         /// </summary>
         public void LoadFromMemoryWithTextures(byte[] fileBytes, string filename, AssetLoaderOptions options = null, GameObject wrapperGameObject = null,
             ObjectLoadedHandle onAssetLoaded = null, string basePath = null, Func<string, byte[]> dataCallback = null, Func<string, bool> existsCallback = null,
             AssimpInterop.ProgressCallback progressCallback = null, LoadException onError = null)
         {
+            SharpGLTF.Schema2.ModelRoot model = null;
             ThreadUtils.RunThread(() =>
             {
                 if (fileBytes == null || fileBytes.Length == 0)
                     throw new Exception("No model data to load for '" + filename + "'");
+                if (GltfModel.IsGltf(fileBytes))
+                    model = GltfModel.Read(fileBytes, dataCallback);
             }, () =>
             {
                 if (disposed)
@@ -46,6 +50,8 @@ namespace TriLib
                 var root = new GameObject(filename);
                 if (wrapperGameObject != null)
                     root.transform.SetParent(wrapperGameObject.transform, false);
+                if (model != null)
+                    GltfModel.Build(model, root, options, OnMetadataProcessed);
                 root.transform.localScale = Vector3.one * (options != null ? options.Scale : 1f);
                 root.AddComponent<AssimpMetadataCollection>();
                 progressCallback?.Invoke(1f);

@@ -1,6 +1,6 @@
 // Stand-in for the TriLib model importer: the import settings. They are kept as set; of them the
-// stand-in applies only Scale (to the loaded model's root), since it builds no meshes,
-// materials, colliders, animations or lights.
+// stand-in applies Scale (to the loaded model's root) and GenerateMeshColliders (on a glTF file's
+// mesh nodes), since it builds no animations or lights.
 using System.Collections.Generic;
 using UnityEngine;
 
