@@ -236,21 +236,19 @@ namespace Tests
             }
         }
 
-        /// <summary>A loaded model as the loader leaves it: the root keeps the marking states, a part carries metadata.</summary>
-        private static GameObject ModelPart(string name, Vector3 at, params (string key, string value)[] metadata)
+        private readonly MediaServer files = new MediaServer();
+
+        public override void Dispose()
         {
-            var model = new GameObject("Model");
-            model.AddComponent<RENDABEXSpawnedObjectStates>();
-            GameObject part = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            part.name = name;
-            part.transform.SetParent(model.transform, false);
-            part.transform.position = at;
-            var collection = part.AddComponent<TriLib.AssimpMetadataCollection>();
-            foreach (var (key, value) in metadata)
-            {
-                collection.Add(new TriLib.AssimpMetadata(key, value));
-            }
-            return part;
+            base.Dispose();
+            files.Dispose();
+        }
+
+        /// <summary>A part of a model the operator adds, a 1 m box at the point, with its metadata.</summary>
+        private GameObject ModelPart(string name, Vector3 at, params (string key, string value)[] metadata)
+        {
+            GameObject model = AddModel(files, "hall.glb", new GlbModel().Part(name, at, Vector3.one, metadata).Bytes);
+            return model.GetComponentsInChildren<Transform>().Single(t => t.name == name).gameObject;
         }
 
         /// <summary>The user stands at the spawn (5, 0, 3) and looks at the point.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Host;
@@ -83,6 +84,31 @@ namespace Tests
         }
 
         protected bool JoinedWithPlayer() => EngineLoop.RunUntil(() => Manager != null && Manager.localPlayer != null, 20);
+
+        /// <summary>An asset of a meeting as the operator adds it at the service: the file's address, checksum and pose.</summary>
+        protected static string AssetJson(int id, string name, string url, string checksum, string position, string rotation = "0,0,0", string scale = "1,1,1")
+        {
+            string V(string xyz)
+            {
+                string[] v = xyz.Split(',');
+                return "{ \"x\": " + v[0] + ", \"y\": " + v[1] + ", \"z\": " + v[2] + " }";
+            }
+            return "{ \"id\": " + id + ", \"name\": \"" + name + "\", \"stgPreSgnPath\": \"" + url + "\", \"stgRelPath\": \"models/" + name
+                + "\", \"stgChecksum\": \"" + checksum + "\", \"mode\": 2, \"position\": " + V(position) + ", \"rotation\": " + V(rotation) + ", \"scale\": " + V(scale) + " }";
+        }
+
+        /// <summary>
+        /// Serves the model file and adds it to the meeting DEMO as the operator does; gives the model
+        /// once this client has loaded it (the importer's root, below the loader the server spawned).
+        /// </summary>
+        private protected GameObject AddModel(MediaServer files, string name, byte[] file, string position = "0,0,0", int id = 1)
+        {
+            Call("POST", "meeting/DEMO/asset", AssetJson(id, name, files.Put("models/" + name, file), "1", position));
+            RENDABEX.i4MEETING.Network.Loader.RENDABEXNetworkLoadModel loader = null;
+            Assert.True(EngineLoop.RunUntil(() => (loader = UnityEngine.Object.FindObjectsOfType<RENDABEX.i4MEETING.Network.Loader.RENDABEXNetworkLoadModel>()
+                .FirstOrDefault(l => l.name == name && l.transform.childCount > 0)) != null, 20), "The model did not load:\n" + Server.Output);
+            return loader.transform.GetChild(0).gameObject;
+        }
 
         public override void Dispose()
         {
