@@ -274,8 +274,6 @@ namespace beldenia.XR_MediaAnnotations.UI
                 // A new array per reload. Downloads still running from the old set may write into
                 // the new array.
                 loadedImages = new Texture[images.Length];
-                // Set but never cleared here, so after a multi-image content, a single-image
-                // content still takes the multi path in loadImage.
                 multiImage = true;
 
                 for (int i = 0; i < images.Length; i++)
@@ -301,6 +299,7 @@ namespace beldenia.XR_MediaAnnotations.UI
                 // Single-image content leaves the images array as it was, which the completion
                 // check in loadImage compares against.
                 loadedImages = new Texture[1];
+                multiImage = false;
                 switch (_contents[content].Source)
                 {
                     case Source.Internal:
