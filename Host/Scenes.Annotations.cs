@@ -7,6 +7,7 @@ using beldenia.XR_MediaAnnotations.UI;
 using Mirror;
 using RENDABEX.i4MEETING.Network.Core;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -123,7 +124,7 @@ namespace Host
         /// <summary>
         /// A panel: the component on the root; a world-space canvas (group, scaler, collider)
         /// whose first child holds the background image; the range with its trigger and the
-        /// switch to full screen.
+        /// switch to full screen; the button that shows and hides the panel.
         /// </summary>
         private static GameObject PanelTemplate<T>(string name, out T panel, out Transform content) where T : BaseComponent
         {
@@ -132,6 +133,8 @@ namespace Host
             GameObject canvasObject = Child(root.transform, "Canvas");
             var canvas = canvasObject.AddComponent<Canvas>();
             canvas.renderMode = RenderMode.WorldSpace;
+            // The panel sizes its canvas in millimetres of its part (SetSize), so a unit of the canvas is a millimetre.
+            canvasObject.transform.localScale = Vector3.one * 0.001f;
             var group = canvasObject.AddComponent<CanvasGroup>();
             canvasObject.AddComponent<CanvasScaler>();
             canvasObject.AddComponent<GraphicRaycaster>();
@@ -146,6 +149,12 @@ namespace Host
             range.AddComponent<RENDABEXColliderTrigger>();
             var toScreen = range.AddComponent<RENDABEXWorldToScreenCanvas>();
             toScreen.root = root;
+
+            // On a canvas of its own, so that it stays while the panel's canvas is hidden.
+            GameObject toggleCanvas = Child(root.transform, "ToggleCanvas");
+            toggleCanvas.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+            toggleCanvas.transform.localScale = canvasObject.transform.localScale;
+            Button(toggleCanvas.transform, "ToggleButton", "i").onClick.AddListener(panel.Toggle);
 
             panel.Set("canvasTransform", canvasObject.transform)
                 .Set("objectRange", rangeBox)
@@ -260,8 +269,8 @@ namespace Host
             GameObject root = PanelTemplate("RENDABEX_Image", out RENDABEX_Image panel, out Transform content);
             ScrollRect scroll = Scroll(content);
             GameObject pages = Child(content, "PageButtons");
-            Button(pages.transform, "Previous", "<");
-            Button(pages.transform, "Next", ">");
+            UnityEventTools.AddIntPersistentListener(Button(pages.transform, "Previous", "<").onClick, panel.UpdatePointer, -1);
+            UnityEventTools.AddIntPersistentListener(Button(pages.transform, "Next", ">").onClick, panel.UpdatePointer, 1);
             panel.Set("scrollRect", scroll)
                 .Set("imageComponent", Child(scroll.transform, "Image").AddComponent<RawImage>())
                 .Set("interactionCanvas", InteractionCanvas())

@@ -165,6 +165,8 @@ namespace UnityEngine
                 for (int i = 0; i < ne.listeners.Count; i++)
                     if (ne.listeners[i].Target is Object target && map.TryGetValue(target, out Object mappedTarget))
                         ne.listeners[i] = Delegate.CreateDelegate(ne.listeners[i].GetType(), mappedTarget, ne.listeners[i].Method);
+                    else if (ne.listeners[i].Target is PersistentIntCall call && call.Call.Target is Object callTarget && map.TryGetValue(callTarget, out Object mappedCallTarget))
+                        ne.listeners[i] = call.Retarget(mappedCallTarget);
                 copied = ne;
                 return true;
             }
