@@ -5,34 +5,27 @@ using System.Linq;
 using System.Text;
 using beldenia.XR_Input;
 using beldenia.XR_MediaAnnotations;
-using beldenia.XR_MediaAnnotations.Core;
 using beldenia.XR_MediaAnnotations.UI;
 using Host;
 using RENDABEX.I4.UI.Dialogs;
-using RENDABEX.i4MEETING.Network.Manager;
 using RENDABEX.i4MEETING.Player.Manager;
 using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
-
 namespace Tests
 {
     /// <summary>
-    /// Media annotations on a model's parts: from JSON and from metadata, the panels' content
-    /// (text, table, image, video, audio, document), showing and hiding, the full-screen switch
-    /// and the VR pointer.
+    /// Media annotations outside a meeting: the panels that the JSON test scene puts on the named
+    /// parts of a model, and the VR pointer on a world-space canvas.
     /// </summary>
     public class AnnotationTests : EngineTest
     {
-        private readonly MediaServer media = new MediaServer();
         private readonly List<string> warnings = new List<string>();
         private GameObject model;
-        private PrefabSetSCO set;
 
         public AnnotationTests()
         {
@@ -43,7 +36,6 @@ namespace Tests
         {
             Application.logMessageReceived -= OnLog;
             base.Dispose();
-            media.Dispose();
         }
 
         private void OnLog(string message, string stack, LogType type)
@@ -72,7 +64,6 @@ namespace Tests
             Scenes.Child(ui.transform, "UserRights").AddComponent<RENDABEXUserRightsManager>().isClientStarted = true;
             Scenes.AddAnnotationManager(ui.transform);
             ui.SetActive(true);
-            set = Scenes.AnnotationTemplates();
             model = new GameObject("Model");
             EngineLoop.RunFrame();
         }
@@ -87,23 +78,16 @@ namespace Tests
             return part;
         }
 
-        /// <summary>The model loader's call for a part with annotation metadata (type, content type, source, update rate, reference, properties, signal).</summary>
-        private T Attach<T>(string partName, string type, string source, string reference, string properties = "", string rate = "0", string signal = "", string[] references = null) where T : BaseComponent
-        {
-            var p = new[] { partName, type, "", source, rate, reference, properties, signal };
-            return (T)Annotator.AttachSingle(Part(partName), set, p, references);
-        }
+        internal static string Text(BaseComponent panel, string name) => panel.GetComponentsInChildren<TMP_Text>(true).First(t => t.name == name).text;
 
-        private static string Text(BaseComponent panel, string name) => panel.GetComponentsInChildren<TMP_Text>(true).First(t => t.name == name).text;
-
-        private static void Click(Button button)
+        internal static void Click(Button button)
             => ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
-        private static byte[] Png(int width, int height) => new Texture2D(width, height).EncodeToPNG();
+        internal static byte[] Png(int width, int height) => new Texture2D(width, height).EncodeToPNG();
 
         #endregion
 
-        #region From JSON and from metadata
+        #region From JSON
 
         [Fact]
         public void FromJson_PanelsOnTheNamedParts_BadJsonOnlyWarned()
@@ -148,230 +132,6 @@ namespace Tests
             EngineLoop.RunFor(0.1f);
         }
 
-        [Theory]
-        [InlineData("RENDABEX_Scrollable_Text", "alwaysfacecamera:true", "", true)]
-        [InlineData("RENDABEX_Scrollable_Text", "nosignal:true", "", false)]
-        [InlineData("RENDABEX_Scrollable_Text", "", "signal:false", false)]
-        [InlineData("RENDABEX_Header_Text", "", "", false)]
-        public void FromMetadata_PanelOfTheType_AtThePartsCentre_WithASignalUnlessRefused(string type, string properties, string signal, bool signalled)
-        {
-            MeetingScene();
-            BaseComponent panel = Attach<BaseComponent>("Pump", type, "Local", "Pump P-101", properties, "0", signal);
-            EngineLoop.RunFor(0.1f);
-
-            Assert.Equal(type, panel.GetType().Name);
-            Assert.Equal("Pump", panel.transform.parent.name);
-            Assert.Equal(new Vector3(0f, 0.01f, 0f), panel.transform.localPosition);
-            Assert.Equal(new Vector2(1600f, 900f), panel.CanvasRectTransform.sizeDelta);
-            Assert.False(panel.transform.parent.GetComponent<MeshRenderer>().enabled);
-            Assert.Equal("Pump P-101", Text(panel, panel is RENDABEX_Header_Text ? "Header" : "Body"));
-            Assert.Equal(properties.Contains("alwaysfacecamera"), panel.AlwaysFaceCamera);
-            RENDABEX_Signal sign = model.GetComponentsInChildren<RENDABEX_Signal>().SingleOrDefault();
-            Assert.Equal(signalled, sign != null);
-            if (signalled)
-            {
-                Assert.Equal("!", Text(sign, "Sign"));
-                Assert.True(sign.AlwaysFaceCamera);
-            }
-        }
-
-        #endregion
-
-        #region Content
-
-        [Fact]
-        public void TextHeaderAndSign_ShowTheirText_AndTextFromAUrl_Refreshed()
-        {
-            string ticker = media.Put("ticker.txt", "Output 120 pcs/h");
-            string board = media.Put("board.txt", "Hall 3 closed");
-            MeetingScene();
-            var local = Attach<RENDABEX_Header_Text>("Entrance", "RENDABEX_Header_Text", "Local", "Main entrance");
-            var fetched = Attach<RENDABEX_Header_Text>("Ticker", "RENDABEX_Header_Text", "Server", ticker, "", "0.2");
-            var sign = Attach<RENDABEX_Signal>("Board", "RENDABEX_Signal", "Server", board);
-
-            Assert.Equal("Main entrance", Text(local, "Header"));
-            Assert.True(EngineLoop.RunUntil(() => Text(fetched, "Header") == "Output 120 pcs/h" && Text(sign, "Sign") == "Hall 3 closed", 5));
-            media.Put("ticker.txt", "Output 135 pcs/h");
-            media.Put("board.txt", "Hall 3 open");
-            Assert.True(EngineLoop.RunUntil(() => Text(fetched, "Header") == "Output 135 pcs/h", 5));
-            EngineLoop.RunFor(0.5f);
-            Assert.Equal("Hall 3 closed", Text(sign, "Sign"));
-        }
-
-        [Fact]
-        public void Table_FromAUrl_OneRowPerHeader_AHeaderClickHidesItsRow()
-        {
-            string url = media.Put("parts.json", "[ { \"name\": \"Pump\", \"price\": 12.5 }, { \"name\": \"Valve\", \"price\": 7 } ]");
-            MeetingScene();
-            var table = Attach<RENDABEX_Scrollable_Table>("Store", "RENDABEX_Scrollable_Table", "Server", url + ";Name:Price");
-            var rows = table.GetComponent<TableBehaviour>();
-            Assert.True(EngineLoop.RunUntil(() => rows.tableRows.Count == 2 && rows.tableRowVisibility.Count == 2, 5));
-
-            Assert.Equal(new[] { "Name", "Price" }, rows.tableRows.Select(r => r.head.text.text));
-            Assert.Equal(new[] { "Pump", "Valve" }, rows.tableRows[0].column.Select(c => c.text.text));
-            Assert.Equal(new[] { "12.5", "7" }, rows.tableRows[1].column.Select(c => c.text.text));
-
-            Click(rows.tableRows[1].head.GetComponent<Button>());
-            Assert.All(rows.tableRows[1].column, c => Assert.False(c.gameObject.activeSelf));
-            Assert.All(rows.tableRows[0].column, c => Assert.True(c.gameObject.activeSelf));
-            Click(rows.tableRows[1].head.GetComponent<Button>());
-            Assert.All(rows.tableRows[1].column, c => Assert.True(c.gameObject.activeSelf));
-        }
-
-        [Fact]
-        public void Image_SeveralPaged_AndTheChooserOfAMultiReference()
-        {
-            string a = media.Put("a.png", Png(40, 30)), b = media.Put("b.png", Png(50, 30)), c = media.Put("c.png", Png(60, 30));
-            string front = media.Put("front.png", Png(8, 8));
-            MeetingScene();
-            var image = Attach<RENDABEX_Image>("Screen", "RENDABEX_Image", "Server", a + ";" + b);
-            RawImage shown = image.GetComponentInChildren<RawImage>();
-            Assert.True(EngineLoop.RunUntil(() => shown.texture != null && shown.texture.width == 40, 5));
-            Assert.True(image.transform.Find("Canvas/Content/PageButtons").gameObject.activeSelf);
-            EngineLoop.RunFor(0.2f);
-
-            image.UpdatePointer(1);
-            Assert.Equal(50, shown.texture.width);
-            image.UpdatePointer(1);
-            Assert.Equal(50, shown.texture.width);
-            image.UpdatePointer(-1);
-            Assert.Equal(40, shown.texture.width);
-
-            var chooser = Attach<RENDABEX_Image>("Gallery", "RENDABEX_Image", "Server", a, "", "0", "",
-                new[] { a + ";" + front + ";Front", c + ";;Back" });
-            RawImage chosen = chooser.GetComponentInChildren<RawImage>();
-            Assert.True(EngineLoop.RunUntil(() => chosen.texture != null && chooser.annotMultiReference.annotRefereces[0].ImgTexture != null, 5));
-            EngineLoop.RunFor(0.2f);
-
-            chooser.objRange.GetComponent<RENDABEXWorldToScreenCanvas>().CanvasSpace();
-            var dialog = UnityEngine.Object.FindObjectOfType<RENDABEXButtonListDialog>();
-            Assert.NotNull(dialog);
-            Button[] buttons = dialog.ButtonListContainer.GetComponentsInChildren<Button>();
-            Assert.Equal(new[] { "Front", "Back" }, buttons.Select(x => x.GetComponentInChildren<TMP_Text>().text));
-            Assert.Equal(8, buttons[0].GetComponentInChildren<RawImage>().texture.width);
-            Click(buttons[1]);
-            Assert.True(EngineLoop.RunUntil(() => chosen.texture != null && chosen.texture.width == 60, 5));
-            Assert.Equal(RenderMode.ScreenSpaceOverlay, chooser.Canvas.renderMode);
-        }
-
-        [Fact]
-        public void VideoAndAudio_Autostart_Loop_Fade_Seek()
-        {
-            string clip = media.Put("tour.mp4", new byte[] { 0, 0, 0, 24 });
-            string jingle = media.Put("jingle.wav", new byte[] { 82, 73, 70, 70 });
-            MeetingScene();
-            var video = Attach<RENDABEX_Video>("Screen", "RENDABEX_Video", "Server", clip, "autostart:start;playmode:loop;fadetimer:0.3;volume:0.8;falloffsize:collider");
-            VideoPlayer player = video.getVideoSource();
-            player.SetUrlMedia(60, 1280, 720);
-            AudioSource sound = player.GetComponent<AudioSource>();
-
-            Assert.True(EngineLoop.RunUntil(() => player.isPlaying, 5));
-            Assert.Equal(clip, player.url);
-            Assert.True(player.isLooping);
-            Assert.True(sound.volume < 0.8f);
-            Assert.True(EngineLoop.RunUntil(() => sound.volume == 0.8f, 2));
-            Assert.Equal(Mathf.Max(video.objRange.size.x, video.objRange.size.y) / 2, sound.maxDistance);
-            video.VideoControls.SecondsTo();
-            Assert.Equal(5, player.time);
-            video.VideoControls.SecondsBack();
-            video.VideoControls.SecondsBack();
-            Assert.Equal(0, player.time);
-            EngineLoop.RunFor(0.1f);
-            video.VideoControls.PlayPause();
-            Assert.False(player.isPlaying);
-
-            var audio = Attach<RENDABEX_Header_Audio>("Speaker", "RENDABEX_Header_Audio", "Server", jingle, "autostart:start;playmode:loop;fadetimer:0.3;volume:0.5");
-            AudioSource source = audio.GetComponentInChildren<AudioSource>();
-            Assert.True(EngineLoop.RunUntil(() => source.isPlaying, 5));
-            Assert.Equal("jingle.wav", Text(audio, "Header"));
-            Assert.True(source.loop);
-            Assert.True(EngineLoop.RunUntil(() => source.volume == 0.5f, 2));
-            audio.Stop();
-            Assert.True(source.isPlaying);
-            Assert.True(EngineLoop.RunUntil(() => !source.isPlaying, 2));
-        }
-
-        [Fact]
-        public void Document_DownloadedWithProgress_ThenOpened()
-        {
-            byte[] pdf = Encoding.ASCII.GetBytes("%PDF-1.4 manual");
-            string file = media.Put("manual.pdf", pdf, 400);
-            string preview = media.Put("manual.png", Png(30, 40));
-            MeetingScene();
-            var document = Attach<RENDABEX_Document>("Manual", "RENDABEX_Document", "Server", file + ";" + preview);
-            Assert.True(EngineLoop.RunUntil(() => document.GetComponentInChildren<RawImage>().texture != null, 5));
-
-            document.objRange.GetComponent<RENDABEXOpenDocument>().CanvasUpdate(document.DownloadFile);
-            EngineLoop.RunFrame();
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>());
-            string path = Application.temporaryCachePath + "/manual.pdf";
-            Assert.True(EngineLoop.RunUntil(() => Application.OpenedURLs.Contains(path), 5));
-            Assert.Equal(pdf, File.ReadAllBytes(path));
-            EngineLoop.RunFrame();
-            Assert.Null(UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>());
-        }
-
-        #endregion
-
-        #region Show, hide and full screen
-
-        [Fact]
-        public void ShowAndHide_OneByOne_AndAllAtOnce()
-        {
-            MeetingScene();
-            var first = Attach<RENDABEX_Scrollable_Text>("Pump", "RENDABEX_Scrollable_Text", "Local", "Pump");
-            var second = Attach<RENDABEX_Header_Text>("Valve", "RENDABEX_Header_Text", "Local", "Valve");
-            EngineLoop.RunFrame();
-
-            first.Hide();
-            Assert.False(first.IsEnabled);
-            Assert.False(first.CanvasGroup.interactable);
-            Assert.True(EngineLoop.RunUntil(() => !first.Canvas.gameObject.activeSelf, 2));
-            Assert.Equal(0f, first.CanvasGroup.alpha);
-            Assert.True(second.Canvas.gameObject.activeSelf);
-
-            first.Show();
-            Assert.True(first.Canvas.gameObject.activeSelf);
-            Assert.True(EngineLoop.RunUntil(() => first.CanvasGroup.alpha == 1f && first.CanvasGroup.interactable, 2));
-
-            XR_AnnotationManager.HideAllComponents();
-            Assert.True(EngineLoop.RunUntil(() => model.GetComponentsInChildren<BaseComponent>().All(p => !p.Canvas.gameObject.activeSelf), 2));
-            Assert.Equal(3, model.GetComponentsInChildren<BaseComponent>().Length);
-        }
-
-        [Fact]
-        public void FullScreen_AndBackWithEscape()
-        {
-            MeetingScene();
-            var panel = Attach<RENDABEX_Scrollable_Text>("Pump", "RENDABEX_Scrollable_Text", "Local", "Pump");
-            EngineLoop.RunFrame();
-            Canvas canvas = panel.Canvas;
-            Vector3 position = canvas.transform.position, scale = canvas.transform.localScale;
-            Player input = ReInput.players.GetPlayer(0);
-            bool RuleSet(string tag) => input.controllers.maps.mapEnabler.ruleSets.Find(r => r.tag == tag).enabled;
-
-            panel.objRange.GetComponent<RENDABEXWorldToScreenCanvas>().CanvasSpace();
-            Assert.Equal(RenderMode.ScreenSpaceOverlay, canvas.renderMode);
-            Assert.Same(model.transform, canvas.transform.parent);
-            Assert.Equal(Vector3.one, canvas.transform.localScale);
-            Assert.Equal(200, canvas.sortingOrder);
-            Assert.True(RuleSet("UI"));
-            Assert.False(RuleSet("GAME"));
-            Assert.True(Cursor.visible);
-
-            UnityEngine.Input.SetKey(KeyCode.Escape, true);
-            EngineLoop.RunFrame();
-            UnityEngine.Input.SetKey(KeyCode.Escape, false);
-            Assert.Equal(RenderMode.WorldSpace, canvas.renderMode);
-            Assert.Same(panel.transform, canvas.transform.parent);
-            Assert.Equal(position, canvas.transform.position);
-            Assert.Equal(scale, canvas.transform.localScale);
-            Assert.Equal(100, canvas.sortingOrder);
-            Assert.True(RuleSet("GAME"));
-            Assert.False(RuleSet("UI"));
-            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        }
-
         #endregion
 
         #region VR pointer
@@ -409,13 +169,18 @@ namespace Tests
     }
 
     /// <summary>
-    /// A presenter's panels in a meeting: the image index, the video position and its play
-    /// state go to the server and come back to every client (this one included) through the
-    /// annotation's networked state.
+    /// Media annotations on the parts of a model that the operator adds to a meeting, made by the
+    /// model's loader from each part's metadata: the panel of each type and its content (text,
+    /// table, image, video, audio, document), its controls (page buttons, the show/hide button),
+    /// full screen and back, its range, and a presenter's panel state that goes to the server and
+    /// comes back to every client (this one included) through the annotation's networked state.
     /// </summary>
-    public class AnnotationSyncTests : MeetingTest
+    public class AnnotationPanelTests : MeetingTest
     {
+        /// <summary>A flat part (x by z, as models lie), 1.6 m by 0.9 m.</summary>
+        private static readonly Vector3 Flat = new Vector3(1.6f, 0.02f, 0.9f);
         private readonly MediaServer media = new MediaServer();
+        private GameObject model;
 
         public override void Dispose()
         {
@@ -423,48 +188,349 @@ namespace Tests
             media.Dispose();
         }
 
-        [Fact]
-        public void Presenter_ImageIndexVideoPositionAndPlayState_ComeBackThroughTheServer()
-        {
-            string a = media.Put("a.png", new Texture2D(40, 30).EncodeToPNG()), b = media.Put("b.png", new Texture2D(50, 30).EncodeToPNG());
-            string clip = media.Put("tour.mp4", new byte[] { 0, 0, 0, 24 });
-            string hallFile = media.Put("hall.fbx", new byte[] { 1, 2, 3 });
-            StartMeetingServer("{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777, \"defaultRole\": \"presenter\", \"assets\": [ { \"id\": 1,"
-                + " \"name\": \"Hall\", \"mode\": 2, \"stgPreSgnPath\": \"" + hallFile + "\", \"stgRelPath\": \"hall.fbx\", \"stgChecksum\": \"1\" } ] }");
-            JoinAsClient("DEMO", "Ann");
-            // The meeting scene with the user's rights, which the presenter role sets.
-            SceneManager.RegisterSceneBuilder(Scenes.Game, () =>
-            {
-                Scenes.BuildMeeting();
-                if (UnityEngine.Object.FindObjectOfType<RENDABEXUserRightsManager>() == null)
-                {
-                    new GameObject("UserRights").AddComponent<RENDABEXUserRightsManager>();
-                }
-            });
-            Assert.True(JoinedWithPlayer(), Server.Output);
-            GameObject hall = null;
-            RENDABEXAnnotationsSyncManager sync = null;
-            Assert.True(EngineLoop.RunUntil(() => (hall = GameObject.FindGameObjectWithTag("RENDABEXModel")) != null
-                && ManagerService<RENDABEXAnnotationsSyncManager>.TryGetManager("DEMO", out sync) && RENDABEXUserRightsManager.Instance.Presenter, 20), Server.Output);
-            // The local player's start sets the client start (RENDABEXPlayerController.StartMeeting on main); the main camera is the player's.
-            RENDABEXUserRightsManager.Instance.isClientStarted = true;
-            if (Camera.main == null)
-            {
-                new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            }
-            PrefabSetSCO set = Scenes.AnnotationTemplates();
+        #region Model
 
-            var image = (RENDABEX_Image)Attach(hall, sync, set, "Screen", "RENDABEX_Image", a + ";" + b);
+        /// <summary>The operator adds a model with these flat parts (3 m apart along x), loaded with its panels.</summary>
+        private void AddAnnotatedModel(params (string part, (string, string)[] metadata)[] parts)
+        {
+            var file = new GlbModel();
+            for (int i = 0; i < parts.Length; i++)
+            {
+                file.Part(parts[i].part, new Vector3(3f * i, 0f, 5f), Flat, parts[i].metadata);
+            }
+            model = AddModel(media, "hall.glb", file.Bytes);
+        }
+
+        /// <summary>A part's annotation metadata: type, source, reference, properties, update rate, signal and the chooser's references.</summary>
+        private static (string, string)[] Annotation(string type, string source, string reference, string properties = null, string rate = null, string signal = null, params string[] references)
+        {
+            var metadata = new List<(string, string)> { ("AnnotType", type), ("AnnotSource", source), ("AnnotReference", reference) };
+            foreach (var (key, value) in new[] { ("AnnotProperties", properties), ("AnnotUpdateRate", rate), ("AnnotSignal", signal) })
+            {
+                if (value != null)
+                {
+                    metadata.Add((key, value));
+                }
+            }
+            metadata.AddRange(references.Select((r, i) => ("AnnotReference_" + i, r)));
+            return metadata.ToArray();
+        }
+
+        private GameObject Part(string name) => model.GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject;
+
+        /// <summary>The panel the loader attached to the part (a signal, if any, comes after it).</summary>
+        private T Panel<T>(string part) where T : BaseComponent => Part(part).GetComponentsInChildren<T>().First();
+
+        private static string Text(BaseComponent panel, string name) => AnnotationTests.Text(panel, name);
+
+        private static void Click(Button button) => AnnotationTests.Click(button);
+
+        private static byte[] Png(int width, int height) => AnnotationTests.Png(width, height);
+
+        private static Button PageButton(RENDABEX_Image image, string name) => image.Canvas.transform.Find("Content/PageButtons/" + name).GetComponent<Button>();
+
+        #endregion
+
+        #region Panels from metadata
+
+        [Fact]
+        public void FromMetadata_PanelOfTheType_AtThePartsCentre_WithASignalUnlessRefused()
+        {
+            JoinMeeting();
+            AddAnnotatedModel(("Pump", Annotation("RENDABEX_Scrollable_Text", "Local", "Pump P-101", "alwaysfacecamera:true")),
+                ("Valve", Annotation("RENDABEX_Scrollable_Text", "Local", "Valve V-7", "nosignal:true")),
+                ("Tank", Annotation("RENDABEX_Scrollable_Text", "Local", "Tank T-2", signal: "signal:false")),
+                ("Gauge", Annotation("RENDABEX_Header_Text", "Local", "Gauge G-1")));
+            EngineLoop.RunFor(0.1f);
+
+            foreach (var (part, type, text, signalled) in new[]
+            {
+                ("Pump", "RENDABEX_Scrollable_Text", "Pump P-101", true), ("Valve", "RENDABEX_Scrollable_Text", "Valve V-7", false),
+                ("Tank", "RENDABEX_Scrollable_Text", "Tank T-2", false), ("Gauge", "RENDABEX_Header_Text", "Gauge G-1", false),
+            })
+            {
+                BaseComponent panel = Panel<BaseComponent>(part);
+                Assert.Equal(type, panel.GetType().Name);
+                Assert.Same(Part(part).transform, panel.transform.parent);
+                Assert.Equal(Vector3.zero, panel.transform.localPosition);
+                Assert.Equal(new Vector2(1600f, 900f), panel.CanvasRectTransform.sizeDelta);
+                Assert.False(Part(part).GetComponent<MeshRenderer>().enabled);
+                Assert.Equal(text, Text(panel, panel is RENDABEX_Header_Text ? "Header" : "Body"));
+                Assert.Equal(part == "Pump", panel.AlwaysFaceCamera);
+                RENDABEX_Signal sign = Part(part).GetComponentsInChildren<RENDABEX_Signal>().SingleOrDefault();
+                Assert.Equal(signalled, sign != null);
+                if (signalled)
+                {
+                    Assert.Equal("!", Text(sign, "Sign"));
+                    Assert.True(sign.AlwaysFaceCamera);
+                }
+            }
+        }
+
+        #endregion
+
+        #region Content
+
+        [Fact]
+        public void TextHeaderAndSign_ShowTheirText_AndTextFromAUrl_Refreshed()
+        {
+            string ticker = media.Put("ticker.txt", "Output 120 pcs/h");
+            string board = media.Put("board.txt", "Hall 3 closed");
+            JoinMeeting();
+            AddAnnotatedModel(("Entrance", Annotation("RENDABEX_Header_Text", "Local", "Main entrance")),
+                ("Ticker", Annotation("RENDABEX_Header_Text", "Server", ticker, rate: "0.2")),
+                ("Board", Annotation("RENDABEX_Signal", "Server", board)));
+            var fetched = Panel<RENDABEX_Header_Text>("Ticker");
+            var sign = Panel<RENDABEX_Signal>("Board");
+
+            Assert.Equal("Main entrance", Text(Panel<RENDABEX_Header_Text>("Entrance"), "Header"));
+            Assert.True(EngineLoop.RunUntil(() => Text(fetched, "Header") == "Output 120 pcs/h" && Text(sign, "Sign") == "Hall 3 closed", 5));
+            media.Put("ticker.txt", "Output 135 pcs/h");
+            media.Put("board.txt", "Hall 3 open");
+            Assert.True(EngineLoop.RunUntil(() => Text(fetched, "Header") == "Output 135 pcs/h", 5));
+            EngineLoop.RunFor(0.5f);
+            Assert.Equal("Hall 3 closed", Text(sign, "Sign"));
+        }
+
+        [Fact]
+        public void Table_FromAUrl_OneRowPerHeader_AHeaderClickHidesItsRow()
+        {
+            string url = media.Put("parts.json", "[ { \"name\": \"Pump\", \"price\": 12.5 }, { \"name\": \"Valve\", \"price\": 7 } ]");
+            JoinMeeting();
+            AddAnnotatedModel(("Store", Annotation("RENDABEX_Scrollable_Table", "Server", url + ";Name:Price")));
+            var rows = Panel<RENDABEX_Scrollable_Table>("Store").GetComponent<TableBehaviour>();
+            Assert.True(EngineLoop.RunUntil(() => rows.tableRows.Count == 2 && rows.tableRowVisibility.Count == 2, 5));
+
+            Assert.Equal(new[] { "Name", "Price" }, rows.tableRows.Select(r => r.head.text.text));
+            Assert.Equal(new[] { "Pump", "Valve" }, rows.tableRows[0].column.Select(c => c.text.text));
+            Assert.Equal(new[] { "12.5", "7" }, rows.tableRows[1].column.Select(c => c.text.text));
+
+            Click(rows.tableRows[1].head.GetComponent<Button>());
+            Assert.All(rows.tableRows[1].column, c => Assert.False(c.gameObject.activeSelf));
+            Assert.All(rows.tableRows[0].column, c => Assert.True(c.gameObject.activeSelf));
+            Click(rows.tableRows[1].head.GetComponent<Button>());
+            Assert.All(rows.tableRows[1].column, c => Assert.True(c.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void Image_SeveralPagedByItsButtons_AndTheChooserOfAMultiReference_ASingleImageAfterASet()
+        {
+            string a = media.Put("a.png", Png(40, 30)), b = media.Put("b.png", Png(50, 30)), c = media.Put("c.png", Png(60, 30));
+            string front = media.Put("front.png", Png(8, 8));
+            JoinMeeting();
+            AddAnnotatedModel(("Screen", Annotation("RENDABEX_Image", "Server", a + ";" + b)),
+                ("Gallery", Annotation("RENDABEX_Image", "Server", a + ";" + b, references: new[] { a + ";" + b + ";" + front + ";Front", c + ";;Back" })));
+            var image = Panel<RENDABEX_Image>("Screen");
+            RawImage shown = image.GetComponentInChildren<RawImage>();
+            Assert.True(EngineLoop.RunUntil(() => shown.texture != null && shown.texture.width == 40, 5));
+            Assert.True(image.Canvas.transform.Find("Content/PageButtons").gameObject.activeSelf);
+            EngineLoop.RunFor(0.2f);
+
+            Click(PageButton(image, "Next"));
+            Assert.Equal(50, shown.texture.width);
+            Click(PageButton(image, "Next"));
+            Assert.Equal(50, shown.texture.width);
+            Click(PageButton(image, "Previous"));
+            Assert.Equal(40, shown.texture.width);
+
+            // The chooser offers the set and a single picture; the single one is shown after the set.
+            var chooser = Panel<RENDABEX_Image>("Gallery");
+            RawImage chosen = chooser.GetComponentInChildren<RawImage>();
+            Assert.True(EngineLoop.RunUntil(() => chosen.texture != null && chosen.texture.width == 40 && chooser.annotMultiReference.annotRefereces[0].ImgTexture != null, 5));
+            EngineLoop.RunFor(0.2f);
+            chooser.objRange.GetComponent<RENDABEXWorldToScreenCanvas>().CanvasSpace();
+            var dialog = UnityEngine.Object.FindObjectOfType<RENDABEXButtonListDialog>();
+            Assert.NotNull(dialog);
+            Button[] buttons = dialog.ButtonListContainer.GetComponentsInChildren<Button>();
+            Assert.Equal(new[] { "Front", "Back" }, buttons.Select(x => x.GetComponentInChildren<TMP_Text>().text));
+            Assert.Equal(8, buttons[0].GetComponentInChildren<RawImage>().texture.width);
+            Click(buttons[1]);
+            Assert.True(EngineLoop.RunUntil(() => chosen.texture != null && chosen.texture.width == 60, 5));
+            Assert.Equal(RenderMode.ScreenSpaceOverlay, chooser.Canvas.renderMode);
+            Assert.False(chooser.Canvas.transform.Find("Content/PageButtons").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void VideoAndAudio_Autostart_Loop_Fade_Seek()
+        {
+            string clip = media.Put("tour.mp4", new byte[] { 0, 0, 0, 24 });
+            string jingle = media.Put("jingle.wav", new byte[] { 82, 73, 70, 70 });
+            JoinMeeting();
+            AddAnnotatedModel(("Screen", Annotation("RENDABEX_Video", "Server", clip, "autostart:start;playmode:loop;fadetimer:0.3;volume:0.8;falloffsize:collider")),
+                ("Speaker", Annotation("RENDABEX_Header_Audio", "Server", jingle, "autostart:start;playmode:loop;fadetimer:0.3;volume:0.5")));
+            var video = Panel<RENDABEX_Video>("Screen");
+            VideoPlayer player = video.getVideoSource();
+            player.SetUrlMedia(60, 1280, 720);
+            AudioSource sound = player.GetComponent<AudioSource>();
+
+            Assert.True(EngineLoop.RunUntil(() => player.isPlaying, 5));
+            Assert.Equal(clip, player.url);
+            Assert.True(player.isLooping);
+            Assert.True(sound.volume < 0.8f);
+            Assert.True(EngineLoop.RunUntil(() => sound.volume == 0.8f, 2));
+            Assert.Equal(Mathf.Max(video.objRange.size.x, video.objRange.size.y) / 2, sound.maxDistance);
+            video.VideoControls.SecondsTo();
+            Assert.Equal(5, player.time);
+            video.VideoControls.SecondsBack();
+            video.VideoControls.SecondsBack();
+            Assert.Equal(0, player.time);
+            EngineLoop.RunFor(0.1f);
+            video.VideoControls.PlayPause();
+            Assert.False(player.isPlaying);
+
+            var audio = Panel<RENDABEX_Header_Audio>("Speaker");
+            AudioSource source = audio.GetComponentInChildren<AudioSource>();
+            Assert.True(EngineLoop.RunUntil(() => source.isPlaying, 5));
+            Assert.Equal("jingle.wav", Text(audio, "Header"));
+            Assert.True(source.loop);
+            Assert.True(EngineLoop.RunUntil(() => source.volume == 0.5f, 2));
+            audio.Stop();
+            Assert.True(source.isPlaying);
+            Assert.True(EngineLoop.RunUntil(() => !source.isPlaying, 2));
+        }
+
+        [Fact]
+        public void Document_DownloadedWithProgress_ThenOpened()
+        {
+            byte[] pdf = Encoding.ASCII.GetBytes("%PDF-1.4 manual");
+            string file = media.Put("manual.pdf", pdf, 400);
+            string preview = media.Put("manual.png", Png(30, 40));
+            JoinMeeting();
+            AddAnnotatedModel(("Manual", Annotation("RENDABEX_Document", "Server", file + ";" + preview)));
+            var document = Panel<RENDABEX_Document>("Manual");
+            Assert.True(EngineLoop.RunUntil(() => document.GetComponentInChildren<RawImage>().texture != null, 5));
+
+            document.objRange.GetComponent<RENDABEXOpenDocument>().CanvasUpdate(document.DownloadFile);
+            EngineLoop.RunFrame();
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>());
+            string path = Application.temporaryCachePath + "/manual.pdf";
+            Assert.True(EngineLoop.RunUntil(() => Application.OpenedURLs.Contains(path), 5));
+            Assert.Equal(pdf, File.ReadAllBytes(path));
+            EngineLoop.RunFrame();
+            Assert.Null(UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>());
+        }
+
+        #endregion
+
+        #region Show, hide, full screen and range
+
+        [Fact]
+        public void ShowAndHide_ByItsButton_AndAllAtOnce()
+        {
+            JoinMeeting();
+            AddAnnotatedModel(("Pump", Annotation("RENDABEX_Scrollable_Text", "Local", "Pump")), ("Valve", Annotation("RENDABEX_Header_Text", "Local", "Valve")));
+            var first = Panel<RENDABEX_Scrollable_Text>("Pump");
+            var second = Panel<RENDABEX_Header_Text>("Valve");
+            Button toggle = first.transform.Find("ToggleCanvas/ToggleButton").GetComponent<Button>();
+            EngineLoop.RunFrame();
+
+            Click(toggle);
+            Assert.False(first.IsEnabled);
+            Assert.False(first.CanvasGroup.interactable);
+            Assert.True(EngineLoop.RunUntil(() => !first.Canvas.gameObject.activeSelf, 2));
+            Assert.Equal(0f, first.CanvasGroup.alpha);
+            Assert.True(second.Canvas.gameObject.activeSelf);
+
+            Click(toggle);
+            Assert.True(first.Canvas.gameObject.activeSelf);
+            Assert.True(EngineLoop.RunUntil(() => first.CanvasGroup.alpha == 1f && first.CanvasGroup.interactable, 2));
+
+            XR_AnnotationManager.HideAllComponents();
+            Assert.True(EngineLoop.RunUntil(() => model.GetComponentsInChildren<BaseComponent>().All(p => !p.Canvas.gameObject.activeSelf), 2));
+            Assert.Equal(3, model.GetComponentsInChildren<BaseComponent>().Length);
+        }
+
+        [Fact]
+        public void FullScreen_AndBackWithEscape()
+        {
+            JoinMeeting();
+            AddAnnotatedModel(("Pump", Annotation("RENDABEX_Scrollable_Text", "Local", "Pump")));
+            var panel = Panel<RENDABEX_Scrollable_Text>("Pump");
+            EngineLoop.RunFrame();
+            Canvas canvas = panel.Canvas;
+            Vector3 position = canvas.transform.position, scale = canvas.transform.localScale;
+            Player input = ReInput.players.GetPlayer(0);
+            bool RuleSet(string tag) => input.controllers.maps.mapEnabler.ruleSets.Find(r => r.tag == tag).enabled;
+
+            panel.objRange.GetComponent<RENDABEXWorldToScreenCanvas>().CanvasSpace();
+            Assert.Equal(RenderMode.ScreenSpaceOverlay, canvas.renderMode);
+            Assert.Same(panel.transform.root, canvas.transform.parent);
+            Assert.Equal(Vector3.one, canvas.transform.localScale);
+            Assert.Equal(200, canvas.sortingOrder);
+            Assert.True(RuleSet("UI"));
+            Assert.False(RuleSet("GAME"));
+            Assert.True(Cursor.visible);
+
+            UnityEngine.Input.SetKey(KeyCode.Escape, true);
+            EngineLoop.RunFrame();
+            UnityEngine.Input.SetKey(KeyCode.Escape, false);
+            Assert.Equal(RenderMode.WorldSpace, canvas.renderMode);
+            Assert.Same(panel.transform, canvas.transform.parent);
+            Assert.Equal(position, canvas.transform.position);
+            Assert.Equal(scale, canvas.transform.localScale);
+            Assert.Equal(100, canvas.sortingOrder);
+            Assert.True(RuleSet("GAME"));
+            Assert.False(RuleSet("UI"));
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        }
+
+        [Fact]
+        public void Range_OnlyNearItsPart_ThePlayerInsideGetsTheInteractionOverlay()
+        {
+            string picture = media.Put("a.png", Png(40, 30));
+            JoinMeeting();
+            AddAnnotatedModel(("Screen", Annotation("RENDABEX_Image", "Server", picture)));
+            var image = Panel<RENDABEX_Image>("Screen");
+            Assert.True(EngineLoop.RunUntil(() => image.GetComponentInChildren<RawImage>().texture != null, 5));
+
+            // The range lies around the part only: the canvas is as large as its part in the world.
+            Vector3 part = Part("Screen").transform.position;
+            Bounds range = image.objRange.bounds;
+            Assert.True(range.Contains(part));
+            Assert.False(range.Contains(part + new Vector3(4f, 0f, 0f)));
+            Assert.False(range.Contains(part + new Vector3(0f, 0f, 4f)));
+            Assert.Equal(1.6f, image.CanvasRectTransform.sizeDelta.x * image.Canvas.transform.lossyScale.x, 3);
+
+            // The local player walks up to the part and away again.
+            GameObject player = Manager.localPlayer.gameObject;
+            Collider body = player.GetComponent<CharacterController>();
+            player.transform.position = part;
+            image.objRange.SendMessage("OnTriggerEnter", body);
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("InteractionCanvas(Clone)") != null, 2));
+            player.transform.position = part + new Vector3(6f, 0f, 0f);
+            image.objRange.SendMessage("OnTriggerExit", body);
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("InteractionCanvas(Clone)") == null, 2));
+        }
+
+        #endregion
+
+        #region Presenter
+
+        [Fact]
+        public void Presenter_ImagePagedForwardAndBack_VideoPositionAndPlayState_ComeBackThroughTheServer()
+        {
+            string a = media.Put("a.png", Png(40, 30)), b = media.Put("b.png", Png(50, 30));
+            string clip = media.Put("tour.mp4", new byte[] { 0, 0, 0, 24 });
+            JoinMeeting("{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777, \"defaultRole\": \"presenter\" }");
+            Assert.True(EngineLoop.RunUntil(() => RENDABEXUserRightsManager.Instance.Presenter, 20), Server.Output);
+            // The loader spawns the networked state of a presenter's panel before the panel.
+            AddAnnotatedModel(("Screen", Annotation("RENDABEX_Image", "Server", a + ";" + b, "presenter:true", signal: "nosignal")),
+                ("Wall", Annotation("RENDABEX_Video", "Server", clip, "presenter:true", signal: "nosignal")));
+            var video = Panel<RENDABEX_Video>("Wall");
+            VideoPlayer player = video.getVideoSource();
+            player.SetUrlMedia(60, 1280, 720);
+
+            var image = Panel<RENDABEX_Image>("Screen");
             RawImage shown = image.GetComponentInChildren<RawImage>();
             Assert.True(EngineLoop.RunUntil(() => shown.texture != null && shown.texture.width == 40, 20));
-            image.UpdatePointer(1);
+            Click(PageButton(image, "Next"));
             Assert.Equal(40, shown.texture.width);
             Assert.True(EngineLoop.RunUntil(() => shown.texture.width == 50, 10));
             Assert.Equal(1f, image.annotationObj.information);
+            Click(PageButton(image, "Previous"));
+            Assert.True(EngineLoop.RunUntil(() => shown.texture.width == 40, 10));
+            Assert.Equal(0f, image.annotationObj.information);
 
-            var video = (RENDABEX_Video)Attach(hall, sync, set, "Wall", "RENDABEX_Video", clip);
-            VideoPlayer player = video.getVideoSource();
-            player.SetUrlMedia(60, 1280, 720);
             Assert.True(EngineLoop.RunUntil(() => video.annotationObj != null && player.isPaused, 20));
             EngineLoop.RunFor(0.1f);
             video.VideoControls.Play();
@@ -480,17 +546,6 @@ namespace Tests
             Assert.Equal(-5.1f, video.annotationObj.information, 2);
         }
 
-        /// <summary>
-        /// As the model loader does for a part whose metadata asks for a presenter panel: the
-        /// networked dummy first, then the panel.
-        /// </summary>
-        private static BaseComponent Attach(GameObject model, RENDABEXAnnotationsSyncManager sync, PrefabSetSCO set, string partName, string type, string reference)
-        {
-            var part = new GameObject(partName);
-            part.transform.SetParent(model.transform, false);
-            part.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { new Vector3(-0.8f, 0f, -0.45f), new Vector3(0.8f, 0.02f, 0.45f) } };
-            sync.SpawnAnnotation(partName, model);
-            return Annotator.AttachSingle(part, set, new[] { partName, type, "", "Server", "0", reference, "presenter:true", "nosignal" });
-        }
+        #endregion
     }
 }

@@ -85,6 +85,16 @@ namespace Tests
 
         protected bool JoinedWithPlayer() => EngineLoop.RunUntil(() => Manager != null && Manager.localPlayer != null, 20);
 
+        protected const string DemoMeeting = "{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777 }";
+
+        /// <summary>The meeting DEMO (the service's JSON object of it) on the dedicated server, with this test as a client in it.</summary>
+        protected void JoinMeeting(string meetingJson = DemoMeeting)
+        {
+            StartMeetingServer(meetingJson);
+            JoinAsClient("DEMO", "Bob");
+            Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
+        }
+
         /// <summary>An asset of a meeting as the operator adds it at the service: the file's address, checksum and pose.</summary>
         protected static string AssetJson(int id, string name, string url, string checksum, string position, string rotation = "0,0,0", string scale = "1,1,1")
         {

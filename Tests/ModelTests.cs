@@ -22,7 +22,6 @@ namespace Tests
     /// </summary>
     public class ModelTests : MeetingTest
     {
-        private const string Demo = "{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777 }";
         private static readonly Vector3 Box = Vector3.one;
         private readonly MediaServer files = new MediaServer();
         private readonly string workingDirectory = Directory.GetCurrentDirectory();
@@ -36,14 +35,6 @@ namespace Tests
         }
 
         #region Helpers
-
-        /// <summary>A meeting on the dedicated server with this test as a client in it.</summary>
-        private void JoinMeeting(string meetingJson = Demo)
-        {
-            StartMeetingServer(meetingJson);
-            JoinAsClient("DEMO", "Bob");
-            Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
-        }
 
         /// <summary>A meeting whose asset bundle (served here) holds these assets under assets/resources/.</summary>
         private void JoinMeetingWithBundle(params (string file, UnityEngine.Object asset)[] assets)
