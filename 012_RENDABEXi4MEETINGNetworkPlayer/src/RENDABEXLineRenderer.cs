@@ -946,7 +946,8 @@ namespace RENDABEX.i4MEETING.Network.Player
 
         private void OnDestroy()
         {
-            if (isLocalPlayer)
+            // Not only while isLocalPlayer: after a logout the client has let go of its player
+            // before the player is destroyed, and its handlers must go all the same.
             {
                 RENDABEXToolEvents.OnActivLaserpointer -= onModeChanged;
                 RENDABEXToolEvents.OnActivSelectTool -= onModeChanged;

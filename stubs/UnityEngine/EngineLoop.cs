@@ -304,6 +304,10 @@ namespace UnityEngine
         {
             foreach (Transform child in go.transform.children.ToArray())
                 DestroyGameObject(child.gameObject);
+            // As the engine does, the object's behaviours are all disabled before any of its
+            // components goes, so OnDisable still finds the others.
+            foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
+                Deactivate(mb);
             foreach (Component c in go.components.ToArray())
                 if (!(c is Transform))
                     DestroyComponent(c);
