@@ -89,7 +89,7 @@ namespace Host
         #region VR pointer
 
         /// <summary>The VR input on the scene's event system: the input module reads VR_InputSystem.</summary>
-        public static VR_InputSystem AddWorldSpaceInput(GameObject eventSystem)
+        private static VR_InputSystem AddWorldSpaceInput(GameObject eventSystem)
         {
             if (eventSystem.GetComponent<EventSystem>() == null)
             {
@@ -100,7 +100,7 @@ namespace Host
         }
 
         /// <summary>The laser pointer on a controller: the ray against the UI layer and its beam.</summary>
-        public static WorldSpaceInput AddVRPointer(Transform controller)
+        private static WorldSpaceInput AddVRPointer(Transform controller)
         {
             GameObject go = Inactive("VR_Pointer", controller);
             var input = go.AddComponent<WorldSpaceInput>().Set("uiLayerMask", (LayerMask)(1 << 5));
@@ -130,6 +130,8 @@ namespace Host
             GameObject root = EngineLoop.NewPrefab(name);
             panel = root.AddComponent<T>();
             GameObject canvasObject = Child(root.transform, "Canvas");
+            // On the UI layer, where the VR pointer's ray looks for panels.
+            canvasObject.layer = 5;
             var canvas = canvasObject.AddComponent<Canvas>();
             canvas.renderMode = RenderMode.WorldSpace;
             var group = canvasObject.AddComponent<CanvasGroup>();

@@ -44,9 +44,14 @@ namespace Host
             MeetingOptionsMenu = OptionsMenuTemplate();
             DirectionalLight();
 
+            // The ground one stands and teleports on: its top at y = 0, on the teleport layer.
             GameObject floor = new GameObject("Floor");
             floor.tag = "Floor";
+            floor.layer = TeleportLayer;
             floor.AddComponent<MeshRenderer>();
+            var ground = floor.AddComponent<BoxCollider>();
+            ground.size = new Vector3(200f, 0.1f, 200f);
+            ground.center = new Vector3(0f, -0.05f, 0f);
             floor.AddComponent<RENDABEXFloorManager>();
 
             GameObject focusLost = EngineLoop.NewPrefab("FocusLostPanel");

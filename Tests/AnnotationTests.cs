@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using beldenia.XR_Input;
 using beldenia.XR_MediaAnnotations;
 using beldenia.XR_MediaAnnotations.Core;
 using beldenia.XR_MediaAnnotations.UI;
@@ -24,8 +23,7 @@ namespace Tests
 {
     /// <summary>
     /// Media annotations on a model's parts: from JSON and from metadata, the panels' content
-    /// (text, table, image, video, audio, document), showing and hiding, the full-screen switch
-    /// and the VR pointer.
+    /// (text, table, image, video, audio, document), showing and hiding and the full-screen switch.
     /// </summary>
     public class AnnotationTests : EngineTest
     {
@@ -370,39 +368,6 @@ namespace Tests
             Assert.True(RuleSet("GAME"));
             Assert.False(RuleSet("UI"));
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        }
-
-        #endregion
-
-        #region VR pointer
-
-        [Fact]
-        public void VRPointer_OnAWorldSpaceCanvas_ClicksTheButton()
-        {
-            MeetingScene();
-            Scenes.AddWorldSpaceInput(new GameObject("EventSystem"));
-            GameObject panel = new GameObject("Panel") { layer = 5 };
-            panel.transform.position = new Vector3(0f, 1.5f, 2f);
-            panel.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-            panel.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 0.01f);
-            panel.AddComponent<GraphicRaycaster>();
-            Button button = Scenes.Button(panel.transform, "Open", "Open");
-            panel.GetComponent<GraphicRaycaster>().hitObjects.Add(button.gameObject);
-            int clicks = 0;
-            button.onClick.AddListener(() => clicks++);
-            var controller = new GameObject("RightController");
-            controller.transform.position = new Vector3(0.2f, 1.4f, 0f);
-            WorldSpaceInput pointer = Scenes.AddVRPointer(controller.transform);
-            EngineLoop.RunFrame();
-            Assert.Same(panel.GetComponent<GraphicRaycaster>(), pointer.TargetRaycaster);
-
-            pointer.Select(true);
-            EngineLoop.RunFrame();
-            pointer.Select(false);
-            EngineLoop.RunFrame();
-            EngineLoop.RunFrame();
-            Assert.Equal(1, clicks);
-            Assert.True(pointer.GetComponentInChildren<SpriteRenderer>(true).gameObject.activeSelf);
         }
 
         #endregion

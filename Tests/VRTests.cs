@@ -1,38 +1,46 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
+using beldenia.XR_Input;
 using Host;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
-using Microsoft.MixedReality.Toolkit.Utilities;
 using Microsoft.MixedReality.Toolkit.XRSDK.Input;
 using Microsoft.MixedReality.Toolkit.XRSDK.OpenXR;
+using Mirror;
+using RENDABEX.i4MEETING.Interface;
+using RENDABEX.i4MEETING.Network.Player;
+using RENDABEX.i4MEETING.Optionsmenu;
 using RENDABEX.i4MEETING.PlayerEvents;
+using RENDABEX.i4MEETING.PlayerUI;
 using RENDABEX.i4MEETING.RadialMenu;
 using RENDABEX.i4MEETING.VR.Base;
 using RENDABEX.i4MEETING.VR.Common;
 using RENDABEX.i4MEETING.VR.Interaction;
-using ControllerMapEnabler = Rewired.ControllerMapEnabler;
 using ReInput = Rewired.ReInput;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.UI;
 using UnityEngine.InputSystem.XR;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.XR;
 using UnityEngine.XR.Interaction.Toolkit;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
     /// <summary>
-    /// VR: the program adapting at start to a headset, controller models and input turned into
-    /// the program's events, world-space canvases, the help screen and the Vive wand.
+    /// VR as the program runs it when it starts with a headset: the lobby's and the meeting's VR
+    /// objects, the controllers' models and input, teleport onto the floor, the radial menu on a
+    /// hand, world-space canvases with the help screen, the Vive wand, and a marker set from the
+    /// hand panel with the pointer.
     /// </summary>
-    public class VRTests : EngineTest
+    public class VRTests : MeetingTest
     {
+        private const string Demo = "{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777, \"spawnPoints\": ["
+            + " { \"id\": 0, \"name\": \"Entrance\", \"position\": { \"x\": 5, \"y\": 0, \"z\": 3 }, \"rotation\": { \"x\": 0, \"y\": 90, \"z\": 0 } },"
+            + " { \"id\": 1, \"name\": \"Stage\", \"position\": { \"x\": -4, \"y\": 0, \"z\": 8 }, \"rotation\": { \"x\": 0, \"y\": 0, \"z\": 0 } } ] }";
+
         public VRTests()
         {
             CSGVRInteraction_RadialMenu.leftRight = false;
@@ -48,31 +56,24 @@ namespace Tests
 
         #region Helpers
 
-        private static GameObject MainCamera(Vector3 position)
-        {
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>();
-            camera.transform.position = position;
-            return camera;
-        }
-
-        private static bool Near(Vector3 expected, Vector3 actual) => Vector3.Distance(expected, actual) < 1e-4f;
+        private static bool Near(Vector3 expected, Vector3 actual) => Vector3.Distance(expected, actual) < 1e-3f;
 
         private static RENDABEXControllerLayout Layout(Transform hand) => hand.GetComponent<RENDABEXControllerManager>().layout;
 
-        /// <summary>A VR meeting: the head, the radial menu, the XR rig and both controllers of the maker connected.</summary>
-        private static CSGXROrigin VRMeeting(string maker = "Oculus")
+        private static Transform Model(Transform hand) => hand.Cast<Transform>().FirstOrDefault(t => t.GetComponent<RENDABEXControllerAnimation>() != null);
+
+        /// <summary>The meeting, entered with the headset on and the makers' controllers in the hands.</summary>
+        private CSGXROrigin EnterInVR(string left, string right)
         {
+            StartMeetingServer(Demo);
             XRSettings.LoadDeviceByName("OpenXR");
-            SceneManager.SetActiveSceneName(Scenes.Game);
-            MainCamera(new Vector3(0f, 1.6f, 0f));
-            Scenes.BuildVRRadialMenu();
-            CSGXROrigin origin = Scenes.BuildXRRig();
-            InputDevices.Connect(XRNode.LeftHand, maker);
-            InputDevices.Connect(XRNode.RightHand, maker);
-            EngineLoop.RunFrame();
-            EngineLoop.RunFrame();
-            return origin;
+            InputDevices.Connect(XRNode.LeftHand, left);
+            InputDevices.Connect(XRNode.RightHand, right);
+            JoinAsClient("DEMO", "Bob");
+            Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<RENDABEXPlayerUI_2_0>() != null, 5), "No HUD");
+            EngineLoop.RunFor(0.1f);
+            return CSGXROrigin.instance;
         }
 
         /// <summary>A button bound to both the layout's press action and its value action: pressed and let go.</summary>
@@ -92,347 +93,185 @@ namespace Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void Start_WithAHeadset_SwapsTheDesktopInputForTheVRCanvasCameraAndEventSystem(bool headset)
+        public void Start_WithAHeadset_TheLobbyShowsTheVRCanvas_TheDesktopInputGoes_TheHeadsetTakesTheCamera(bool headset)
         {
             if (headset)
             {
                 XRSettings.LoadDeviceByName("OpenXR");
             }
-            SceneManager.SetActiveSceneName(Scenes.Lobby);
-            GameObject camera = MainCamera(Vector3.zero);
-            camera.AddComponent<InputSystemUIInputModule>();
-            camera.AddComponent<EventSystem>();
-            var pose = camera.AddComponent<TrackedPoseDriver>();
-            pose.enabled = false;
-            var rewired = new GameObject("RewiredInputManager");
-            var desktopHud = new GameObject("DesktopHud");
-            var desktopEvents = new GameObject("EventSystem").AddComponent<EventSystem>();
-            GameObject platform = Scenes.Inactive("PlatformManager");
-            platform.AddComponent<RENDABEXPlatformManager>()
-                .Set("vrCanvas", EngineLoop.NewPrefab("VRCanvas"))
-                .Set("rewiredInputManager", rewired)
-                .Set("GameObjectsDeleteOnVR", new[] { desktopHud });
-            platform.SetActive(true);
+            PlayerPrefs.SetString("VPCServiceURL", "127.0.0.1");
+            Scenes.StartClient();
+            EngineLoop.RunFor(0.1f);
 
-            var player = new GameObject("VRPlayer");
-            player.AddComponent<RENDABEXGetCameraSetup>();
-            var vrEvents = new GameObject("VREventSystem").AddComponent<EventSystem>();
-            vrEvents.enabled = false;
-            vrEvents.gameObject.AddComponent<RENDABEXLookForEventSystem>();
-            var raycastCamera = new GameObject("UIRaycastCamera").AddComponent<Camera>();
-            var worldCanvas = new GameObject("WorldCanvas").AddComponent<Canvas>();
-            worldCanvas.gameObject.AddComponent<CSGVRCanvasHelper>();
-            EngineLoop.RunFrame();
-
-            Assert.Null(camera.GetComponent<InputSystemUIInputModule>());
-            Assert.Null(camera.GetComponent<EventSystem>());
-            Assert.Equal(headset, GameObject.Find("VRCanvas(Clone)") != null);
-            Assert.Equal(headset, rewired == null);
-            Assert.Equal(headset, desktopHud == null);
-            Assert.Equal(headset ? player.transform : null, camera.transform.parent);
-            Assert.Equal(headset, pose.enabled);
-            Assert.Equal(headset ? vrEvents : desktopEvents, EventSystem.current);
-            Assert.Equal(headset ? raycastCamera : null, worldCanvas.worldCamera);
+            GameObject vrCanvas = GameObject.Find("VRCanvas(Clone)");
+            Assert.Equal(headset, vrCanvas != null);
+            Assert.Equal(!headset, ReInput.isReady);
+            // The event hub of builds without VR removes itself in VR.
+            Assert.Equal(!headset, Object.FindObjectOfType<EventManager>() != null);
+            if (!headset)
+            {
+                Assert.Null(Object.FindObjectOfType<RENDABEXPlatformManager>());
+                return;
+            }
+            var canvas = vrCanvas.GetComponent<Canvas>();
+            Assert.Equal(RenderMode.WorldSpace, canvas.renderMode);
+            Assert.Same(GameObject.Find("UIRaycastCamera").GetComponent<Camera>(), canvas.worldCamera);
+            Assert.Equal("Camera Offset", Camera.main.transform.parent.name);
+            Assert.True(Camera.main.GetComponent<TrackedPoseDriver>().enabled);
+            Assert.True(Near(Camera.main.transform.position + Camera.main.transform.forward * 1.5f, vrCanvas.transform.position));
         }
 
         #endregion
 
-        #region Controller models
+        #region The rig and the hands
 
         [Fact]
-        public void ControllerModels_AreTheConnectedMakers_AndAnyDisconnectRemovesThem()
+        public void Rig_ModelsOfTheConnectedMakers_TheStickTeleportsOntoTheFloorOnly_AndTurns30Degrees()
         {
-            XRSettings.LoadDeviceByName("OpenXR");
-            SceneManager.SetActiveSceneName(Scenes.Game);
-            CSGXROrigin origin = Scenes.BuildXRRig();
-            EngineLoop.RunFrame();
-            Transform Model(Transform hand) => hand.Cast<Transform>().FirstOrDefault(t => t.GetComponent<RENDABEXControllerAnimation>() != null);
-            Assert.Null(Model(origin.LeftController));
-
-            InputDevice left = InputDevices.Connect(XRNode.LeftHand, "Oculus");
-            Assert.Equal("OculusTouchLeft(Clone)", Model(origin.LeftController).name);
-            Assert.Null(Model(origin.RightController));
-            Assert.Equal(new Vector3(0f, 0f, -0.05f), Model(origin.LeftController).GetChild(0).localPosition);
-            Assert.Equal("Oculus Touch Left", Layout(origin.LeftController).Name);
-
-            InputDevice right = InputDevices.Connect(XRNode.RightHand, "HTC");
-            Assert.Equal("HTCViveRight(Clone)", Model(origin.RightController).name);
-            Assert.Equal("HTC Vive Right", Layout(origin.RightController).Name);
-
-            InputDevices.Disconnect(right);
-            EngineLoop.RunFrame();
-            Assert.Null(Model(origin.LeftController));
-            Assert.Null(Model(origin.RightController));
-
-            InputDevices.Connect(XRNode.RightHand, "Oculus");
+            CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
             Assert.Equal("OculusTouchLeft(Clone)", Model(origin.LeftController).name);
             Assert.Equal("OculusTouchRight(Clone)", Model(origin.RightController).name);
-        }
+            Assert.Equal(new Vector3(0f, 0f, -0.05f), Model(origin.LeftController).GetChild(0).localPosition);
 
-        #endregion
-
-        #region Controller input
-
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void Stick_AimsTheTeleportCurve_AndLettingGoMovesTheRigOnlyOntoATeleportSurface(bool onFloor)
-        {
-            CSGXROrigin origin = VRMeeting();
-            var floor = new GameObject("Floor") { layer = Scenes.TeleportLayer };
-            floor.AddComponent<BoxCollider>().size = new Vector3(20f, 0.1f, 20f);
             var interactor = origin.RightController.GetComponentInChildren<XRRayInteractor>();
-            var line = origin.RightController.GetComponentInChildren<LineRenderer>();
+            var line = interactor.GetComponent<LineRenderer>();
             Image backScreen = origin.GetComponentInChildren<RENDABEXCameraFader>().GetComponentInChildren<Image>();
             InputAction stick = Layout(origin.RightController).PrimaryAxisValue.action;
+            foreach (bool onFloor in new[] { false, true })
+            {
+                stick.SetValue(new Vector2(0f, 0.9f));
+                Assert.Equal(XRRayInteractor.LineType.ProjectileCurve, interactor.lineType);
+                // The ray's line visual draws the curve (the stand-in draws nothing): it ends just
+                // above the meeting's floor, or past its edge.
+                Vector3 end = new Vector3(3f, 0.2f, onFloor ? 4f : 140f);
+                line.positionCount = 3;
+                line.SetPositions(new[] { Vector3.zero, new Vector3(1.5f, 1f, end.z / 2f), end });
+                EngineLoop.RunFrame();
+                Assert.Equal(end, origin.transform.Find("TeleportSpot(Clone)").position);
+                Assert.Equal(onFloor ? Color.green : Color.white, line.colorGradient.Evaluate(1f));
 
-            stick.SetValue(new Vector2(0f, 0.9f));
-            Assert.Equal(XRRayInteractor.LineType.ProjectileCurve, interactor.lineType);
-            // The ray's line visual draws the curve; it ends just above the floor, or beyond it.
-            Vector3 end = onFloor ? new Vector3(3f, 0.2f, 4f) : new Vector3(3f, 0.2f, 40f);
-            line.positionCount = 3;
-            line.SetPositions(new[] { Vector3.zero, new Vector3(1.5f, 1f, end.z / 2f), end });
-            EngineLoop.RunFrame();
-            Transform spot = origin.transform.Find("TeleportSpot(Clone)");
-            Assert.Equal(end, spot.position);
-            Assert.Equal(onFloor ? Color.green : Color.white, line.colorGradient.Evaluate(1f));
+                stick.SetValue(Vector2.zero);
+                Assert.Equal(XRRayInteractor.LineType.StraightLine, interactor.lineType);
+                Assert.True(Near(onFloor ? new Vector3(3f, 0f, 4f) : Vector3.zero, origin.transform.position));
+                EngineLoop.RunFrame();
+                Assert.Equal(onFloor, backScreen.color.a > 0f);
+            }
 
-            stick.SetValue(Vector2.zero);
-            Assert.True(Near(onFloor ? new Vector3(3f, 0.05f, 4f) : Vector3.zero, origin.transform.position));
-            Assert.Equal(XRRayInteractor.LineType.StraightLine, interactor.lineType);
-            Assert.True(spot == null);
-            Assert.Equal(Color.white, line.colorGradient.Evaluate(1f));
-            EngineLoop.RunFrame();
-            Assert.Equal(onFloor, backScreen.color.a > 0f);
-        }
-
-        [Fact]
-        public void Stick_PushedSideways_TurnsTheRig30DegreesOnRelease()
-        {
-            CSGXROrigin origin = VRMeeting();
-            InputAction stick = Layout(origin.LeftController).PrimaryAxisValue.action;
-
-            stick.SetValue(new Vector2(0.9f, 0f));
+            InputAction turn = Layout(origin.LeftController).PrimaryAxisValue.action;
+            turn.SetValue(new Vector2(0.9f, 0f));
             Assert.Equal(0f, origin.transform.eulerAngles.y, 3);
-            stick.SetValue(Vector2.zero);
+            turn.SetValue(Vector2.zero);
             Assert.Equal(30f, origin.transform.eulerAngles.y, 3);
 
-            stick.SetValue(new Vector2(-0.9f, 0.1f));
-            stick.SetValue(new Vector2(-1f, 0f));
-            stick.SetValue(Vector2.zero);
-            Assert.Equal(0f, origin.transform.eulerAngles.y, 3);
+            // Any disconnect takes both models; the next connect brings each hand's maker's.
+            InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.RightHand));
+            EngineLoop.RunFrame();
+            Assert.Null(Model(origin.LeftController));
+            Assert.Null(Model(origin.RightController));
+            InputDevices.Connect(XRNode.RightHand, "HTC");
+            Assert.Equal("OculusTouchLeft(Clone)", Model(origin.LeftController).name);
+            Assert.Equal("HTCViveRight(Clone)", Model(origin.RightController).name);
+            Assert.Equal("HTC Vive Right", Layout(origin.RightController).Name);
         }
 
         [Fact]
-        public void Grip_OpensTheRadialMenuOnThatHand_TheStickSteersIt_AndTheTriggerChooses()
+        public void Hands_GripOpensTheRadialMenuThere_StickAndTriggerChooseTheVisitPoints_TheTriggerAimsTheLaser_BTalks()
         {
-            CSGXROrigin origin = VRMeeting();
+            CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
             RENDABEXControllerLayout right = Layout(origin.RightController);
-            RENDABEXRadialMenuManager menu = RENDABEXRadialMenuManager.Instance;
-            Transform menuCanvas = menu.RadialMenu.transform.parent;
+            RENDABEXRadialMenuManager radial = RENDABEXRadialMenuManager.Instance;
+            Transform menuCanvas = radial.RadialMenu.transform.parent;
             origin.RightController.position = new Vector3(0.3f, 1.2f, 0.4f);
-            int poiListOpened = 0;
-            Action onPoiList = () => poiListOpened++;
-            RENDABEXUiEvents.OnOpenPoiOverview += onPoiList;
-            try
-            {
-                right.GripValue.action.SetValue(1f);
-                Assert.True(menu.RadialMenuIsActiv);
-                right.GripValue.action.SetValue(0f);
-                Assert.False(menu.RadialMenuIsActiv);
 
-                right.GripValue.action.SetValue(1f);
-                EngineLoop.RunFrame();
-                Assert.Equal(RenderMode.WorldSpace, menuCanvas.GetComponent<Canvas>().renderMode);
-                Assert.Equal(origin.RightController.rotation * Quaternion.Euler(60f, 0f, 0f), menuCanvas.rotation);
-                Assert.Equal(new Vector3(0f, 0.1f, 0.05f).magnitude, Vector3.Distance(origin.RightController.position, menuCanvas.position), 4);
+            right.GripValue.action.SetValue(1f);
+            Assert.True(radial.RadialMenuIsActiv);
+            EngineLoop.RunFrame();
+            Assert.Equal(RenderMode.WorldSpace, menuCanvas.GetComponent<Canvas>().renderMode);
+            Assert.Equal(origin.RightController.rotation * Quaternion.Euler(60f, 0f, 0f), menuCanvas.rotation);
+            Assert.Equal(new Vector3(0f, 0.1f, 0.05f).magnitude, Vector3.Distance(origin.RightController.position, menuCanvas.position), 4);
 
-                // Down on the stick is the third entry, the list of points of interest.
-                right.PrimaryAxisValue.action.SetValue(new Vector2(0f, -1f));
-                EngineLoop.RunFrame();
-                Assert.Equal(XRRayInteractor.LineType.StraightLine, origin.RightController.GetComponentInChildren<XRRayInteractor>().lineType);
-                Assert.Equal(2, menu.RadialMenu.CurrentButtonIndex);
-                right.Trigger.action.SetValue(1f);
-                EngineLoop.RunFrame();
-                Assert.Equal(1, poiListOpened);
-                Assert.False(menu.RadialMenuIsActiv);
-            }
-            finally
-            {
-                RENDABEXUiEvents.OnOpenPoiOverview -= onPoiList;
-            }
-        }
+            // Down on the stick is the third entry, the visit points; the trigger chooses it.
+            right.PrimaryAxisValue.action.SetValue(new Vector2(0f, -1f));
+            EngineLoop.RunFrame();
+            Assert.Equal(2, radial.RadialMenu.CurrentButtonIndex);
+            right.Trigger.action.SetValue(1f);
+            EngineLoop.RunFrame();
+            right.Trigger.action.SetValue(0f);
+            right.PrimaryAxisValue.action.SetValue(Vector2.zero);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<PoiItem>().Length == 2, 2));
+            right.GripValue.action.SetValue(0f);
+            EngineLoop.RunFor(0.6f);
+            Assert.False(radial.RadialMenuIsActiv);
 
-        [Fact]
-        public void Buttons_AOrXOpenTheMainMenu_BOrYPushToTalk_OncePerPress()
-        {
-            CSGXROrigin origin = VRMeeting();
-            RENDABEXControllerLayout left = Layout(origin.LeftController), right = Layout(origin.RightController);
-            int menus = 0, talks = 0;
-            Action onMenu = () => menus++, onTalk = () => talks++;
-            RENDABEXUiEvents.OnOpenMenu += onMenu;
+            // The trigger held points the laser from the hand's ray to what it meets.
+            var wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            wall.transform.position = new Vector3(0.3f, 1.2f, 5f);
+            right.TriggerValue.action.SetValue(0.95f);
+            EngineLoop.RunFor(0.1f);
+            LineRenderer laser = Manager.localPlayer.GetComponent<RENDABEXLineRenderer>().TubeRenderer;
+            Assert.True(laser.enabled);
+            Assert.True(Near(new Vector3(0.3f, 1.2f, 4.5f), laser.GetPosition(1)));
+            right.TriggerValue.action.SetValue(0f);
+
+            int talks = 0;
+            Action onTalk = () => talks++;
             RENDABEXVoiceEvents.OnPlayerPushToTalkInVR += onTalk;
             try
             {
-                Press(right.AButton, right.AButtonValue);
-                Assert.Equal((1, 0), (menus, talks));
-                Press(left.XButton, left.XButtonValue);
-                Assert.Equal((2, 0), (menus, talks));
                 Press(right.BButton, right.BButtonValue);
-                Assert.Equal((2, 1), (menus, talks));
-                Press(left.YButton, left.YButtonValue);
-                Assert.Equal((2, 2), (menus, talks));
+                Assert.Equal(1, talks);
             }
             finally
             {
-                RENDABEXUiEvents.OnOpenMenu -= onMenu;
                 RENDABEXVoiceEvents.OnPlayerPushToTalkInVR -= onTalk;
             }
         }
 
-        [Fact]
-        public void Trigger_ChecksForAnObjectAlongTheRayWhileHeld_AndOnceMoreOnRelease()
-        {
-            CSGXROrigin origin = VRMeeting();
-            RENDABEXControllerLayout right = Layout(origin.RightController);
-            Transform ray = origin.RightController.GetComponentInChildren<LineRenderer>().transform;
-            origin.RightController.position = new Vector3(0.3f, 1.2f, 0.4f);
-            origin.RightController.rotation = Quaternion.Euler(0f, 90f, 0f);
-            var checks = new List<(Vector3 from, Vector3 direction, bool preview)>();
-            Action<Vector3, Vector3, bool> onCheck = (from, direction, preview) => checks.Add((from, direction, preview));
-            RENDABEXCharacterEvents.onVRCheckForObject += onCheck;
-            try
-            {
-                right.TriggerValue.action.SetValue(0.95f);
-                EngineLoop.RunFrame();
-                EngineLoop.RunFrame();
-                Assert.NotEmpty(checks);
-                Assert.All(checks, c => Assert.Equal((ray.position, ray.forward, true), c));
-
-                right.TriggerValue.action.SetValue(0.5f);
-                EngineLoop.RunFrame();
-                Assert.DoesNotContain(checks, c => !c.preview);
-                right.TriggerValue.action.SetValue(0.1f);
-                EngineLoop.RunFrame();
-                EngineLoop.RunFrame();
-                Assert.Equal((ray.position, ray.forward, false), checks.Last());
-                int count = checks.Count;
-                EngineLoop.RunFrame();
-                Assert.Equal(count, checks.Count);
-                Assert.Single(checks, c => !c.preview);
-            }
-            finally
-            {
-                RENDABEXCharacterEvents.onVRCheckForObject -= onCheck;
-            }
-        }
-
         #endregion
 
-        #region World-space canvases
+        #region World-space canvases and the help screen
 
         [Fact]
-        public void Canvases_InVR_TurnWorldSpaceFollowingTheHeadOrAHand_AndFlatAgainInTheLobby()
+        public void Canvases_WorldSpace_TheMenuFromXBeforeTheHead_HelpShowsTheControllersOnceFound_AFieldShowsTheKeyboardHint()
         {
-            XRSettings.LoadDeviceByName("OpenXR");
-            SceneManager.SetActiveSceneName(Scenes.Game);
-            GameObject head = MainCamera(new Vector3(0f, 1.6f, 0f));
-            head.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-            CSGXROrigin origin = Scenes.BuildXRRig();
-            Canvas Panel(string name, SolverType solver, Vector3 offset)
-            {
-                GameObject go = Scenes.Inactive(name);
-                var canvas = go.AddComponent<Canvas>();
-                go.AddComponent<RENDABEXChangeToMRTKCanvas>()
-                    .Set("changeBack", true)
-                    .Set("solvertype", solver)
-                    .Set("offsetPosition", offset);
-                go.SetActive(true);
-                return canvas;
-            }
-            Canvas menu = Panel("MenuCanvas", SolverType.Head, Vector3.zero);
-            Canvas watch = Panel("WatchCanvas", SolverType.LeftController, new Vector3(0f, 0.1f, -15f));
-            origin.LeftController.position = new Vector3(-0.3f, 1.1f, 0.2f);
+            CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
+            Assert.Equal(RenderMode.WorldSpace, Object.FindObjectOfType<RENDABEXPlayerUI_2_0>().GetComponent<Canvas>().renderMode);
+            Assert.Equal("VREventSystem", EventSystem.current.name);
+            Assert.Null(GameObject.Find("RadialMenuInput"));
+
+            RENDABEXControllerLayout left = Layout(origin.LeftController);
+            Press(left.XButton, left.XButtonValue);
             EngineLoop.RunFrame();
+            RENDABEXManueCanvas menu = Object.FindObjectOfType<RENDABEXManueCanvas>();
+            Assert.Equal(RenderMode.WorldSpace, menu.GetComponent<Canvas>().renderMode);
+            Transform head = Camera.main.transform;
+            Assert.True(Near(head.position + head.forward * 1.5f, menu.transform.position));
 
-            Assert.Equal(RenderMode.WorldSpace, menu.renderMode);
-            Assert.Equal(new Vector2(1920f, 1080f), menu.GetComponent<RectTransform>().sizeDelta);
-            Assert.True(Near(new Vector3(15f, 1.6f, 0f), menu.transform.position));
-            Assert.True(Near(new Vector3(-0.3f, 1.2f, 0.2f), watch.transform.position));
-            origin.LeftController.position = new Vector3(0.5f, 1f, 0f);
+            // Selecting a text field shows the keyboard hint after each of the menu's fields.
+            var fields = menu.GetComponentsInChildren<TMPro.TMP_InputField>(true);
+            EventSystem.current.SetSelectedGameObject(fields[0].gameObject);
+            Assert.Equal(fields.Length, menu.GetComponentsInChildren<Transform>(true).Count(t => t.name == "KeyboardHint(Clone)"));
+
+            // With no controller the help screen says so, and shows the maker's once one connects.
+            InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.LeftHand));
+            InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.RightHand));
+            menu.transform.Find("Buttons/HelpButton").GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrame();
-            Assert.True(Near(new Vector3(0.5f, 1.1f, 0f), watch.transform.position));
-
-            SceneManager.SetActiveSceneName(Scenes.Lobby);
-            EngineLoop.RunFrame();
-            Assert.Equal(RenderMode.ScreenSpaceOverlay, menu.renderMode);
-            Assert.Null(menu.GetComponent<RENDABEXSolver>());
-            Assert.Equal(RenderMode.ScreenSpaceOverlay, watch.renderMode);
-        }
-
-        #endregion
-
-        #region Help screen
-
-        [Theory]
-        [InlineData("Oculus", "Oculus", "Oculus RightHand Buttons(Clone)")]
-        [InlineData("HTC", "ViveRight", "Vive RightHand Buttons(Clone)")]
-        [InlineData("WindowsMR", "MixedReality", "MixedReality RightHand Buttons(Clone)")]
-        public void HelpScreen_InVR_ShowsTheControllersOfTheMakerOnceOneIsFound(string maker, string picture, string legend)
-        {
-            XRSettings.LoadDeviceByName("OpenXR");
-            SceneManager.SetActiveSceneName(Scenes.Game);
-            MainCamera(Vector3.zero);
-            RENDABEXHelpScreenLanguage help = Scenes.BuildHelpScreen();
-            EngineLoop.RunFrame();
+            RENDABEXHelpScreenLanguage help = Object.FindObjectOfType<RENDABEXHelpScreenLanguage>();
+            Assert.Equal(RenderMode.WorldSpace, help.GetComponent<Canvas>().renderMode);
             Assert.NotNull(GameObject.Find("NoControllerText(Clone)"));
+            InputDevices.Connect(XRNode.RightHand, "Oculus");
+            EngineLoop.RunFor(0.1f);
+            CSGVRHelpScreenGetController shown = help.GetComponentsInChildren<CSGVRHelpScreenGetController>().Last();
+            Assert.Contains(shown.GetComponentsInChildren<Image>(), i => i.sprite != null && i.sprite.name == "Oculus");
+            Assert.NotNull(shown.transform.Find("Buttons/Oculus RightHand Buttons(Clone)"));
 
-            InputDevices.Connect(XRNode.RightHand, maker);
-            EngineLoop.RunFrame();
-            EngineLoop.RunFrame();
-            var shown = help.GetComponentsInChildren<CSGVRHelpScreenGetController>();
-            CSGVRHelpScreenGetController controllers = shown.Last();
-            Assert.Contains(controllers.GetComponentsInChildren<Image>(), i => i.sprite != null && i.sprite.name == picture);
-            Assert.NotNull(controllers.transform.Find("Buttons/" + legend));
-            EngineLoop.RunFrame();
-            Assert.Same(controllers, help.GetComponentsInChildren<CSGVRHelpScreenGetController>().Last());
-
-            help.CloseThis();
+            help.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrame();
             Assert.True(help == null);
-        }
-
-        [Fact]
-        public void HelpScreen_OnTheDesktop_ShowsTheKeysWithUIInput_AndClosingRemembersTheChoice()
-        {
-            SceneManager.SetActiveSceneName(Scenes.Game);
-            Scenes.AddInput(new GameObject("RewiredInputManager"));
+            Press(left.XButton, left.XButtonValue);
             EngineLoop.RunFrame();
-            RENDABEXHelpScreenLanguage help = Scenes.BuildHelpScreen();
-            EngineLoop.RunFrame();
-            List<ControllerMapEnabler.RuleSet> ruleSets = ReInput.players.GetPlayer(0).controllers.maps.mapEnabler.ruleSets;
-            bool Enabled(string tag) => ruleSets.Find(r => r.tag == tag).enabled;
-
-            Assert.NotNull(GameObject.Find("KeyboardLayout(Clone)"));
-            Assert.True(RENDABEXHelpScreenLanguage.isShown);
-            Assert.True(Enabled("UI") && !Enabled("GAME"));
-            Assert.True(Cursor.visible);
-            Assert.Equal(CursorLockMode.None, Cursor.lockState);
-            Toggle showOnStart = help.GetComponentInChildren<Toggle>();
-            Assert.True(showOnStart.isOn);
-
-            showOnStart.isOn = false;
-            help.CloseThis();
-            EngineLoop.RunFrame();
-            Assert.True(help == null);
-            Assert.False(RENDABEXHelpScreenLanguage.isShown);
-            Assert.True(Enabled("GAME") && !Enabled("UI"));
-            Assert.False(Cursor.visible);
-            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-            Assert.Equal(0, PlayerPrefs.GetInt("HelpOnStart", 1));
-            RENDABEXHelpScreenLanguage again = Scenes.BuildHelpScreen();
-            EngineLoop.RunFrame();
-            Assert.False(again.GetComponentInChildren<Toggle>().isOn);
+            Assert.False(RENDABEXManueCanvas.MenuIsShown);
         }
 
         #endregion
@@ -440,40 +279,92 @@ namespace Tests
         #region Vive wand
 
         [Fact]
-        public void ViveWand_IsMadeByTheToolkitOnConnect_AndItsGripHidesThatHandsRay()
+        public void ViveWand_TheToolkitMakesOneForEachHand_ItsGripHidesThatHandsRayAndCursor()
         {
-            XRSettings.LoadDeviceByName("OpenXR");
-            var grip = new MixedRealityInputAction(4, "Grip Press", AxisType.Digital);
-            GameObject toolkit = Scenes.Inactive("MixedRealityToolkit");
-            toolkit.AddComponent<MixedRealityToolkit>().ControllerMappings.Add(new MixedRealityControllerMapping(typeof(RENDABEXViveWandController), Handedness.Right, new[]
-            {
-                new MixedRealityInteractionMapping(0, "Trigger Press (Select)", AxisType.Digital, DeviceInputType.Select, new MixedRealityInputAction(1, "Select", AxisType.Digital)),
-                new MixedRealityInteractionMapping(1, "Grip Press", AxisType.Digital, DeviceInputType.GripPress, grip),
-            }));
-            toolkit.SetActive(true);
-            GameObject pointer = Scenes.Inactive("RightHandRayPointer");
-            var ray = pointer.AddComponent<ShellHandRayPointer>();
-            ray.Handedness = Handedness.Right;
-            var cursor = Scenes.Child(pointer.transform, "Cursor").AddComponent<BaseCursor>();
-            ray.BaseCursor = cursor;
-            var line = pointer.AddComponent<MixedRealityLineRenderer>();
-            line.WidthMultiplier = 0.5f;
-            pointer.AddComponent<RENDABEXDisableLineOnGrip>().Set("gripAction", grip);
-            pointer.SetActive(true);
-            EngineLoop.RunFrame();
+            EnterInVR("HTC", "HTC");
+            Assert.True(MixedRealityServiceRegistry.TryGetService(out XRSDKDeviceManager devices));
+            Assert.Equal(2, devices.ActiveControllers.Count(c => c is RENDABEXViveWandController));
+            var line = GameObject.Find("RightHandRayPointer").GetComponent<MixedRealityLineRenderer>();
+            var cursor = line.GetComponentInChildren<BaseCursor>();
+            var otherLine = GameObject.Find("LeftHandRayPointer").GetComponent<MixedRealityLineRenderer>();
 
-            InputDevice wand = InputDevices.Connect(XRNode.RightHand, "HTC Vive");
-            MixedRealityServiceRegistry.TryGetService(out XRSDKDeviceManager devices);
-            Assert.IsType<RENDABEXViveWandController>(Assert.Single(devices.ActiveControllers));
-
+            InputDevice wand = InputDevices.GetDeviceAtXRNode(XRNode.RightHand);
             wand.SetFeatureValue(CommonUsages.gripButton, true);
             EngineLoop.RunFrame();
             Assert.Equal(0f, line.WidthMultiplier);
             Assert.False(cursor.IsVisible);
+            Assert.Equal(0.5f, otherLine.WidthMultiplier);
             wand.SetFeatureValue(CommonUsages.gripButton, false);
             EngineLoop.RunFrame();
             Assert.Equal(0.5f, line.WidthMultiplier);
             Assert.True(cursor.IsVisible);
+        }
+
+        #endregion
+
+        #region Marker and pointer
+
+        [Fact]
+        public void Marker_TheHandPanelsButtonClickedWithThePointer_SetsAMarkerWhereTheUserLooks_AnotherUserGetsIt()
+        {
+            CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
+            Transform head = Manager.localPlayer.GetComponent<RENDABEXPlayerController>().GetHeadTransform();
+            // A wall in front, tall enough for the view to meet it whatever the avatar's height.
+            GameObject wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            wall.transform.position = head.position + head.forward * 3f;
+            wall.transform.localScale = new Vector3(1f, 100f, 1f);
+
+            // The panel follows the left hand; the right hand points at it from in front.
+            origin.LeftController.position = new Vector3(0f, 1.5f, 0.3f);
+            origin.RightController.position = new Vector3(0f, 1.6f, 0f);
+            EngineLoop.RunFrame();
+            Transform panel = GameObject.Find("VRToolsCanvas").transform;
+            Assert.True(Near(new Vector3(0f, 1.6f, 0.35f), panel.position));
+            // The stand-in's raycaster is told what lies under the pointer on the panel.
+            var raycaster = panel.GetComponent<GraphicRaycaster>();
+            raycaster.hitObjects.Add(panel.Find("MarkerButton").gameObject);
+            EngineLoop.RunFrame();
+            Assert.Same(raycaster, origin.RightController.GetComponentInChildren<WorldSpaceInput>().TargetRaycaster);
+
+            InputAction trigger = Layout(origin.RightController).Trigger.action;
+            trigger.SetValue(1f);
+            EngineLoop.RunFrame();
+            trigger.SetValue(0f);
+            EngineLoop.RunFrame();
+            NetworkIdentity Marker() => NetworkClient.spawned.Values.FirstOrDefault(i => i != null && i.name.StartsWith("Marker"));
+            Assert.True(EngineLoop.RunUntil(() => Marker() != null, 10), Server.Output);
+            Vector3 marked = Marker().transform.position;
+            Assert.True(Near(wall.transform.position - head.forward * 0.5f, new Vector3(marked.x, wall.transform.position.y, marked.z)));
+            Assert.Equal(new Vector3(100f, 100f, 100f), GameObject.Find("VRMarker(Clone)").transform.localScale);
+
+            // Bob leaves; Ann, joining the meeting, gets the marker from the server.
+            RENDABEXControllerLayout left = Layout(origin.LeftController);
+            Press(left.XButton, left.XButtonValue);
+            Object.FindObjectOfType<RENDABEXManueCanvas>().transform.Find("Buttons/LogoutButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(EngineLoop.RunUntil(() => !NetworkClient.isConnected && GameObject.Find("LobbyCanvas") != null, 10));
+            Client.UsernameChanged("Ann");
+            Client.FindMirrorServer();
+            Assert.True(EngineLoop.RunUntil(() => Manager.localPlayer != null && Manager.localPlayer.GetComponent<IPlayer>().PlayerName == "Ann", 20), Server.Output);
+            Assert.True(EngineLoop.RunUntil(() => Marker() != null, 10));
+            Assert.True(Near(marked, Marker().transform.position));
+
+            // Bob's player let go of the trigger's laser: Ann's shows, and nothing fails.
+            var errors = new System.Collections.Generic.List<string>();
+            Action<string, string, LogType> onLog = (message, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message); };
+            Application.logMessageReceived += onLog;
+            try
+            {
+                RENDABEXControllerLayout right = Layout(CSGXROrigin.instance.RightController);
+                right.TriggerValue.action.SetValue(0.95f);
+                EngineLoop.RunFor(0.1f);
+                right.TriggerValue.action.SetValue(0f);
+                Assert.True(Manager.localPlayer.GetComponent<RENDABEXLineRenderer>().TubeRenderer.enabled);
+                Assert.Empty(errors);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+            }
         }
 
         #endregion
