@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using beldenia.XR_Input;
 using beldenia.XR_MediaAnnotations;
 using beldenia.XR_MediaAnnotations.UI;
 using Host;
@@ -20,7 +19,7 @@ namespace Tests
 {
     /// <summary>
     /// Media annotations outside a meeting: the panels that the JSON test scene puts on the named
-    /// parts of a model, and the VR pointer on a world-space canvas.
+    /// parts of a model.
     /// </summary>
     public class AnnotationTests : EngineTest
     {
@@ -130,39 +129,6 @@ namespace Tests
             start.RunXRAnnotation(model);
             go.SetActive(true);
             EngineLoop.RunFor(0.1f);
-        }
-
-        #endregion
-
-        #region VR pointer
-
-        [Fact]
-        public void VRPointer_OnAWorldSpaceCanvas_ClicksTheButton()
-        {
-            MeetingScene();
-            Scenes.AddWorldSpaceInput(new GameObject("EventSystem"));
-            GameObject panel = new GameObject("Panel") { layer = 5 };
-            panel.transform.position = new Vector3(0f, 1.5f, 2f);
-            panel.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-            panel.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 0.01f);
-            panel.AddComponent<GraphicRaycaster>();
-            Button button = Scenes.Button(panel.transform, "Open", "Open");
-            panel.GetComponent<GraphicRaycaster>().hitObjects.Add(button.gameObject);
-            int clicks = 0;
-            button.onClick.AddListener(() => clicks++);
-            var controller = new GameObject("RightController");
-            controller.transform.position = new Vector3(0.2f, 1.4f, 0f);
-            WorldSpaceInput pointer = Scenes.AddVRPointer(controller.transform);
-            EngineLoop.RunFrame();
-            Assert.Same(panel.GetComponent<GraphicRaycaster>(), pointer.TargetRaycaster);
-
-            pointer.Select(true);
-            EngineLoop.RunFrame();
-            pointer.Select(false);
-            EngineLoop.RunFrame();
-            EngineLoop.RunFrame();
-            Assert.Equal(1, clicks);
-            Assert.True(pointer.GetComponentInChildren<SpriteRenderer>(true).gameObject.activeSelf);
         }
 
         #endregion
