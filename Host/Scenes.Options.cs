@@ -5,6 +5,7 @@ using RENDABEX.i4MEETING.UI.Common;
 using RENDABEX.i4MEETING.UI.Lobby;
 using RENDABEX.i4MEETING.VR.Common;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -181,10 +182,14 @@ namespace Host
 
             GameObject models = Child(panel.transform, "Models");
             var modelGroup = models.AddComponent<ToggleGroup>();
+            // None is switched on by the group itself: the opener of the menu shows the saved model.
+            modelGroup.allowSwitchOff = true;
             for (int i = 0; i < 2; i++)
             {
                 GameObject model = Child(models.transform, "Model" + i);
-                model.AddComponent<Toggle>().group = modelGroup;
+                var toggle = model.AddComponent<Toggle>();
+                toggle.group = modelGroup;
+                UnityEventTools.AddIntPersistentListener(toggle.onValueChanged, character.TriggerCharacterChange, i);
                 Child(model.transform, "Image").AddComponent<Image>();
             }
             GameObject colors = Child(panel.transform, "Colors");
@@ -192,7 +197,7 @@ namespace Host
             {
                 GameObject swatch = Child(colors.transform, "Color" + colors.transform.childCount);
                 swatch.AddComponent<Image>().color = color;
-                swatch.AddComponent<Button>();
+                UnityEventTools.AddIntPersistentListener(swatch.AddComponent<Button>().onClick, character.TriggerCharColor, colors.transform.childCount - 1);
             }
             character.Set("content", models).Set("colorContent", colors).Set("playerNameInputField", name);
 
@@ -203,13 +208,13 @@ namespace Host
                 .Set("DefaultValue", "1.70")
                 .Set("prefType", RENDABEXGlobals.PlayerPrefType.FLOAT);
             // After the binding on the same field: a value put back by the check is the one saved.
-            heightInput.gameObject.AddComponent<RENDABEXHightInputTMPro>()
+            var hight = heightInput.gameObject.AddComponent<RENDABEXHightInputTMPro>()
                 .Set("Highttext", heightInput)
                 .Set("MaxHeight", 2.1f)
                 .Set("MinHeight", 1.2f)
                 .Set("Default", 1.7f);
-            Button(height.transform, "UpButton", "+");
-            Button(height.transform, "DownButton", "-");
+            UnityEventTools.AddFloatPersistentListener(Button(height.transform, "UpButton", "+").onClick, hight.upHight, 0.1f);
+            UnityEventTools.AddFloatPersistentListener(Button(height.transform, "DownButton", "-").onClick, hight.DownHight, 0.1f);
 
             GameObject speed = Child(panel.transform, "Laufgeschwindigkeit");
             Slider speedSlider = Slider(speed.transform, "SpeedSlider", 1f, 7f, 4f);

@@ -330,6 +330,8 @@ namespace Tests
             {
                 RENDABEXManueCanvas menu = OpenFromLobby();
                 ShowTab(menu, "ControlsTab");
+                // The rows the panel made when the menu opened go at the end of the frame.
+                EngineLoop.RunFrame();
                 Transform rows = menu.transform.Find("ControlsPanel/Rows");
                 RENDABEXButtonRow jump = rows.GetComponentsInChildren<RENDABEXButtonRow>().Single(r => r.ActionName.text == "JUMP");
                 Assert.Equal("Space", jump.ActionSetText.text);
@@ -445,12 +447,15 @@ namespace Tests
             name.ActivateInputField();
             name.text = "Robert";
             name.DeactivateInputField();
-            var character = menu.GetComponent<RENDABEXTriggerCharacterEvents>();
-            character.TriggerCharacterChange(0);
-            character.TriggerCharColor(3);
+            Part<Toggle>(menu, "AvatarPanel/Models/Model0").isOn = true;
+            Click(menu, "AvatarPanel/Colors/Color3");
+            Assert.Equal(new Color(0.8f, 0.2f, 0.2f), Part<Image>(menu, "AvatarPanel/Models/Model1/Image").color);
             Part<Slider>(menu, "AvatarPanel/Laufgeschwindigkeit/SpeedSlider").value = 6f;
             Part<Slider>(menu, "AvatarPanel/Sprunghoehe/JumpSlider").value = 4f;
-            Part<RENDABEXHightInputTMPro>(menu, "AvatarPanel/AugenHoehe/HeightInput").upHight(0.2f);
+            foreach (string button in new[] { "UpButton", "UpButton", "UpButton", "DownButton" })
+            {
+                Click(menu, "AvatarPanel/AugenHoehe/" + button);
+            }
 
             Assert.Equal(18f, player.PlayerSpeed);
             Assert.True(EngineLoop.RunUntil(() => player.PlayerName == "Robert" && ShownModel(player) == 0 && player.PlayerSkinColor.r == 0.8f, 10));
@@ -464,6 +469,52 @@ namespace Tests
             EngineLoop.RunFrame();
             ReInput.players.GetPlayer(0).SetButton("JUMP", false);
             Assert.Equal(Mathf.Sqrt(4f * 2f * 9.81f) - 9.81f * Time.deltaTime, player.velocity.y, 3);
+        }
+
+        [Fact]
+        public void Meeting_TheViewTurnsWhileGameInputIsOn_TheTalkKeyIsBound_AHiddenControlsTabFollowsTheLanguage()
+        {
+            JoinDemo();
+            EngineLoop.RunFrame();
+            var player = Manager.localPlayer.GetComponent<RENDABEXPlayerController>();
+            Transform head = player.GetHeadTransform();
+
+            // The mouse turns the player and tilts the head, no further than straight up.
+            Rewired.Player input = ReInput.players.GetPlayer(0);
+            input.SetAxis("HORIZONTALVIEW", 30f);
+            input.SetAxis("VERTICALVIEW", 50f);
+            EngineLoop.RunFrame();
+            EngineLoop.RunFrame();
+            input.SetAxis("VERTICALVIEW", 0f);
+            Assert.Equal(60f, player.transform.eulerAngles.y, 1);
+            Assert.Equal(270f, head.localEulerAngles.x, 1);
+
+            // With the menu open the view stays.
+            RENDABEXManueCanvas menu = OpenInMeeting();
+            EngineLoop.RunFrame();
+            input.SetAxis("HORIZONTALVIEW", 0f);
+            Assert.Equal(60f, player.transform.eulerAngles.y, 1);
+            Assert.True(EngineLoop.RunUntil(() => Mathf.Abs(player.PlayerHeadRotationEuler.x - 270f) < 0.1f, 10));
+
+            // The tutorial shows the key that talks.
+            ShowTab(menu, "ExtrasTab");
+            Part<Toggle>(menu, "ExtrasPanel/HowTo/HowToToggle").isOn = false;
+            Part<Toggle>(menu, "ExtrasPanel/HowTo/HowToToggle").isOn = true;
+            Assert.Equal("V", GameObject.Find("HowTo_2_0(Clone)").transform.Find("Speak").GetComponent<TMP_Text>().text);
+
+            // The Controls tab, hidden while the language changes, names the keys in the new one.
+            ShowTab(menu, "ControlsTab");
+            EngineLoop.RunFrame();
+            TMP_Text JumpKey() => menu.transform.Find("ControlsPanel/Rows").GetComponentsInChildren<RENDABEXButtonRow>().Single(r => r.ActionName.text == "JUMP").ActionSetText;
+            Assert.Equal("Space", JumpKey().text);
+            ShowTab(menu, "SettingsTab");
+            EngineLoop.RunFrame();
+            Part<TMP_Dropdown>(menu, "SettingsPanel/Language/LanguageDropdown").value = 1;
+            EngineLoop.RunFrame();
+            Assert.Equal("German", LeanLocalization.CurrentLanguage);
+            ShowTab(menu, "ControlsTab");
+            EngineLoop.RunFrame();
+            Assert.Equal("Leertaste", JumpKey().text);
         }
 
         [Fact]

@@ -287,6 +287,16 @@ namespace RENDABEX.i4MEETING.Network.Player
             vertical = input.GetAxis("WALK");
             running = input.GetButton("SPRINT");
 
+            // The view (the mouse by default; its sensitivity is the input's): the player turns
+            // about its up axis, the head looks up and down, at most straight up or down.
+            transform.Rotate(0f, input.GetAxis("HORIZONTALVIEW"), 0f);
+            if (head != null)
+            {
+                Vector3 look = head.localEulerAngles;
+                look.x = Mathf.Clamp(Mathf.DeltaAngle(0f, look.x) - input.GetAxis("VERTICALVIEW"), -90f, 90f);
+                head.localEulerAngles = look;
+            }
+
             // Fallen out of the world: whoever handles it puts the player back.
             if (transform.position.y < -10f)
             {

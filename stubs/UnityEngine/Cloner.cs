@@ -165,6 +165,8 @@ namespace UnityEngine
                 for (int i = 0; i < ne.listeners.Count; i++)
                     if (ne.listeners[i].Target is Object target && map.TryGetValue(target, out Object mappedTarget))
                         ne.listeners[i] = Delegate.CreateDelegate(ne.listeners[i].GetType(), mappedTarget, ne.listeners[i].Method);
+                    else if (ne.listeners[i].Target is UnityEventBase.FixedArgumentCall f && f.Method.Target is Object fixedTarget && map.TryGetValue(fixedTarget, out mappedTarget))
+                        ne.listeners[i] = new UnityEventBase.FixedArgumentCall(Delegate.CreateDelegate(f.Method.GetType(), mappedTarget, f.Method.Method), f.Argument).AsListener;
                 copied = ne;
                 return true;
             }

@@ -248,7 +248,11 @@ namespace UnityEngine
             bool now = go.activeInHierarchy;
             if (now == wasActive)
                 return;
-            var affected = go.SelfAndDescendants(true).Where(g => g.activeSelf).ToList();
+            // The object itself and the active ones below it, whose active state in the hierarchy changes.
+            var affected = new List<GameObject>();
+            foreach (GameObject g in go.SelfAndDescendants(true))
+                if (g == go || g.activeSelf && affected.Contains(g.transform.parent.gameObject))
+                    affected.Add(g);
             foreach (GameObject g in affected)
                 foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToArray())
                 {

@@ -1,6 +1,7 @@
 // Stand-in for the game engine's UnityEngine.Events: UnityAction and UnityEvent with zero to four
 // arguments. Listeners are kept in order and called by Invoke; a listener that throws is logged
-// and the rest still run.
+// and the rest still run. UnityEditor.Events.UnityEventTools stands in for the editor's persistent
+// calls with a fixed argument, with which the host wires the prefabs' controls.
 using System;
 using System.Collections.Generic;
 
@@ -34,7 +35,10 @@ namespace UnityEngine.Events
             {
                 try
                 {
-                    d.DynamicInvoke(args);
+                    if (d.Target is FixedArgumentCall fixedCall)
+                        fixedCall.Invoke();
+                    else
+                        d.DynamicInvoke(args);
                 }
                 catch (System.Reflection.TargetInvocationException e)
                 {
@@ -42,6 +46,25 @@ namespace UnityEngine.Events
                 }
             }
         }
+
+        /// <summary>A persistent call with a fixed argument: the method gets that argument, whatever the event passes.</summary>
+        internal sealed class FixedArgumentCall
+        {
+            internal readonly Delegate Method;
+            internal readonly object Argument;
+
+            internal FixedArgumentCall(Delegate method, object argument)
+            {
+                Method = method;
+                Argument = argument;
+            }
+
+            internal Action AsListener => Invoke;
+
+            internal void Invoke() => Method.DynamicInvoke(Argument);
+        }
+
+        internal void AddFixedArgumentCall(Delegate method, object argument) => Add(new FixedArgumentCall(method, argument).AsListener);
 
         /// <summary>Stand-in for the engine's copy of the persistent (inspector) listeners.</summary>
         internal void CopyListenersTo(UnityEventBase other)
@@ -81,5 +104,18 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
         public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) => Call(arg0, arg1, arg2);
+    }
+}
+
+namespace UnityEditor.Events
+{
+    using UnityEngine.Events;
+
+    /// <summary>Stand-in for the editor's persistent calls with a fixed argument (a prefab's control calling a method with a value).</summary>
+    public static class UnityEventTools
+    {
+        public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument) => unityEvent.AddFixedArgumentCall(call, argument);
+
+        public static void AddFloatPersistentListener(UnityEventBase unityEvent, UnityAction<float> call, float argument) => unityEvent.AddFixedArgumentCall(call, argument);
     }
 }
