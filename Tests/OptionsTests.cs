@@ -509,8 +509,8 @@ namespace Tests
             // The Controls tab, hidden while the language changes, names the keys in the new one.
             ShowTab(menu, "ControlsTab");
             EngineLoop.RunFrame();
-            TMP_Text JumpKey() => menu.transform.Find("ControlsPanel/Rows").GetComponentsInChildren<RENDABEXButtonRow>().Single(r => r.ActionName.text == "JUMP").ActionSetText;
-            Assert.Equal("Space", JumpKey().text);
+            TMP_Text Key(string action) => menu.transform.Find("ControlsPanel/Rows").GetComponentsInChildren<RENDABEXButtonRow>().Single(r => r.ActionName.text == action).ActionSetText;
+            Assert.Equal("Space", Key("Jump").text);
             ShowTab(menu, "SettingsTab");
             EngineLoop.RunFrame();
             Part<TMP_Dropdown>(menu, "SettingsPanel/Language/LanguageDropdown").value = 1;
@@ -518,7 +518,7 @@ namespace Tests
             Assert.Equal("German", LeanLocalization.CurrentLanguage);
             ShowTab(menu, "ControlsTab");
             EngineLoop.RunFrame();
-            Assert.Equal("Leertaste", JumpKey().text);
+            Assert.Equal("Leertaste", Key("Springen").text);
         }
 
         [Fact]
