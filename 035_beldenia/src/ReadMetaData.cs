@@ -120,9 +120,9 @@ public class ReadMetaData : MonoBehaviour
                             if (metaDataCollection.TryGetValue(metaKey, out AssimpMetadata assimpMetaData))
                             {
                                 string aname = assimpMetaData.MetadataValue.ToString();
-                                // Only the segment after a "VFM", "VFP", "VFT" or "VFTEX"
-                                // '#'-segment is returned, e.g. "VFM#steel" gives "steel"; without
-                                // such a segment the result is null and the entry is ignored.
+                                // Only the segment after a "VFM", "VFMAT", "VFP", "VFPRE", "VFT" or
+                                // "VFTEX" '#'-segment is returned, e.g. "VFM#steel" gives "steel";
+                                // without such a segment the result is null and the entry is ignored.
                                 string name = ReturnMappingString(aname);
                                 if (name != null && name != "")
                                 {
@@ -608,9 +608,9 @@ public class ReadMetaData : MonoBehaviour
     }
 
     /// <summary>
-    /// Splits on '#' and returns the segment right after the first segment equal to "VFM", "VFP",
-    /// "VFT" or "VFTEX"; returns null if there is none or it is the last segment, e.g.
-    /// "VFP#door#x" gives "door".
+    /// Splits on '#' and returns the segment right after the first segment equal to "VFM", "VFMAT",
+    /// "VFP", "VFPRE", "VFT" or "VFTEX"; returns null if there is none or it is the last segment,
+    /// e.g. "VFP#door#x" gives "door".
     /// </summary>
     private string ReturnMappingString(string strIn)
     {
@@ -629,7 +629,7 @@ public class ReadMetaData : MonoBehaviour
                 break;
             }
 
-            if (s == "VFM" || s == "VFP" || s == "VFT" || s == "VFTEX")
+            if (s == "VFM" || s == "VFMAT" || s == "VFP" || s == "VFPRE" || s == "VFT" || s == "VFTEX")
             {
                 bStore = true;
             }
