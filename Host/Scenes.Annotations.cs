@@ -103,11 +103,15 @@ namespace Host
             return eventSystem.AddComponent<VR_InputSystem>();
         }
 
-        /// <summary>The laser pointer on a controller: the ray against the UI layer and its beam.</summary>
+        /// <summary>
+        /// The laser pointer on a controller: the ray against the layers of the world-space
+        /// canvases and its beam. The scene's canvases are on the UI layer; an annotation panel's
+        /// canvas is on layer 1 while it stands in the world (RENDABEXWorldToScreenCanvas puts it there).
+        /// </summary>
         private static WorldSpaceInput AddVRPointer(Transform controller)
         {
             GameObject go = Inactive("VR_Pointer", controller);
-            var input = go.AddComponent<WorldSpaceInput>().Set("uiLayerMask", (LayerMask)(1 << 5));
+            var input = go.AddComponent<WorldSpaceInput>().Set("uiLayerMask", (LayerMask)(1 << 5 | 1 << 1));
             var line = go.AddComponent<LineRenderer>();
             var gaze = Child(go.transform, "Gaze").AddComponent<SpriteRenderer>();
             go.AddComponent<VR_Pointer>()
@@ -134,8 +138,6 @@ namespace Host
             GameObject root = EngineLoop.NewPrefab(name);
             panel = root.AddComponent<T>();
             GameObject canvasObject = Child(root.transform, "Canvas");
-            // On the UI layer, where the VR pointer's ray looks for panels.
-            canvasObject.layer = 5;
             var canvas = canvasObject.AddComponent<Canvas>();
             canvas.renderMode = RenderMode.WorldSpace;
             // The panel sizes its canvas in millimetres of its part (SetSize), so a unit of the canvas is a millimetre.

@@ -144,7 +144,7 @@ namespace Tests
     public class AnnotationPanelTests : MeetingTest
     {
         /// <summary>A flat part (x by z, as models lie), 1.6 m by 0.9 m.</summary>
-        private static readonly Vector3 Flat = new Vector3(1.6f, 0.02f, 0.9f);
+        internal static readonly Vector3 Flat = new Vector3(1.6f, 0.02f, 0.9f);
         private readonly MediaServer media = new MediaServer();
         private GameObject model;
 
@@ -168,7 +168,7 @@ namespace Tests
         }
 
         /// <summary>A part's annotation metadata: type, source, reference, properties, update rate, signal and the chooser's references.</summary>
-        private static (string, string)[] Annotation(string type, string source, string reference, string properties = null, string rate = null, string signal = null, params string[] references)
+        internal static (string, string)[] Annotation(string type, string source, string reference, string properties = null, string rate = null, string signal = null, params string[] references)
         {
             var metadata = new List<(string, string)> { ("AnnotType", type), ("AnnotSource", source), ("AnnotReference", reference) };
             foreach (var (key, value) in new[] { ("AnnotProperties", properties), ("AnnotUpdateRate", rate), ("AnnotSignal", signal) })
@@ -193,7 +193,7 @@ namespace Tests
 
         private static byte[] Png(int width, int height) => AnnotationTests.Png(width, height);
 
-        private static Button PageButton(RENDABEX_Image image, string name) => image.Canvas.transform.Find("Content/PageButtons/" + name).GetComponent<Button>();
+        internal static Button PageButton(RENDABEX_Image image, string name) => image.Canvas.transform.Find("Content/PageButtons/" + name).GetComponent<Button>();
 
         #endregion
 

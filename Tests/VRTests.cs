@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using beldenia.XR_Input;
+using beldenia.XR_MediaAnnotations.UI;
 using Host;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
@@ -33,7 +34,7 @@ namespace Tests
     /// VR as the program runs it when it starts with a headset: the lobby's and the meeting's VR
     /// objects, the controllers' models and input, teleport onto the floor, the radial menu on a
     /// hand, world-space canvases with the help screen, the Vive wand, and a marker set from the
-    /// hand panel with the pointer.
+    /// hand panel with the pointer, which also clicks an annotation panel's button.
     /// </summary>
     public class VRTests : MeetingTest
     {
@@ -83,6 +84,20 @@ namespace Tests
             value.action.SetValue(1f);
             click.action.SetValue(0f);
             value.action.SetValue(0f);
+            EngineLoop.RunFrame();
+        }
+
+        /// <summary>The right hand's pointer, aimed at a canvas, reaches its raycaster; the trigger, pressed and let go, clicks the control.</summary>
+        private static void PointAndPress(CSGXROrigin origin, GraphicRaycaster raycaster, GameObject control)
+        {
+            // The stand-in's raycaster is told what lies under the pointer on the canvas.
+            raycaster.hitObjects.Add(control);
+            EngineLoop.RunFrame();
+            Assert.Same(raycaster, origin.RightController.GetComponentInChildren<WorldSpaceInput>().TargetRaycaster);
+            InputAction trigger = Layout(origin.RightController).Trigger.action;
+            trigger.SetValue(1f);
+            EngineLoop.RunFrame();
+            trigger.SetValue(0f);
             EngineLoop.RunFrame();
         }
 
@@ -320,17 +335,7 @@ namespace Tests
             EngineLoop.RunFrame();
             Transform panel = GameObject.Find("VRToolsCanvas").transform;
             Assert.True(Near(new Vector3(0f, 1.6f, 0.35f), panel.position));
-            // The stand-in's raycaster is told what lies under the pointer on the panel.
-            var raycaster = panel.GetComponent<GraphicRaycaster>();
-            raycaster.hitObjects.Add(panel.Find("MarkerButton").gameObject);
-            EngineLoop.RunFrame();
-            Assert.Same(raycaster, origin.RightController.GetComponentInChildren<WorldSpaceInput>().TargetRaycaster);
-
-            InputAction trigger = Layout(origin.RightController).Trigger.action;
-            trigger.SetValue(1f);
-            EngineLoop.RunFrame();
-            trigger.SetValue(0f);
-            EngineLoop.RunFrame();
+            PointAndPress(origin, panel.GetComponent<GraphicRaycaster>(), panel.Find("MarkerButton").gameObject);
             NetworkIdentity Marker() => NetworkClient.spawned.Values.FirstOrDefault(i => i != null && i.name.StartsWith("Marker"));
             Assert.True(EngineLoop.RunUntil(() => Marker() != null, 10), Server.Output);
             Vector3 marked = Marker().transform.position;
@@ -365,6 +370,23 @@ namespace Tests
             {
                 Application.logMessageReceived -= onLog;
             }
+        }
+
+        [Fact]
+        public void Pointer_AimedAtAnAnnotationPanelsNextButton_TheTriggerShowsTheNextPicture()
+        {
+            using var media = new MediaServer();
+            string a = media.Put("a.png", AnnotationTests.Png(40, 30)), b = media.Put("b.png", AnnotationTests.Png(50, 30));
+            CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
+            var file = new GlbModel().Part("Screen", new Vector3(0f, 0f, 5f), AnnotationPanelTests.Flat, AnnotationPanelTests.Annotation("RENDABEX_Image", "Server", a + ";" + b));
+            var image = AddModel(media, "hall.glb", file.Bytes).GetComponentInChildren<RENDABEX_Image>();
+            RawImage shown = image.GetComponentInChildren<RawImage>();
+            Assert.True(EngineLoop.RunUntil(() => shown.texture != null && shown.texture.width == 40, 5));
+
+            // The right hand, half a metre above the panel lying on its part, points down at it.
+            origin.RightController.SetPositionAndRotation(image.Canvas.transform.position + Vector3.up * 0.5f, Quaternion.Euler(90f, 0f, 0f));
+            PointAndPress(origin, image.Canvas.GetComponent<GraphicRaycaster>(), AnnotationPanelTests.PageButton(image, "Next").gameObject);
+            Assert.Equal(50, shown.texture.width);
         }
 
         #endregion
