@@ -36,8 +36,8 @@ namespace Tests
 
         #region Helpers
 
-        /// <summary>A meeting whose asset bundle (served here) holds these assets under assets/resources/.</summary>
-        private void JoinMeetingWithBundle(params (string file, UnityEngine.Object asset)[] assets)
+        /// <summary>The meeting's bundle list: one asset bundle (served here) holding these assets under assets/resources/.</summary>
+        private string BundlesJson(params (string file, UnityEngine.Object asset)[] assets)
         {
             byte[] bundle = Encoding.ASCII.GetBytes("UnityFS bundle " + Guid.NewGuid());
             AssetBundle content = AssetBundle.Register(bundle, "resources");
@@ -45,9 +45,15 @@ namespace Tests
             {
                 content.AddAsset("assets/resources/" + file, asset);
             }
+            return "\"assetBundles\": [ { \"id\": \"B1\", \"mode\": 2, \"stgPreSgnPath\": [ \""
+                + files.Url + "bundles/android.asb?sig=1\", \"" + files.Put("bundles/win.asb", bundle) + "?sig=1\" ] } ]";
+        }
+
+        /// <summary>A meeting with such a bundle, once this client has loaded it.</summary>
+        private void JoinMeetingWithBundle(params (string file, UnityEngine.Object asset)[] assets)
+        {
             AssetBundle before = RENDABEXResources.AssetResources;
-            JoinMeeting("{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777, \"assetBundles\": [ { \"id\": \"B1\", \"mode\": 2, \"stgPreSgnPath\": [ \""
-                + files.Url + "bundles/android.asb?sig=1\", \"" + files.Put("bundles/win.asb", bundle) + "?sig=1\" ] } ] }");
+            JoinMeeting("{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777, " + BundlesJson(assets) + " }");
             Assert.True(EngineLoop.RunUntil(() => !ReferenceEquals(RENDABEXResources.AssetResources, before), 20), Server.Output);
         }
 
@@ -228,7 +234,8 @@ namespace Tests
                 .Part("WALL_A", Vector3.zero, Box).Part("WALL_B", Vector3.zero, Box)
                 .Part("BUSH_1", new Vector3(5, 0, 1), Box)
                 .Part("FLOOR_1", Vector3.zero, Box).Part("Pipe_12", Vector3.zero, Box).Part("Glass", Vector3.zero, Box)
-                .Part("Poster", Vector3.zero, Box, ("ANAME", "Poster#VFT#logo")).Bytes);
+                .Part("Poster", Vector3.zero, Box, ("ANAME", "Poster#VFT#logo"))
+                .Part("Sign_7", Vector3.zero, Box, ("VF_ROTATE", "30")).Bytes);
             Material Shown(string part) => Find(model, part).GetComponent<MeshRenderer>().sharedMaterial;
 
             Light light = Find(model, "Lamp").GetComponentInChildren<Light>();
@@ -246,6 +253,13 @@ namespace Tests
             Assert.Same(parquet, Shown("FLOOR_1").mainTexture);
             Assert.Equal(new Color(1f, 0.5f, 0f, 1f), Shown("Pipe_12").color);
             Assert.Same(logo, Shown("Poster").mainTexture);
+            Assert.Equal(30f, Find(model, "Sign_7").transform.localEulerAngles.y, 2);
+
+            // A bundle added later maps the loaded models again: the part keeps its turn.
+            AssetBundle before = RENDABEXResources.AssetResources;
+            Call("PUT", "meeting/DEMO", "{ " + BundlesJson() + " }");
+            Assert.True(EngineLoop.RunUntil(() => !ReferenceEquals(RENDABEXResources.AssetResources, before), 20), Server.Output);
+            Assert.Equal(30f, Find(model, "Sign_7").transform.localEulerAngles.y, 2);
         }
 
         [Theory]

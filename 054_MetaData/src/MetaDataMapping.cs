@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace MetaData
@@ -11,6 +12,9 @@ namespace MetaData
     /// </summary>
     public static class MetaDataMapping
     {
+        /// <summary>Each turned part's rotation as imported, so that mapping it again gives the same turn.</summary>
+        private static readonly ConditionalWeakTable<Transform, object> importedRotations = new ConditionalWeakTable<Transform, object>();
+
         #region Mapping
         public static void Mapping(string modelRootName, GameObject part, Dictionary<string, List<string>> metaData, bool keep)
         {
@@ -30,7 +34,8 @@ namespace MetaData
 
             if (TryGetFirst(metaData, "VF_ROTATE", out string rotate) && TryParseFloat(rotate, out float angle))
             {
-                part.transform.Rotate(0f, angle, 0f);
+                Quaternion imported = (Quaternion)importedRotations.GetValue(part.transform, t => t.localRotation);
+                part.transform.localRotation = imported * Quaternion.Euler(0f, angle, 0f);
             }
 
             if (TryGetFirst(metaData, "VF_MATERIAL", out string materialName))
