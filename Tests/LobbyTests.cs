@@ -264,6 +264,9 @@ namespace Tests
             Func<RENDABEXOkDialog, bool> kicked = d => d.Message.text == "Kicked from the Server";
             Assert.True(EngineLoop.RunUntil(() => Dialog(kicked) != null, 15));
             Assert.NotNull(GameObject.Find("LobbyCanvas"));
+            // Only the reason: the connection's close ends without an error.
+            EngineLoop.RunFor(3);
+            Assert.Equal(new[] { "Kicked from the Server" }, UnityEngine.Object.FindObjectsOfType<RENDABEXOkDialog>().Select(d => d.Message.text));
 
             // The lobby loaded again without a new disconnect says nothing more.
             SceneManager.LoadScene(Scenes.Lobby);

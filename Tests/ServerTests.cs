@@ -105,6 +105,9 @@ namespace Tests
             }
             Assert.True(EngineLoop.RunUntil(() => !NetworkClient.isConnected, 15));
             Assert.Equal(reason, RENDABEXNetworkError.ShortNetworkError);
+            // The close ends without a websocket error.
+            EngineLoop.RunFor(2);
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<RENDABEX.I4.UI.Dialogs.RENDABEXOkDialog>(), d => d.Message.text.StartsWith("WebSocket"));
         }
     }
 }

@@ -280,7 +280,7 @@ namespace Mirror.SimpleWeb
             int id = Interlocked.Increment(ref state.nextId);
             state.peers[id] = peer;
             state.events.Enqueue(new Event { kind = Kind.Connected, connectionId = id });
-            _ = SendLoopAsync(peer);
+            Task sending = SendLoopAsync(peer);
             try
             {
                 await ReceiveLoopAsync(peer, data => state.events.Enqueue(new Event { kind = Kind.Data, connectionId = id, data = data }));
@@ -292,6 +292,8 @@ namespace Mirror.SimpleWeb
             peer.outgoing.Writer.TryWrite(null);
             state.peers.TryRemove(id, out _);
             state.events.Enqueue(new Event { kind = Kind.Disconnected, connectionId = id });
+            // The client's close frame is answered before the socket goes.
+            await sending;
             tcp.Dispose();
         }
 
@@ -404,7 +406,8 @@ namespace Mirror.SimpleWeb
                 return;
             }
             // A peer that does not answer the close frame is cut off.
-            await Task.Delay(2000);
+            for (int waited = 0; waited < 2000 && socket.State != WebSocketState.Closed; waited += 50)
+                await Task.Delay(50);
             if (socket.State != WebSocketState.Closed)
                 socket.Abort();
         }
