@@ -146,7 +146,8 @@ namespace Host
         }
 
         /// <summary>
-        /// The world the manager spawns: invisible zones (cubes that the zones turn into convex
+        /// The world the manager spawns: its ground (top at y = 0, still there once the manager has
+        /// hidden the meeting's floor), invisible zones (cubes that the zones turn into convex
         /// mesh triggers) for free flight, lunar and normal gravity, a teleport with its beam
         /// animation and the cover shown while it counts down, taking the player to the second
         /// visit point, and an ambience zone whose clip is named after it (fetched from this
@@ -155,6 +156,9 @@ namespace Host
         private static GameObject QuarerexWorld()
         {
             GameObject world = EngineLoop.NewPrefab("QuarerexWorld");
+            var ground = Child(world.transform, "Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(200f, 0.1f, 200f);
+            ground.center = new Vector3(0f, -0.05f, 0f);
             GameObject Zone<T>(string name, Vector3 position, Vector3 size) where T : Component
             {
                 GameObject zone = GameObject.CreatePrimitive(PrimitiveType.Cube);

@@ -241,6 +241,11 @@ namespace Tests
                 UnityEngine.Object.FindObjectsOfType<PoiItem>().First(p => p.POINameTMP.text == "Stage").button.onClick.Invoke();
                 Assert.Equal(new Vector2(-4f, 8f), Ground(bob));
                 Assert.False(Find<Toggle>("PoiToolWindowToggle").isOn);
+                // Ten seconds later it stands on the floor there, also as the server tells the service.
+                EngineLoop.RunFor(10f);
+                Assert.Equal(0f, bob.transform.position.y, 3);
+                var position = Newtonsoft.Json.Linq.JObject.Parse(Call("POST", "meeting/DEMO/command/getplayerposition", "{ \"params\": [\"" + bobConnection + "\"] }"))["position"];
+                Assert.Equal((-4f, 0f, 8f), ((float)position["x"], (float)position["y"], (float)position["z"]));
                 Find<Toggle>("UserToolWindowToggle").isOn = true;
                 UnityEngine.Object.FindObjectsOfType<UserItem>().First(u => u.UserNameTMP.text == "Ann").button.onClick.Invoke();
                 Assert.Equal(Ground(other()), Ground(bob));

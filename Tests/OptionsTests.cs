@@ -468,11 +468,18 @@ namespace Tests
 
             Close(menu);
             Assert.Equal(1.9f, player.GetHeadTransform().localPosition.y, 3);
-            player.characterController.isGrounded = true;
+            // Standing on the floor it jumps, lands, and jumps again.
+            Assert.Equal(0f, player.transform.position.y, 3);
             ReInput.players.GetPlayer(0).SetButton("JUMP", true);
             EngineLoop.RunFrame();
             ReInput.players.GetPlayer(0).SetButton("JUMP", false);
             Assert.Equal(Mathf.Sqrt(4f * 2f * 9.81f) - 9.81f * Time.deltaTime, player.velocity.y, 3);
+            Assert.True(EngineLoop.RunUntil(() => player.PlayerIsGrounded, 5));
+            Assert.Equal(0f, player.transform.position.y, 3);
+            ReInput.players.GetPlayer(0).SetButton("JUMP", true);
+            EngineLoop.RunFor(0.2f);
+            ReInput.players.GetPlayer(0).SetButton("JUMP", false);
+            Assert.True(player.transform.position.y > 1f);
         }
 
         [Fact]

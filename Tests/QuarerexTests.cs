@@ -62,8 +62,6 @@ namespace Tests
             StartMeetingServer(Room);
             JoinAsClient("4WVG", "Bob");
             Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
-            // Standing on the world's ground.
-            Manager.localPlayer.GetComponent<CharacterController>().isGrounded = true;
             return Manager.localPlayer;
         }
 
@@ -189,7 +187,7 @@ namespace Tests
         [Fact]
         public void World_OnceTheModelsAreLoaded_IsSpawned_TheLightOff_TheFloorHiddenLater_AndAClickClosesTheFocusPanel()
         {
-            JoinQuarerex();
+            GameObject player = JoinQuarerex();
             var game = QuarerexGameManager.Instance;
             var light = new GameObject("Sun");
             light.AddComponent<Light>();
@@ -214,6 +212,9 @@ namespace Tests
             Assert.Null(GameObject.Find("QuarerexFocusLost(Clone)"));
 
             Assert.True(EngineLoop.RunUntil(() => !floor.activeSelf, 2));
+            // The world's own ground holds the player.
+            EngineLoop.RunFor(1f);
+            Assert.Equal(0f, player.transform.position.y, 3);
         }
 
         [Fact]

@@ -1,12 +1,13 @@
 // Stand-in for the game engine's physics: colliders (with world-space bounds from their transform
-// and shape), Rigidbody and CharacterController as holders, layer masks with a small name table,
-// Bounds, and Physics.Raycast doing real ray tests against the enabled colliders of active objects
-// in the layers asked (boxes, meshes and capsules as boxes in the collider's own space, spheres as
-// spheres), nearest first. Trigger messages come from a plain overlap test once per physics step
-// (the frame loop's, after FixedUpdate): OnTriggerEnter / Stay / Exit between a trigger and
-// another enabled collider of an active object whose world bounds overlap it, where one of the
-// two has a Rigidbody or is a CharacterController. Nothing is simulated: no forces, no contacts,
-// no collision messages.
+// and shape), Rigidbody as a holder, CharacterController moving onto the colliders below it, layer
+// masks with a small name table, Bounds, and Physics.Raycast doing real ray tests against the
+// enabled colliders of active objects in the layers asked (boxes, meshes and capsules as boxes in
+// the collider's own space, spheres as spheres; not those the ray starts in), nearest first.
+// Trigger messages come from a plain overlap test once per physics step (the frame loop's, after
+// FixedUpdate): OnTriggerEnter / Stay / Exit between a trigger and another enabled collider of an
+// active object whose world bounds overlap it, where one of the two has a Rigidbody or is a
+// CharacterController. Nothing else is simulated: no forces, no other contacts, no collision
+// messages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -289,7 +290,7 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
     }
 
-    /// <summary>Move changes the position by the motion asked; isGrounded is what the test sets.</summary>
+    /// <summary>Move changes the position by the motion asked and stops on the ground under the controller.</summary>
     public class CharacterController : Collider
     {
         [field: SerializeField] public Vector3 center { get; set; }
@@ -300,12 +301,33 @@ namespace UnityEngine
         [field: SerializeField] public float skinWidth { get; set; } = 0.08f;
         [field: SerializeField] public float minMoveDistance { get; set; } = 0.001f;
 
-        /// <summary>Stand-in setter: whether the controller stands on something.</summary>
-        public bool isGrounded { get; set; }
+        /// <summary>Whether the last move ended on the ground.</summary>
+        public bool isGrounded { get; private set; }
 
+        /// <summary>
+        /// The ground is the highest enabled, non-trigger collider of an active object (not of the
+        /// controller's own object or its children) whose bounds reach under the moved controller
+        /// and whose top is at most stepOffset above the controller's bottom before the move. A
+        /// move that would end below that top ends on it.
+        /// </summary>
         public CollisionFlags Move(Vector3 motion)
         {
+            float bottom = bounds.min.y;
             transform.position += motion;
+            Bounds moved = bounds;
+            float? top = null;
+            foreach (GameObject g in EngineLoop.AllGameObjects(false))
+                foreach (Collider c in g.GetComponents<Collider>())
+                {
+                    if (!c.enabled || c.isTrigger || c.transform.IsChildOf(transform))
+                        continue;
+                    Bounds b = c.bounds;
+                    if (b.max.y <= bottom + stepOffset && b.min.x <= moved.max.x && moved.min.x <= b.max.x && b.min.z <= moved.max.z && moved.min.z <= b.max.z)
+                        top = Mathf.Max(top ?? b.max.y, b.max.y);
+                }
+            isGrounded = top.HasValue && moved.min.y <= top.Value;
+            if (isGrounded)
+                transform.position += Vector3.up * (top.Value - moved.min.y);
             return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
 
@@ -335,7 +357,7 @@ namespace UnityEngine
             return hits.Length > 0;
         }
 
-        /// <summary>All hits along the ray, nearest first.</summary>
+        /// <summary>All hits along the ray, nearest first; as in the engine, a collider the ray starts in is not hit.</summary>
         private static RaycastHit[] Hits(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
             var hits = new List<RaycastHit>();
@@ -347,7 +369,7 @@ namespace UnityEngine
                 if ((layerMask & (1 << g.layer)) == 0)
                     continue;
                 foreach (Collider c in g.GetComponents<Collider>())
-                    if (c.enabled && c.TestRay(origin, dir, out float d) && d <= maxDistance)
+                    if (c.enabled && c.TestRay(origin, dir, out float d) && d > 0f && d <= maxDistance)
                         hits.Add(new RaycastHit { collider = c, distance = d, point = origin + dir * d });
             }
             return hits.OrderBy(h => h.distance).ToArray();
