@@ -284,9 +284,10 @@ namespace Tests
                 : 1f - door.transform.Find("gate/rolling_gate").localScale.y / 2f;
             Assert.Equal(0f, Opening(), 2);
 
-            // The local player stands in the door (put back each frame: no floor holds it up here), then walks away.
+            // The local player stands in the door, then walks away.
             GameObject player = Manager.localPlayer.gameObject;
-            Assert.True(EngineLoop.RunUntil(() => { player.transform.position = door.transform.position; return Opening() > 0.98f; }, 5));
+            player.transform.position = door.transform.position;
+            Assert.True(EngineLoop.RunUntil(() => Opening() > 0.98f, 5));
             player.transform.position = new Vector3(10, 0, 2);
             Assert.True(EngineLoop.RunUntil(() => Opening() < 0.02f, 5));
         }

@@ -53,9 +53,8 @@ namespace Tests
 
             JoinAsClient("demo", "Bob");
             Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
-            // Where it stands; there is no floor here, so the character falls from there.
-            Vector3 position = Manager.localPlayer.transform.position;
-            Assert.Equal(new Vector2(5f, 3f), new Vector2(position.x, position.z));
+            // It stands at the spawn point.
+            Assert.Equal(new Vector3(5f, 0f, 3f), Manager.localPlayer.transform.position);
 
             Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXSpawnPositionManager>.TryGetManager("DEMO", out var points) && points.GetVisitPoints().Length == 2, 10));
             Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXNetworkChat>.TryGetManager("DEMO", out var chat) && !chat.IsChatEnabled, 10));
