@@ -9,6 +9,7 @@ using Microsoft.MixedReality.Toolkit.XRSDK.Input;
 using Microsoft.MixedReality.Toolkit.XRSDK.OpenXR;
 using Mirror;
 using RENDABEX.i4MEETING.Interface;
+using RENDABEX.i4MEETING.Network.Manager;
 using RENDABEX.i4MEETING.Network.Player;
 using RENDABEX.i4MEETING.Optionsmenu;
 using RENDABEX.i4MEETING.PlayerEvents;
@@ -197,6 +198,7 @@ namespace Tests
             RENDABEXRadialMenuManager radial = RENDABEXRadialMenuManager.Instance;
             Transform menuCanvas = radial.RadialMenu.transform.parent;
             origin.RightController.position = new Vector3(0.3f, 1.2f, 0.4f);
+            Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXSpawnPositionManager>.TryGetManager("DEMO", out var points) && points.GetVisitPoints().Length == 2, 10));
 
             right.GripValue.action.SetValue(1f);
             Assert.True(radial.RadialMenuIsActiv);
