@@ -329,6 +329,9 @@ namespace Tests
             ReInput.players.GetPlayer(0).SetButton("SELECT", true);
             EngineLoop.RunFor(0.05f);
             Assert.True(tube.enabled);
+            // It runs from the eyes (the main camera) to the front of the part looked at.
+            Assert.True(Vector3.Distance(Camera.main.transform.position, tube.GetPosition(0)) < 0.15f);
+            Assert.True(Vector3.Distance(new Vector3(5f, 1.7f, 5.5f), tube.GetPosition(1)) < 0.05f);
             Select();
             Assert.False(tube.enabled);
             Assert.True(ManagerService<RENDABEXHighligthStructsManager>.TryGetManager("DEMO", out var marks));

@@ -483,8 +483,16 @@ namespace Tests
             var player = Manager.localPlayer.GetComponent<RENDABEXPlayerController>();
             Transform head = player.GetHeadTransform();
 
-            // The mouse turns the player and tilts the head, no further than straight up.
+            // Walking moves the view (the main camera) with the player.
             Rewired.Player input = ReInput.players.GetPlayer(0);
+            Transform view = Camera.main.transform;
+            Vector3 start = player.transform.position, seen = view.position;
+            input.SetAxis("WALK", 1f);
+            Assert.True(EngineLoop.RunUntil(() => Vector3.Dot(player.transform.position - start, player.transform.forward) >= 2f, 5));
+            input.SetAxis("WALK", 0f);
+            Assert.True(Vector3.Distance(player.transform.position - start, view.position - seen) < 1e-3f);
+
+            // The mouse turns the player and tilts the head, no further than straight up; the view with them.
             input.SetAxis("HORIZONTALVIEW", 30f);
             input.SetAxis("VERTICALVIEW", 50f);
             EngineLoop.RunFrame();
@@ -492,6 +500,7 @@ namespace Tests
             input.SetAxis("VERTICALVIEW", 0f);
             Assert.Equal(60f, player.transform.eulerAngles.y, 1);
             Assert.Equal(270f, head.localEulerAngles.x, 1);
+            Assert.True(Vector3.Distance(player.transform.right, view.right) < 1e-3f && Vector3.Distance(Vector3.up, view.forward) < 1e-3f);
 
             // With the menu open the view stays.
             RENDABEXManueCanvas menu = OpenInMeeting();

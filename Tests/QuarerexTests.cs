@@ -331,8 +331,10 @@ namespace Tests
             MoveTo(player, fly.transform.position);
             Assert.False(controller.characterController.enabled);
             Assert.True(collider.isFlyMode);
-            // Free flight goes where the view looks (+x), at twice the walking speed, and up with JUMP.
-            Camera.main.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            // Free flight goes where the view looks, turned right with the mouse (+x), at twice the walking speed, and up with JUMP.
+            Keys.SetAxis("HORIZONTALVIEW", 90f);
+            EngineLoop.RunFrame();
+            Keys.SetAxis("HORIZONTALVIEW", 0f);
             Keys.SetAxis("WALK", 1f);
             Vector3 start = player.transform.position;
             float time = Time.time;

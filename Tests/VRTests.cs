@@ -8,6 +8,7 @@ using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.XRSDK.Input;
 using Microsoft.MixedReality.Toolkit.XRSDK.OpenXR;
 using Mirror;
+using Newtonsoft.Json.Linq;
 using RENDABEX.i4MEETING.Interface;
 using RENDABEX.i4MEETING.Network.Player;
 using RENDABEX.i4MEETING.Optionsmenu;
@@ -74,7 +75,18 @@ namespace Tests
             Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<RENDABEXPlayerUI_2_0>() != null, 5), "No HUD");
             EngineLoop.RunFor(0.1f);
+            // The player carries the rig and the camera from the spawn; the user steps to the world's origin.
+            Assert.True(Near(new Vector3(5f, 0f, 3f), CSGXROrigin.instance.transform.position));
+            Assert.Same(Manager.localPlayer.transform, Camera.main.transform.parent);
+            Manager.localPlayer.GetComponent<RENDABEXPlayerController>().TeleportToPosition(Vector3.zero, Quaternion.identity);
             return CSGXROrigin.instance;
+        }
+
+        /// <summary>Where the server, which shows the local player to the other users, has it: on the ground and its turn (asked through the service).</summary>
+        private static (Vector2, float) SeenByOthers()
+        {
+            var seen = JObject.Parse(Call("POST", "meeting/DEMO/command/getplayerposition", "{ \"params\": [\"" + Manager.localPlayer.GetComponent<IPlayer>().PlayerConnectionID + "\"] }"));
+            return (new Vector2((float)seen["position"]["x"], (float)seen["position"]["z"]), (float)seen["rotation"]["y"]);
         }
 
         /// <summary>A button bound to both the layout's press action and its value action: pressed and let go.</summary>
@@ -177,6 +189,8 @@ namespace Tests
             Assert.Equal(0f, origin.transform.eulerAngles.y, 3);
             turn.SetValue(Vector2.zero);
             Assert.Equal(30f, origin.transform.eulerAngles.y, 3);
+            // The others see the user where the rig went.
+            Assert.True(EngineLoop.RunUntil(() => SeenByOthers().Equals((new Vector2(3f, 4f), 30f)), 10));
 
             // Any disconnect takes both models; the next connect brings each hand's maker's.
             InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.RightHand));
@@ -323,23 +337,22 @@ namespace Tests
         public void Marker_TheHandPanelsButtonClickedWithThePointer_SetsAMarkerWhereTheUserLooks_AnotherUserGetsIt()
         {
             CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
-            Transform head = Manager.localPlayer.GetComponent<RENDABEXPlayerController>().GetHeadTransform();
-            // A wall in front, tall enough for the view to meet it whatever the avatar's height.
-            GameObject wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            wall.transform.position = head.position + head.forward * 3f;
-            wall.transform.localScale = new Vector3(1f, 100f, 1f);
+            // The headset, 1.6 m above the floor, looks at a spot on it.
+            Vector3 spot = new Vector3(0.5f, 0f, 2f);
+            Camera.main.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+            Camera.main.transform.LookAt(spot);
 
-            // The panel follows the left hand; the right hand points at it from in front.
-            origin.LeftController.position = new Vector3(0f, 1.5f, 0.3f);
-            origin.RightController.position = new Vector3(0f, 1.6f, 0f);
+            // The panel follows the left hand, held out to the left; the right hand points at it from in front.
+            origin.LeftController.position = new Vector3(-1.5f, 1f, 0.3f);
+            origin.RightController.position = new Vector3(-1.5f, 1.1f, 0f);
             EngineLoop.RunFrame();
             Transform panel = GameObject.Find("VRToolsCanvas").transform;
-            Assert.True(Near(new Vector3(0f, 1.6f, 0.35f), panel.position));
+            Assert.True(Near(new Vector3(-1.5f, 1.1f, 0.35f), panel.position));
             PointAndPress(origin, panel.GetComponent<GraphicRaycaster>(), panel.Find("MarkerButton").gameObject);
             NetworkIdentity Marker() => NetworkClient.spawned.Values.FirstOrDefault(i => i != null && i.name.StartsWith("Marker"));
             Assert.True(EngineLoop.RunUntil(() => Marker() != null, 10), Server.Output);
             Vector3 marked = Marker().transform.position;
-            Assert.True(Near(wall.transform.position - head.forward * 0.5f, new Vector3(marked.x, wall.transform.position.y, marked.z)));
+            Assert.True(Near(spot, marked));
             Assert.Equal(new Vector3(100f, 100f, 100f), GameObject.Find("VRMarker(Clone)").transform.localScale);
 
             // Bob leaves; Ann, joining the meeting, gets the marker from the server.

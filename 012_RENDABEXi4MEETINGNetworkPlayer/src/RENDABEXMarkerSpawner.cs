@@ -63,11 +63,12 @@ namespace RENDABEX.i4MEETING.Network.Player
         }
 
         /// <summary>
-        /// A marker for everyone where the view points.
+        /// A marker for everyone where the view points; the world-space canvases before the eyes
+        /// (VR) are passed through.
         /// </summary>
         private void TriggerMarker()
         {
-            if (UnityEngine.Physics.Raycast(View.position, View.forward, out var hit, 20f))
+            if (UnityEngine.Physics.Raycast(View.position, View.forward, out var hit, 20f, ~LayerMask.GetMask("UI")))
             {
                 SpawnNewMarker(hit.point, Quaternion.LookRotation(View.forward));
             }

@@ -2,6 +2,7 @@ using RENDABEX.i4MEETING.Interface;
 using RENDABEX.i4MEETING.Network.Core;
 using RENDABEX.i4MEETING.Network.Manager;
 using RENDABEX.i4MEETING.Optionsmenu;
+using RENDABEX.i4MEETING.PlatformHelper;
 using RENDABEX.i4MEETING.PlayerEvents;
 using Mirror;
 using Rewired;
@@ -52,6 +53,9 @@ namespace RENDABEX.i4MEETING.Network.Player
         private Vector3 headRotationEuler;
 
         private Rewired.Player input;
+
+        /// <summary>In VR: the XR rig, which the local player carries.</summary>
+        private Transform rig;
 
         #endregion
 
@@ -136,6 +140,16 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXCharacterEvents.OnChangeCharColor += ChangeCharColor;
             RENDABEXCharacterEvents.OnReloadModel += ReloadModel;
             StartMeeting();
+
+            // The user's eyes: the main camera at the head. In VR the player carries the XR rig
+            // that holds it, and RENDABEXGetCameraSetup puts the camera on the player.
+            Transform view = Camera.main.transform;
+            if (RENDABEXPlatformHelper.IsVR)
+            {
+                rig = view.root;
+                rig.SetParent(transform, false);
+            }
+            view.SetParent(GetHeadTransform(), false);
         }
 
         public override void OnStopLocalPlayer()
@@ -147,6 +161,13 @@ namespace RENDABEX.i4MEETING.Network.Player
             RENDABEXCharacterEvents.OnChangeCharColor -= ChangeCharColor;
             RENDABEXCharacterEvents.OnReloadModel -= ReloadModel;
             StopMeeting();
+
+            // The camera and the rig stay in the scene when the player goes.
+            Camera.main.transform.SetParent(null);
+            if (rig != null)
+            {
+                rig.SetParent(null);
+            }
         }
 
         #endregion
@@ -276,6 +297,16 @@ namespace RENDABEX.i4MEETING.Network.Player
             if (isLocalPlayer && input != null)
             {
                 UpdateTools();
+            }
+            if (isLocalPlayer && rig != null)
+            {
+                // In VR the rig's moves (teleport, snap turn) are the player's and the headset turns
+                // the head; the character controller does not walk it.
+                transform.SetPositionAndRotation(rig.position, rig.rotation);
+                rig.localPosition = Vector3.zero;
+                rig.localRotation = Quaternion.identity;
+                GetHeadTransform().SetPositionAndRotation(Camera.main.transform.position, Camera.main.transform.rotation);
+                return;
             }
             if (!isLocalPlayer || input == null || characterController == null)
             {

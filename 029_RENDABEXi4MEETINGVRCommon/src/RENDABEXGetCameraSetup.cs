@@ -1,3 +1,4 @@
+using Mirror;
 using RENDABEX.i4MEETING.PlatformHelper;
 using UnityEngine;
 using UnityEngine.InputSystem.XR;
@@ -12,9 +13,10 @@ namespace RENDABEX.i4MEETING.VR.Common
         // Start is called before the first frame update
         void Start()
         {
-            // Only in VR is the main camera moved under this object, keeping its local pose, and
-            // its TrackedPoseDriver enabled so head tracking drives it.
-            if (RENDABEXPlatformHelper.IsVR)
+            // Only in VR, and only by the local player, is the main camera moved under this
+            // object, keeping its local pose, and its TrackedPoseDriver enabled so head tracking
+            // drives it.
+            if (RENDABEXPlatformHelper.IsVR && GetComponent<NetworkIdentity>().isLocalPlayer)
             {
                 Camera.main.transform.SetParent(transform, false);
                 Camera.main.GetComponent<TrackedPoseDriver>().enabled = true;
