@@ -316,15 +316,14 @@ namespace UnityEngine
             transform.position += motion;
             Bounds moved = bounds;
             float? top = null;
-            foreach (GameObject g in EngineLoop.AllGameObjects(false))
-                foreach (Collider c in g.GetComponents<Collider>())
-                {
-                    if (!c.enabled || c.isTrigger || c.transform.IsChildOf(transform))
-                        continue;
-                    Bounds b = c.bounds;
-                    if (b.max.y <= bottom + stepOffset && b.min.x <= moved.max.x && moved.min.x <= b.max.x && b.min.z <= moved.max.z && moved.min.z <= b.max.z)
-                        top = Mathf.Max(top ?? b.max.y, b.max.y);
-                }
+            foreach (Collider c in Physics.EnabledColliders())
+            {
+                if (c.isTrigger || c.transform.IsChildOf(transform))
+                    continue;
+                Bounds b = c.bounds;
+                if (b.max.y <= bottom + stepOffset && b.min.x <= moved.max.x && moved.min.x <= b.max.x && b.min.z <= moved.max.z && moved.min.z <= b.max.z)
+                    top = Mathf.Max(top ?? b.max.y, b.max.y);
+            }
             isGrounded = top.HasValue && moved.min.y <= top.Value;
             if (isGrounded)
                 transform.position += Vector3.up * (top.Value - moved.min.y);
@@ -357,6 +356,10 @@ namespace UnityEngine
             return hits.Length > 0;
         }
 
+        /// <summary>The enabled colliders of the active objects.</summary>
+        internal static IEnumerable<Collider> EnabledColliders()
+            => EngineLoop.AllGameObjects(false).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled);
+
         /// <summary>All hits along the ray, nearest first; as in the engine, a collider the ray starts in is not hit.</summary>
         private static RaycastHit[] Hits(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
@@ -364,14 +367,9 @@ namespace UnityEngine
             if (direction.sqrMagnitude < 1e-12f)
                 return hits.ToArray();
             Vector3 dir = direction.normalized;
-            foreach (GameObject g in EngineLoop.AllGameObjects(false))
-            {
-                if ((layerMask & (1 << g.layer)) == 0)
-                    continue;
-                foreach (Collider c in g.GetComponents<Collider>())
-                    if (c.enabled && c.TestRay(origin, dir, out float d) && d > 0f && d <= maxDistance)
-                        hits.Add(new RaycastHit { collider = c, distance = d, point = origin + dir * d });
-            }
+            foreach (Collider c in EnabledColliders())
+                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.TestRay(origin, dir, out float d) && d > 0f && d <= maxDistance)
+                    hits.Add(new RaycastHit { collider = c, distance = d, point = origin + dir * d });
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
@@ -390,11 +388,7 @@ namespace UnityEngine
         {
             if (!autoSimulation)
                 return;
-            var colliders = new List<Collider>();
-            foreach (GameObject g in EngineLoop.AllGameObjects(false))
-                foreach (Collider c in g.GetComponents<Collider>())
-                    if (c.enabled)
-                        colliders.Add(c);
+            var colliders = EnabledColliders().ToList();
             var bodies = new Dictionary<Collider, Object>();
             foreach (Collider c in colliders)
             {
