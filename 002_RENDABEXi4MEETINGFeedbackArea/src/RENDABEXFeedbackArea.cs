@@ -33,6 +33,8 @@ namespace RENDABEX.i4MEETING.FeedbackArea
         private int FeedbackCount = 0;
 
         private GameObject ConnectMessageObject;
+
+        private Coroutine ConnectHideRoutine;
         #endregion
 
         #region PUBLIC
@@ -43,6 +45,13 @@ namespace RENDABEX.i4MEETING.FeedbackArea
             {
                 Debug.Log("No FeedbackTextParent referenced!");
                 return;
+            }
+
+            // A pending hide no longer applies once the message is shown or hidden again.
+            if (ConnectHideRoutine != null)
+            {
+                StopCoroutine(ConnectHideRoutine);
+                ConnectHideRoutine = null;
             }
 
             if (show)
@@ -68,7 +77,7 @@ namespace RENDABEX.i4MEETING.FeedbackArea
             {
                 // The connection message is not in FeedbackTexts, so SelfDestruction takes its
                 // else branch and clears ConnectMessageObject.
-                StartCoroutine(SelfDestruction(ConnectMessageObject, 3));
+                ConnectHideRoutine = StartCoroutine(SelfDestruction(ConnectMessageObject, 3));
             }
         }
 
