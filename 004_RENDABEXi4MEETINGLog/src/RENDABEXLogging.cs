@@ -81,9 +81,9 @@ namespace RENDABEX.i4MEETING.Log
       {
         if (stream != null)
         {
-          // Any failure while writing, including a null context, is swallowed so the default
+          // Any failure while writing is swallowed so the default
           // handler still receives the exception.
-          stream.WriteLine(string.Format(DateTime.Now.ToLongTimeString() + " - " + logType.ToString().PadLeft(10) + " - " + exception + " - " + context.name));
+          stream.WriteLine(string.Format(DateTime.Now.ToLongTimeString() + " - " + logType.ToString().PadLeft(10) + " - " + exception + " - " + (context != null ? context.name : "")));
           stream.Flush();
         }
       }
