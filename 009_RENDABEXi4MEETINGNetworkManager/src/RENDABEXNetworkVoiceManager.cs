@@ -102,7 +102,7 @@ namespace RENDABEX.i4MEETING.Network.Manager {
 
         public override void OnStartServer() {
             base.OnStartServer();
-            // These events are never unsubscribed in OnStopServer, so a restarted server adds a
+            // These events are unsubscribed in OnStopServer, so a restarted server does not add a
             // second handler.
             NetworkServer.OnConnectedEvent += ClientConncted;
             NetworkServer.OnDisconnectedEvent += ClientDisconncted;
@@ -111,6 +111,8 @@ namespace RENDABEX.i4MEETING.Network.Manager {
 
         public override void OnStopServer() {
             base.OnStopServer();
+            NetworkServer.OnConnectedEvent -= ClientConncted;
+            NetworkServer.OnDisconnectedEvent -= ClientDisconncted;
             Debug.Log(LogTag + "Stop");
         }
 
