@@ -112,7 +112,7 @@ namespace RENDABEX.i4MEETING.Network.Server
                 Debug.Log($"Set LogLevel : {loglevel}");
 
                 // A log level that is not an integer is logged but not applied.
-                if (int.TryParse(loglevel, out int LogLevel))
+                if (int.TryParse(loglevel, out int LogLevel) && RENDABEXLoggingManager.singleton != null)
                 {
                     RENDABEXLoggingManager.singleton._logLevel = LogLevel;
                 }
