@@ -726,10 +726,13 @@ namespace RENDABEX.i4MEETING.Network.Server
         {
 
             var connectionId = ClientInfo.Id;
-            // The indexer throws for an id with no live connection. The caller's try in
-            // ReceivedConfigurationChanged catches it, which also stops the remaining clients in
-            // that loop.
-            Transform PlayerTransfrom = RENDABEXNetworkManager.RENDABEXSingelton.getPlayerTransform(NetworkServer.connections[connectionId].identity);
+            // An id with no live connection is skipped, so the remaining clients in the caller's
+            // loop are still applied.
+            if (!NetworkServer.connections.TryGetValue(connectionId, out var clientConnection))
+            {
+                return;
+            }
+            Transform PlayerTransfrom = RENDABEXNetworkManager.RENDABEXSingelton.getPlayerTransform(clientConnection.identity);
 
             if (PlayerTransfrom != null)
             {
@@ -749,6 +752,7 @@ namespace RENDABEX.i4MEETING.Network.Server
         }
 
         SpawnPoint[] lastSpawnPointListAsArray;
+        private Dictionary<string, SpawnPoint[]> lastSpawnPointLists = new Dictionary<string, SpawnPoint[]>();
         
         IEnumerator MirrorClientSpawnPointNextFrame(List<SpawnPoint> SpawnPoints, string MeetingID)
         {
@@ -781,6 +785,7 @@ namespace RENDABEX.i4MEETING.Network.Server
             }
             // The cache starts as a one-element array holding null. The first real list, even an
             // empty one, then compares unequal and is applied.
+            lastSpawnPointLists.TryGetValue(MeetingID, out lastSpawnPointListAsArray);
             if (lastSpawnPointListAsArray == null)
             {
                 lastSpawnPointListAsArray = new SpawnPoint[1];
@@ -794,6 +799,7 @@ namespace RENDABEX.i4MEETING.Network.Server
                 // The cache keeps the same SpawnPoint instances that get auto-named below. Later
                 // comparisons therefore see the generated names.
                 lastSpawnPointListAsArray = SpawnPoints.ToArray(); 
+                lastSpawnPointLists[MeetingID] = lastSpawnPointListAsArray;
                 if (spawnPositionManager != null)
                 {
                     // Visit points are cleared and the spawn is reset to the origin first. An
@@ -992,6 +998,7 @@ namespace RENDABEX.i4MEETING.Network.Server
             if (MeetingsOnThisMirrorServer.Contains((MeetingID)))
             {
                 MeetingsOnThisMirrorServer.Remove(MeetingID);
+                lastSpawnPointLists.Remove(MeetingID);
                 Debug.Log("Remove Managers for Meeting: "+MeetingID);
 
                 ServerMeetingManager.Instance.RemoveTeleportManager(MeetingID);
