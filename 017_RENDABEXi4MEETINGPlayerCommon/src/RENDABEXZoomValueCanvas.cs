@@ -22,6 +22,11 @@ namespace RENDABEX.i4MEETING.Player.Common
             zoomIcon.enabled = false;
         }
 
+        void OnDestroy()
+        {
+            RENDABEXCharacterEvents.OnZoomLevelChanged -= changeValue;
+        }
+
         private void changeValue(float value)
         {
             // 60 is the unzoomed step, so the label and icon are hidden there.
