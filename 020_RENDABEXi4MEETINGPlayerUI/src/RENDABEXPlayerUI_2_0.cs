@@ -146,9 +146,9 @@ namespace RENDABEX.i4MEETING.PlayerUI
             // The event then comes back through updateMiniMapToggle, which stores it again.
             initStateMiniMap();
 
-            // This lookup reads MeetingID from the network singleton without the null check used
-            // above, so Start expects that singleton to exist by this point.
-            if (ManagerService<RENDABEXNetworkChat>.TryGetManager(RENDABEXNetworkManager.RENDABEXSingelton.MeetingID, out RENDABEXNetworkChat chatManager))
+            // This lookup reads MeetingID from the network singleton and is skipped when that
+            // singleton does not exist yet.
+            if (RENDABEXNetworkManager.RENDABEXSingelton != null && ManagerService<RENDABEXNetworkChat>.TryGetManager(RENDABEXNetworkManager.RENDABEXSingelton.MeetingID, out RENDABEXNetworkChat chatManager))
             {
                 if (!chatManager.IsChatEnabled)
                 {
@@ -475,10 +475,10 @@ namespace RENDABEX.i4MEETING.PlayerUI
         }
 
         /// <summary>
-        /// Every subscription made in Start is dropped here, but they are only made again in Start.
-        /// After the object is disabled and re-enabled, this HUD no longer reacts to events.
+        /// Every subscription made in Start is dropped here, when the object is destroyed.
+        /// Disabling and re-enabling the object keeps this HUD reacting to events.
         /// </summary>
-        private void OnDisable()
+        private void OnDestroy()
         {
             PoiToolWindowToggle.onValueChanged.RemoveAllListeners();
             InfoToolWindowToggle.onValueChanged.RemoveAllListeners();
