@@ -114,6 +114,7 @@ public class RENDABEXProgressDialog : MonoBehaviour
             // Any registered load cancels the startup release, so LoadModelsDone then comes only
             // from the hide handler.
             canReleasePlayerAfterDelay = false;
+            canHide = false;
             // update progress image
             ImageProgressDict.Add(image, 0);
             progressCount++;
@@ -171,6 +172,7 @@ public class RENDABEXProgressDialog : MonoBehaviour
             image = loadingObject.FillImage;
             TMP_Text imageText = loadingObject.LoadingObjectName;
             canReleasePlayerAfterDelay = false;
+            canHide = false;
             // update progress image
             ImageProgressDict.Add(image, 0);
             progressCount++;
@@ -186,6 +188,8 @@ public class RENDABEXProgressDialog : MonoBehaviour
                 // event updates or completes all of them at once.
                 RENDABEXAnnotationEvents.OnLoadingAnnotationMedia += (progress) =>
                 {
+                    if (!ImageProgressDict.ContainsKey(image))
+                        return;
                     ImageProgressDict[image] = progress;
                     image.fillAmount = progress;
                 };
@@ -282,8 +286,8 @@ public class RENDABEXProgressDialog : MonoBehaviour
             isInit = false;
             progressCount = 0;
 
-            // A new load within the two-second wait fires shown, which clears canHide and cancels
-            // the pending hide.
+            // A new load within the two-second wait clears canHide, which cancels the pending
+            // hide.
             canHide = true;
             StartCoroutine(delayedHide());
         }
