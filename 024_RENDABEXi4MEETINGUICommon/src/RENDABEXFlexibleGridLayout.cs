@@ -73,7 +73,7 @@ namespace RENDABEX.i4MEETING.UI.Common
             }
             // Reads the scale of the last child, which the loop above reset to one, so this
             // compares plain overflow on each axis.
-            if (childWidthSum * rectChild.localScale.x - parentWidth > childheightSum * rectChild.localScale.x - parentHeight)
+            if (rectChild != null && childWidthSum * rectChild.localScale.x - parentWidth > childheightSum * rectChild.localScale.x - parentHeight)
             {
                 scalingFitType = FitType.Width;
             }
@@ -85,16 +85,16 @@ namespace RENDABEX.i4MEETING.UI.Common
 
 
             
-                // Rows and columns use transform.childCount, which also counts inactive children
-                // that rectChildren leaves out.
+                // Rows and columns use rectChildren.Count, so only children that are laid out
+                // are counted.
                 switch (fitType)
                 {
                     case FitType.Width:
                         columns = 1;
-                        rows = transform.childCount;
+                        rows = rectChildren.Count;
                         break;
                     case FitType.Heigth:
-                        columns = transform.childCount;
+                        columns = rectChildren.Count;
                         rows = 1;
                         break;
                 }
