@@ -526,15 +526,25 @@ public class RENDABEXControlRemapping : MonoBehaviour
     /// </summary>
     IEnumerator StartListeningDelayed(int index, int actionElementMapToReplaceId) {
         yield return new WaitForSeconds(0.1f);
+        var mapToUse = controllerMap;
+        var elementMapToReplace = mapToUse.GetElementMap(actionElementMapToReplaceId);
+        // On the keyboard view a slot may show a mouse binding, which lives in the mouse map.
+        if(elementMapToReplace == null && selectedControllerType == ControllerType.Keyboard) {
+            var mouseMap = player.controllers.maps.GetMap(ControllerType.Mouse, 0, category, layout);
+            if(mouseMap != null && mouseMap.GetElementMap(actionElementMapToReplaceId) != null) {
+                mapToUse = mouseMap;
+                elementMapToReplace = mouseMap.GetElementMap(actionElementMapToReplaceId);
+            }
+        }
         inputMapper.Start(new InputMapper.Context {
             // actionId to map for
             actionId = rows[index].action.id,
             // get the controlmap so that actions can checked for conflicts
-            controllerMap = controllerMap,
+            controllerMap = mapToUse,
             // The range of input on the axis we are mapping
             actionRange = rows[index].actionRange,
             // the ActionElementMap to replace, if replacing
-            actionElementMapToReplace = controllerMap.GetElementMap(actionElementMapToReplaceId)
+            actionElementMapToReplace = elementMapToReplace
         });
         // UI maps stay off until OnStopped, so that while listening, pressed inputs do not also
         // navigate the menu.
