@@ -64,7 +64,7 @@ namespace RENDABEX.i4MEETING.UI.Lobby
             _meetingInfo = _meetingInfoClientGameObject.GetComponent<IMeetingInfo>();
         }
 
-        void Start()
+        void OnEnable()
         {
             RENDABEXCharacterEvents.OnChangeCharColor += ColorChanged;
             RENDABEXCharacterEvents.OnChangeCharModel += ModelChanged;
@@ -75,6 +75,10 @@ namespace RENDABEX.i4MEETING.UI.Lobby
             PrireToInfoEvents.OnLoggedOutWithCredientalsSuccess += OnLogoutWithCredentialsSuccess;
 
             RENDABEXUiEvents.OnResetPlayerPrefs += OnResetPlayerPrefs;
+        }
+
+        void Start()
+        {
 
 
             UpdateModel();
