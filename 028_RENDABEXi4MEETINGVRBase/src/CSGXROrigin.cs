@@ -208,8 +208,15 @@ namespace RENDABEX.i4MEETING.VR.Base
                     return controllerLayouts[i];
                 }
             }
-            // This fallback ignores deviceType, so it may be a layout meant for the other hand.
-            return controllerLayouts[0];
+            // This fallback takes the first layout for this hand, or null when there is none.
+            for (int i = 0; i < controllerLayouts.Length; i++)
+            {
+                if (controllerLayouts[i].deviceType == device)
+                {
+                    return controllerLayouts[i];
+                }
+            }
+            return null;
         }
     }
 }
