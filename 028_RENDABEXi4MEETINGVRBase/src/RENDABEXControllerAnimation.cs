@@ -68,6 +68,22 @@ namespace RENDABEX.i4MEETING.VR.Base
 
         }
 
+        private void OnDestroy()
+        {
+            RENDABEXControllerEvent.OnYButtonClick -= YButtonAnimation;
+            RENDABEXControllerEvent.OnXButtonClick -= XButtonAnimation;
+
+            RENDABEXControllerEvent.OnBButtonValue -= BButtonAnimation;
+            RENDABEXControllerEvent.OnAButtonValue -= AButtonAnimation;
+
+            RENDABEXControllerEvent.OnTriggerValue -= TriggerAnimation;
+            RENDABEXControllerEvent.OnGripValue -= GripAnimation;
+
+            RENDABEXControllerEvent.OnSecondaryAxisValue -= TouchpadAnimation;
+
+            RENDABEXControllerEvent.OnPrimaryAxisValue -= AnalogStickAnimation;
+        }
+
         private void YButtonAnimation(XRNode arg1, float value)
         {
             if (arg1 != ControllerType) return;
