@@ -134,6 +134,12 @@ namespace RENDABEX.i4MEETING.VR.Base
 
         private bool isLerping = false;
 
+        private void OnDisable()
+        {
+            // Coroutines stop when the object is disabled, so let the next Update start a new chain.
+            isLerping = false;
+        }
+
         public void OnPositionPropertyUpdate()
         {
             switch (deviceType)
