@@ -128,8 +128,8 @@ namespace RENDABEX.i4MEETING.VR.Common
                 {
                     // No manufacturer yet: a "None" placeholder is shown, and the flag stays false
                     // so FixedUpdate tries again.
-                    layoutCanvas = Instantiate(vrControllerLayout, layoutCanvas.transform);
-                    layoutCanvas.GetComponent<CSGVRHelpScreenGetController>().SetControllerLayout(HelpVRController.None, XRNode.Head);
+                    var placeholder = Instantiate(vrControllerLayout, layoutCanvas.transform);
+                    placeholder.GetComponent<CSGVRHelpScreenGetController>().SetControllerLayout(HelpVRController.None, XRNode.Head);
                 }
             }
 
