@@ -163,12 +163,10 @@ namespace RENDABEX.I4.UI.Dialogs {
             ExitButton.onClick.RemoveListener (Exit);
         }
 
-        /// <summary>
-        /// The handlers are added again without removal, so after PreventDefault then
-        /// RestoreDefault each runs twice per click.
-        /// </summary>
         public override void RestoreDefault () {
+            OnOK -= OnDialogOk;
             OnOK += OnDialogOk;
+            OnExit -= OnDialogExit;
             OnExit += OnDialogExit;
 
             OKButton.onClick.AddListener (OK);

@@ -123,7 +123,7 @@ namespace RENDABEX.I4.UI.Dialogs {
         }
 
         /// <summary>
-        /// The delegates stay subscribed, so Restore adds a second copy of each handler.
+        /// Only detaches the button listeners; the delegates stay subscribed.
         /// </summary>
         public override void PreventDefault () {
             OKButton.onClick.RemoveListener (OK);
@@ -131,12 +131,12 @@ namespace RENDABEX.I4.UI.Dialogs {
             CancelButton.onClick.RemoveListener (Cancel);
         }
 
-        /// <summary>
-        /// After PreventDefault then RestoreDefault, each abstract handler runs twice per click.
-        /// </summary>
         public override void RestoreDefault () {
+            OnOK -= OnDialogOk;
             OnOK += OnDialogOk;
+            OnExit -= OnDialogExit;
             OnExit += OnDialogExit;
+            OnCancel -= OnDialogCancel;
             OnCancel += OnDialogCancel;
 
             OKButton.onClick.AddListener (OK);

@@ -102,11 +102,13 @@ namespace RENDABEX.I4.UI.Dialogs {
         }
 
         /// <summary>
-        /// Calling this without an earlier PreventDefault attaches each listener and handler a
-        /// second time.
+        /// Calling this without an earlier PreventDefault attaches each button listener a second
+        /// time.
         /// </summary>
         public override void RestoreDefault () {
+            OnOK -= OnDialogOk;
             OnOK += OnDialogOk;
+            OnExit -= OnDialogExit;
             OnExit += OnDialogExit;
 
             OKButton.onClick.AddListener (OK);

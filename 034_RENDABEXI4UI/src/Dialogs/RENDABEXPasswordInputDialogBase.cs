@@ -130,8 +130,11 @@ namespace RENDABEX.I4.UI.Dialogs {
         }
 
         public override void RestoreDefault() {
+            OnOK -= OnDialogOk;
             OnOK += OnDialogOk;
+            OnExit -= OnDialogExit;
             OnExit += OnDialogExit;
+            OnCancel -= OnDialogCancel;
             OnCancel += OnDialogCancel;
 
             OKButton.onClick.AddListener(OK);
