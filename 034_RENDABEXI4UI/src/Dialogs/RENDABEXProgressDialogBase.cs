@@ -79,11 +79,11 @@ namespace RENDABEX.I4.UI.Dialogs {
             switch (type) {
                 case RENDABEXDialogType.MODAL:
                     BackgroundImage.enabled = true;
-                    ExitButton.gameObject.SetActive(false);
+                    if (ExitButton) ExitButton.gameObject.SetActive(false);
                     break;
                 case RENDABEXDialogType.DEFAULT:
                     BackgroundImage.enabled = false;
-                    ExitButton.gameObject.SetActive(true);
+                    if (ExitButton) ExitButton.gameObject.SetActive(true);
                     break;
                 default:
                     break;
@@ -129,7 +129,7 @@ namespace RENDABEX.I4.UI.Dialogs {
             // previous value. OnFinished is non-null only after Awake has subscribed
             // OnProgressFinished.
             if (progress >= 1f) {
-                OnFinished.Invoke();
+                OnFinished?.Invoke();
             }
 
             ProgressbarImage.fillAmount = progress;
