@@ -54,8 +54,7 @@ public class BezierReader
             // A fixed culture reads the decimal point as a dot whatever the system locale.
             CultureInfo provider = new CultureInfo("en-US");
 
-            StreamReader theReader = new StreamReader(file);
-
+            using (StreamReader theReader = new StreamReader(file))
             while ((line = theReader.ReadLine()) != null)
             {
                 if (line.Length > 0)
