@@ -12,7 +12,7 @@ using UnityEngine.XR;
 namespace RENDABEX.i4MEETING.VR.Common
 {
     /// <summary>
-    /// Shows a hint prefab after the input fields for ten seconds when one of them is selected.
+    /// Shows a hint prefab after an input field for ten seconds when it is selected.
     /// </summary>
     public class CSGVRKeyboardNotification : MonoBehaviour
     {
@@ -32,10 +32,11 @@ namespace RENDABEX.i4MEETING.VR.Common
 
         private void SelectEvent(string text)
         {
-            // Selecting any one field adds a hint after every listed field, each placed right
-            // after the field's parent.
+            // Only the selected field gets a hint, placed right after the field's parent.
             foreach (GameObject x in _inputField)
             {
+                    if (EventSystem.current == null || x != EventSystem.current.currentSelectedGameObject)
+                        continue;
                     _tmp = Instantiate(_prefap, x.transform.parent.parent);
                     _tmp.transform.SetSiblingIndex(x.transform.parent.GetSiblingIndex() + 1);
                     StartCoroutine(DestroyMe(_tmp));

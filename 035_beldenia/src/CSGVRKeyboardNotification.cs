@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class CSGVRKeyboardNotification : MonoBehaviour
@@ -24,6 +25,8 @@ public class CSGVRKeyboardNotification : MonoBehaviour
     {
         foreach (var VARIABLE in _inputField)
         {
+            if (EventSystem.current == null || VARIABLE != EventSystem.current.currentSelectedGameObject)
+                continue;
             _tmp = Instantiate(_prefap, VARIABLE.transform.parent.parent);
             _tmp.transform.SetSiblingIndex(VARIABLE.transform.parent.GetSiblingIndex() + 1);
             StartCoroutine(DestroyMe(_tmp));
