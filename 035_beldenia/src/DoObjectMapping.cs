@@ -348,9 +348,9 @@ public class DoObjectMapping : MonoBehaviour
                     bool bSuccess = true;
                     //Convert List to float
                     for (int i = 0; i < list.Length; i++) {
-                        // This parse uses the current culture, unlike the invariant parsing
+                        // This parse uses the invariant culture, like the parsing
                         // elsewhere, and the color is only set if all three parse.
-                        if (float.TryParse(list[i], out float helper)) {
+                        if (float.TryParse(list[i], NumberStyles.Any, CultureInfo.InvariantCulture, out float helper)) {
                             listFloat[i] = helper;
                         }
                         else {
@@ -440,11 +440,11 @@ public class DoObjectMapping : MonoBehaviour
             catch (System.Exception) {
 
             }
-        }
 
-        meshFilter.mesh.RecalculateNormals();
-        meshFilter.mesh.RecalculateBounds();
-        meshFilter.mesh.Optimize();
+            meshFilter.mesh.RecalculateNormals();
+            meshFilter.mesh.RecalculateBounds();
+            meshFilter.mesh.Optimize();
+        }
 
         // The cached rotation is restored so the object ends where it started.
         gameObject.transform.localRotation = rot;
