@@ -207,6 +207,7 @@ public class DoorSlideDouble : MonoBehaviour
         // tagged collider remains closes the door.
         if (other.tag == "Player" || other.tag == "AnimatedObject")
         {
+            curTrans = leafRight.transform.localPosition[0] - leafRightPosX;
             open = true;
             close = false;
         }
@@ -216,6 +217,7 @@ public class DoorSlideDouble : MonoBehaviour
     {
         if (other.tag == "Player" || other.tag == "AnimatedObject")
         {
+            curTrans = maxTrans - (leafRight.transform.localPosition[0] - leafRightPosX);
             close = true;
             open = false;
         }
@@ -227,8 +229,8 @@ public class DoorSlideDouble : MonoBehaviour
         {
             if (open)
             {
-                // curTrans is shared by opening and closing and is not reset when direction flips
-                // mid-travel, so a reversal continues from the partial value.
+                // curTrans is shared by opening and closing; the trigger handlers set it from the
+                // leaf's position, so a reversal continues from where the leaves are.
                 curTrans += Time.deltaTime * timeCount;
                 // At timeCount 1.5 a travel of 1.05 finishes in about 0.7 s.
                 if (curTrans < maxTrans)
