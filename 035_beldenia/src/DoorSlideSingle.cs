@@ -181,6 +181,7 @@ public class DoorSlideSingle : MonoBehaviour
     {
         if (other.tag == "Player" || other.tag == "AnimatedObject")
         {
+            curTrans = leaf.transform.localPosition[0] * mirror - leafPosX;
             open = true;
             close = false;
         }
@@ -191,6 +192,7 @@ public class DoorSlideSingle : MonoBehaviour
     {
         if (other.tag == "Player" || other.tag == "AnimatedObject")
         {
+            curTrans = maxTrans - (leaf.transform.localPosition[0] * mirror - leafPosX);
             close = true;
             open = false;
         }
@@ -217,17 +219,20 @@ public class DoorSlideSingle : MonoBehaviour
                 }
 
                 // The grip rotation follows mirror so it turns toward the sliding direction.
-                Vector3 newRot = new Vector3(0, 0, 90 * mirror);
-                Quaternion quaternion = grip.transform.localRotation;
-                quaternion.eulerAngles = newRot;
-                grip.transform.localRotation = quaternion;
+                if (grip != null)
+                {
+                    Vector3 newRot = new Vector3(0, 0, 90 * mirror);
+                    Quaternion quaternion = grip.transform.localRotation;
+                    quaternion.eulerAngles = newRot;
+                    grip.transform.localRotation = quaternion;
+                }
             }
 
 
             if (close)
             {
-                // Reuses curTrans from zero after a completed open; a reversal mid-travel carries
-                // the partial value over.
+                // OnTriggerExit sets curTrans from the leaf's position, so a reversal mid-travel
+                // continues from where the leaf is.
                 curTrans += Time.deltaTime * timeCount;
                 if (curTrans < maxTrans)
                 {
@@ -240,10 +245,13 @@ public class DoorSlideSingle : MonoBehaviour
                     // Rest position is written without mirror, matching leafPosX as read at start.
                     leaf.transform.localPosition = new Vector3(leafPosX, leaf.transform.localPosition[1], leaf.transform.localPosition[2]);
 
-                    Vector3 newRot = new Vector3(0, 0, 0);
-                    Quaternion quaternion = grip.transform.localRotation;
-                    quaternion.eulerAngles = newRot;
-                    grip.transform.localRotation = quaternion;
+                    if (grip != null)
+                    {
+                        Vector3 newRot = new Vector3(0, 0, 0);
+                        Quaternion quaternion = grip.transform.localRotation;
+                        quaternion.eulerAngles = newRot;
+                        grip.transform.localRotation = quaternion;
+                    }
                 }
             }
         }
