@@ -242,13 +242,13 @@ public class SingleDoor : MonoBehaviour
         Transform hinge2 = leaf.transform.Find("hinge2");
         if (hinge2 != null)
         {
-            hinge2.localPosition = new Vector3(0.0f, leafHeight / 2.0f, hinge2.transform.localPosition[2]);
+            hinge2.localPosition = new Vector3(0.0f, 0.0f, hinge2.transform.localPosition[2]);
 
         }
         Transform hinge3 = leaf.transform.Find("hinge3");
         if (hinge3 != null)
         {
-            hinge3.localPosition = new Vector3(0.0f, leafHeight - 2.0f * doorProtrusion, hinge.transform.localPosition[2]);
+            hinge3.localPosition = new Vector3(0.0f, leafHeight / 2.0f - 2.0f * doorProtrusion, hinge.transform.localPosition[2]);
         }
     }
 

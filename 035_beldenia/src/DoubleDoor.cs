@@ -260,11 +260,11 @@ public class DoubleDoor : MonoBehaviour
         // Only hinge2 and hinge3 are positioned. Any lower hinge keeps its position from the
         // template.
         if (hinge_middle != null)
-            hinge_middle.localPosition = new Vector3(0, leafHeight / 2, 0);
+            hinge_middle.localPosition = new Vector3(0, 0, 0);
         // upper hinge
         Transform hinge_upper = leaf.transform.Find("hinge3");
         if (hinge_upper != null)
-            hinge_upper.localPosition = new Vector3(0, leafHeight - 2 * doorProtrusion, 0);
+            hinge_upper.localPosition = new Vector3(0, leafHeight / 2 - 2 * doorProtrusion, 0);
     }
     
     /// <summary>
@@ -449,10 +449,9 @@ public class DoubleDoor : MonoBehaviour
     }
     
     /// <summary>
-    /// The angle steps by angStep per frame, so the speed depends on frame rate. Because curAngle
-    /// grows before the check, it can pass openAngle by up to one step: with 90 and 7 the last
-    /// applied angle is 91. The closing pass can likewise end at -1. Both leaves must exist when
-    /// doAnimation is set.
+    /// The angle steps by angStep per frame, so the speed depends on frame rate. curAngle is held
+    /// between 0 and openAngle, so the last step may be shorter: with 90 and 7 it is 6. Both
+    /// leaves must exist when doAnimation is set.
     /// </summary>
     void Update()
     {
@@ -462,7 +461,7 @@ public class DoubleDoor : MonoBehaviour
             {
                 if (curAngle < openAngle)
                 {
-                    curAngle += angStep;
+                    curAngle = Mathf.Min(curAngle + angStep, openAngle);
                     rotLeft = new Vector3(fromRotLeft.x, fromRotLeft.y + curAngle, fromRotLeft.z);
                     currentRotationLeft.eulerAngles = rotLeft;
                     leaf_left.transform.localRotation = currentRotationLeft;
@@ -481,7 +480,7 @@ public class DoubleDoor : MonoBehaviour
             {
                 if (curAngle > 0)
                 {
-                    curAngle -= angStep;
+                    curAngle = Mathf.Max(curAngle - angStep, 0);
                     rotLeft = new Vector3(fromRotLeft.x, fromRotLeft.y + curAngle, fromRotLeft.z);
                     currentRotationLeft.eulerAngles = rotLeft;
                     leaf_left.transform.localRotation = currentRotationLeft;
@@ -493,8 +492,6 @@ public class DoubleDoor : MonoBehaviour
                 }
                 else
                 { 
-                    // curAngle is reset to 0 only after the last step has been applied, so the
-                    // leaves keep the overshoot until they open again.
                     close = false;
                     curAngle = 0;
                 }
