@@ -295,7 +295,7 @@ public class MumbleUser : MonoBehaviour
 
     void Update()
     {
-        if (_mumbleClient != null && !_mumbleClient.ReadyToConnect)
+        if (_mumbleClient == null || !_mumbleClient.ReadyToConnect)
         {
             return;
         }
