@@ -578,6 +578,7 @@ public class PrireToInfoClient : MonoBehaviour
 
             //handle error
             ConnectionError(www.responseCode, www.result == UnityWebRequest.Result.ConnectionError, www.error, www.downloadHandler.text);
+            getMeetingInfoCoroutineRunning = false;
             PasswordCoroutineRunning = false;
             www.Dispose();
             yield break;
