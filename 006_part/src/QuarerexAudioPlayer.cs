@@ -20,6 +20,7 @@ public class QuarerexAudioPlayer : MonoBehaviour
     private string FileName;
     private AudioSource AudioSourceComponent;
     private bool isFadingOut;
+    private bool isLocalPlayerInside;
 
     void Start()
     {
@@ -83,6 +84,7 @@ public class QuarerexAudioPlayer : MonoBehaviour
         // playback.
         if (mm && mm.rendaBexPlayerController.isLocalPlayer)
         {
+            isLocalPlayerInside = true;
             StartOrContinuePlayer(AudioSourceComponent);
         }
     }
@@ -94,14 +96,15 @@ public class QuarerexAudioPlayer : MonoBehaviour
         QuarerexCollider mm = other.GetComponent<QuarerexCollider>();
         if (mm && mm.rendaBexPlayerController.isLocalPlayer)
         {
+            isLocalPlayerInside = false;
             StopPlayer(AudioSourceComponent);
         }
     }
 
 
     /// <summary>
-    /// Does nothing until the downloaded clip is fully loaded, so entering the zone before the
-    /// download finishes stays silent until the next entry.
+    /// Does nothing until the downloaded clip is fully loaded; when the player entered the zone
+    /// before that, the download starts it once it has finished.
     /// </summary>
     internal void StartOrContinuePlayer(AudioSource audio)
     {
@@ -200,5 +203,6 @@ public class QuarerexAudioPlayer : MonoBehaviour
                 source.clip = myClip;
             }
         }
+        if (isLocalPlayerInside) StartOrContinuePlayer(source);
     }
 }

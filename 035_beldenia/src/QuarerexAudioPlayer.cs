@@ -20,6 +20,8 @@ public class QuarerexAudioPlayer : MonoBehaviour
 
     private bool isFadingOut = false;
 
+    private bool isLocalPlayerInside = false;
+
     private void Start()
     {
         FileName = gameObject.name;
@@ -76,6 +78,7 @@ public class QuarerexAudioPlayer : MonoBehaviour
         // Only the local player starts the sound, so other avatars entering do nothing here.
         if (quarerexCollider && quarerexCollider.rendaBexPlayerController.isLocalPlayer)
         {
+            isLocalPlayerInside = true;
             StartOrContinuePlayer(AudioSourceComponent);
         }
 
@@ -86,6 +89,7 @@ public class QuarerexAudioPlayer : MonoBehaviour
         var quarerexCollider = other.GetComponent<QuarerexCollider>();
         if (quarerexCollider && quarerexCollider.rendaBexPlayerController.isLocalPlayer)
         {
+            isLocalPlayerInside = false;
             StopPlayer(AudioSourceComponent);
         }
     }
@@ -94,7 +98,7 @@ public class QuarerexAudioPlayer : MonoBehaviour
     {
         if (audio == null) return;
         if (audio.clip == null) return;
-        // Entering before the download ends plays nothing, and nothing starts it once loading
+        // Entering before the download ends plays nothing here; the download starts it once loading
         // finishes.
         if (audio.clip.loadState != AudioDataLoadState.Loaded) return;
         // Entering during a fade out stops the sound so it fades in again from its current volume.
@@ -173,6 +177,7 @@ public class QuarerexAudioPlayer : MonoBehaviour
                 source.clip = clip;
             };
         };
+        if (isLocalPlayerInside) StartOrContinuePlayer(source);
     }
 
 }
