@@ -37,9 +37,9 @@ public class QuarerexGameManager : RENDABEXSingleton<QuarerexGameManager>
     private bool isHealthWarningVisible = false;
 
     /// <summary>
-    /// All four components are zero, which is not a unit quaternion.
+    /// The rotation a reset returns to: none (the identity rotation).
     /// </summary>
-    private Quaternion ZeroZeroZero = new Quaternion(0, 0, 0, 0);
+    private Quaternion ZeroZeroZero = Quaternion.identity;
 
     private Rewired.Player player;
 
