@@ -57,10 +57,10 @@ public class RENDABEXAndroidPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Subscriptions are made in Start but removed in OnDisable, so a panel that is disabled and
-    /// enabled again stops receiving events until it is recreated.
+    /// Subscriptions are made in OnEnable and removed in OnDisable, so a panel that is disabled and
+    /// enabled again keeps receiving events.
     /// </summary>
-    private void Start()
+    private void OnEnable()
     {
         RENDABEXCharacterEvents.OnChangeCharColor += ColorChanged;
         RENDABEXCharacterEvents.OnChangeCharModel += ModelChanged;
