@@ -106,7 +106,10 @@ public class RENDABEXChangeToMRTKCanvas : MonoBehaviour
         // converted is left as it is.
         if (gameObject.GetComponent<SolverHandler>())
         {
-            gameObject.GetComponent<RENDABEXSolverToHead>().enabled = false;
+            if (gameObject.GetComponent<RENDABEXSolverToHead>())
+            {
+                gameObject.GetComponent<RENDABEXSolverToHead>().enabled = false;
+            }
             gameObject.GetComponent<SolverHandler>().enabled = false;
             gameObject.GetComponent<CanvasUtility>().enabled = false;
             gameObject.GetComponent<NearInteractionTouchableUnityUI>().enabled = false;
@@ -153,6 +156,10 @@ public class RENDABEXChangeToMRTKCanvas : MonoBehaviour
                 // The configuration is verified only when the component is first added.
                 canvasRect.gameObject.AddComponent<CanvasUtility>().VerifyCanvasConfiguration();
             }
+            else
+            {
+                canvasRect.gameObject.GetComponent<CanvasUtility>().enabled = true;
+            }
             NearInteractionTouchableUnityUI interactableUnityUI;
             if (!canvasRect.gameObject.GetComponent<NearInteractionTouchableUnityUI>())
             {
@@ -163,6 +170,7 @@ public class RENDABEXChangeToMRTKCanvas : MonoBehaviour
                 interactableUnityUI = canvasRect.gameObject.GetComponent<NearInteractionTouchableUnityUI>();
             }
             interactableUnityUI.EventsToReceive = TouchableEventType.Pointer;
+            interactableUnityUI.enabled = true;
 
             if (_needSolver)
             {
@@ -171,11 +179,16 @@ public class RENDABEXChangeToMRTKCanvas : MonoBehaviour
                 // default zOffset, the panel sits 15 units ahead.
                 solverHandler.AdditionalOffset = new Vector3(offsetPosition.x, offsetPosition.y, offsetPosition.z + zOffset);
                 solverHandler.AdditionalRotation = offsetRotation;
+                solverHandler.enabled = true;
                 if (solvertype == SolverType.Head)
                 {
                     if (!canvasRect.gameObject.GetComponent<RENDABEXSolverToHead>())
                     {
                         canvasRect.gameObject.AddComponent<RENDABEXSolverToHead>();
+                    }
+                    else
+                    {
+                        canvasRect.gameObject.GetComponent<RENDABEXSolverToHead>().enabled = true;
                     }
                 }
                 else
