@@ -252,7 +252,8 @@ public class RENDABEXControllerManager : InputSystemGlobalHandlerListener, IMixe
         if (eventData.MixedRealityInputAction.Id == triggerAction.Id || eventData.MixedRealityInputAction.Id == SelectcAction.Id)
         {
             var NewRotation = eventData.InputData;
-            currentButtonTransforms.TriggerTransform.localRotation = Quaternion.Euler(StartUpLocalRotationTrigger + NewRotation * triggerPressedPosition);
+            if (currentButtonTransforms.TriggerTransform != null)
+                currentButtonTransforms.TriggerTransform.localRotation = Quaternion.Euler(StartUpLocalRotationTrigger + NewRotation * triggerPressedPosition);
 
             if (eventData.InputData > 0.9f && !raiseSelect)
             {
@@ -405,7 +406,7 @@ public class RENDABEXControllerManager : InputSystemGlobalHandlerListener, IMixe
 
             // The left hand rotates opposite to the right on every axis, mirroring the grip
             // animation.
-            if (handedness == Handedness.Left)
+            if (handedness == Handedness.Left && currentButtonTransforms.GripTransform != null)
             {
                 currentButtonTransforms.GripTransform.Rotate(
                               gripPressedPosition.x * -1 * invert,
@@ -414,7 +415,7 @@ public class RENDABEXControllerManager : InputSystemGlobalHandlerListener, IMixe
             }
 
 
-            if (handedness == Handedness.Right)
+            if (handedness == Handedness.Right && currentButtonTransforms.GripTransform != null)
             {
                 currentButtonTransforms.GripTransform.Rotate(
                     gripPressedPosition.x * invert,
@@ -533,14 +534,14 @@ public class RENDABEXControllerManager : InputSystemGlobalHandlerListener, IMixe
 
             // Release resets to the captured rest pose instead of undoing the Rotate, so no error
             // builds up over presses.
-            if (handedness == Handedness.Left)
+            if (handedness == Handedness.Left && currentButtonTransforms.GripTransform != null)
             {
                 currentButtonTransforms.GripTransform.localRotation = Quaternion.Euler(StartUpLocalRotationGrip + Vector3.zero);
 
             }
 
 
-            if (handedness == Handedness.Right)
+            if (handedness == Handedness.Right && currentButtonTransforms.GripTransform != null)
             {
                 currentButtonTransforms.GripTransform.localRotation = Quaternion.Euler(StartUpLocalRotationGrip + Vector3.zero);
             }
