@@ -55,10 +55,9 @@ public class RENDABEXHelpScreenLanguage : MonoBehaviour
             }
 
             CheckDevice();
-            // A count of zero is not stored, so while no controller is detected the layout is
-            // rebuilt on every fixed step.
-            if (CoreServices.InputSystem.DetectedControllers.Count != 0)
-                controllerCount = CoreServices.InputSystem.DetectedControllers.Count;
+            // The current count is stored, including zero, so the layout is rebuilt only when it
+            // changes.
+            controllerCount = CoreServices.InputSystem.DetectedControllers.Count;
         }
     }
 
@@ -174,6 +173,7 @@ public class RENDABEXHelpScreenLanguage : MonoBehaviour
         {
             OnClose?.Invoke();
             Destroy(gameObject);
+            return;
         }
         else
         {
