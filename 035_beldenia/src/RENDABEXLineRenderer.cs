@@ -661,9 +661,10 @@ public class RENDABEXLineRenderer : NetworkBehaviour
             {
                 lastInformationCanvas.transform.SetParent(hit.transform);
                 Destroy(lastInformationCanvas);
+                lastInformationCanvas = null;
             }
         }
-        else
+        if (lastInformationCanvas == null)
         {
             lastInformationCanvas = Instantiate(informationTable, hit.transform);
             lastInformationCanvas.layer = LayerMask.NameToLayer("UI");
