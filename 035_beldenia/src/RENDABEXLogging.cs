@@ -83,8 +83,8 @@ public class RENDABEXLogging : UnityEngine.ILogHandler
         {
             if (stream != null)
             {
-                // Throws when context is null; the empty catch still lets the default handler run.
-                stream.WriteLine(String.Format(DateTime.Now.ToLongTimeString() + " - " + logType.ToString().PadLeft(10) + " - " + exception + " - " + context.name));
+                // A null context is written as an empty name; the empty catch still lets the default handler run.
+                stream.WriteLine(String.Format(DateTime.Now.ToLongTimeString() + " - " + logType.ToString().PadLeft(10) + " - " + exception + " - " + (context != null ? context.name : "")));
                 stream.Flush();
             }
         }
