@@ -51,16 +51,19 @@ public class RENDABEXLoginPanel : MonoBehaviour
 
 	private void Start()
 	{
-		// Subscriptions made here are removed in OnDisable, so a panel disabled and enabled again
-		// stops getting these events.
+		// Draws the preview from saved preferences before any change event arrives.
+		UpdateModel();
+	}
+
+	private void OnEnable()
+	{
+		// Subscriptions made here are removed in OnDisable and made again each time the panel is enabled.
 		RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.onChangeCharColor += new Action<float, float, float>(ColorChanged);
 		RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.onChangeCharModel += new Action<int>(ModelChanged);
 		RENDABEXSingleton<RENDABEXCharacterEvents>.Instance.onReloadModel += new Action(UpdateModel);
         _meetingInfoClient.OnLoggedInWithCredientialsSuccess += OnLoginWithCredentialsSuccess;
         _meetingInfoClient.OnLoggedInWithCredientalsError += OnLoginWithCredentialsError;
         _meetingInfoClient.OnLoggedOutWithCredientalsSuccess += OnLogoutWithCredentialsSuccess;
-		// Draws the preview from saved preferences before any change event arrives.
-		UpdateModel();
 	}
 
 	private void OnDisable()
