@@ -1091,14 +1091,14 @@ public class RENDABEXNetworkLoadModel : NetworkBehaviour, IProgressLoad
 
     private void onRENDABEXUpdateMarker(NetworkConnection conn, RENDABEXUpdateMarker message)
     {
-        Cmd_UpdateMarkedObject(message.markerObject);
+        marketObject = message.markerObject;
         if (message.markerObject == null)
         {
-            Cmd_UpdateHasBeenMarked(false);
+            hasBeenMarked = false;
         }
         else
         {
-            Cmd_UpdateHasBeenMarked(true);
+            hasBeenMarked = true;
         }
 
         UnityEngine.Debug.Log("Update über markierte Objecte erhalten " + (message.markerObject != null ? message.markerObject.name : "null"));

@@ -1023,15 +1023,15 @@ private void GameObjectLoadedCallback(GameObject loadedGameObject, string VPCAss
         //*****************Marker********************//
         private void onRENDABEXUpdateMarker(NetworkConnection conn, RENDABEXUpdateMarker message)
         {
-            Cmd_UpdateMarkedObject(message.markerObject);
+            marketObject = message.markerObject;
 
             if (message.markerObject == null)
             {
-                Cmd_UpdateHasBeenMarked(false);
+                hasBeenMarked = false;
             }
             else
             {
-                Cmd_UpdateHasBeenMarked(true);
+                hasBeenMarked = true;
             }
             Debug.Log("Update über markierte Objecte erhalten " + (message.markerObject != null ? message.markerObject.name : "null"));
         }
