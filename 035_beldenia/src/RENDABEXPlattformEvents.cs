@@ -25,6 +25,7 @@ public class RENDABEXPlattformEvents : RENDABEXSingleton<RENDABEXPlattformEvents
         if (Application.platform == RuntimePlatform.WindowsEditor ||
                 Application.platform == RuntimePlatform.WindowsPlayer ||
                 Application.platform == RuntimePlatform.OSXPlayer ||
+                Application.platform == RuntimePlatform.OSXEditor ||
                 Application.platform == RuntimePlatform.WebGLPlayer)
         {
 
