@@ -39,6 +39,6 @@ public class RENDABEXPlayerMoveSpeed : MonoBehaviour
 
     private void OnEnable()
     {
-        moveSpeedSlider.value = PlayerPrefs.GetFloat("MoveSpeed", 4f) / sliderMultiplier;
+        moveSpeedSlider.value = PlayerPrefs.GetFloat("MoveSpeed", 4f);
     }
 }
