@@ -264,19 +264,19 @@ public class RENDABEXPlayerVoiceHandle : NetworkBehaviour
             case VoiceMode.defaultOff:
                 this.CreateVoiceManager();
                 // Set locally at once so the UI can react before the server round trip comes back.
-                this.SyncVoiceMode = (int)voiceEnum.CanNotTalk;
+                setToggle(voiceEnum.CanNotTalk);
                 CmdCall(voiceEnum.CanNotTalk);
                 break;
 
             case VoiceMode.defaultOn:
                 this.CreateVoiceManager();
-                this.SyncVoiceMode = (int)voiceEnum.canTalk;
+                setToggle(voiceEnum.canTalk);
                 CmdCall(voiceEnum.canTalk);
                 break;
 
             case VoiceMode.off:
                 this.DestroyVoiceManager();
-                this.SyncVoiceMode = (int)voiceEnum.VoiceOff;
+                setToggle(voiceEnum.VoiceOff);
                 CmdCall(voiceEnum.VoiceOff);
                 break;
 
