@@ -154,17 +154,23 @@ public class RENDABEXProgressDialog : MonoBehaviour
         {
             load.fillAmount = 0f;
 
-            // Subscribes to the annotation manager's global events, so every annotation load
-            // updates this bar.
+            // Subscribes to the annotation manager's global events; this bar reacts only until its
+            // first done event.
+            bool annotationDone = false;
             beldenia.XR_MediaAnnotations.XR_AnnotationManager.instance.OnLoadingAnnotationMedia += (progress) =>
             {
+                if (annotationDone)
+                    return;
                 ImageProgressDict[load] = progress;
                 load.fillAmount = progress;
 
             };
             beldenia.XR_MediaAnnotations.XR_AnnotationManager.instance.OnLoadAnnotationMediaIsDone += () =>
             {
-              
+                if (annotationDone)
+                    return;
+                annotationDone = true;
+
                 if (imageObject != null)
                     progressCount--;
 
