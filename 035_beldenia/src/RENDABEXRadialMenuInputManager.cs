@@ -70,7 +70,7 @@ public class RENDABEXRadialMenuInputManager : UltimateRadialMenuInputManager
 
     public override void CenterScreenInput(ref bool enableMenu, ref bool disableMenu, ref Vector2 input, ref float distance, ref bool inputDown, ref bool inputUp, int radialMenuIndex, bool leftRight = true)
     {
-        if (UnityEngine.XR.XRSettings.enabled)
+        if (UnityEngine.XR.XRSettings.enabled && CSGVRInteraction_RadialMenu.instance != null)
         {
             // In XR the controller's leftRight setting overrides the value passed in.
             if (CSGVRInteraction_RadialMenu.instance.leftRight == true)
