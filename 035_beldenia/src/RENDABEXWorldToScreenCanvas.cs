@@ -310,8 +310,8 @@ public class RENDABEXWorldToScreenCanvas : MonoBehaviour
             mainCanvasScaler.referenceResolution = new Vector2(360, 600);
         }
 
-        if (mainCanvas.transform.parent.GetComponent<TableBehaviour>())
-            mainCanvas.transform.parent.GetComponent<TableBehaviour>().UpdateCanvas(mainCanvas.renderMode);
+        if (AnnotObject.GetComponent<TableBehaviour>())
+            AnnotObject.GetComponent<TableBehaviour>().UpdateCanvas(mainCanvas.renderMode);
 
         for (int i = 0; i < visibilityList.Length; i++)
         {

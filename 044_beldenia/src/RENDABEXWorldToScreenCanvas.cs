@@ -265,9 +265,9 @@ public class RENDABEXWorldToScreenCanvas : MonoBehaviour
             mainCanvasScaler.referenceResolution = new Vector2(Screen.width, Screen.height);
         }
 
-        if (mainCanvas.transform.parent.GetComponent<TableBehaviour>())
+        if (AnnotObject.GetComponent<TableBehaviour>())
         {
-            mainCanvas.transform.parent.GetComponent<TableBehaviour>().UpdateCanvas(mainCanvas.renderMode);
+            AnnotObject.GetComponent<TableBehaviour>().UpdateCanvas(mainCanvas.renderMode);
         }
 
         // Each listed object shows its visible flag in the mode it names and the opposite flag in
