@@ -66,6 +66,9 @@ public class RefactorPlayerController : MonoBehaviour {
         if (isGrounded && direction.y <= 0) {
             direction.y = -2f;
         }
+        if (isGrounded && velocity.y < 0) {
+            velocity.y = 0f;
+        }
         // Move Character
         characterController.Move(direction * Time.deltaTime);
 
@@ -80,7 +83,10 @@ public class RefactorPlayerController : MonoBehaviour {
 
     void FixedUpdate() {
         if (transform.position.y < -10) {
+            characterController.enabled = false;
             transform.position = new Vector3(0, 1, 0);
+            characterController.enabled = true;
+            velocity = Vector3.zero;
         }
     }
 }
