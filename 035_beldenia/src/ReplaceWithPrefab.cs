@@ -285,7 +285,7 @@ public class ReplaceWithPrefab : MonoBehaviour
 
     /// <summary>
     /// Index 4 maps to the latch post and index 5 to the hinge post. The check only requires 6
-    /// parameters, yet index 6 is read too.
+    /// parameters; index 6 is read only when present.
     /// </summary>
     private static void CreateSafetyDoorSingle(GameObject doorObject, List<string> paramList, string prefabBehavior)
     {
@@ -313,7 +313,7 @@ public class ReplaceWithPrefab : MonoBehaviour
             FloatFromString(paramList[3], out width);
             IntFromString(paramList[5], out postHingeFlag);
             IntFromString(paramList[4], out postLatchFlag);
-            IntFromString(paramList[6], out gridSym);
+            if (paramList.Count > 6) IntFromString(paramList[6], out gridSym);
             SafetyDoorSingle safetyDoor = doorObject.AddComponent<SafetyDoorSingle>();
             safetyDoor.doorPrefab = doorObject;
             safetyDoor.mirror = mirror;
@@ -347,7 +347,7 @@ public class ReplaceWithPrefab : MonoBehaviour
         {
             doAnimation = false;
         }
-        // Reads up to index 7 while only checking Count > 5.
+        // Indices 6 and 7 are optional and are read only when present.
         if (paramList.Count > 5)
         {
             IntFromString(paramList[0], out mirror);
@@ -356,13 +356,13 @@ public class ReplaceWithPrefab : MonoBehaviour
             FloatFromString(paramList[3], out width);
             IntFromString(paramList[5], out postHingeFlag);
             IntFromString(paramList[4], out postLatchFlag);
-            FloatFromString(paramList[6], out doorWidthLeft);
-            // A left leaf width of 0 splits the two leaves evenly.
-            if (doorWidthLeft == 0)
+            if (paramList.Count > 6) FloatFromString(paramList[6], out doorWidthLeft);
+            // A left leaf width of 0, or none given, splits the two leaves evenly.
+            if (paramList.Count < 7 || doorWidthLeft == 0)
             {
                 doorWidthLeft = width / 2;
             }
-            IntFromString(paramList[7], out gridSym);
+            if (paramList.Count > 7) IntFromString(paramList[7], out gridSym);
             SafetyDoorDouble safetyDoor = doorObject.AddComponent<SafetyDoorDouble>();
             safetyDoor.doorPrefab = doorObject;
             safetyDoor.mirror = mirror;
@@ -403,7 +403,7 @@ public class ReplaceWithPrefab : MonoBehaviour
             FloatFromString(paramList[3], out width);
             IntFromString(paramList[5], out postHingeFlag);
             IntFromString(paramList[4], out postLatchFlag);
-            IntFromString(paramList[6], out gridSym);
+            if (paramList.Count > 6) IntFromString(paramList[6], out gridSym);
             SafetyDoorSlide safetyDoor = doorObject.AddComponent<SafetyDoorSlide>();
             safetyDoor.doorPrefab = doorObject;
             safetyDoor.mirror = mirror;
@@ -471,9 +471,9 @@ public class ReplaceWithPrefab : MonoBehaviour
         doorSlideSingle.bElectric = (switchboxWidth != 0);
         doorSlideSingle.doAnimation = doAnimation; ;
         // Takes the second opaque material. materialList is sized to the placeholder's material
-        // count, so the placeholder needs at least two materials or this throws. Slots that were
+        // count, so with fewer than two materials the frame gets null. Slots that were
         // not filled stay null.
-        doorSlideSingle.frameMaterial = materialList[1];
+        doorSlideSingle.frameMaterial = materialList.Length > 1 ? materialList[1] : null;
         doorSlideSingle.leafMaterial = materialTransparency;
         doorSlideSingle.mirror = mirror;
         doorSlideSingle.width = width * 0.001f;
@@ -533,7 +533,7 @@ public class ReplaceWithPrefab : MonoBehaviour
         doorSlideDouble.doorPrefab = doorObject;
         doorSlideDouble.bElectric = (switchboxWidth != 0);
         doorSlideDouble.doAnimation = doAnimation;
-        doorSlideDouble.frameMaterial = materialList[1];
+        doorSlideDouble.frameMaterial = materialList.Length > 1 ? materialList[1] : null;
         doorSlideDouble.leafMaterial = materialTransparency;
         doorSlideDouble.mirror = mirror;
         doorSlideDouble.width = width * 0.001f;
