@@ -244,8 +244,8 @@ public class SafetyDoorDouble : MonoBehaviour
         // Leaf inlay
         childTrans = leaf.transform.Find("inlay");
         childTrans.localScale = new Vector3(0.01f, leafHeight - 2.0f * leafFrameSize, leafWidth - 2.0f * leafFrameSize);
-        // The inlay's height is centered at (1.715 - 0.06) / 2 = 0.8275 above the leaf origin.
-        childTrans.localPosition = new Vector3(0, (leafHeight - 2.0f * leafFrameSize) / 2.0f, leafWidth / 2.0f * iLeaveMirror);
+        // The inlay's height is centered at 1.715 / 2 = 0.8575 above the leaf origin.
+        childTrans.localPosition = new Vector3(0, leafHeight / 2.0f, leafWidth / 2.0f * iLeaveMirror);
         if (leafMaterial != null)
         {
             childTrans.GetComponent<MeshRenderer>().material = leafMaterial;
@@ -488,8 +488,8 @@ public class SafetyDoorDouble : MonoBehaviour
                 {
                     // Each frame adds angStep degrees regardless of frame time, so the swing speed
                     // depends on the frame rate. With the defaults, 90 / 7 gives 13 steps, and the
-                    // last step lands on 91, overshooting openAngle by 1 degree.
-                    curAngle += angStep; // This is a dangerous animation, goes faster with opening angle, but we want a slow timing
+                    // last one is cut to 6 so that it ends on openAngle.
+                    curAngle = Mathf.Min(curAngle + angStep, openAngle); // This is a dangerous animation, goes faster with opening angle, but we want a slow timing
                                          // Change rotations
                     rotLeft = new Vector3(fromRotLeft[0], fromRotLeft[1] + curAngle * mirror, fromRotLeft[2]);
                     currentRotationLeft.eulerAngles = rotLeft;
@@ -501,9 +501,6 @@ public class SafetyDoorDouble : MonoBehaviour
                 else
                 {
                     open = false;
-                    // This snaps the stored angle back to openAngle after an overshoot, so closing
-                    // starts from the nominal angle. The rotation already applied to the leaves is
-                    // not corrected.
                     curAngle = openAngle; // only needed in special cases (privation)
                 }
             }
@@ -516,9 +513,9 @@ public class SafetyDoorDouble : MonoBehaviour
                 // Rotate over opening time
                 if (curAngle > 0)
                 {
-                    // Closing subtracts the same per-frame step. Starting from 91 it reaches -0
-                    // after 13 steps, which ends the loop on the next frame.
-                    curAngle -= angStep; // This is a dangerous animation, goes faster with opening angle, but we want a slow timing
+                    // Closing subtracts the same per-frame step and is held at 0, which ends the
+                    // loop on the next frame.
+                    curAngle = Mathf.Max(curAngle - angStep, 0); // This is a dangerous animation, goes faster with opening angle, but we want a slow timing
                                          // Change rotations
                     rotLeft = new Vector3(fromRotLeft[0], fromRotLeft[1] + curAngle * mirror, fromRotLeft[2]);
                     currentRotationLeft.eulerAngles = rotLeft;
@@ -530,8 +527,6 @@ public class SafetyDoorDouble : MonoBehaviour
                 else
                 {
                     close = false;
-                    // This resets the counter to exactly zero after a possible undershoot. The
-                    // leaves keep whatever rotation the last step gave them.
                     curAngle = 0; // only needed in special cases (privation)
                 }
             }
