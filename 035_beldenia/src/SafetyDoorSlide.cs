@@ -351,6 +351,7 @@ public class SafetyDoorSlide : MonoBehaviour
             // starts an opening.
             open = true;
             close = false;
+            curTrans = (leafPosZ - leaf.localPosition.z) * mirror;
         }
     }
     private void OnTriggerExit(Collider other)
@@ -359,6 +360,7 @@ public class SafetyDoorSlide : MonoBehaviour
         {
             close = true;
             open = false;
+            curTrans = maxTrans - (leafPosZ - leaf.localPosition.z) * mirror;
         }
     }
     void Update()
@@ -379,7 +381,7 @@ public class SafetyDoorSlide : MonoBehaviour
                 else
                 {
                     // When the stroke ends, the leaf snaps exactly to the end position. curTrans
-                    // goes back to 0, so the next stroke starts counting from zero.
+                    // goes back to 0; the trigger handlers set it from the leaf position anew.
                     open = false;
                     curTrans = 0;
                     leaf.transform.localPosition = new Vector3(leaf.transform.localPosition[0], leaf.transform.localPosition[1], leafPosZ - maxTrans * mirror);
