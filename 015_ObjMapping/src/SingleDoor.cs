@@ -28,7 +28,7 @@ public class SingleDoor : MonoBehaviour
     public float       openAngle      = 90.0f;                  // the rotation angle of the door leaf
     /// <summary>
     /// Applied once per Update call, so the swing speed depends on the frame rate. Example: 90
-    /// degrees at 7 per frame takes 13 frames and overshoots to 91 before stopping.
+    /// degrees at 7 per frame takes 13 frames, the last of them a step of 6.
     /// </summary>
     public float       angStep        = 7.0f;                   // rotation angle per frame
 
@@ -422,11 +422,11 @@ public class SingleDoor : MonoBehaviour
         {
             if (open)
             {
-                // The last step may go past openAngle; the value is clamped only on the next
-                // frame, without updating the rotation.
+                // curAngle moves in steps of angStep and is held between 0 and openAngle, so the
+                // last step may be shorter.
                 if (curAngle < openAngle)
                 {
-                    curAngle += angStep;
+                    curAngle = Mathf.Min(curAngle + angStep, openAngle);
                     // Same formula for opening and closing, so the leaf always returns to fromRot
                     // when curAngle reaches zero.
                     rot = new Vector3(fromRot[0], fromRot[1] - curAngle * (float)mirror, fromRot[2]);
@@ -448,7 +448,7 @@ public class SingleDoor : MonoBehaviour
                 {
                     if (curAngle > 0.0f)
                     {
-                        curAngle -= angStep;
+                        curAngle = Mathf.Max(curAngle - angStep, 0.0f);
                         rot = new Vector3(fromRot[0], fromRot[1] - curAngle * (float)mirror, fromRot[2]);
                         currentRotation.eulerAngles = rot;
                         leaf.transform.localRotation = currentRotation;

@@ -433,11 +433,9 @@ public class SafetyDoorSingle : MonoBehaviour
                 {
                     // The step is per frame and not scaled by Time.deltaTime, so the opening speed
                     // depends on the frame rate.
-                    curAngle += angStep;
+                    curAngle = Mathf.Min(curAngle + angStep, openAngle);
                     // With mirror forced to -1, the leaf yaw is fromRot.y + curAngle. With the
-                    // default angStep of 7 and openAngle of 90, curAngle runs 7, 14, ..., 91. It
-                    // overshoots by 1 degree before the else branch clamps the value, and that
-                    // clamp does not rotate the leaf back.
+                    // default angStep of 7 and openAngle of 90, curAngle runs 7, 14, ..., 84, 90.
                     rot = new Vector3(fromRot[0], fromRot[1] - curAngle * mirror, fromRot[2]);
                     currentRotation.eulerAngles = rot;
                     leaf.transform.localRotation = currentRotation;
@@ -455,10 +453,8 @@ public class SafetyDoorSingle : MonoBehaviour
             {
                 if (curAngle > 0)
                 {
-                    // Closing can also undershoot. From 90 the values run 83, ..., 6, -1, so the
-                    // leaf ends 1 degree past its start pose, because the reset to 0 only changes
-                    // curAngle.
-                    curAngle -= angStep;
+                    // From 90 the values run 83, ..., 6, 0, so the leaf ends at its start pose.
+                    curAngle = Mathf.Max(curAngle - angStep, 0);
                     rot = new Vector3(fromRot[0], fromRot[1] - curAngle * mirror, fromRot[2]);
                     currentRotation.eulerAngles = rot;
                     leaf.transform.localRotation = currentRotation;

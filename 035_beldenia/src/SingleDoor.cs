@@ -409,11 +409,11 @@ public class SingleDoor : MonoBehaviour
         {
             if (open)
             {
-                // curAngle moves in steps of angStep, so it may end one step past openAngle or
-                // below 0 before it is clamped on the next frame.
+                // curAngle moves in steps of angStep and is held between 0 and openAngle, so the
+                // last step may be shorter.
                 if (curAngle < openAngle)
                 {
-                    curAngle += angStep;
+                    curAngle = Mathf.Min(curAngle + angStep, openAngle);
                     rot = new Vector3(fromRot[0], fromRot[1] - curAngle * mirror, fromRot[2]);
                     currentRotation.eulerAngles = rot;
                     leaf.transform.localRotation = currentRotation;
@@ -429,7 +429,7 @@ public class SingleDoor : MonoBehaviour
             {
                 if (curAngle > 0)
                 {
-                    curAngle -= angStep;
+                    curAngle = Mathf.Max(curAngle - angStep, 0);
                     rot = new Vector3(fromRot[0], fromRot[1] - curAngle * mirror, fromRot[2]);
                     currentRotation.eulerAngles = rot;
                     leaf.transform.localRotation = currentRotation;
