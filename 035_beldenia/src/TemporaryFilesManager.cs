@@ -41,7 +41,7 @@ public static class TemporaryFilesManager
     public static void RemoveFiles(TemporaryFilePattern[] temporaryFilePatterns, DirectoryRemoveOption directoryRemoveOption = DirectoryRemoveOption.TopLevel)
     {
         foreach (var temporaryFilePattern in temporaryFilePatterns) {
-            RemoveFiles(temporaryFilePattern);
+            RemoveFiles(temporaryFilePattern, DirectoryRemoveOption.None);
         }
 
         RemoveEmptyDirectories(directoryRemoveOption);
@@ -109,7 +109,7 @@ public static class TemporaryFilesManager
             }
 
             var isEmpty = !Directory.GetFileSystemEntries(dir).Any();
-            if (isEmpty)
+            if (isEmpty && dir != Application.temporaryCachePath)
             {
                 Directory.Delete(dir);
 #if UNITY_EDITOR
