@@ -13,8 +13,16 @@ public class TubeRenderer : MonoBehaviour
 
     public Material material
     {
-        get { return _meshRenderer.material; }
-        set { _meshRenderer.material = value; }
+        get
+        {
+            if (_meshRenderer == null) _meshRenderer = GetComponent<MeshRenderer>();
+            return _meshRenderer.material;
+        }
+        set
+        {
+            if (_meshRenderer == null) _meshRenderer = GetComponent<MeshRenderer>();
+            _meshRenderer.material = value;
+        }
     }
 
     public void SetPositions(Vector3[] positions)
