@@ -65,6 +65,7 @@ namespace RENDABEX.i4MEETING.Network.Server
 
         private bool isConnected;
         private bool ReconnectRunning = false;
+        private bool stopRequested = false;
         private WrappedMessageManager wrappedMessageManager;
 
         private void Awake()
@@ -98,6 +99,7 @@ namespace RENDABEX.i4MEETING.Network.Server
         private void StartWebSocketConnection()
         {
             Debug.Log("Try to create Websocket Connection to : " + WebsocketServer);
+            stopRequested = false;
             try
             {
                 // Callbacks are assigned rather than added, so repeated attempts from Reconnect
@@ -148,6 +150,7 @@ namespace RENDABEX.i4MEETING.Network.Server
         }
         private void StopWebSocketConnection()
         {
+            stopRequested = true;
             websocketTransport.ClientDisconnect();
         }
 
@@ -939,10 +942,14 @@ namespace RENDABEX.i4MEETING.Network.Server
                 int tries = 0;
                 // Each pass starts a new connect attempt and waits 5 seconds. When tries reaches
                 // ReconnectTries, the application quits.
-                while (!isConnected)
+                while (!isConnected && !stopRequested)
                 {
                     StartWebSocketConnection();
                     yield return wait;
+                    if (stopRequested)
+                    {
+                        break;
+                    }
                     tries++;
                     if (tries >= ReconnectTries)
                     {

@@ -32,6 +32,7 @@ public class VPCServiceClient : MonoBehaviour
 
     private bool isConnected = false;
     private bool ReconnectRunning = false;
+    private bool stopRequested = false;
 
     private void Awake()
     {
@@ -67,6 +68,7 @@ public class VPCServiceClient : MonoBehaviour
     private void StartWebSocketConnection()
     {
         Debug.Log("Try to create Websocket Connection to : " + WebsocketServer);
+        stopRequested = false;
         try
         {
             // The handlers are assigned again on every attempt, so a reconnect replaces them and
@@ -127,6 +129,7 @@ public class VPCServiceClient : MonoBehaviour
 
     private void StopWebSocketConnection()
     {
+        stopRequested = true;
         websocketTransport.ClientDisconnect();
     }
 
@@ -751,10 +754,14 @@ public class VPCServiceClient : MonoBehaviour
             ReconnectRunning = true;
             int tries = 0;
             WaitForSecondsRealtime waitForSeconds = new WaitForSecondsRealtime(5f);
-            while (isConnected == false)
+            while (isConnected == false && stopRequested == false)
             {
                 StartWebSocketConnection();
                 yield return waitForSeconds;
+                if (stopRequested)
+                {
+                    break;
+                }
                 tries++;
                 // With ReconnectTries at 2, the application quits about 10 seconds after the first
                 // attempt if no connection has been made by then.
