@@ -92,7 +92,7 @@ namespace beldenia.XR_Input
 						processHold(draggedElements);
 						break;
 					case PointerStates.up:
-						processClickUp(_hits);
+						processClickUp(draggedElements);
 						break;
 				}
 			}
@@ -185,13 +185,13 @@ namespace beldenia.XR_Input
 			{
 				if (t.gameObject.GetComponent<IDragHandler>() != null)
 				{
-					// Drag handlers get the press position plus one thousandth of the offset, e.g.
-					// press (200,100) with pointer at (700,100) sends (200.5,100).
-					pointerEventData.position = pointerEventData.pressPosition + _diff * 0.001f;
+					// Drag handlers get the press position plus the full offset, e.g.
+					// press (200,100) with pointer at (700,100) sends (700,100).
+					pointerEventData.position = pointerEventData.pressPosition + _diff;
 					ExecuteEvents.Execute<IDragHandler>(t.gameObject, pointerEventData, ExecuteEvents.dragHandler);
 				}
 			}
-			// Restores the real position so the scaled value reaches only drag handlers.
+			// Restores the real position after the drag handlers have run.
 			pointerEventData.position = _pos;
 		}
 

@@ -100,7 +100,7 @@ namespace beldenia.XR_Input
                         }
                     case PointerStates.up:
                         {
-                            processClickUp(_raycastResults);
+                            processClickUp(draggedElements);
                             break;
                         }
                 }
@@ -194,9 +194,9 @@ namespace beldenia.XR_Input
             {
                 if (_element.gameObject.GetComponent<IDragHandler>() != null)
                 {
-                    // The offset from the press point is scaled by 0.001 while handlers run, e.g.
-                    // 200 px becomes 0.2 px. The real position is restored afterwards.
-                    pointerEventData.position = pointerEventData.pressPosition + (_diffPosition * 0.001f);
+                    // Handlers get the press point plus the full offset, e.g. 200 px stays 200 px.
+                    // The real position is restored afterwards.
+                    pointerEventData.position = pointerEventData.pressPosition + _diffPosition;
                     ExecuteEvents.Execute(_element.gameObject, pointerEventData, ExecuteEvents.dragHandler);
                 }
             }
