@@ -367,7 +367,7 @@ namespace beldenia.XR_MediaAnnotations.Core
         {
             Transform targetRootObject = GameObject.Find(parameters[0]).transform;
             BaseComponent baseComponent = originAnnotationParent.GetComponentInChildren<BaseComponent>();
-            foreach (Transform _annotation in originAnnotationParent.GetComponentInChildren<Transform>())
+            foreach (Transform _annotation in originAnnotationParent.GetComponentInChildren<Transform>().Cast<Transform>().ToList())
             {
                 if (!_annotation.name.Contains(parameters[1])) continue;
                 
