@@ -410,7 +410,7 @@ namespace beldenia.XR_MediaAnnotations.UI
                 var tempChild = transform.parent.parent.GetChild(i);
                 
 
-                if(TryGetComponent<RENDABEX.Net.VR.RENDABEXNetworkTransform>(out RENDABEX.Net.VR.RENDABEXNetworkTransform _csgnetworkTransform))
+                if(tempChild.TryGetComponent<RENDABEX.Net.VR.RENDABEXNetworkTransform>(out RENDABEX.Net.VR.RENDABEXNetworkTransform _csgnetworkTransform))
                 {
                     if(_csgnetworkTransform.enabled == false)
                     {
