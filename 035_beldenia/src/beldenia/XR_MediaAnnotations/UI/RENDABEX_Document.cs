@@ -257,6 +257,7 @@ namespace beldenia.XR_MediaAnnotations.UI {
                 // If the user aborted during the download, the file is still kept but not opened.
                 if (!abortingDownload)
                     RENDABEXTools.OpenContent(Application.temporaryCachePath + nameDerFile);
+                abortingDownload = false;
 
             }
 

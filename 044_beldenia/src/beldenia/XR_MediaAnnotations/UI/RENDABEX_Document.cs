@@ -284,6 +284,7 @@ namespace beldenia.XR_MediaAnnotations.UI
                 {
                     RENDABEXContentTools.OpenContent(Application.temporaryCachePath + nameDerFile);
                 }
+                abortingDownload = false;
             }
         }
 
