@@ -179,9 +179,8 @@ namespace beldenia.XR_MediaAnnotations.UI
                         if (param[1] == "start")
                         {
                             playonEnter = true;
-                            // Runs before the clip is assigned; StartPlay reads
-                            // sourceElement.clip, so this relies on a clip already being on the
-                            // source.
+                            // Runs before the clip is assigned; StartPlay treats a missing clip
+                            // as not loaded and waits a frame for it.
                             StartCoroutine(StartPlay());
                         }
                         else if (param[1] == "collider")
@@ -300,7 +299,7 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         private bool isLoaded()
         {
-            if (sourceElement.clip.loadState == AudioDataLoadState.Loaded)
+            if (sourceElement.clip != null && sourceElement.clip.loadState == AudioDataLoadState.Loaded)
             {
                 return true;
             }
