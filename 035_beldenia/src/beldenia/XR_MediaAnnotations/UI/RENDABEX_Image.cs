@@ -259,6 +259,8 @@ namespace beldenia.XR_MediaAnnotations.UI
       }
       else
       {
+        images = new string[0];
+        multiImage = false;
         loadedImages = new Texture[1];
         switch (_contents[content].Source)
         {
@@ -390,6 +392,7 @@ namespace beldenia.XR_MediaAnnotations.UI
         // Other HTTP errors leave it registered.
         if (www.responseCode == 404 || www.responseCode == 0)
           XR_AnnotationManager.instance.RemoveLoadingAnnotationMedia(gameObject);
+        CheckDownloadsComplete();
         www.Dispose();
         yield break;
       }
@@ -411,12 +414,22 @@ namespace beldenia.XR_MediaAnnotations.UI
         loadedImages[index] = tmpImage;
       }
       else
+      {
         rimg.texture = tmpImage;
+        loadedImages[0] = tmpImage;
+      }
       imageComponent.SetNativeSize();
       NormalizeSize();
-      // The first completed set only sets alreadyInitiated, because no dialog was opened for it.
-      // Later sets close the progress dialog. The cursor is re-fixed only if this component did
-      // not open the chooser itself.
+      CheckDownloadsComplete();
+
+      www.Dispose();
+    }
+
+    // The first completed set only sets alreadyInitiated, because no dialog was opened for it.
+    // Later sets close the progress dialog. The cursor is re-fixed only if this component did
+    // not open the chooser itself.
+    private void CheckDownloadsComplete()
+    {
       if (downloadedImages == images.Length || images.Length == 0)
       {
         if (alreadyInitiated == true)
@@ -430,8 +443,6 @@ namespace beldenia.XR_MediaAnnotations.UI
         else
           alreadyInitiated = true;
       }
-
-      www.Dispose();
     }
 
     /// <summary>

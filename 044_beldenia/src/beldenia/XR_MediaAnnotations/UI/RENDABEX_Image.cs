@@ -296,8 +296,9 @@ namespace beldenia.XR_MediaAnnotations.UI
             }
             else
             {
-                // Single-image content leaves the images array as it was, which the completion
-                // check in loadImage compares against.
+                // Single-image content empties the images array, which the completion check in
+                // loadImage compares against.
+                images = new string[0];
                 loadedImages = new Texture[1];
                 multiImage = false;
                 switch (_contents[content].Source)
@@ -434,6 +435,7 @@ namespace beldenia.XR_MediaAnnotations.UI
             if (www.result == UnityWebRequest.Result.ConnectionError || www.result == UnityWebRequest.Result.ProtocolError)
             {
                 RENDABEXSingleton<XR_AnnotationManager>.Instance?.RemoveLoadingAnnotationMedia(this.gameObject);
+                CheckDownloadsComplete();
                 www.Dispose();
                 yield break;
             }
@@ -465,11 +467,17 @@ namespace beldenia.XR_MediaAnnotations.UI
             else
             {
                 img.texture = tmpImage;
+                loadedImages[0] = tmpImage;
             }
             imageComponent.SetNativeSize();
             NormalizeSize();
-            // Completion is count-based. For single-image content, images keeps its previous
-            // length, or is empty on a first load.
+            CheckDownloadsComplete();
+            www.Dispose();
+        }
+
+        private void CheckDownloadsComplete()
+        {
+            // Completion is count-based. For single-image content, images is empty.
             if (downloadedImages == images.Length || images.Length == 0)
             {
                 if (alreadyInitiated)
@@ -489,7 +497,6 @@ namespace beldenia.XR_MediaAnnotations.UI
                     alreadyInitiated = true;
                 }
             }
-            www.Dispose();
         }
         public IEnumerator downloadProgress(UnityWebRequestAsyncOperation req)
         {
