@@ -94,15 +94,16 @@ namespace beldenia.XR_MediaAnnotations {
 
         public void RemoveLoadingAnnotationMedia (GameObject game)
         {
-            // The ratio is taken before removal, from the count still loading: with 4 added and 3
-            // left it is 0.75. The event only fires when the value rises.
-            if (instance.loadingMedia.Count / AddedCount > loadingPercentage)
+            instance.loadingMedia.Remove(game);
+
+            // The ratio is taken after removal, from the count already finished: with 4 added and 3
+            // left it is 0.25. The event only fires when the value rises.
+            float finishedRatio = (AddedCount - instance.loadingMedia.Count) / AddedCount;
+            if (finishedRatio > loadingPercentage)
             {
-                loadingPercentage = instance.loadingMedia.Count / AddedCount;
+                loadingPercentage = finishedRatio;
                 OnLoadingAnnotationMedia?.Invoke(loadingPercentage);
             }
-
-            instance.loadingMedia.Remove(game);
 
             
             
