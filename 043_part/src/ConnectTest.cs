@@ -28,7 +28,7 @@ public class ConnectTest : MonoBehaviour
             Host = short_host;
         }
 
-        ChannelToJoin = "meeting_" + RENDABEXNetworkManager.RENDABEXSingelton.MeetingID;
+        ChannelToJoin = RENDABEXNetworkManager.RENDABEXSingelton != null ? "meeting_" + RENDABEXNetworkManager.RENDABEXSingelton.MeetingID : null;
         MumbleWebClientBridge.Connect(Username, Host, Port, null, ChannelToJoin );
     }
 
