@@ -10,6 +10,7 @@ namespace UnityEngine.EventSystems
         public virtual Vector2 mousePosition => Vector2.zero;
         public virtual Vector2 mouseScrollDelta => Vector2.zero;
 
+        public virtual bool GetMouseButtonDown(int button) => false;
         public virtual bool GetMouseButtonUp(int button) => false;
         public virtual bool GetMouseButton(int button) => false;
         public virtual float GetAxisRaw(string axisName) => 0f;

@@ -294,6 +294,11 @@ namespace beldenia.XR_Input
             return currentPointer != null && currentPointer.State == PointerStates.down;
         }
 
+        public override bool GetMouseButtonDown(int button)
+        {
+            return currentPointer != null && currentPointer.State == PointerStates.down;
+        }
+
         public override bool GetMouseButton(int button)
         {
             return currentPointer != null && currentPointer.State == PointerStates.hold;
