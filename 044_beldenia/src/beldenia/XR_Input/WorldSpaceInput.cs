@@ -10,7 +10,7 @@ namespace beldenia.XR_Input
     public class WorldSpaceInput : MonoBehaviour
     {
         [SerializeField]
-        private LayerMask uiLayerMask = 5;
+        private LayerMask uiLayerMask = 1 << 5;
         private VR_InputSystem.PointerStates pointerState;
         private Transform thisTransform;
 
