@@ -50,13 +50,13 @@ namespace beldenia.XR_MediaAnnotations
         public static bool TryGet<T>(this List<T> _list, out T _result, Predicate<T> _lambda)
         {
             _result = _list.Find(_lambda);
-            return _result == null ? false : true;
+            return !EqualityComparer<T>.Default.Equals(_result, default(T));
         }
 
         public static bool TryGet<T>(this T[] _arr, out T _result, Predicate<T> _lambda)
         {
             _result = Array.Find(_arr, _lambda);
-            return _result == null ? false : true;
+            return !EqualityComparer<T>.Default.Equals(_result, default(T));
         }
     }
 }
