@@ -177,7 +177,7 @@ namespace beldenia.XR_MediaAnnotations.Core
             Annotator._prefabSetSCO = _prefabSetSCO;
             Source _source;
             System.Enum.TryParse(parameters[3], true, out _source);
-            Quaternion quaternion = new Quaternion(0, 0, 0, 0);
+            Quaternion quaternion = Quaternion.identity;
             
             Anchor _anchor = new Anchor(
                 new Vector3((_targetRootObject.GetComponent<MeshFilter>().mesh.bounds.min.x + _targetRootObject.GetComponent<MeshFilter>().mesh.bounds.max.x)/2, (_targetRootObject.GetComponent<MeshFilter>().mesh.bounds.min.y + _targetRootObject.GetComponent<MeshFilter>().mesh.bounds.max.y) / 2, (_targetRootObject.GetComponent<MeshFilter>().mesh.bounds.min.z + _targetRootObject.GetComponent<MeshFilter>().mesh.bounds.max.z) / 2), quaternion);
@@ -321,6 +321,7 @@ namespace beldenia.XR_MediaAnnotations.Core
                 {
                     _targetComponent = trans.GetComponent<beldenia.XR_MediaAnnotations.UI.BaseComponent>();
                     Transform currentParent = trans.parent;
+                    int siblingIndex = trans.GetSiblingIndex();
                     // The child is parented to the target temporarily so the local mesh-centre
                     // coordinates resolve to a world position. It is then reparented back at that
                     // position.
@@ -329,6 +330,7 @@ namespace beldenia.XR_MediaAnnotations.Core
                     trans.transform.localPosition = new Vector3((targetTransform.GetComponent<MeshFilter>().mesh.bounds.min.x + targetTransform.GetComponent<MeshFilter>().mesh.bounds.max.x) / 2, (targetTransform.GetComponent<MeshFilter>().mesh.bounds.min.y + targetTransform.GetComponent<MeshFilter>().mesh.bounds.max.y) / 2, (targetTransform.GetComponent<MeshFilter>().mesh.bounds.min.z + targetTransform.GetComponent<MeshFilter>().mesh.bounds.max.z) / 2);
                     Vector3 pos = trans.position;
                     trans.SetParent(currentParent);
+                    trans.SetSiblingIndex(siblingIndex);
                     trans.position = pos;
 
                     if (targetTransform.GetComponent<Renderer>())
