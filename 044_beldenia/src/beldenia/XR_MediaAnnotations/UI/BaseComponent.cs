@@ -336,7 +336,7 @@ namespace beldenia.XR_MediaAnnotations.UI
                     componentRectTransform.anchorMin = Vector2.zero;
                     componentRectTransform.anchorMax = Vector2.one;
                     componentRectTransform.sizeDelta = Vector2.zero;
-                    boxCollider.enabled = false;
+                    boxCollider.enabled = enableColliderInWorldSpace;
                     break;
             }
 
