@@ -272,6 +272,8 @@ namespace beldenia.XR_MediaAnnotations.UI
                 {
                     abortingDownload = false;
                     closedDownload = false;
+                    RENDABEXDialogManager.Instance?.CloseProgressDialog();
+                    RENDABEXSingleton<RENDABEXCursorManager>.Instance?.fixCursor();
                     yield break;
                 }
 
