@@ -85,6 +85,8 @@ namespace beldenia.XR_MediaAnnotations.UI
             
             sourceElement.SetCustomCurve(AudioSourceCurveType.CustomRolloff, animationcurves[0]);
             sourceElement.dopplerLevel = 0;
+            SetColliderState(true);
+            rendabexWorldToScreenCanvas.SetEnableCollider(true);
             parseOptionalParameters(OptionalParameters);
             getAudioClip(contents);
 
@@ -93,8 +95,6 @@ namespace beldenia.XR_MediaAnnotations.UI
             Cameratransform = Camera.main.transform;
             Canvas.worldCamera = Camera.main;
             
-            SetColliderState(true);
-            rendabexWorldToScreenCanvas.SetEnableCollider(true);
 
             if (RENDABEXPlatformHelper.IsVR)
                 transform.parent.GetComponent<MeshCollider>().enabled = false;
@@ -183,6 +183,7 @@ namespace beldenia.XR_MediaAnnotations.UI
                         } else if (keyvalue[1] == "off")
                         {
                             playonEnter = false;
+                            playonCollider = false;
                         }
                         break;
 
