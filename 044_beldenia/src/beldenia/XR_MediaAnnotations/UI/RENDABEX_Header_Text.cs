@@ -18,6 +18,7 @@ namespace beldenia.XR_MediaAnnotations.UI
         [SerializeField] private ScrollRect scrollRect;
         [SerializeField] private GameObject interactionCanvas;
         private GameObject _interactionCanvas;
+        private int _pollGeneration = 0;
         /// <summary>
         /// When true, the canvas under the first child stays disabled until a trigger enter, and is
         /// disabled again on exit.
@@ -48,8 +49,8 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         /// <summary>
         /// Unlike SetContent, this neither rereads optional parameters nor rechecks placeholders.
-        /// Each call reruns getTitle, so every server entry starts one more polling loop beside any
-        /// loop already running.
+        /// Each call reruns getTitle, so every server entry starts a new polling loop and loops
+        /// started earlier stop.
         /// </summary>
         public override void UpdateContent(Content[] _contents, string[] _optionalParameters = null)
         {
@@ -135,6 +136,7 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         private void getTitle(Content[] _contents)
         {
+            _pollGeneration++;
             foreach (Content content in _contents)
             {
                 // A reference without a scheme separator is forced to Local, so it is shown as
@@ -166,8 +168,14 @@ namespace beldenia.XR_MediaAnnotations.UI
         }
         IEnumerator TimeBasedUpdate(string url, float time)
         {
+            int generation = _pollGeneration;
             UnityWebRequest www = UnityWebRequest.Get(url);
             yield return www.SendWebRequest();
+            if (generation != _pollGeneration)
+            {
+                www.Dispose();
+                yield break;
+            }
             // Any status other than 200 ends the loop for good, so the heading is not refreshed
             // again until new content arrives.
             if (www.responseCode != 200)
@@ -192,6 +200,7 @@ namespace beldenia.XR_MediaAnnotations.UI
             // then stops.
             yield return new WaitForSeconds(time);
             if (time == 0) yield break;
+            if (generation != _pollGeneration) yield break;
             // Restarts as a new coroutine rather than looping in place. StopAllCoroutines or
             // disabling the object ends the chain.
             StartCoroutine(TimeBasedUpdate(url, time));

@@ -17,6 +17,7 @@ namespace beldenia.XR_MediaAnnotations.UI
     {
         [SerializeField] private TextMeshProUGUI text;
         [SerializeField] private ScrollRect scrollRect;
+        private int _pollGeneration = 0;
 
         protected override void OnDisable()
         {
@@ -129,10 +130,11 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         /// <summary>
         /// Every content entry is applied in order, so with several entries the last one set wins;
-        /// server entries each start their own refresh loop.
+        /// server entries each start their own refresh loop, and loops started earlier stop.
         /// </summary>
         private void getTitle(Content[] _contents)
         {
+            _pollGeneration++;
             foreach (Content _content in _contents)
             {
                 switch (_content.Source)
@@ -159,8 +161,14 @@ namespace beldenia.XR_MediaAnnotations.UI
         /// </summary>
         private IEnumerator TimeBasedUpdate(string url, float time)
         {
+            int generation = _pollGeneration;
             UnityWebRequest www = UnityWebRequest.Get(url);
             yield return www.SendWebRequest();
+            if (generation != _pollGeneration)
+            {
+                www.Dispose();
+                yield break;
+            }
             if (www.responseCode != 200)
             {
                 Debug.Log("Error: Responecode" + www.responseCode.ToString());
@@ -181,6 +189,8 @@ namespace beldenia.XR_MediaAnnotations.UI
             // repeat.
             yield return new WaitForSeconds(time);
             if (time == 0)
+                yield break;
+            if (generation != _pollGeneration)
                 yield break;
             // Each round starts a fresh coroutine instead of looping, and it stops only through
             // the exit paths above or when the object's coroutines stop.
