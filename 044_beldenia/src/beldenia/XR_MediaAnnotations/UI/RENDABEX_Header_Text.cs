@@ -242,7 +242,7 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         private void resetScroll()
         {
-            scrollRect.normalizedPosition = Vector2.zero;
+            scrollRect.normalizedPosition = new Vector2(0f, 1f);
         }
 
         public override void DownloadFile()

@@ -198,8 +198,8 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         private void resetScroll()
         {
-            // Zero moves the view to the bottom-left end of the scroll range.
-            scrollRect.normalizedPosition = Vector2.zero;
+            // Moves the view to the top-left end of the scroll range.
+            scrollRect.normalizedPosition = new Vector2(0f, 1f);
         }
 
         public override void DownloadFile()

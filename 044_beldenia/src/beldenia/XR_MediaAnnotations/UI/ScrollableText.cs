@@ -129,8 +129,7 @@ namespace beldenia.XR_MediaAnnotations.UI
         internal override void Toggle(bool _enable, float _animationTime)
         {
             base.Toggle(_enable, _animationTime);
-            // Showing the panel resets the scroll; normalizedPosition zero is the bottom-left of
-            // the scroll area.
+            // Showing the panel scrolls back to the top of the text.
             if (_enable)
             {
                 resetScroll();
@@ -154,7 +153,7 @@ namespace beldenia.XR_MediaAnnotations.UI
 
         private void resetScroll()
         {
-            scrollRect.normalizedPosition = Vector2.zero;
+            scrollRect.normalizedPosition = new Vector2(0f, 1f);
         }
 
         public override void SetSize(GameObject _targetRootObject)
