@@ -94,17 +94,20 @@ namespace beldenia.XR_MediaAnnotations
         public void RemoveLoadingAnnotationMedia(GameObject game)
         {
 
-            // The ratio is measured before removal and is reported only when it goes above the
-            // highest value seen so far. AddedCount is never reset.
-            if ((Instance.loadingMedia.Count / AddedCount) > loadingPercentage)
+            // The loaded share is measured after removal and is reported only when it goes above the
+            // highest value seen in this batch. The counts reset when the list becomes empty.
+            Instance.loadingMedia.Remove(game);
+            float loaded = 1f - (Instance.loadingMedia.Count / AddedCount);
+            if (loaded > loadingPercentage)
             {
-                loadingPercentage = (Instance.loadingMedia.Count / AddedCount);
+                loadingPercentage = loaded;
                 RENDABEXAnnotationEvents.LoadingAnnotationMedia(loadingPercentage);
             }
-            Instance.loadingMedia.Remove(game);
             // Done is signalled each time the list becomes empty.
             if (loadingMedia.Count == 0)
             {
+                AddedCount = 0;
+                loadingPercentage = 0;
                 RENDABEXAnnotationEvents.LoadAnnotationMediaIsDone();
             }
         }
