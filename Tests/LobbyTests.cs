@@ -314,5 +314,19 @@ namespace Tests
             Assert.Contains("Starting client", texts);
             Assert.Contains("Connecting...", texts);
         }
+
+        [Fact]
+        public void ConnectToast_ShownAgainWithinThreeSecondsOfItsHide_Stays()
+        {
+            StartLobby("");
+            RENDABEXFeedbackAreaSystemEvent.ConnectStatusChanged("Connecting...", true);
+            RENDABEXFeedbackAreaSystemEvent.ConnectStatusChanged("", false);
+            EngineLoop.RunFor(1f);
+            RENDABEXFeedbackAreaSystemEvent.ConnectStatusChanged("Connecting...", true);
+            EngineLoop.RunFor(3f);
+            var area = UnityEngine.Object.FindObjectOfType<RENDABEXFeedbackArea>();
+            Assert.NotNull(area);
+            Assert.Contains("Connecting...", area.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
+        }
     }
 }
