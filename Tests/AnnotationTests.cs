@@ -279,6 +279,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Table_InFullScreen_ShowsEveryRow_AlsoOneHiddenInTheWorld()
+        {
+            string url = media.Put("parts.json", "[ { \"name\": \"Pump\", \"price\": 12.5 } ]");
+            JoinMeeting();
+            AddAnnotatedModel(("Store", Annotation("RENDABEX_Scrollable_Table", "Server", url + ";Name:Price")));
+            var table = Panel<RENDABEX_Scrollable_Table>("Store");
+            var rows = table.GetComponent<TableBehaviour>();
+            Assert.True(EngineLoop.RunUntil(() => rows.tableRowVisibility.Count == 2, 5));
+            var toScreen = table.objRange.GetComponent<RENDABEXWorldToScreenCanvas>();
+
+            Click(rows.tableRows[1].head.GetComponent<Button>());
+            toScreen.CanvasSpace();
+            toScreen.CanvasSpace();
+            Assert.False(rows.tableRows[1].gameObject.activeSelf);
+            toScreen.CanvasSpace();
+            Assert.True(rows.tableRows[1].gameObject.activeSelf);
+        }
+
+        [Fact]
         public void Image_SeveralPagedByItsButtons_AndTheChooserOfAMultiReference_ASingleImageAfterASet()
         {
             string a = media.Put("a.png", Png(40, 30)), b = media.Put("b.png", Png(50, 30)), c = media.Put("c.png", Png(60, 30));
