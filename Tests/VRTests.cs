@@ -278,10 +278,11 @@ namespace Tests
             Transform head = Camera.main.transform;
             Assert.True(Near(head.position + head.forward * 1.5f, menu.transform.position));
 
-            // Selecting a text field shows the keyboard hint after each of the menu's fields.
+            // Selecting a text field shows the keyboard hint after that field only.
             var fields = menu.GetComponentsInChildren<TMPro.TMP_InputField>(true);
             EventSystem.current.SetSelectedGameObject(fields[0].gameObject);
-            Assert.Equal(fields.Length, menu.GetComponentsInChildren<Transform>(true).Count(t => t.name == "KeyboardHint(Clone)"));
+            Transform hint = Assert.Single(menu.GetComponentsInChildren<Transform>(true), t => t.name == "KeyboardHint(Clone)");
+            Assert.Equal(fields[0].transform.parent.GetSiblingIndex() + 1, hint.GetSiblingIndex());
 
             // With no controller the help screen says so, and shows the maker's once one connects.
             InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.LeftHand));
