@@ -205,6 +205,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Rig_AMakerWithoutItsOwnLayouts_EachHandTakesALayoutForThatHand()
+        {
+            CSGXROrigin origin = EnterInVR("Pico", "Pico");
+            Assert.Equal("OculusTouchLeft(Clone)", Model(origin.LeftController).name);
+            Assert.Equal("OculusTouchRight(Clone)", Model(origin.RightController).name);
+            Assert.Equal(XRNode.RightHand, Layout(origin.RightController).deviceType);
+        }
+
+        [Fact]
         public void Hands_GripOpensTheRadialMenuThere_StickAndTriggerChooseTheVisitPoints_TheTriggerAimsTheLaser_BTalks()
         {
             CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
