@@ -315,6 +315,20 @@ namespace Tests
             Assert.False(RENDABEXManueCanvas.MenuIsShown);
         }
 
+        [Fact]
+        public void Help_WhileNoControllerIsFound_ItShowsOneNoControllerLayout()
+        {
+            CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
+            RENDABEXControllerLayout left = Layout(origin.LeftController);
+            Press(left.XButton, left.XButtonValue);
+            EngineLoop.RunFrame();
+            InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.LeftHand));
+            InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.RightHand));
+            Object.FindObjectOfType<RENDABEXManueCanvas>().transform.Find("Buttons/HelpButton").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFor(0.5f);
+            Assert.Single(Object.FindObjectOfType<RENDABEXHelpScreenLanguage>().GetComponentsInChildren<CSGVRHelpScreenGetController>());
+        }
+
         #endregion
 
         #region Vive wand
