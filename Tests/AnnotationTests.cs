@@ -336,6 +336,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Image_TheChooserPicksASingleImageAfterASet_TheProgressCloses_PickedAgainItStays()
+        {
+            string a = media.Put("a.png", Png(40, 30)), b = media.Put("b.png", Png(50, 30)), c = media.Put("c.png", Png(60, 30));
+            string front = media.Put("front.png", Png(8, 8));
+            JoinMeeting();
+            AddAnnotatedModel(("Gallery", Annotation("RENDABEX_Image", "Server", a + ";" + b, references: new[] { a + ";" + b + ";" + front + ";Front", c + ";;Back" })));
+            var chooser = Panel<RENDABEX_Image>("Gallery");
+            RawImage chosen = chooser.GetComponentInChildren<RawImage>();
+            Assert.True(EngineLoop.RunUntil(() => chosen.texture != null && chosen.texture.width == 40 && chooser.annotMultiReference.annotRefereces[0].ImgTexture != null, 5));
+            EngineLoop.RunFor(0.2f);
+            var toScreen = chooser.objRange.GetComponent<RENDABEXWorldToScreenCanvas>();
+            for (int pick = 0; pick < 2; pick++)
+            {
+                toScreen.CanvasSpace();
+                Click(UnityEngine.Object.FindObjectOfType<RENDABEXButtonListDialog>().ButtonListContainer.GetComponentsInChildren<Button>()[1]);
+                Assert.True(EngineLoop.RunUntil(() => chosen.texture != null && chosen.texture.width == 60 && UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>() == null, 5));
+                toScreen.CanvasSpace();
+                EngineLoop.RunFrame();
+            }
+        }
+
+        [Fact]
         public void VideoAndAudio_Autostart_Loop_Fade_Seek()
         {
             string clip = media.Put("tour.mp4", new byte[] { 0, 0, 0, 24 });
