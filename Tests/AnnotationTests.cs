@@ -482,6 +482,22 @@ namespace Tests
             Assert.Null(UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>());
         }
 
+        [Fact]
+        public void Document_ThatCannotBeDownloaded_TheProgressCloses()
+        {
+            string preview = media.Put("manual.png", Png(30, 40));
+            JoinMeeting();
+            AddAnnotatedModel(("Manual", Annotation("RENDABEX_Document", "Server", media.Url + "missing.pdf;" + preview)));
+            var document = Panel<RENDABEX_Document>("Manual");
+            Assert.True(EngineLoop.RunUntil(() => document.GetComponentInChildren<RawImage>().texture != null, 5));
+
+            document.objRange.GetComponent<RENDABEXOpenDocument>().CanvasUpdate(document.DownloadFile);
+            EngineLoop.RunFrame();
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>());
+            Assert.True(EngineLoop.RunUntil(() => media.Count("missing.pdf") == 1 && UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>() == null, 5));
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        }
+
         #endregion
 
         #region Show, hide, full screen and range
