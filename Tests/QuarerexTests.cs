@@ -433,6 +433,25 @@ namespace Tests
             Assert.Equal(0f, source.volume);
         }
 
+        [Fact]
+        public void ZoneAudio_EnteredBeforeTheClipIsLoaded_StartsOnceItIs()
+        {
+            using var files = new MediaServer();
+            files.Put("audio/Birds", Encoding.ASCII.GetBytes("OggS"), 500);
+
+            GameObject player = JoinQuarerex();
+            LoadModels();
+            GameObject zone = World("Birds");
+            zone.GetComponent<QuarerexAudioPlayer>().Set("BaseURL", files.Url + "audio/").Set("FadeTimer", 0.5f);
+            MoveTo(player, zone.transform.position);
+            EngineLoop.RunFrame();
+            var source = zone.GetComponent<AudioSource>();
+            Assert.Null(source.clip);
+
+            Assert.True(EngineLoop.RunUntil(() => source.isPlaying, 10));
+            Assert.True(EngineLoop.RunUntil(() => source.volume == 1f, 2));
+        }
+
         #endregion
 
         #region Chat
