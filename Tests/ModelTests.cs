@@ -293,6 +293,27 @@ namespace Tests
         }
 
         [Fact]
+        public void SlidingDoor_FromAOneMaterialPart_SlidesOpen_AndBackFromWhereItIsWhenThePlayerTurnsBack()
+        {
+            GameObject template = Template("door_slide_single", "leaf/frame_left", "leaf/frame_right", "leaf/frame_upper", "leaf/inlet", "rail");
+            template.AddComponent<BoxCollider>().isTrigger = true;
+            JoinMeetingWithBundle(("door_slide_single.prefab", template));
+            GameObject model = AddModel(files, "hall.glb", new GlbModel()
+                .Part("Entrance", new Vector3(3, 0, 2), new Vector3(1, 2, 0.1f), ("VF_PREFAB", "DOOR_SLIDE_SINGLE"), ("VFP000", "1"), ("VFP001", "1;1000;2000;50;445;445;405;125;250;7")).Bytes);
+
+            Assert.Null(Find(model, "Entrance"));
+            Transform leaf = Find(model, "door_slide_single(Clone)").transform.Find("leaf");
+            GameObject player = Manager.localPlayer.gameObject;
+            player.transform.position = leaf.parent.position;
+            Assert.True(EngineLoop.RunUntil(() => leaf.localPosition.x > 0.3f, 5));
+            float x = leaf.localPosition.x;
+            player.transform.position = new Vector3(10, 0, 2);
+            EngineLoop.RunFrame();
+            Assert.InRange(leaf.localPosition.x, x - 0.5f, x);
+            Assert.True(EngineLoop.RunUntil(() => leaf.localPosition.x == 0f, 5));
+        }
+
+        [Fact]
         public void Parts_MoveAlongTheBezierPathOfAFile_OrOfTheirMetadata()
         {
             Directory.CreateDirectory(DataRoot);
