@@ -78,6 +78,26 @@ namespace Tests
             Assert.DoesNotContain("Bob", Call("GET", "meeting/DEMO/clients"));
         }
 
+        [Fact]
+        public void Meeting_DeletedAndAddedAgain_GetsItsVisitPoints()
+        {
+            string meeting = "{ \"meetingId\": \"DEMO\", \"serverId\": \"S1\", \"mirrorServerPort\": 7777,"
+                + " \"spawnPoints\": [ { \"id\": 0, \"name\": \"Entrance\", \"position\": { \"x\": 5, \"y\": 0, \"z\": 3 }, \"rotation\": { \"x\": 0, \"y\": 90, \"z\": 0 } } ] }";
+            StartMeetingServer(meeting);
+            JoinAsClient("DEMO", "Bob");
+            Assert.True(JoinedWithPlayer());
+            Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXSpawnPositionManager>.TryGetManager("DEMO", out var points) && points.GetVisitPoints().Length == 1, 10));
+            Assert.True(WaitFor(() => Call("GET", "meeting/DEMO/clients").Contains("Bob"), 10));
+
+            Call("DELETE", "meeting/DEMO");
+            Assert.True(EngineLoop.RunUntil(() => !NetworkClient.isConnected, 15));
+            Call("POST", "meetings", meeting);
+            Assert.True(WaitFor(() => Call("POST", "meeting/DEMO/command/getmeetings").Contains("DEMO"), 10));
+            Client.FindMirrorServer();
+            Assert.True(JoinedWithPlayer(), "No player:\n" + Server.Output);
+            Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXSpawnPositionManager>.TryGetManager("DEMO", out var points) && points.GetVisitPoints().Length == 1, 10));
+        }
+
         [Theory]
         [InlineData("kick", RENDABEXShortNetworkError.Kicked)]
         [InlineData("delete", RENDABEXShortNetworkError.MeetingShutdown)]
