@@ -98,6 +98,19 @@ namespace Tests
             Assert.True(EngineLoop.RunUntil(() => ManagerService<RENDABEXSpawnPositionManager>.TryGetManager("DEMO", out var points) && points.GetVisitPoints().Length == 1, 10));
         }
 
+        [Fact]
+        public void Configuration_ListingAClientNoLongerConnected_AppliesTheOthers()
+        {
+            StartMeetingServer(Demo);
+            JoinAsClient("DEMO", "Bob");
+            Assert.True(JoinedWithPlayer());
+            int connection = Manager.localPlayer.GetComponent<RENDABEX.i4MEETING.Interface.IPlayer>().PlayerConnectionID;
+            Assert.True(WaitFor(() => Call("GET", "meeting/DEMO/clients").Contains("Bob"), 10));
+
+            Call("PUT", "meeting/DEMO", "{ \"clients\": [ { \"id\": " + (connection + 100) + ", \"currentRole\": \"user\" }, { \"id\": " + connection + ", \"currentRole\": \"presenter\" } ] }");
+            Assert.True(EngineLoop.RunUntil(() => Manager.localPlayer.GetComponent<RENDABEX.i4MEETING.Network.Player.RENDABEXUserModeSync>().IsPresenter, 10), Server.Output);
+        }
+
         [Theory]
         [InlineData("kick", RENDABEXShortNetworkError.Kicked)]
         [InlineData("delete", RENDABEXShortNetworkError.MeetingShutdown)]
