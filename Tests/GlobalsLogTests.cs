@@ -35,23 +35,23 @@ namespace Tests
         [Fact]
         public void DeepLink_HandedInAtRunTime_IsReadBackAndAnnounced()
         {
-            var taltaRen = new GameObject("Deeplink").AddComponent<TaltaRen>();
+            var deeplinkHandler = new GameObject("Deeplink").AddComponent<DeeplinkHandler>();
             int announced = 0;
             Action count = () => announced++;
-            TaltaRen.onDeeplink += count;
+            DeeplinkHandler.onDeeplink += count;
             try
             {
-                taltaRen.Deeplink("i4meeting://join?meetingid=ABC123&username=Anna");
+                deeplinkHandler.Deeplink("i4meeting://join?meetingid=ABC123&username=Anna");
                 Assert.Equal(1, announced);
-                Assert.Equal("i4meeting://join?meetingid=ABC123&username=Anna", TaltaRen.ReadUriStringFromDeepLink());
-                Assert.Equal("?meetingid=ABC123&username=Anna", TaltaRen.ReadUriFromDeepLink().Query);
+                Assert.Equal("i4meeting://join?meetingid=ABC123&username=Anna", DeeplinkHandler.ReadUriStringFromDeepLink());
+                Assert.Equal("?meetingid=ABC123&username=Anna", DeeplinkHandler.ReadUriFromDeepLink().Query);
 
-                taltaRen.Deeplink("no link at all");
-                Assert.Null(TaltaRen.ReadUriFromDeepLink());
+                deeplinkHandler.Deeplink("no link at all");
+                Assert.Null(DeeplinkHandler.ReadUriFromDeepLink());
             }
             finally
             {
-                TaltaRen.onDeeplink -= count;
+                DeeplinkHandler.onDeeplink -= count;
             }
         }
 

@@ -200,7 +200,7 @@ namespace Tests
             StartLobby("--meeting id=DEMO,port=7777");
             // Where the system sends a link opened while the program runs.
             GameObject deeplinking = GameObject.Find("Deeplinking");
-            TaltaRen link = deeplinking.GetComponent<TaltaRen>();
+            DeeplinkHandler link = deeplinking.GetComponent<DeeplinkHandler>();
             try
             {
                 deeplinking.SendMessage("Deeplink", "i4meeting://join?meetingid=abc1&username=Anna&webservice=127.0.0.1");

@@ -37,11 +37,11 @@ namespace Tests
             + " \"spawnPoints\": [ { \"id\": 0, \"name\": \"Entrance\", \"position\": { \"x\": 0, \"y\": 0, \"z\": 0 }, \"rotation\": { \"x\": 0, \"y\": 0, \"z\": 0 } },"
             + " { \"id\": 1, \"name\": \"Crater\", \"position\": { \"x\": 40, \"y\": 0, \"z\": 25 }, \"rotation\": { \"x\": 0, \"y\": 180, \"z\": 0 } } ] }";
 
-        private readonly TaltaRen link;
+        private readonly DeeplinkHandler link;
 
         public QuarerexTests()
         {
-            link = new GameObject("Deeplink").AddComponent<TaltaRen>();
+            link = new GameObject("Deeplink").AddComponent<DeeplinkHandler>();
         }
 
         public override void Dispose()

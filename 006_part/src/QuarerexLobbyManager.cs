@@ -66,7 +66,7 @@ public class QuarerexLobbyManager : MonoBehaviour
             // Reads a link the app was already launched with; the event subscription below covers
             // links that arrive later.
             StartCoroutine(ReadDeeplinkCoroutine());
-            TaltaRen.onDeeplink += ReadDeeplink;
+            DeeplinkHandler.onDeeplink += ReadDeeplink;
             Instantiate(QuarerexVideoPlayer, LoginPageRootObject.transform);
             foreach (GameObject ObjectToHide in ObjectsToHide)
             {
@@ -115,7 +115,7 @@ public class QuarerexLobbyManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        TaltaRen.onDeeplink -= ReadDeeplink;
+        DeeplinkHandler.onDeeplink -= ReadDeeplink;
     }
 
     void ReadDeeplink()
@@ -129,7 +129,7 @@ public class QuarerexLobbyManager : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
 
-        Uri YourURL = TaltaRen.ReadUriFromDeepLink();
+        Uri YourURL = DeeplinkHandler.ReadUriFromDeepLink();
         // No link means the flag and the logout toggle keep their current state.
         if (YourURL == null)
         {

@@ -116,7 +116,7 @@ namespace RENDABEX.i4MEETING.Optionsmenu {
 
         public void Reseti4MeetingServiceURL() {
             if (Application.platform == RuntimePlatform.WebGLPlayer) {
-                Uri deepLinkUrl = TaltaRen.ReadUriFromDeepLink();
+                Uri deepLinkUrl = DeeplinkHandler.ReadUriFromDeepLink();
                 if (deepLinkUrl != null) {
                     PlayerPrefs.SetString("VPCServiceURL", deepLinkUrl.Host.Replace("www.", ""));
                     PlayerPrefs.Save();

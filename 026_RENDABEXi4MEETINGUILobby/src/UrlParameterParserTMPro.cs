@@ -59,7 +59,7 @@ namespace RENDABEX.i4MEETING.UI.Lobby
         void Start()
         {
             meetingInfo = meetingInfoClientGameObject.GetComponent<IMeetingInfo>();
-            TaltaRen.onDeeplink += ReadDeeplink;
+            DeeplinkHandler.onDeeplink += ReadDeeplink;
             ReadDeeplink();
 
             StartCoroutine(CheckCommandLinedelayed());
@@ -68,7 +68,7 @@ namespace RENDABEX.i4MEETING.UI.Lobby
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            TaltaRen.onDeeplink -= ReadDeeplink;
+            DeeplinkHandler.onDeeplink -= ReadDeeplink;
         }
 
         private void ReadDeeplink()
@@ -118,7 +118,7 @@ namespace RENDABEX.i4MEETING.UI.Lobby
 
             yield return new WaitForEndOfFrame();
 
-            System.Uri uri = TaltaRen.ReadUriFromDeepLink();
+            System.Uri uri = DeeplinkHandler.ReadUriFromDeepLink();
 
             if (uri == null)
                 yield break;

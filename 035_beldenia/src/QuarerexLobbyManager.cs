@@ -62,7 +62,7 @@ public class QuarerexLobbyManager : MonoBehaviour
     public IEnumerator ReadDeeplinkCoroutine()
     {
         yield return new WaitForEndOfFrame();
-        Uri deepLink = TaltaRen.ReadUriFromDeepLink();
+        Uri deepLink = DeeplinkHandler.ReadUriFromDeepLink();
 
         if (deepLink == null)
             yield break;

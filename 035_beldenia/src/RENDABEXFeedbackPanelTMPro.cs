@@ -124,7 +124,7 @@ public class RENDABEXFeedbackPanelTMPro : MonoBehaviour
     {
         if (Application.platform == RuntimePlatform.WebGLPlayer)
         {
-            Uri deepLinkUri = TaltaRen.ReadUriFromDeepLink();
+            Uri deepLinkUri = DeeplinkHandler.ReadUriFromDeepLink();
             if (deepLinkUri != null)
             {
                 PlayerPrefs.SetString("VPCServiceURL", deepLinkUri.Host.Replace("www.", ""));

@@ -47,7 +47,7 @@ namespace RENDABEX.i4MEETING.PlatformHelper
                 {
                     return true;
                 }
-                Uri link = TaltaRen.ReadUriFromDeepLink();
+                Uri link = DeeplinkHandler.ReadUriFromDeepLink();
                 return link != null && link.Query.TrimStart('?').Split('&').Any(p => string.Equals(p, "edition=quarerex", StringComparison.OrdinalIgnoreCase));
             }
         }

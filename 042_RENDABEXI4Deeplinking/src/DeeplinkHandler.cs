@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace RENDABEX.I4.Deeplinking {
 
-    public class TaltaRen : MonoBehaviour {
+    public class DeeplinkHandler : MonoBehaviour {
 
         public static event Action onDeeplink;
 
@@ -14,7 +14,7 @@ namespace RENDABEX.I4.Deeplinking {
         /// stored value; the event carries no argument.
         /// </summary>
         public void Deeplink(string url) {
-            TaltaRen._url = url;
+            DeeplinkHandler._url = url;
             
             // The null check skips raising when no handler is subscribed.
             if(onDeeplink != null)
