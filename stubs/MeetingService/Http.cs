@@ -65,7 +65,7 @@ namespace MeetingService
 
         public JObject JsonBody()
         {
-            return J.ParseObject(Body);
+            return Json.ParseObject(Body);
         }
 
         private Dictionary<string, string> ParseForm()
@@ -81,7 +81,7 @@ namespace MeetingService
                 }
                 return result;
             }
-            JObject json = J.ParseObject(Body);
+            JObject json = Json.ParseObject(Body);
             if (json != null)
             {
                 foreach (JProperty p in json.Properties())
@@ -161,7 +161,7 @@ namespace MeetingService
                             Program.Error("Request " + context.Request.HttpMethod + " " + context.Request.Url + " failed: " + e);
                             try
                             {
-                                await Send(context, 500, J.Message("Internal error: " + e.Message));
+                                await Send(context, 500, Json.Message("Internal error: " + e.Message));
                             }
                             catch (Exception)
                             {

@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace MeetingService
 {
-    public static class J
+    public static class Json
     {
         public static JToken Get(JObject o, string name)
         {

@@ -54,21 +54,21 @@ namespace MeetingService
         /// </summary>
         public JArray Apply(JObject o)
         {
-            if (J.Has(o, "name")) Name = J.Str(o, "name", Id);
-            if (J.Has(o, "password")) Password = J.Str(o, "password");
-            if (J.Has(o, "started")) Started = J.Bool(o, "started", true);
-            if (J.Has(o, "signInRequired")) SignInRequired = J.Bool(o, "signInRequired");
-            if (J.Has(o, "serverId")) ServerId = J.Str(o, "serverId");
-            if (J.Has(o, "domainName")) DomainName = J.Str(o, "domainName");
-            if (J.Has(o, "mirrorServerPort")) MirrorServerPort = J.Int(o, "mirrorServerPort");
-            if (J.Has(o, "defaultRole")) DefaultRole = J.Str(o, "defaultRole", "user");
-            if (J.Has(o, "licenseCountAttendees")) LicenseCountAttendees = J.Int(o, "licenseCountAttendees");
-            if (J.Has(o, "chatMode")) ChatMode = J.Str(o, "chatMode");
-            if (J.Has(o, "voiceMode")) VoiceMode = J.Get(o, "voiceMode") == null ? (int?)null : J.Int(o, "voiceMode");
-            if (J.Has(o, "voiceMode3D")) VoiceMode3D = Math.Clamp(J.Int(o, "voiceMode3D"), 0, 10);
-            if (J.Has(o, "assetBundles")) AssetBundles = J.Arr(o, "assetBundles") ?? new JArray();
-            if (J.Has(o, "spawnPoints")) SpawnPoints = J.Arr(o, "spawnPoints") ?? new JArray();
-            if (J.Obj(o, "roles") is JObject roles)
+            if (Json.Has(o, "name")) Name = Json.Str(o, "name", Id);
+            if (Json.Has(o, "password")) Password = Json.Str(o, "password");
+            if (Json.Has(o, "started")) Started = Json.Bool(o, "started", true);
+            if (Json.Has(o, "signInRequired")) SignInRequired = Json.Bool(o, "signInRequired");
+            if (Json.Has(o, "serverId")) ServerId = Json.Str(o, "serverId");
+            if (Json.Has(o, "domainName")) DomainName = Json.Str(o, "domainName");
+            if (Json.Has(o, "mirrorServerPort")) MirrorServerPort = Json.Int(o, "mirrorServerPort");
+            if (Json.Has(o, "defaultRole")) DefaultRole = Json.Str(o, "defaultRole", "user");
+            if (Json.Has(o, "licenseCountAttendees")) LicenseCountAttendees = Json.Int(o, "licenseCountAttendees");
+            if (Json.Has(o, "chatMode")) ChatMode = Json.Str(o, "chatMode");
+            if (Json.Has(o, "voiceMode")) VoiceMode = Json.Get(o, "voiceMode") == null ? (int?)null : Json.Int(o, "voiceMode");
+            if (Json.Has(o, "voiceMode3D")) VoiceMode3D = Math.Clamp(Json.Int(o, "voiceMode3D"), 0, 10);
+            if (Json.Has(o, "assetBundles")) AssetBundles = Json.Arr(o, "assetBundles") ?? new JArray();
+            if (Json.Has(o, "spawnPoints")) SpawnPoints = Json.Arr(o, "spawnPoints") ?? new JArray();
+            if (Json.Obj(o, "roles") is JObject roles)
             {
                 Roles.Clear();
                 foreach (JProperty p in roles.Properties())
@@ -76,10 +76,10 @@ namespace MeetingService
                     Roles[p.Name] = p.Value.ToString();
                 }
             }
-            if (J.Has(o, "assets"))
+            if (Json.Has(o, "assets"))
             {
                 Assets = new List<JObject>();
-                foreach (JToken t in J.Arr(o, "assets") ?? new JArray())
+                foreach (JToken t in Json.Arr(o, "assets") ?? new JArray())
                 {
                     if (t is JObject a)
                     {
@@ -89,14 +89,14 @@ namespace MeetingService
             }
 
             JArray merged = null;
-            if (J.Arr(o, "clients") is JArray clients)
+            if (Json.Arr(o, "clients") is JArray clients)
             {
                 merged = new JArray();
                 foreach (JToken t in clients)
                 {
-                    if (t is JObject c && J.Get(c, "id") != null)
+                    if (t is JObject c && Json.Get(c, "id") != null)
                     {
-                        int id = J.Int(c, "id");
+                        int id = Json.Int(c, "id");
                         if (!Clients.TryGetValue(id, out ClientEntry entry))
                         {
                             // A client the server has not reported: pass it on, keep nothing.
@@ -124,17 +124,17 @@ namespace MeetingService
         {
             var a = (JObject)asset.DeepClone();
             int id;
-            if (J.Get(a, "id") == null)
+            if (Json.Get(a, "id") == null)
             {
-                id = Assets.Count == 0 ? 1 : Assets.Max(x => J.Int(x, "id")) + 1;
+                id = Assets.Count == 0 ? 1 : Assets.Max(x => Json.Int(x, "id")) + 1;
             }
             else
             {
-                id = J.Int(a, "id");
+                id = Json.Int(a, "id");
             }
             SetProperty(a, "id", id);
             SetProperty(a, "meetingId", Id);
-            int index = Assets.FindIndex(x => J.Int(x, "id") == id);
+            int index = Assets.FindIndex(x => Json.Int(x, "id") == id);
             if (index >= 0)
             {
                 Assets[index] = a;
@@ -148,7 +148,7 @@ namespace MeetingService
 
         public JObject FindAsset(int id)
         {
-            return Assets.FirstOrDefault(x => J.Int(x, "id") == id);
+            return Assets.FirstOrDefault(x => Json.Int(x, "id") == id);
         }
 
         /// <summary>Sets a property, replacing one whose name differs only in case.</summary>
@@ -242,7 +242,7 @@ namespace MeetingService
         public JArray ClientList()
         {
             var a = new JArray();
-            foreach (ClientEntry c in Clients.Values.OrderBy(c => J.Int(c.Info, "id")))
+            foreach (ClientEntry c in Clients.Values.OrderBy(c => Json.Int(c.Info, "id")))
             {
                 a.Add(c.Info.DeepClone());
             }

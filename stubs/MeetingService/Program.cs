@@ -196,7 +196,7 @@ Prints ""MeetingService ready: ..."" once all ports listen.
                     }
                     else
                     {
-                        await Http.Send(context, 400, J.Message("This port takes websocket connections from the dedicated server"));
+                        await Http.Send(context, 400, Json.Message("This port takes websocket connections from the dedicated server"));
                     }
                 }));
             }
@@ -233,39 +233,39 @@ Prints ""MeetingService ready: ..."" once all ports listen.
 
         private static void LoadFile(string path, List<User> users, List<JObject> meetings, JObject versions)
         {
-            JObject o = J.ParseObject(File.ReadAllText(path));
+            JObject o = Json.ParseObject(File.ReadAllText(path));
             if (o == null)
             {
                 throw new ArgumentException(path + " is not a JSON object");
             }
-            if (J.Has(o, "authPort")) options.AuthPort = J.Int(o, "authPort");
-            if (J.Has(o, "servicePort")) options.ServicePort = J.Int(o, "servicePort");
-            if (J.Has(o, "wsPort")) options.WebSocketPort = J.Int(o, "wsPort");
-            if (J.Has(o, "serviceVersion")) options.ServiceVersion = J.Str(o, "serviceVersion");
-            if (J.Has(o, "client")) options.Client = J.Str(o, "client");
-            if (J.Has(o, "tokenLifetime")) options.TokenLifetime = J.Int(o, "tokenLifetime");
-            if (J.Has(o, "refreshLifetime")) options.RefreshLifetime = J.Int(o, "refreshLifetime");
-            if (J.Has(o, "replyTimeout")) options.ReplyTimeout = J.Int(o, "replyTimeout");
-            foreach (JToken t in J.Arr(o, "users") ?? new JArray())
+            if (Json.Has(o, "authPort")) options.AuthPort = Json.Int(o, "authPort");
+            if (Json.Has(o, "servicePort")) options.ServicePort = Json.Int(o, "servicePort");
+            if (Json.Has(o, "wsPort")) options.WebSocketPort = Json.Int(o, "wsPort");
+            if (Json.Has(o, "serviceVersion")) options.ServiceVersion = Json.Str(o, "serviceVersion");
+            if (Json.Has(o, "client")) options.Client = Json.Str(o, "client");
+            if (Json.Has(o, "tokenLifetime")) options.TokenLifetime = Json.Int(o, "tokenLifetime");
+            if (Json.Has(o, "refreshLifetime")) options.RefreshLifetime = Json.Int(o, "refreshLifetime");
+            if (Json.Has(o, "replyTimeout")) options.ReplyTimeout = Json.Int(o, "replyTimeout");
+            foreach (JToken t in Json.Arr(o, "users") ?? new JArray())
             {
                 if (t is JObject u)
                 {
                     users.Add(new User
                     {
-                        Name = J.Str(u, "username") ?? J.Str(u, "name"),
-                        Password = J.Str(u, "password", ""),
-                        Groups = J.StrList(u, "groups")
+                        Name = Json.Str(u, "username") ?? Json.Str(u, "name"),
+                        Password = Json.Str(u, "password", ""),
+                        Groups = Json.StrList(u, "groups")
                     });
                 }
             }
-            foreach (JToken t in J.Arr(o, "meetings") ?? new JArray())
+            foreach (JToken t in Json.Arr(o, "meetings") ?? new JArray())
             {
                 if (t is JObject m)
                 {
                     meetings.Add(m);
                 }
             }
-            if (J.Obj(o, "versions") is JObject v)
+            if (Json.Obj(o, "versions") is JObject v)
             {
                 versions.Merge(v);
             }
@@ -405,11 +405,11 @@ Prints ""MeetingService ready: ..."" once all ports listen.
                         o["licenseCountAttendees"] = int.Parse(value);
                         break;
                     case "started":
-                        o["started"] = J.ParseBool(value, true);
+                        o["started"] = Json.ParseBool(value, true);
                         break;
                     case "signin":
                     case "signinrequired":
-                        o["signInRequired"] = J.ParseBool(value, false);
+                        o["signInRequired"] = Json.ParseBool(value, false);
                         break;
                     case "role":
                     case "defaultrole":
@@ -444,7 +444,7 @@ Prints ""MeetingService ready: ..."" once all ports listen.
                         throw new ArgumentException("--meeting: unknown key " + key);
                 }
             }
-            if (J.Get(o, "meetingId") == null)
+            if (Json.Get(o, "meetingId") == null)
             {
                 throw new ArgumentException("--meeting needs id=...");
             }

@@ -40,7 +40,7 @@ namespace MeetingService
         /// <summary>The auth service's error body, read by the client as AuthExceptionJson.</summary>
         private static JObject AuthError(string message)
         {
-            return new JObject { ["_type"] = "AuthException", ["exception"] = J.Message(message) };
+            return new JObject { ["_type"] = "AuthException", ["exception"] = Json.Message(message) };
         }
 
         public async Task HandleAuth(HttpListenerContext context)
@@ -119,7 +119,7 @@ namespace MeetingService
             string[] s = Segments(r.Path, "/service", "/api/v1/vpc/svc");
             if (s == null || s.Length == 0)
             {
-                await Http.Send(context, 404, J.Message("No such path: " + r.Path));
+                await Http.Send(context, 404, Json.Message("No such path: " + r.Path));
                 return;
             }
             string first = s[0].ToLowerInvariant();
@@ -127,7 +127,7 @@ namespace MeetingService
 
             if (s.Length == 1 && first == "status" && m == "GET")
             {
-                await Http.Send(context, 200, J.Message("VPC Service is running - Version " + state.Options.ServiceVersion));
+                await Http.Send(context, 200, Json.Message("VPC Service is running - Version " + state.Options.ServiceVersion));
             }
             else if (s.Length == 1 && first == "versions" && m == "GET")
             {
@@ -138,7 +138,7 @@ namespace MeetingService
                 JObject body = r.JsonBody();
                 if (body == null)
                 {
-                    await Http.Send(context, 400, J.Message("Body must be a JSON object"));
+                    await Http.Send(context, 400, Json.Message("Body must be a JSON object"));
                     return;
                 }
                 state.SetVersions(body);
@@ -151,10 +151,10 @@ namespace MeetingService
             else if (s.Length == 1 && first == "meetings" && m == "POST")
             {
                 JObject body = r.JsonBody();
-                string id = J.Str(body, "meetingId") ?? J.Str(body, "id");
+                string id = Json.Str(body, "meetingId") ?? Json.Str(body, "id");
                 if (string.IsNullOrWhiteSpace(id))
                 {
-                    await Http.Send(context, 400, J.Message("Body must be a JSON object with a meetingId"));
+                    await Http.Send(context, 400, Json.Message("Body must be a JSON object with a meetingId"));
                     return;
                 }
                 await PutMeeting(context, id, body);
@@ -183,7 +183,7 @@ namespace MeetingService
             }
             else
             {
-                await Http.Send(context, 404, J.Message("No such path or method: " + m + " " + r.Path));
+                await Http.Send(context, 404, Json.Message("No such path or method: " + m + " " + r.Path));
             }
         }
 
@@ -191,7 +191,7 @@ namespace MeetingService
         {
             if (body == null)
             {
-                await Http.Send(context, 400, J.Message("Body must be a JSON object"));
+                await Http.Send(context, 400, Json.Message("Body must be a JSON object"));
                 return;
             }
             List<Outgoing> sends = state.PutMeeting(id, body, out Meeting meeting, out bool created);
@@ -204,7 +204,7 @@ namespace MeetingService
             MirrorLink link = state.FindLink(key);
             if (link == null)
             {
-                await Http.Send(r.Context, 404, J.Message("No dedicated server connected as " + key));
+                await Http.Send(r.Context, 404, Json.Message("No dedicated server connected as " + key));
                 return;
             }
             if (what == "meetings" && r.Method == "GET")
@@ -213,7 +213,7 @@ namespace MeetingService
                     (l, type, payload) => l == link && type.Equals("MeetingsOnMirrorServer", StringComparison.OrdinalIgnoreCase));
                 if (reply == null)
                 {
-                    await Http.Send(r.Context, 504, J.Message("No answer from the dedicated server"));
+                    await Http.Send(r.Context, 504, Json.Message("No answer from the dedicated server"));
                     return;
                 }
                 await Http.Send(r.Context, 200, new JArray(reply.Trim().TrimStart('[').TrimEnd(']')
@@ -237,7 +237,7 @@ namespace MeetingService
                             ["count"] = count,
                             ["message"] = text.Substring(i * size, Math.Min(size, text.Length - i * size))
                         };
-                        sends.Add(new Outgoing(link, "wrappedmessage:" + J.Text(fragment)));
+                        sends.Add(new Outgoing(link, "wrappedmessage:" + Json.Text(fragment)));
                     }
                 }
                 else
@@ -249,7 +249,7 @@ namespace MeetingService
             }
             else
             {
-                await Http.Send(r.Context, 404, J.Message("No such path or method: " + r.Method + " " + r.Path));
+                await Http.Send(r.Context, 404, Json.Message("No such path or method: " + r.Method + " " + r.Path));
             }
         }
 
@@ -269,7 +269,7 @@ namespace MeetingService
             Meeting meeting = state.FindMeeting(id);
             if (meeting == null)
             {
-                await Http.Send(context, 404, J.Message("Meeting doesn't exist"));
+                await Http.Send(context, 404, Json.Message("Meeting doesn't exist"));
                 return;
             }
 
@@ -284,7 +284,7 @@ namespace MeetingService
             else if (what == "" && method == "DELETE")
             {
                 await Outgoing.SendAll(state.DeleteMeeting(meeting));
-                await Http.Send(context, 200, J.Message("Meeting " + meeting.Id + " deleted"));
+                await Http.Send(context, 200, Json.Message("Meeting " + meeting.Id + " deleted"));
             }
             else if (what == "status" && method == "GET")
             {
@@ -293,7 +293,7 @@ namespace MeetingService
                 {
                     active = meeting.Started;
                 }
-                await Http.Send(context, active ? 200 : 503, J.Message(active ? "Meeting is started" : "Meeting isn't started"));
+                await Http.Send(context, active ? 200 : 503, Json.Message(active ? "Meeting is started" : "Meeting isn't started"));
             }
             else if ((what == "start" || what == "stop") && method == "POST")
             {
@@ -341,7 +341,7 @@ namespace MeetingService
             }
             else
             {
-                await Http.Send(context, 404, J.Message("No such path or method: " + method + " " + r.Path));
+                await Http.Send(context, 404, Json.Message("No such path or method: " + method + " " + r.Path));
             }
         }
 
@@ -359,7 +359,7 @@ namespace MeetingService
                 user = state.UserForToken(r.Bearer);
                 if (user == null)
                 {
-                    await Http.Send(context, 401, J.Message("Token invalid or expired"));
+                    await Http.Send(context, 401, Json.Message("Token invalid or expired"));
                     return;
                 }
             }
@@ -368,7 +368,7 @@ namespace MeetingService
             {
                 if (meeting.SignInRequired && user == null)
                 {
-                    info = J.Message("Sign-in required");
+                    info = Json.Message("Sign-in required");
                 }
                 else if (!meeting.Started)
                 {
@@ -379,27 +379,27 @@ namespace MeetingService
                     info = state.ClientMirrorServerInfo(meeting, user);
                 }
             }
-            if (info != null && J.Has(info, "message"))
+            if (info != null && Json.Has(info, "message"))
             {
                 await Http.Send(context, 401, info);
                 return;
             }
-            if (info == null || J.Int(info, "mirrorServerPort") <= 0)
+            if (info == null || Json.Int(info, "mirrorServerPort") <= 0)
             {
-                await Http.Send(context, 503, J.Message("Meeting isn't started"));
+                await Http.Send(context, 503, Json.Message("Meeting isn't started"));
                 return;
             }
             if (r.Method == "GET" && !meeting.CheckPasswordHash(null))
             {
-                await Http.Send(context, 401, J.Message("Password required"));
+                await Http.Send(context, 401, Json.Message("Password required"));
                 return;
             }
             if (r.Method == "POST" && !meeting.CheckPasswordHash(r.Form("password")))
             {
-                await Http.Send(context, 403, J.Message("Wrong password"));
+                await Http.Send(context, 403, Json.Message("Wrong password"));
                 return;
             }
-            Program.Log("Meeting " + meeting.Id + " looked up by " + (user?.Name ?? "a guest") + ": port " + J.Int(info, "mirrorServerPort"));
+            Program.Log("Meeting " + meeting.Id + " looked up by " + (user?.Name ?? "a guest") + ": port " + Json.Int(info, "mirrorServerPort"));
             await Http.Send(context, 200, info);
         }
 
@@ -411,7 +411,7 @@ namespace MeetingService
                 JObject body = r.JsonBody();
                 if (body == null)
                 {
-                    await Http.Send(context, 400, J.Message("Body must be an Asset JSON object"));
+                    await Http.Send(context, 400, Json.Message("Body must be an Asset JSON object"));
                     return;
                 }
                 await Outgoing.SendAll(state.PutAsset(meeting, body, out JObject stored));
@@ -420,7 +420,7 @@ namespace MeetingService
             }
             if (s.Length != 4 || !int.TryParse(s[3], out int assetId))
             {
-                await Http.Send(context, 404, J.Message("No such path or method: " + r.Method + " " + r.Path));
+                await Http.Send(context, 404, Json.Message("No such path or method: " + r.Method + " " + r.Path));
                 return;
             }
             if (r.Method == "GET")
@@ -430,20 +430,20 @@ namespace MeetingService
                 {
                     a = (JObject)meeting.FindAsset(assetId)?.DeepClone();
                 }
-                await Http.Send(context, a == null ? 404 : 200, a ?? J.Message("Asset doesn't exist"));
+                await Http.Send(context, a == null ? 404 : 200, a ?? Json.Message("Asset doesn't exist"));
             }
             else if (r.Method == "PUT" || r.Method == "PATCH")
             {
                 JObject body = r.JsonBody();
                 if (body == null)
                 {
-                    await Http.Send(context, 400, J.Message("Body must be a JSON object"));
+                    await Http.Send(context, 400, Json.Message("Body must be a JSON object"));
                     return;
                 }
                 List<Outgoing> sends = state.ChangeAsset(meeting, assetId, body, out JObject stored);
                 if (sends == null)
                 {
-                    await Http.Send(context, 404, J.Message("Asset doesn't exist"));
+                    await Http.Send(context, 404, Json.Message("Asset doesn't exist"));
                     return;
                 }
                 await Outgoing.SendAll(sends);
@@ -454,7 +454,7 @@ namespace MeetingService
                 List<Outgoing> sends = state.RemoveAsset(meeting, assetId, out JObject removed);
                 if (sends == null)
                 {
-                    await Http.Send(context, 404, J.Message("Asset doesn't exist"));
+                    await Http.Send(context, 404, Json.Message("Asset doesn't exist"));
                     return;
                 }
                 await Outgoing.SendAll(sends);
@@ -462,7 +462,7 @@ namespace MeetingService
             }
             else
             {
-                await Http.Send(context, 405, J.Message("Method not allowed"));
+                await Http.Send(context, 405, Json.Message("Method not allowed"));
             }
         }
 
@@ -474,12 +474,12 @@ namespace MeetingService
         {
             HttpListenerContext context = r.Context;
             JObject body = r.JsonBody() ?? new JObject();
-            List<string> args = J.StrList(body, "params");
+            List<string> args = Json.StrList(body, "params");
             if (name == null)
             {
                 if (args.Count == 0)
                 {
-                    await Http.Send(context, 400, J.Message("No command: give it in the path or as the first of params"));
+                    await Http.Send(context, 400, Json.Message("No command: give it in the path or as the first of params"));
                     return;
                 }
                 name = args[0];
@@ -495,23 +495,23 @@ namespace MeetingService
                 case "sendmessage":
                     if (args.Count == 0)
                     {
-                        await Http.Send(context, 400, J.Message("sendmessage needs the text as params[0]"));
+                        await Http.Send(context, 400, Json.Message("sendmessage needs the text as params[0]"));
                         return;
                     }
-                    text = "sendmessage:" + J.Text(new JObject { ["meetingId"] = meeting.Id, ["params"] = new JArray(args) });
+                    text = "sendmessage:" + Json.Text(new JObject { ["meetingId"] = meeting.Id, ["params"] = new JArray(args) });
                     break;
                 case "kickplayer":
                 case "getplayerposition":
                     if (args.Count == 0 || !int.TryParse(args[0], out playerId))
                     {
-                        await Http.Send(context, 400, J.Message(name + " needs the player (connection) id as params[0]"));
+                        await Http.Send(context, 400, Json.Message(name + " needs the player (connection) id as params[0]"));
                         return;
                     }
-                    text = name + ":" + J.Text(new JObject { ["PlayerID"] = playerId });
+                    text = name + ":" + Json.Text(new JObject { ["PlayerID"] = playerId });
                     if (name == "getplayerposition")
                     {
                         answer = (l, type, payload) => (type.Equals("PlayerPositon", StringComparison.OrdinalIgnoreCase) || type.Equals("PlayerPosition", StringComparison.OrdinalIgnoreCase))
-                            && J.Int(J.ParseObject(payload), "playerId", -1) == playerId;
+                            && Json.Int(Json.ParseObject(payload), "playerId", -1) == playerId;
                     }
                     break;
                 case "cleanchat":
@@ -528,14 +528,14 @@ namespace MeetingService
                     answer = (l, type, payload) => type.Equals("MeetingsOnMirrorServer", StringComparison.OrdinalIgnoreCase);
                     break;
                 default:
-                    await Http.Send(context, 400, J.Message("Unknown command: " + name));
+                    await Http.Send(context, 400, Json.Message("Unknown command: " + name));
                     return;
             }
 
             List<Outgoing> sends = state.ToHosts(meeting, text);
             if (sends.Count == 0)
             {
-                await Http.Send(context, 409, J.Message("No dedicated server hosts meeting " + meeting.Id + " now"));
+                await Http.Send(context, 409, Json.Message("No dedicated server hosts meeting " + meeting.Id + " now"));
                 return;
             }
             if (answer != null)
@@ -544,7 +544,7 @@ namespace MeetingService
                 string reply = await state.SendAndWait(sends, (l, type, payload) => hosts.Contains(l) && answer(l, type, payload));
                 if (reply == null)
                 {
-                    await Http.Send(context, 504, J.Message("No answer from the dedicated server"));
+                    await Http.Send(context, 504, Json.Message("No answer from the dedicated server"));
                     return;
                 }
                 if (name == "getmeetings")
@@ -554,7 +554,7 @@ namespace MeetingService
                 }
                 else
                 {
-                    await Http.Send(context, 200, J.ParseObject(reply));
+                    await Http.Send(context, 200, Json.ParseObject(reply));
                 }
                 return;
             }

@@ -76,7 +76,7 @@ namespace MeetingService
         /// <summary>Adds a meeting from its configuration (file, command line); replaces one of the same id.</summary>
         public Meeting AddMeeting(JObject config)
         {
-            string id = J.Str(config, "meetingId") ?? J.Str(config, "id");
+            string id = Json.Str(config, "meetingId") ?? Json.Str(config, "id");
             if (string.IsNullOrWhiteSpace(id))
             {
                 throw new ArgumentException("a meeting needs a meetingId");
@@ -271,12 +271,12 @@ namespace MeetingService
         {
             var list = new List<Outgoing>
             {
-                new Outgoing(link, "addmeeting:" + J.Text(ServerSideInfo(m, link))),
-                new Outgoing(link, "configurationchanged:" + J.Text(m.MeetingInfo(null)))
+                new Outgoing(link, "addmeeting:" + Json.Text(ServerSideInfo(m, link))),
+                new Outgoing(link, "configurationchanged:" + Json.Text(m.MeetingInfo(null)))
             };
             foreach (JObject a in m.Assets)
             {
-                list.Add(new Outgoing(link, "assetadd:" + J.Text(a)));
+                list.Add(new Outgoing(link, "assetadd:" + Json.Text(a)));
             }
             return list;
         }
@@ -292,7 +292,7 @@ namespace MeetingService
             List<MirrorLink> after = Hosts(m);
             foreach (MirrorLink l in before.Where(l => !after.Contains(l)))
             {
-                output.Add(new Outgoing(l, "deletemeeting:" + J.Text(ServerSideInfo(m, l))));
+                output.Add(new Outgoing(l, "deletemeeting:" + Json.Text(ServerSideInfo(m, l))));
             }
             foreach (MirrorLink l in after)
             {
@@ -303,25 +303,25 @@ namespace MeetingService
                 }
                 if (configChanged)
                 {
-                    output.Add(new Outgoing(l, "configurationchanged:" + J.Text(m.MeetingInfo(clients))));
+                    output.Add(new Outgoing(l, "configurationchanged:" + Json.Text(m.MeetingInfo(clients))));
                 }
                 foreach (JObject old in oldAssets)
                 {
-                    if (m.FindAsset(J.Int(old, "id")) == null)
+                    if (m.FindAsset(Json.Int(old, "id")) == null)
                     {
-                        output.Add(new Outgoing(l, "assetremove:" + J.Text(old)));
+                        output.Add(new Outgoing(l, "assetremove:" + Json.Text(old)));
                     }
                 }
                 foreach (JObject a in m.Assets)
                 {
-                    JObject old = oldAssets.FirstOrDefault(x => J.Int(x, "id") == J.Int(a, "id"));
+                    JObject old = oldAssets.FirstOrDefault(x => Json.Int(x, "id") == Json.Int(a, "id"));
                     if (old == null)
                     {
-                        output.Add(new Outgoing(l, "assetadd:" + J.Text(a)));
+                        output.Add(new Outgoing(l, "assetadd:" + Json.Text(a)));
                     }
                     else if (!JToken.DeepEquals(old, a))
                     {
-                        output.Add(new Outgoing(l, "assetchanged:" + J.Text(a)));
+                        output.Add(new Outgoing(l, "assetchanged:" + Json.Text(a)));
                     }
                 }
             }
@@ -396,7 +396,7 @@ namespace MeetingService
                 {
                     foreach (MirrorLink l in Hosts(m))
                     {
-                        output.Add(new Outgoing(l, "assetadd:" + J.Text(stored)));
+                        output.Add(new Outgoing(l, "assetadd:" + Json.Text(stored)));
                     }
                 }
                 return output;
@@ -457,7 +457,7 @@ namespace MeetingService
         {
             lock (Gate)
             {
-                return "cleanchat:" + J.Text(ServerSideInfo(m, Hosts(m).FirstOrDefault()));
+                return "cleanchat:" + Json.Text(ServerSideInfo(m, Hosts(m).FirstOrDefault()));
             }
         }
 
@@ -515,8 +515,8 @@ namespace MeetingService
             lock (Gate)
             {
                 return new JArray(reports
-                    .Where(r => meetingId == null || Same(J.Str(r, "meetingId"), meetingId))
-                    .Where(r => type == null || Same(J.Str(r, "type"), type))
+                    .Where(r => meetingId == null || Same(Json.Str(r, "meetingId"), meetingId))
+                    .Where(r => type == null || Same(Json.Str(r, "type"), type))
                     .Select(r => r.DeepClone()));
             }
         }
@@ -526,8 +526,8 @@ namespace MeetingService
             lock (Gate)
             {
                 IEnumerable<JObject> list = messages
-                    .Where(x => J.Int(x, "seq") > since)
-                    .Where(x => type == null || Same(J.Str(x, "type"), type));
+                    .Where(x => Json.Int(x, "seq") > since)
+                    .Where(x => type == null || Same(Json.Str(x, "type"), type));
                 if (count > 0)
                 {
                     list = list.Reverse().Take(count).Reverse();
@@ -626,7 +626,7 @@ namespace MeetingService
                 {
                     Program.Log("<- " + link.Key + " " + Program.Shorten(text));
                 }
-                JObject o = J.ParseObject(payload);
+                JObject o = Json.ParseObject(payload);
                 try
                 {
                     switch (type.ToLowerInvariant())
@@ -652,7 +652,7 @@ namespace MeetingService
                         case "playerposition":
                             if (o != null)
                             {
-                                Runtime(J.Str(o, "meetingId")).Positions[J.Int(o, "playerId")] = o;
+                                Runtime(Json.Str(o, "meetingId")).Positions[Json.Int(o, "playerId")] = o;
                             }
                             break;
                         case "meetingsonmirrorserver":
@@ -689,10 +689,10 @@ namespace MeetingService
 
         private void OnMirrorConnect(MirrorLink link, JObject info, List<Outgoing> output)
         {
-            link.ServerId = J.Str(info, "serverId");
-            link.MeetingId = J.Str(info, "meetingId");
-            link.DomainName = J.Str(info, "domainName");
-            link.Port = J.Int(info, "mirrorServerPort");
+            link.ServerId = Json.Str(info, "serverId");
+            link.MeetingId = Json.Str(info, "meetingId");
+            link.DomainName = Json.Str(info, "domainName");
+            link.Port = Json.Int(info, "mirrorServerPort");
             link.Announced = true;
             output.Add(new Outgoing(link, "version:" + Options.ServiceVersion));
             foreach (Meeting m in Meetings.Values)
@@ -710,8 +710,8 @@ namespace MeetingService
             {
                 return;
             }
-            int id = J.Int(info, "id");
-            Meeting m = Runtime(J.Str(info, "meetingId"));
+            int id = Json.Int(info, "id");
+            Meeting m = Runtime(Json.Str(info, "meetingId"));
             // A connection id lives on one server; a report moves it out of any other meeting.
             foreach (Meeting other in Meetings.Values.Where(x => x != m))
             {
@@ -729,8 +729,8 @@ namespace MeetingService
             {
                 return;
             }
-            int id = J.Int(info, "id");
-            if (Meetings.TryGetValue(J.Str(info, "meetingId") ?? "", out Meeting m) && m.Clients.Remove(id))
+            int id = Json.Int(info, "id");
+            if (Meetings.TryGetValue(Json.Str(info, "meetingId") ?? "", out Meeting m) && m.Clients.Remove(id))
             {
                 return;
             }
@@ -749,8 +749,8 @@ namespace MeetingService
             {
                 return;
             }
-            Meeting m = Runtime(J.Str(asset, "meetingId"));
-            JObject stored = m.FindAsset(J.Int(asset, "id"));
+            Meeting m = Runtime(Json.Str(asset, "meetingId"));
+            JObject stored = m.FindAsset(Json.Int(asset, "id"));
             if (stored == null)
             {
                 m.PutAsset(asset);
@@ -775,14 +775,14 @@ namespace MeetingService
             {
                 return;
             }
-            string id = link.Number + "/" + J.Str(fragment, "id", "");
+            string id = link.Number + "/" + Json.Str(fragment, "id", "");
             if (!wrapped.TryGetValue(id, out WrappedParts parts))
             {
                 parts = new WrappedParts();
                 wrapped[id] = parts;
             }
-            parts.Count = Math.Max(1, J.Int(fragment, "count", 1));
-            parts.Parts[J.Int(fragment, "part")] = J.Str(fragment, "message", "");
+            parts.Count = Math.Max(1, Json.Int(fragment, "count", 1));
+            parts.Parts[Json.Int(fragment, "part")] = Json.Str(fragment, "message", "");
             if (parts.Parts.Count < parts.Count)
             {
                 return;
@@ -804,8 +804,8 @@ namespace MeetingService
         private void AddReport(MirrorLink link, string type, string payload)
         {
             int id = nextReportId++;
-            JObject body = J.ParseObject(payload);
-            if (body != null && J.Int(body, "id") == 0)
+            JObject body = Json.ParseObject(payload);
+            if (body != null && Json.Int(body, "id") == 0)
             {
                 Meeting.SetProperty(body, "id", id);
             }
@@ -813,7 +813,7 @@ namespace MeetingService
             {
                 ["id"] = id,
                 ["type"] = type,
-                ["meetingId"] = J.Str(body, "meetingId"),
+                ["meetingId"] = Json.Str(body, "meetingId"),
                 ["server"] = link.Key,
                 ["receivedAt"] = DateTime.UtcNow.ToString("o"),
                 ["payload"] = body != null ? (JToken)body : new JValue(payload)
