@@ -38,7 +38,7 @@ public class RENDABEXWorldToScreenCanvas : MonoBehaviour
     GameObject Mainbody;
     Transform AnnotObject;
 
-    int? layerbeforeToScreen = null;
+    int? sortingOrderBeforeScreen = null;
 
     bool enableCollider = true;
 
@@ -170,8 +170,8 @@ public class RENDABEXWorldToScreenCanvas : MonoBehaviour
 
         mainCanvas.gameObject.layer = 0;
         // The sort order is restored only after an overlay switch has recorded it.
-        if (layerbeforeToScreen != null)
-            mainCanvas.sortingOrder = (int)layerbeforeToScreen;
+        if (sortingOrderBeforeScreen != null)
+            mainCanvas.sortingOrder = (int)sortingOrderBeforeScreen;
 
         Cursor.lockState = CursorLockMode.Locked;
         Cursor.visible = false;
@@ -231,7 +231,7 @@ public class RENDABEXWorldToScreenCanvas : MonoBehaviour
         mainCanvas.gameObject.layer = 5;  
         // Keeps the in-world sort order so ToWorldSpace can put it back; 200 draws the overlay
         // above other canvases.
-        layerbeforeToScreen = mainCanvas.sortingOrder;
+        sortingOrderBeforeScreen = mainCanvas.sortingOrder;
         mainCanvas.sortingOrder = 200;
         Cursor.lockState = CursorLockMode.None;
         Cursor.visible = true;
