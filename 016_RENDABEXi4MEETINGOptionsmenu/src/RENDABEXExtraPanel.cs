@@ -27,12 +27,12 @@ namespace RENDABEX.i4MEETING.Optionsmenu {
 
             // Tutorial defaults to on (1), the minimap to off (0).
             int howTOEnabled = PlayerPrefs.GetInt("HowToEnabled", 1);
-            GetState(howTOEnabled, howToToggle);
+            ApplyState(howTOEnabled, howToToggle);
         }
 
         private void SetMiniMapState() {
             int minimapEnabled = PlayerPrefs.GetInt("MiniMapEnabled", 0);
-            GetState(minimapEnabled, minimapToggle);
+            ApplyState(minimapEnabled, minimapToggle);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace RENDABEX.i4MEETING.Optionsmenu {
         /// <summary>
         /// Only the value 1 turns a toggle on; any other stored number counts as off.
         /// </summary>
-        private void GetState(int currentState, Toggle currentToggle) {
+        private void ApplyState(int currentState, Toggle currentToggle) {
             if (currentState == 1) {
                 currentToggle.isOn = true;
             }

@@ -19,7 +19,7 @@ public class RENDABEXExtraPanel : MonoBehaviour
     {
         // The minimap is off by default; only a stored 1 turns it on.
         int currentState = PlayerPrefs.GetInt("MiniMapEnabled", 0);
-        GetState(currentState, minimapToggle);
+        ApplyState(currentState, minimapToggle);
     }
 
     /// <summary>
@@ -66,7 +66,7 @@ public class RENDABEXExtraPanel : MonoBehaviour
         PlayerPrefs.Save();
     }
 
-    private void GetState(int currentState, Toggle currentToggle)
+    private void ApplyState(int currentState, Toggle currentToggle)
     {
         if (currentState == 1)
         {
