@@ -35,7 +35,7 @@ namespace RENDABEX.i4MEETING.Player.Common
         private List<Lean.Touch.LeanFinger> fingers;
 
         float pinchScale;
-        bool doing;
+        bool isZooming;
 
         bool cursorVisible;
 
@@ -179,11 +179,11 @@ namespace RENDABEX.i4MEETING.Player.Common
                         // step ahead of it rather than matching.
                         item.fieldOfView = Mathf.Lerp(mainCamera.fieldOfView, steps[currentPovInt], .3f);
                     }
-                    doing = true;
+                    isZooming = true;
                 }
-                else if (doing)
+                else if (isZooming)
                 {
-                    doing = false;
+                    isZooming = false;
                 }
             }
 

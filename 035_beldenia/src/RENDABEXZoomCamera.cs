@@ -21,7 +21,7 @@ public class RENDABEXZoomCamera : MonoBehaviour {
     private Rewired.Player player;
     private List<LeanFinger> fingers;
     private float pinchScale;
-    private bool doing;
+    private bool isZooming;
 
     private void Awake() {
         if (Instance == null) {
@@ -67,11 +67,11 @@ public class RENDABEXZoomCamera : MonoBehaviour {
                         cameras.fieldOfView = Mathf.Lerp(mainCamera.fieldOfView, steps[currentPovInt], 0.3f);
                     }
 
-                    doing = true;
+                    isZooming = true;
                 }
-                else if (doing) {
+                else if (isZooming) {
                     changeValue?.Invoke(steps[currentPovInt]);
-                    doing = false;
+                    isZooming = false;
                 }
             }
         }
