@@ -182,7 +182,7 @@ namespace RENDABEX.i4MEETING.Network.Player
                 {
                     RENDABEXHighligthStructsEvents.OnHighligthManager_Mark += UpdateMarker;
                     RENDABEXHighligthStructsEvents.OnHighligthInfoManager_Mark += UpdateMarker;
-                    RENDABEXHighligthStructsEvents.OnGetMarkedList += GetMarketList;
+                    RENDABEXHighligthStructsEvents.OnGetMarkedList += GetMarkedList;
                 }
             }
             catch (Exception e)
@@ -192,7 +192,7 @@ namespace RENDABEX.i4MEETING.Network.Player
         }
 
         // get all markedobjects form RENDABEXHighlighthStructsManager
-        private void GetMarketList()
+        private void GetMarkedList()
         {
             if (ManagerService<RENDABEXHighligthStructsManager>.TryGetManager(RENDABEXNetworkManager.RENDABEXSingelton.MeetingID, out var manager))
             {
@@ -958,7 +958,7 @@ namespace RENDABEX.i4MEETING.Network.Player
 
                 RENDABEXHighligthStructsEvents.OnHighligthManager_Mark -= UpdateMarker;
                 RENDABEXHighligthStructsEvents.OnHighligthInfoManager_Mark -= UpdateMarker;
-                RENDABEXHighligthStructsEvents.OnGetMarkedList -= GetMarketList;
+                RENDABEXHighligthStructsEvents.OnGetMarkedList -= GetMarkedList;
             }
         }
 

@@ -172,7 +172,7 @@ public class RENDABEXLineRenderer : NetworkBehaviour
             {
                 highligthManager.OnHighligthManager_Mark += UpdateMarker;
                 highligthManager.OnHighligthInfoManager_Mark += UpdateMarker;
-                highligthManager.OnGetMarketList += GetMarketList;
+                highligthManager.OnGetMarketList += GetMarkedList;
             }
         }
         catch (System.Exception e)
@@ -181,7 +181,7 @@ public class RENDABEXLineRenderer : NetworkBehaviour
         }
     }
 
-    void GetMarketList()
+    void GetMarkedList()
     {
         var liste = RENDABEXHighligthStructs.instance.localListe;
         if(liste.Count == 0)
@@ -839,7 +839,7 @@ public class RENDABEXLineRenderer : NetworkBehaviour
         }
         if (highligthManager != null)
         {
-            highligthManager.OnGetMarketList -= GetMarketList;
+            highligthManager.OnGetMarketList -= GetMarkedList;
         }
     }
 
