@@ -38,13 +38,13 @@ namespace ObjMapping {
         public void StartMapping(GameObject loadedObject, string filePath) {
             string mappingFile = GetCommonMappingFile(filePath);
             if (mappingFile != null) {
-                ReadCVSMapping(loadedObject, mappingFile);  // read the common mapping
+                ReadCSVMapping(loadedObject, mappingFile);  // read the common mapping
             }
             // The local mapping file has the model's name with a .csv extension.
             mappingFile = Path.ChangeExtension(filePath, ".csv");
             if (mappingFile != null && File.Exists(mappingFile))
             {
-                ReadCVSMapping(loadedObject, mappingFile);  // read the assets local mapping
+                ReadCSVMapping(loadedObject, mappingFile);  // read the assets local mapping
             }
         }
 
@@ -73,7 +73,7 @@ namespace ObjMapping {
         /// </summary>
         /// <param name="loadedObject"></param>
         /// <param name="mapFile"></param>
-        private void ReadCVSMapping(GameObject loadedObject, string mapFile) {
+        private void ReadCSVMapping(GameObject loadedObject, string mapFile) {
             // Each read adds another CSVReader component to this object.
             reader = gameObject.AddComponent<CSVReader>();
             reader.Read(mapFile);
