@@ -18,7 +18,7 @@ public class QuarerexRENDABEXPlayerManager : MonoBehaviour
 
     private Player player;
     private QuarerexCollider quarerexCollider;
-    private float up = 0;
+    private float upInput = 0;
     private Vector3 direction;
     private float sprintSpeed;
 
@@ -88,14 +88,14 @@ public class QuarerexRENDABEXPlayerManager : MonoBehaviour
                 // directly with no collision.
                 if (!quarerexCollider.characterController.enabled)
                 {
-                    up = 0;
-                    if (player.GetButton("JUMP")) { up = 1; }
+                    upInput = 0;
+                    if (player.GetButton("JUMP")) { upInput = 1; }
                     sprintSpeed = quarerexCollider.rendaBexPlayerController.moveSpeed * 2;
                     // Fly speed is twice move speed and six times while running, e.g. move speed 5
                     // gives 10 or 30 units per second.
                     sprintSpeed *= quarerexCollider.rendaBexPlayerController.running ? 3 : 1;
                     direction = (Camera.main.transform.forward * quarerexCollider.rendaBexPlayerController.vertical)
-                    + (Camera.main.transform.right * quarerexCollider.rendaBexPlayerController.horizontal + Vector3.up * up);
+                    + (Camera.main.transform.right * quarerexCollider.rendaBexPlayerController.horizontal + Vector3.up * upInput);
 
                     quarerexCollider.rendaBexPlayerController.transform.position += direction * Time.deltaTime * sprintSpeed;
                 }

@@ -8,7 +8,7 @@ public class QuarerexRENDABEXPlayerManager : MonoBehaviour
 
     private QuarerexCollider quarerexCollider;
 
-    private float up;
+    private float upInput;
 
     private Vector3 direction;
 
@@ -82,10 +82,10 @@ public class QuarerexRENDABEXPlayerManager : MonoBehaviour
         {
             if (quarerexCollider && quarerexCollider.characterController.enabled == false)
             {
-                up = 0;
+                upInput = 0;
                 if (player.GetButton("JUMP"))
                 {
-                    up = 1f;
+                    upInput = 1f;
                 }
 
                 // Sprint speed is twice moveSpeed, tripled while running: with moveSpeed 2 that is
@@ -94,7 +94,7 @@ public class QuarerexRENDABEXPlayerManager : MonoBehaviour
                 sprintSpeed *= quarerexCollider.rendaBexPlayerController.running ? 3 : 1;
                 // Movement follows the main camera, so flying goes wherever the view points; the
                 // jump button adds straight upward motion along the camera's up axis.
-                direction = Camera.main.transform.forward * quarerexCollider.rendaBexPlayerController.vertical + Camera.main.transform.right * quarerexCollider.rendaBexPlayerController.horizontal + Camera.main.transform.up * up;
+                direction = Camera.main.transform.forward * quarerexCollider.rendaBexPlayerController.vertical + Camera.main.transform.right * quarerexCollider.rendaBexPlayerController.horizontal + Camera.main.transform.up * upInput;
 
                 // Position is moved directly because the CharacterController is disabled in fly
                 // mode and would not apply a Move call.
