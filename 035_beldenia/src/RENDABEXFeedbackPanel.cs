@@ -17,14 +17,14 @@ public class RENDABEXFeedbackPanel : MonoBehaviour
     [SerializeField] private GameObject OptionsMenue;
     [SerializeField] private Text buttonServerEdit;
     [SerializeField] private Text buttonServerSave;
-    private Transform tmp;
+    private Transform meetingInfoClient;
 
     private void Start()
     {
         SetServiceUrl();
         // Cached here because UpdateServiceUrl looks up PrireToInfoClient on it; a scene without
         // "MeetingInfoClient" throws at this point.
-        tmp = GameObject.Find("MeetingInfoClient").transform;
+        meetingInfoClient = GameObject.Find("MeetingInfoClient").transform;
         inputField.interactable = false;
         buttonServerSave.enabled = false;
         buttonServerEdit.enabled = true;
@@ -76,7 +76,7 @@ public class RENDABEXFeedbackPanel : MonoBehaviour
         string newPath = inputField.text;
         if (newPath.Any(x => char.IsLetterOrDigit(x)))
         {
-            tmp.GetComponent<PrireToInfoClient>().WebServiceChanged(newPath);
+            meetingInfoClient.GetComponent<PrireToInfoClient>().WebServiceChanged(newPath);
             PlayerPrefs.SetString("VPCServiceURL", newPath);
             PlayerPrefs.Save();
             transform.GetComponent<RENDABEXFeedbackPanel>().SetServiceUrl();
