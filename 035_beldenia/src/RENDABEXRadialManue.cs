@@ -19,7 +19,7 @@ public class RENDABEXRadialManue : MonoBehaviour
     /// <summary>
     /// 99 means no entry has been hovered yet; triggerEvent does nothing while it holds.
     /// </summary>
-    private int objnummer = 99;
+    private int hoveredIndex = 99;
 
     [SerializeField] private GameObject radialPanel;
     [SerializeField] private GameObject radialPfeil;
@@ -171,21 +171,21 @@ public class RENDABEXRadialManue : MonoBehaviour
         a -= 180f + (180f / buttonList.Count);
         a *= -1;
 
-        if (hoveredButton && objnummer != 99)
+        if (hoveredButton && hoveredIndex != 99)
         {
-            if (RENDABEXTriggerRadial.Instance.radialElements[objnummer].Re_Type == RENDABEXRadialButtonType.Toggle)
+            if (RENDABEXTriggerRadial.Instance.radialElements[hoveredIndex].Re_Type == RENDABEXRadialButtonType.Toggle)
                 hoveredButton.GetComponent<RENDABEXImageReference>().image.color = darkDefaultColor;
-            if (RENDABEXTriggerRadial.Instance.radialElements[objnummer].Re_Type == RENDABEXRadialButtonType.Button)
+            if (RENDABEXTriggerRadial.Instance.radialElements[hoveredIndex].Re_Type == RENDABEXRadialButtonType.Button)
                 hoveredButton.GetComponent<RENDABEXImageReference>().image.color = defaultColor;
         }
 
         // Splits the angle into equal slots, one per list entry, to pick the hovered index.
-        objnummer = (int)((a % 360) / (360f / buttonList.Count));
+        hoveredIndex = (int)((a % 360) / (360f / buttonList.Count));
         
-        // Spacers are never highlighted or stored as hovered, but objnummer still points at them.
-        if(RENDABEXTriggerRadial.Instance.radialElements[objnummer].Re_Type != RENDABEXRadialButtonType.Spacer)
+        // Spacers are never highlighted or stored as hovered, but hoveredIndex still points at them.
+        if(RENDABEXTriggerRadial.Instance.radialElements[hoveredIndex].Re_Type != RENDABEXRadialButtonType.Spacer)
         {
-            hoveredButton = buttonList[objnummer];
+            hoveredButton = buttonList[hoveredIndex];
             hoveredButton.GetComponent<RENDABEXImageReference>().image.color = mouseOverColor;
         }
         
@@ -199,12 +199,12 @@ public class RENDABEXRadialManue : MonoBehaviour
 
     private void triggerEvent()
     {
-        if (objnummer != 99)
+        if (hoveredIndex != 99)
         {
             // Only indices within the toggle group flip, which assumes toggles are the first
             // elements.
-            if (objnummer < toggleGroup.transform.childCount)
-                toggleGroup.transform.GetChild(objnummer).GetComponent<Toggle>().isOn = !toggleGroup.transform.GetChild(objnummer).GetComponent<Toggle>().isOn;
+            if (hoveredIndex < toggleGroup.transform.childCount)
+                toggleGroup.transform.GetChild(hoveredIndex).GetComponent<Toggle>().isOn = !toggleGroup.transform.GetChild(hoveredIndex).GetComponent<Toggle>().isOn;
 
             // Copies each toggle's state back into the shared list; elements are structs, so each
             // is read, changed and written back.
@@ -220,11 +220,11 @@ public class RENDABEXRadialManue : MonoBehaviour
             return;
         }
 
-        if(RENDABEXTriggerRadial.Instance.radialElements[objnummer].Re_Type == RENDABEXRadialButtonType.Toggle)
+        if(RENDABEXTriggerRadial.Instance.radialElements[hoveredIndex].Re_Type == RENDABEXRadialButtonType.Toggle)
         {
-            if (RENDABEXTriggerRadial.Instance.radialElements[objnummer].Re_Toggled)
+            if (RENDABEXTriggerRadial.Instance.radialElements[hoveredIndex].Re_Toggled)
             {
-                switch (RENDABEXTriggerRadial.Instance.radialElements[objnummer].Re_Methode)
+                switch (RENDABEXTriggerRadial.Instance.radialElements[hoveredIndex].Re_Methode)
                 {
                     case RENDABEXRadialElementFunktion.highlight:
                         RENDABEXTriggerRadial.Instance.currentMode = RENDABEXRadialElementFunktion.highlight;
@@ -248,11 +248,11 @@ public class RENDABEXRadialManue : MonoBehaviour
             }
             RENDABEXTriggerRadial.Instance.CurrenModeChanged();
         }
-        else if (RENDABEXTriggerRadial.Instance.radialElements[objnummer].Re_Type == RENDABEXRadialButtonType.Button)
+        else if (RENDABEXTriggerRadial.Instance.radialElements[hoveredIndex].Re_Type == RENDABEXRadialButtonType.Button)
         {
             // Only backToSpawn does something for plain buttons; it moves the player to visit
             // point 1.
-            if(RENDABEXTriggerRadial.Instance.radialElements[objnummer].Re_Methode == RENDABEXRadialElementFunktion.backToSpawn)
+            if(RENDABEXTriggerRadial.Instance.radialElements[hoveredIndex].Re_Methode == RENDABEXRadialElementFunktion.backToSpawn)
                 RENDABEXSingleton<RENDABEX_RadialEvents>.Instance.PortToVisitpoint(1);
         }
     }
