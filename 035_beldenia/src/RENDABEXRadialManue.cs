@@ -36,7 +36,7 @@ public class RENDABEXRadialManue : MonoBehaviour
     private RectTransform cursorImage;
     GameObject cursorObject;
 
-    private RENDABEXRadialElement ele;
+    private RENDABEXRadialElement element;
     private GameObject hoveredButton;
 
     private void Start()
@@ -61,9 +61,9 @@ public class RENDABEXRadialManue : MonoBehaviour
         buttonList.Clear();
         for (int i = 0; i < RENDABEXTriggerRadial.Instance.radialElements.Count; i++)
         {
-            ele = RENDABEXTriggerRadial.Instance.radialElements[i];
+            element = RENDABEXTriggerRadial.Instance.radialElements[i];
             float angle;
-            switch (ele.Re_Type)
+            switch (element.Re_Type)
             {
                 case RENDABEXRadialButtonType.Spacer:
                     buttonList.Add(Instantiate(radialSpacer, transform));
@@ -83,10 +83,10 @@ public class RENDABEXRadialManue : MonoBehaviour
                 break;
             }
 
-            buttonList[buttonList.Count - 1].name = ele.Re_Name;
+            buttonList[buttonList.Count - 1].name = element.Re_Name;
             // From here on buttonList[i] stands for the newest entry, since every element adds
             // exactly one item.
-            buttonList[buttonList.Count - 1].GetComponent<RENDABEXImageReference>().image.sprite = RENDABEXTriggerRadial.Instance.GetImage(ele.Re_ImageKategorie);
+            buttonList[buttonList.Count - 1].GetComponent<RENDABEXImageReference>().image.sprite = RENDABEXTriggerRadial.Instance.GetImage(element.Re_ImageKategorie);
 
             if (RENDABEXTriggerRadial.Instance.radialElements[i].Re_Type == RENDABEXRadialButtonType.Toggle)
             {
