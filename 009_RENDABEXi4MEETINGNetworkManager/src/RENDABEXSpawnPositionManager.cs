@@ -104,13 +104,13 @@ namespace RENDABEX.i4MEETING.Network.Manager {
         }
 
         [Server]
-        public void AddVisitPoint(Vector3 Posi, Vector3 Roti, string name) {
+        public void AddVisitPoint(Vector3 position, Vector3 rotation, string name) {
             if (!NetworkServer.active) {
                 Debug.LogWarning("[Server] function 'System.Void RENDABEX.i4MEETING.Network.Manager.RENDABEXSpawnPositionManager::AddVisitPoint(UnityEngine.Vector3,UnityEngine.Vector3,System.String)' called when server was not active");
                 return;
             }
-            Debug.Log($"{LogTag}- Add point {name} - Position: {Posi} Rotation: {Roti}");
-            var transform = new RENDABEXSpawnTransform { Name = name, Position = Posi, Rotation = Roti };
+            Debug.Log($"{LogTag}- Add point {name} - Position: {position} Rotation: {rotation}");
+            var transform = new RENDABEXSpawnTransform { Name = name, Position = position, Rotation = rotation };
             VisitPosition.Add(transform);
         }
 

@@ -237,8 +237,8 @@ public class SingleDoor : MonoBehaviour
         // adjust the position of the hinges
         Transform hinge    = leaf.transform.Find("hinge");
         // The first hinge must exist; hinge2 and hinge3 are optional.
-        float     hztrans  = 0.01f * (float)-mirror;
-        hinge.transform.localPosition = new Vector3(hztrans, hinge.transform.localPosition[1], hinge.transform.localPosition[2]);
+        float     hingeX  = 0.01f * (float)-mirror;
+        hinge.transform.localPosition = new Vector3(hingeX, hinge.transform.localPosition[1], hinge.transform.localPosition[2]);
         Transform hinge2 = leaf.transform.Find("hinge2");
         if (hinge2 != null)
         {
@@ -259,8 +259,8 @@ public class SingleDoor : MonoBehaviour
     {
         // Places the handle half a glass frame width in from the free edge, even on a solid leaf.
         // Example: (1.02 - 0.05) = 0.97 for mirror 1.
-        float hb_trans = (leafWidth - glasFrameWidth / 2.0f) * (float)mirror;
-        handle.transform.localPosition = new Vector3(hb_trans, -0.03f, -leafDepth);
+        float handleX = (leafWidth - glasFrameWidth / 2.0f) * (float)mirror;
+        handle.transform.localPosition = new Vector3(handleX, -0.03f, -leafDepth);
         switch (handleType)
         {
             case 0:

@@ -105,11 +105,11 @@ namespace RENDABEX.i4MEETING.VR.Common
                 // Clears everything beside the controller image, the image included, and shows the
                 // "None" text there instead.
                 case HelpVRController.None:
-                    var dad = zielImage.transform.parent;
+                    var parent = zielImage.transform.parent;
                     foreach (Transform TC in zielImage.transform.parent.GetComponent<Transform>())
                         Destroy(TC.gameObject);
 
-                    Instantiate(NoneText, dad);
+                    Instantiate(NoneText, parent);
                     break;
             }
         }

@@ -26,7 +26,7 @@ namespace RENDABEX.i4MEETING.VR.Common
                 var customRadialMenuInputManager = EventSystem.current.gameObject.AddComponent<RENDABEXRadialMenuInputManager>();
 
                 // Passed by ref as the base type, as AddRadialMenuToList needs.
-                UltimateRadialMenuInputManager uRMIM = customRadialMenuInputManager;
+                UltimateRadialMenuInputManager inputManager = customRadialMenuInputManager;
                 customRadialMenuInputManager.customInput = true;
                 customRadialMenuInputManager.enabled = true;
                 customRadialMenuInputManager.enableMenuSetting = UltimateRadialMenuInputManager.EnableMenuSetting.Always;
@@ -39,7 +39,7 @@ namespace RENDABEX.i4MEETING.VR.Common
                 // its list.
                 radialMenu = RENDABEXRadialMenuManager.Instance?.RadialMenu;
                 if (radialMenu != null)
-                    customRadialMenuInputManager.AddRadialMenuToList(radialMenu, ref uRMIM);
+                    customRadialMenuInputManager.AddRadialMenuToList(radialMenu, ref inputManager);
             }
         }
     }

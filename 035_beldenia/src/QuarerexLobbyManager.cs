@@ -71,12 +71,12 @@ public class QuarerexLobbyManager : MonoBehaviour
         {
             // Keys are lower-cased so matching ignores the case used in the link.
             ParameterNameValuePairs = new Dictionary<string, string>();
-            NameValueCollection qscoll = HttpUtility.ParseQueryString(deepLink.Query);
-            foreach (string key in qscoll.AllKeys)
+            NameValueCollection query = HttpUtility.ParseQueryString(deepLink.Query);
+            foreach (string key in query.AllKeys)
             {
                 // Dictionary.Add throws on a duplicate key; the catch below then stops parsing and
                 // only logs the error.
-                ParameterNameValuePairs.Add(key.ToLower(), qscoll[key]);
+                ParameterNameValuePairs.Add(key.ToLower(), query[key]);
             }
 
             if (ParameterNameValuePairs.ContainsKey("specialavatar"))

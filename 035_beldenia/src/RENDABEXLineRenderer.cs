@@ -759,8 +759,8 @@ public class RENDABEXLineRenderer : NetworkBehaviour
 
         checkInList.Name = this.game.name;
 
-        bool anyam = RENDABEXHighligthStructs.instance.markedObjects.Contains(checkInList);
-        if (!anyam)
+        bool isMarked = RENDABEXHighligthStructs.instance.markedObjects.Contains(checkInList);
+        if (!isMarked)
         {
             this.game.tag = "hightlighted";
 
@@ -786,8 +786,8 @@ public class RENDABEXLineRenderer : NetworkBehaviour
         checkInList.hitY = posi.y;
         checkInList.hitZ = posi.z;
 
-        bool anyam = RENDABEXHighligthStructs.instance.markedObjects.Any(n => n.Name == checkInList.Name);
-        if (!anyam)
+        bool isMarked = RENDABEXHighligthStructs.instance.markedObjects.Any(n => n.Name == checkInList.Name);
+        if (!isMarked)
         {
             this.game.tag = "hightlighted";
 

@@ -85,11 +85,11 @@ public class RENDABEXTriggerRadial : MonoBehaviour
     /// Returns the first sprite for the category, or null after logging if none matches or Images
     /// is null.
     /// </summary>
-    public Sprite GetImage(RENDABEXImageKategories kate)
+    public Sprite GetImage(RENDABEXImageKategories category)
     {
         try
         {
-            return Images.First(item => item.I_Kategories == kate).I_Sprite;
+            return Images.First(item => item.I_Kategories == category).I_Sprite;
         }
         catch (Exception e)
         {
