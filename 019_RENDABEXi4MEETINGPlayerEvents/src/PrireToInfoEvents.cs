@@ -21,7 +21,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnLoggedInWithCredientialsSuccess.GetInvocationList())
                 {
-                    OnLoggedInWithCredientialsSuccess -= (Action)action;
+                    OnLoggedInWithCredientialsSuccess -= action;
                 }
             }
         }
@@ -37,7 +37,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnLoggedInWithCredientalsError.GetInvocationList())
                 {
-                    OnLoggedInWithCredientalsError -= (Action)action;
+                    OnLoggedInWithCredientalsError -= action;
                 }
             }
         }
@@ -50,7 +50,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnLoggedOutWithCredientalsSuccess.GetInvocationList())
                 {
-                    OnLoggedOutWithCredientalsSuccess -= (Action)action;
+                    OnLoggedOutWithCredientalsSuccess -= action;
                 }
             }
         }
@@ -63,7 +63,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnLoggedOutWithCredientalsError.GetInvocationList())
                 {
-                    OnLoggedOutWithCredientalsError -= (Action)action;
+                    OnLoggedOutWithCredientalsError -= action;
                 }
             }
         }
@@ -79,7 +79,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<string> action in OnJoinMeetingError.GetInvocationList())
                 {
-                    OnJoinMeetingError -= (Action<string>)action;
+                    OnJoinMeetingError -= action;
                 }
             }
         }
@@ -96,7 +96,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnJoinMeeting.GetInvocationList())
                 {
-                    OnJoinMeeting -= (Action)action;
+                    OnJoinMeeting -= action;
                 }
             }
         }        

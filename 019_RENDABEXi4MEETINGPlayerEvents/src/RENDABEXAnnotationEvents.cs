@@ -23,7 +23,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
                 // over it is allowed.
                 foreach (Action<float> action in OnLoadingAnnotationMedia.GetInvocationList())
                 {
-                    OnLoadingAnnotationMedia -= (Action<float>)action;
+                    OnLoadingAnnotationMedia -= action;
                 }
             }
         }
@@ -37,7 +37,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnLoadAnnotationMediaIsDone.GetInvocationList())
                 {
-                    OnLoadAnnotationMediaIsDone -= (Action)action;
+                    OnLoadAnnotationMediaIsDone -= action;
                 }
             }
         }
@@ -54,7 +54,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<string> action in OnSyncAnnotationUpdate.GetInvocationList())
                 {
-                    OnSyncAnnotationUpdate -= (Action<string>)action;
+                    OnSyncAnnotationUpdate -= action;
                 }
             }
         }

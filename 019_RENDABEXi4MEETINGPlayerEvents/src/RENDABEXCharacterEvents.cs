@@ -22,7 +22,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
                 // without changing the list being walked.
                 foreach (Action<int> i in OnChangeCharModel.GetInvocationList())
                 {
-                    OnChangeCharModel -= (Action<int>)i;
+                    OnChangeCharModel -= i;
                 }
             }
         }
@@ -38,7 +38,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<float, float, float> i in OnChangeCharColor.GetInvocationList())
                 {
-                    OnChangeCharColor -= (Action<float, float, float>)i;
+                    OnChangeCharColor -= i;
                 }
             }
         }
@@ -51,7 +51,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnReloadModel.GetInvocationList())
                 {
-                    OnReloadModel -= (Action)i;
+                    OnReloadModel -= i;
                 }
             }
         }
@@ -64,7 +64,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<string> i in OnShowMyName.GetInvocationList())
                 {
-                    OnShowMyName -= (Action<string>)i;
+                    OnShowMyName -= i;
                 }
             }
         }
@@ -77,7 +77,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnCallAllPlayers.GetInvocationList())
                 {
-                    OnCallAllPlayers -= (Action)i;
+                    OnCallAllPlayers -= i;
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnLoadModelsDone.GetInvocationList())
                 {
-                    OnLoadModelsDone -= (Action)i;
+                    OnLoadModelsDone -= i;
                 }
             }
         }
@@ -103,7 +103,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnNewUserJoined.GetInvocationList())
                 {
-                    OnNewUserJoined -= (Action)i;
+                    OnNewUserJoined -= i;
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnUserLeave.GetInvocationList())
                 {
-                    OnUserLeave -= (Action)i;
+                    OnUserLeave -= i;
                 }
             }
         }
@@ -129,7 +129,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnOtherUserChangedName.GetInvocationList())
                 {
-                    OnOtherUserChangedName -= (Action)i;
+                    OnOtherUserChangedName -= i;
                 }
             }
         }
@@ -146,7 +146,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<uint, string> i in OnNameChanged.GetInvocationList())
                 {
-                    OnNameChanged -= (Action<uint, string>)i;
+                    OnNameChanged -= i;
                 }
             }
         }
@@ -159,7 +159,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnOtherUserChangedColor.GetInvocationList())
                 {
-                    OnOtherUserChangedColor -= (Action)i;
+                    OnOtherUserChangedColor -= i;
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<float> i in OnZoomLevelChanged.GetInvocationList())
                 {
-                    OnZoomLevelChanged -= (Action<float>)i;
+                    OnZoomLevelChanged -= i;
                 }
             }
         }
@@ -189,7 +189,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnZoomLevelUp.GetInvocationList())
                 {
-                    OnZoomLevelUp -= (Action)i;
+                    OnZoomLevelUp -= i;
                 }
             }
         }
@@ -202,7 +202,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnZoomLevelDown.GetInvocationList())
                 {
-                    OnZoomLevelDown -= (Action)i;
+                    OnZoomLevelDown -= i;
                 }
             }
         }
@@ -219,7 +219,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<Vector3, Quaternion> i in OnTeleportToPosition.GetInvocationList())
                 {
-                    OnTeleportToPosition -= (Action<Vector3, Quaternion>)i;
+                    OnTeleportToPosition -= i;
                 }
             }
         }
@@ -236,7 +236,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<GameObject> i in OnInfoToolHitGameObject.GetInvocationList())
                 {
-                    OnInfoToolHitGameObject -= (Action<GameObject>)i;
+                    OnInfoToolHitGameObject -= i;
                 }
             }
         }
@@ -255,7 +255,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
                 // clear methods.
                 foreach (Action<Vector3, Vector3, bool> action in onVRCheckForObject.GetInvocationList())
                 {
-                    onVRCheckForObject -= (Action<Vector3, Vector3, bool>)action;
+                    onVRCheckForObject -= action;
                 }
             }
         }
@@ -272,7 +272,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<float> action in OnFadeOutCamera.GetInvocationList())
                 {
-                    OnFadeOutCamera -= (Action<float>)action;
+                    OnFadeOutCamera -= action;
                 }
             }
         }
@@ -285,7 +285,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnFallingInfinite.GetInvocationList())
                 {
-                    OnFallingInfinite -= (Action)action;
+                    OnFallingInfinite -= action;
                 }
             }
         }
@@ -301,7 +301,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<RENDABEXChatMessage> action in OnQuarerexChatMessage.GetInvocationList())
                 {
-                    OnQuarerexChatMessage -= (Action<RENDABEXChatMessage>)action;
+                    OnQuarerexChatMessage -= action;
                 }
             }
         }    

@@ -25,7 +25,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<string, string, long> action in OnSendNewTextMessge.GetInvocationList())
                 {
-                    OnSendNewTextMessge -= (Action<string, string, long>)action;
+                    OnSendNewTextMessge -= action;
                 }
             }
         }
@@ -42,7 +42,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<string, string, long> action in OnReceivedNewTextMessge.GetInvocationList())
                 {
-                    OnReceivedNewTextMessge -= (Action<string, string, long>)action;
+                    OnReceivedNewTextMessge -= action;
                 }
             }
         }
@@ -55,7 +55,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action i in OnClearTextChat.GetInvocationList())
                 {
-                    OnClearTextChat -= (Action)i;
+                    OnClearTextChat -= i;
                 }
             }
         }
@@ -68,7 +68,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<bool> i in OnChatStatusChanged.GetInvocationList())
                 {
-                    OnChatStatusChanged -= (Action<bool>)i;
+                    OnChatStatusChanged -= i;
                 }
             }
         }

@@ -34,7 +34,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<string, bool> action in onConnectStatusChanged.GetInvocationList())
                 {
-                    onConnectStatusChanged -= (Action<string, bool>)action;
+                    onConnectStatusChanged -= action;
                 }
             }
         }
@@ -52,7 +52,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<string, int> action in onNetworkStatusChanged.GetInvocationList())
                 {
-                    onNetworkStatusChanged -= (Action<string, int>)action;
+                    onNetworkStatusChanged -= action;
                 }
             }
         }

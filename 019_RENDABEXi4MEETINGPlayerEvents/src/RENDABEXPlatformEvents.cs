@@ -20,7 +20,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<bool> action in onAndroidScreen.GetInvocationList())
                 {
-                    onAndroidScreen -= (Action<bool>)action;
+                    onAndroidScreen -= action;
                 }
             }
         }

@@ -21,7 +21,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<int> action in OnUserWaitForTeleport.GetInvocationList())
                 {
-                    OnUserWaitForTeleport -= (Action<int>)action;
+                    OnUserWaitForTeleport -= action;
                 }
             }
         }
@@ -34,7 +34,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<int> action in OnUserAcceptForTeleport.GetInvocationList())
                 {
-                    OnUserAcceptForTeleport -= (Action<int>)action;
+                    OnUserAcceptForTeleport -= action;
                 }
             }
         }
@@ -47,7 +47,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<int> action in OnUserRejectForTeleport.GetInvocationList())
                 {
-                    OnUserRejectForTeleport -= (Action<int>)action;
+                    OnUserRejectForTeleport -= action;
                 }
             }
         }
@@ -64,7 +64,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<int> action in OnNothingStateForTeleport.GetInvocationList())
                 {
-                    OnNothingStateForTeleport -= (Action<int>)action;
+                    OnNothingStateForTeleport -= action;
                 }
             }
         }

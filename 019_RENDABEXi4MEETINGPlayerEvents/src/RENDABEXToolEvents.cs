@@ -26,14 +26,14 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<object> action in OnActivLaserpointer_urb.GetInvocationList())
                 {
-                    OnActivLaserpointer_urb -= (Action<object>)action;
+                    OnActivLaserpointer_urb -= action;
                 }
             }
             if (OnActivLaserpointer != null)
             {
                 foreach (Action action in OnActivLaserpointer.GetInvocationList())
                 {
-                    OnActivLaserpointer -= (Action)action;
+                    OnActivLaserpointer -= action;
                 }
             }
         }
@@ -51,14 +51,14 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<object> action in OnInactivLaserpointer_urb.GetInvocationList())
                 {
-                    OnInactivLaserpointer_urb -= (Action<object>)action;
+                    OnInactivLaserpointer_urb -= action;
                 }
             }
             if (OnInactivLaserpointer != null)
             {
                 foreach (Action action in OnInactivLaserpointer.GetInvocationList())
                 {
-                    OnInactivLaserpointer -= (Action)action;
+                    OnInactivLaserpointer -= action;
                 }
             }
         }
@@ -76,14 +76,14 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<object> action in OnActivSelectTool_urb.GetInvocationList())
                 {
-                    OnActivSelectTool_urb -= (Action<object>)action;
+                    OnActivSelectTool_urb -= action;
                 }
             }
             if (OnActivSelectTool != null)
             {
                 foreach (Action action in OnActivSelectTool.GetInvocationList())
                 {
-                    OnActivSelectTool -= (Action)action;
+                    OnActivSelectTool -= action;
                 }
             }
         }
@@ -101,14 +101,14 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action<object> action in OnInactivSelectTool_urb.GetInvocationList())
                 {
-                    OnInactivSelectTool_urb -= (Action<object>)action;
+                    OnInactivSelectTool_urb -= action;
                 }
             }
             if (OnInactivSelectTool != null)
             {
                 foreach (Action action in OnInactivSelectTool.GetInvocationList())
                 {
-                    OnInactivSelectTool -= (Action)action;
+                    OnInactivSelectTool -= action;
                 }
             }
         }

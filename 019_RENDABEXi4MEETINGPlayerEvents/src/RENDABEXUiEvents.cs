@@ -22,7 +22,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
                 // valid.
                 foreach (Action action in OnOpenMenu.GetInvocationList())
                 {
-                    OnOpenMenu -= (Action)action;
+                    OnOpenMenu -= action;
                 }
             }
         }
@@ -35,7 +35,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnOpenAbuseReport.GetInvocationList())
                 {
-                    OnOpenAbuseReport -= (Action)action;
+                    OnOpenAbuseReport -= action;
                 }
             }
         }
@@ -52,7 +52,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnOpenPoiOverview.GetInvocationList())
                 {
-                    OnOpenPoiOverview -= (Action)action;
+                    OnOpenPoiOverview -= action;
                 }
             }
         }
@@ -68,7 +68,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnOpenUsersOverview.GetInvocationList())
                 {
-                    OnOpenUsersOverview -= (Action)action;
+                    OnOpenUsersOverview -= action;
                 }
             }
         }
@@ -81,7 +81,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnClosePoiOverview.GetInvocationList())
                 {
-                    OnClosePoiOverview -= (Action)action;
+                    OnClosePoiOverview -= action;
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnOpenToolWindow.GetInvocationList())
                 {
-                    OnOpenToolWindow -= (Action)action;
+                    OnOpenToolWindow -= action;
                 }
             }
         }
@@ -107,7 +107,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnCloseToolWindow.GetInvocationList())
                 {
-                    OnCloseToolWindow -= (Action)action;
+                    OnCloseToolWindow -= action;
                 }
             }
         }
@@ -124,7 +124,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnInitPlayerUi.GetInvocationList())
                 {
-                    OnInitPlayerUi -= (Action)action;
+                    OnInitPlayerUi -= action;
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnInitHowTo.GetInvocationList())
                 {
-                    OnInitHowTo -= (Action)action;
+                    OnInitHowTo -= action;
                 }
             }
         }
@@ -154,7 +154,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnUpdateHowTo.GetInvocationList())
                 {
-                    OnUpdateHowTo -= (Action)action;
+                    OnUpdateHowTo -= action;
                 }
             }
         }
@@ -171,7 +171,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
             {
                 foreach (Action action in OnResetPlayerPrefs.GetInvocationList())
                 {
-                    OnResetPlayerPrefs -= (Action)action;
+                    OnResetPlayerPrefs -= action;
                 }
             }
         }

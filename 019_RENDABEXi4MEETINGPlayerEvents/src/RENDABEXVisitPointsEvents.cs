@@ -22,7 +22,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXVisitPointsEvents.OnVisitPointListChanged.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXVisitPointsEvents.OnVisitPointListChanged -= (Action)(object)invocationList[i];
+					RENDABEXVisitPointsEvents.OnVisitPointListChanged -= (Action)invocationList[i];
 				}
 			}
 		}
@@ -40,7 +40,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXVisitPointsEvents.OnTeleportToVisitPoint.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXVisitPointsEvents.OnTeleportToVisitPoint -= (Action<Vector3, Vector3>)(object)invocationList[i];
+					RENDABEXVisitPointsEvents.OnTeleportToVisitPoint -= (Action<Vector3, Vector3>)invocationList[i];
 				}
 			}
 		}

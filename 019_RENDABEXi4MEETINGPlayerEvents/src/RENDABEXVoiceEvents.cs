@@ -25,7 +25,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXVoiceEvents.OnVoiceModeChanged.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXVoiceEvents.OnVoiceModeChanged -= (Action<int>)(object)invocationList[i];
+					RENDABEXVoiceEvents.OnVoiceModeChanged -= (Action<int>)invocationList[i];
 				}
 			}
 		}
@@ -41,7 +41,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXVoiceEvents.OnVoiceLevelChanged.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXVoiceEvents.OnVoiceLevelChanged -= (Action<float>)(object)invocationList[i];
+					RENDABEXVoiceEvents.OnVoiceLevelChanged -= (Action<float>)invocationList[i];
 				}
 			}
 		}
@@ -61,7 +61,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXVoiceEvents.OnMeetingVoiceModeChanged.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXVoiceEvents.OnMeetingVoiceModeChanged -= (Action<int>)(object)invocationList[i];
+					RENDABEXVoiceEvents.OnMeetingVoiceModeChanged -= (Action<int>)invocationList[i];
 				}
 			}
 		}
@@ -80,7 +80,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXVoiceEvents.OnSpecialBlendVoiceChanged.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXVoiceEvents.OnSpecialBlendVoiceChanged -= (Action<float>)(object)invocationList[i];
+					RENDABEXVoiceEvents.OnSpecialBlendVoiceChanged -= (Action<float>)invocationList[i];
 				}
 			}
 		}
@@ -100,7 +100,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXVoiceEvents.OnMegaphoneStart.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXVoiceEvents.OnMegaphoneStart -= (Action)(object)invocationList[i];
+					RENDABEXVoiceEvents.OnMegaphoneStart -= (Action)invocationList[i];
 				}
 			}
 		}
@@ -116,7 +116,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXVoiceEvents.OnMegaphoneStop.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXVoiceEvents.OnMegaphoneStop -= (Action)(object)invocationList[i];
+					RENDABEXVoiceEvents.OnMegaphoneStop -= (Action)invocationList[i];
 				}
 			}
 		}
@@ -135,7 +135,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXVoiceEvents.OnPlayerCanTalkChanged.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXVoiceEvents.OnPlayerCanTalkChanged -= (Action<int, bool>)(object)invocationList[i];
+					RENDABEXVoiceEvents.OnPlayerCanTalkChanged -= (Action<int, bool>)invocationList[i];
 				}
 			}
 		}

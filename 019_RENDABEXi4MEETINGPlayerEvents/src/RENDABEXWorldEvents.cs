@@ -22,7 +22,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXWorldEvents.onSetGroundState.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXWorldEvents.onSetGroundState -= (Action<bool>)(object)invocationList[i];
+					RENDABEXWorldEvents.onSetGroundState -= (Action<bool>)invocationList[i];
 				}
 			}
 		}
@@ -38,7 +38,7 @@ namespace RENDABEX.i4MEETING.PlayerEvents
 				Delegate[] invocationList = RENDABEXWorldEvents.onSetMiniMapState.GetInvocationList();
 				for (int i = 0; i < invocationList.Length; i++)
 				{
-					RENDABEXWorldEvents.onSetMiniMapState -= (Action<bool>)(object)invocationList[i];
+					RENDABEXWorldEvents.onSetMiniMapState -= (Action<bool>)invocationList[i];
 				}
 			}
 		}
