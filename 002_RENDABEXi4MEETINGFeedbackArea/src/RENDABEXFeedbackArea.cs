@@ -120,7 +120,7 @@ namespace RENDABEX.i4MEETING.FeedbackArea
         private IEnumerator SelfDestruction(GameObject messageGameObject, int timer)
         {
             // Realtime wait, so Time.timeScale does not stretch the timer.
-            yield return new WaitForSecondsRealtime((float)timer);
+            yield return new WaitForSecondsRealtime(timer);
 
             // A message already trimmed as oldest is no longer listed and takes the else branch,
             // where its destroyed object compares equal to null.

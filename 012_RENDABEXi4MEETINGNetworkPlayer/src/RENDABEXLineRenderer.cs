@@ -404,9 +404,9 @@ namespace RENDABEX.i4MEETING.Network.Player
                         {
                             SetUpRENDABEXButton(current_res.gameObject);
                             button = current_res.gameObject.GetComponent<Button>();
-                            ((Selectable)button).OnPointerEnter(pointerData);
+                            button.OnPointerEnter(pointerData);
 
-                            mouseOverMe = ((Component)button).gameObject;
+                            mouseOverMe = button.gameObject;
 
                             if (Input.GetMouseButtonUp(0))
                             {
@@ -419,7 +419,7 @@ namespace RENDABEX.i4MEETING.Network.Player
                         {
                             scrollbar = current_res.gameObject.GetComponent<RENDABEXScrollHandle>().scrollBar;
 
-                            ((Selectable) scrollbar).OnPointerEnter(pointerData);
+                            scrollbar.OnPointerEnter(pointerData);
                             mouseOverMe = current_res.gameObject;
 
                             if (!FokusedUIElements.Any(item => item.gameObject == current_res.gameObject))

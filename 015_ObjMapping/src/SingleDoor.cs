@@ -147,7 +147,7 @@ public class SingleDoor : MonoBehaviour
         float dZPos   = wallThick / 2.0f - doorProtrusion;
         // Moves the pivot by half the leaf width to the side opposite the handle, so the leaf
         // turns about the hinge edge.
-        leaf.localPosition = new Vector3(leafWidth / 2.0f * (float)(-mirror), height / 2.0f, dZPos);
+        leaf.localPosition = new Vector3(leafWidth / 2.0f * -mirror, height / 2.0f, dZPos);
 
         // if transparency == 1 use the transparent glas door otherwise the default door leaf
         Transform doorleaf = leaf.transform.Find("doorleaf");
@@ -162,23 +162,23 @@ public class SingleDoor : MonoBehaviour
             // Only the active state of doorleaf depends on the null check above. The sizing here
             // and below still requires the doorleaf child and each named glass part to exist.
             doorleaf.localScale = new Vector3(leafWidth, leafHeight, leafDepth);
-            doorleaf.localPosition = new Vector3(width / 2.0f * (float)mirror, 2.0f * doorProtrusion, -leafDepth / 2.0f);
+            doorleaf.localPosition = new Vector3(width / 2.0f * mirror, 2.0f * doorProtrusion, -leafDepth / 2.0f);
 
             Transform frame_lower = glasleaf.transform.Find("frame_lower");
             frame_lower.localScale    = new Vector3(leafWidth, glasFrameWidth, leafDepth);
-            frame_lower.localPosition = new Vector3(leafWidth / 2.0f * (float)mirror, -leafHeight / 2.0f + glasFrameWidth / 2.0f + doorProtrusion, -leafDepth / 2.0f);
+            frame_lower.localPosition = new Vector3(leafWidth / 2.0f * mirror, -leafHeight / 2.0f + glasFrameWidth / 2.0f + doorProtrusion, -leafDepth / 2.0f);
 
             Transform frame_upper = glasleaf.transform.Find("frame_upper");
             frame_upper.localScale    = new Vector3(leafWidth, glasFrameWidth, leafDepth);
-            frame_upper.localPosition = new Vector3(leafWidth / 2.0f * (float)mirror, leafHeight / 2.0f - glasFrameWidth / 2.0f + 2.0f * doorProtrusion, -leafDepth / 2.0f);
+            frame_upper.localPosition = new Vector3(leafWidth / 2.0f * mirror, leafHeight / 2.0f - glasFrameWidth / 2.0f + 2.0f * doorProtrusion, -leafDepth / 2.0f);
 
             Transform frame_inner = glasleaf.transform.Find("frame_inner");
             frame_inner.localScale    = new Vector3(glasFrameWidth, leafHeight, leafDepth);
-            frame_inner.localPosition = new Vector3(glasFrameWidth / 2.0f * (float)mirror, doorProtrusion, -leafDepth / 2.0f);
+            frame_inner.localPosition = new Vector3(glasFrameWidth / 2.0f * mirror, doorProtrusion, -leafDepth / 2.0f);
 
             Transform frame_outer = glasleaf.transform.Find("frame_outer");
             frame_outer.localScale    = new Vector3(glasFrameWidth, leafHeight, leafDepth);
-            frame_outer.localPosition = new Vector3((leafWidth - glasFrameWidth / 2.0f) * (float)mirror, doorProtrusion, -leafDepth / 2.0f);
+            frame_outer.localPosition = new Vector3((leafWidth - glasFrameWidth / 2.0f) * mirror, doorProtrusion, -leafDepth / 2.0f);
  
             if (doorMaterial != null)
             {
@@ -192,7 +192,7 @@ public class SingleDoor : MonoBehaviour
             Transform glas = glasleaf.transform.Find("glas");
             // The pane fills the space inside the glass frame. Example: 1.02 - 2*0.1 = 0.82 wide.
             glas.localScale    = new Vector3(leafWidth - 2.0f * glasFrameWidth, leafHeight - 2.0f * glasFrameWidth, 0.01f);
-            glas.localPosition = new Vector3(leafWidth / 2.0f * (float)mirror, 2.0f * doorProtrusion, 0.0f);
+            glas.localPosition = new Vector3(leafWidth / 2.0f * mirror, 2.0f * doorProtrusion, 0.0f);
         }
         else
         {
@@ -201,7 +201,7 @@ public class SingleDoor : MonoBehaviour
                 glasleaf.gameObject.SetActive(false);
             }
             doorleaf.localScale = new Vector3(leafWidth, leafHeight, leafDepth);
-            doorleaf.localPosition = new Vector3(width / 2.0f * (float)mirror, 2.0f * doorProtrusion, -leafDepth / 2.0f);
+            doorleaf.localPosition = new Vector3(width / 2.0f * mirror, 2.0f * doorProtrusion, -leafDepth / 2.0f);
             if (doorMaterial != null)
             {
                 if (doorleaf.GetComponentInParent<MeshRenderer>() != null) 
@@ -237,7 +237,7 @@ public class SingleDoor : MonoBehaviour
         // adjust the position of the hinges
         Transform hinge    = leaf.transform.Find("hinge");
         // The first hinge must exist; hinge2 and hinge3 are optional.
-        float     hingeX  = 0.01f * (float)-mirror;
+        float     hingeX  = 0.01f * -mirror;
         hinge.transform.localPosition = new Vector3(hingeX, hinge.transform.localPosition[1], hinge.transform.localPosition[2]);
         Transform hinge2 = leaf.transform.Find("hinge2");
         if (hinge2 != null)
@@ -259,7 +259,7 @@ public class SingleDoor : MonoBehaviour
     {
         // Places the handle half a glass frame width in from the free edge, even on a solid leaf.
         // Example: (1.02 - 0.05) = 0.97 for mirror 1.
-        float handleX = (leafWidth - glasFrameWidth / 2.0f) * (float)mirror;
+        float handleX = (leafWidth - glasFrameWidth / 2.0f) * mirror;
         handle.transform.localPosition = new Vector3(handleX, -0.03f, -leafDepth);
         switch (handleType)
         {
@@ -292,7 +292,7 @@ public class SingleDoor : MonoBehaviour
                 break;
 
             case 1:
-                handle.transform.localPosition    = new Vector3((leafWidth / 2.0f) * (float)mirror, -0.03f, -frameWidth);
+                handle.transform.localPosition    = new Vector3((leafWidth / 2.0f) * mirror, -0.03f, -frameWidth);
                 // The exit bar is turned 180 degrees and moved to the leaf centre, replacing the
                 // default placement.
                 handle.transform.localEulerAngles = new Vector3(handle.transform.localEulerAngles[0], handle.transform.localEulerAngles[1] + 180, handle.transform.localEulerAngles[2]);
@@ -334,7 +334,7 @@ public class SingleDoor : MonoBehaviour
                         if (cylinder != null)
                         {
                             // Flips the cylinder's side offset with the mirror value.
-                            cylinder.transform.localPosition = new Vector3(cylinder.transform.localPosition[0] * (float)mirror, cylinder.transform.localPosition[1], cylinder.transform.localPosition[2]);
+                            cylinder.transform.localPosition = new Vector3(cylinder.transform.localPosition[0] * mirror, cylinder.transform.localPosition[1], cylinder.transform.localPosition[2]);
                         }
                     }
 
@@ -429,7 +429,7 @@ public class SingleDoor : MonoBehaviour
                     curAngle = Mathf.Min(curAngle + angStep, openAngle);
                     // Same formula for opening and closing, so the leaf always returns to fromRot
                     // when curAngle reaches zero.
-                    rot = new Vector3(fromRot[0], fromRot[1] - curAngle * (float)mirror, fromRot[2]);
+                    rot = new Vector3(fromRot[0], fromRot[1] - curAngle * mirror, fromRot[2]);
                     currentRotation.eulerAngles = rot;
                     leaf.transform.localRotation = currentRotation;
                 }
@@ -449,7 +449,7 @@ public class SingleDoor : MonoBehaviour
                     if (curAngle > 0.0f)
                     {
                         curAngle = Mathf.Max(curAngle - angStep, 0.0f);
-                        rot = new Vector3(fromRot[0], fromRot[1] - curAngle * (float)mirror, fromRot[2]);
+                        rot = new Vector3(fromRot[0], fromRot[1] - curAngle * mirror, fromRot[2]);
                         currentRotation.eulerAngles = rot;
                         leaf.transform.localRotation = currentRotation;
                     }

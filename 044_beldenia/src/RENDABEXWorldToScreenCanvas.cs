@@ -194,7 +194,7 @@ public class RENDABEXWorldToScreenCanvas : MonoBehaviour
         }
 
         if (root.GetComponent<beldenia.XR_MediaAnnotations.UI.RENDABEX_Header_Audio>())
-            ((Image)mainCanvas.transform.GetChild(0).GetComponent<Image>()).enabled = true;
+            mainCanvas.transform.GetChild(0).GetComponent<Image>().enabled = true;
 
         foreach (ObjectVisibility item in visibilityList)
         {
@@ -261,7 +261,7 @@ public class RENDABEXWorldToScreenCanvas : MonoBehaviour
  
         if (root.GetComponent<beldenia.XR_MediaAnnotations.UI.RENDABEX_Header_Audio>())
         {
-            ((Image)mainCanvas.transform.GetChild(0).GetComponent<Image>()).enabled = false;
+            mainCanvas.transform.GetChild(0).GetComponent<Image>().enabled = false;
             mainCanvasScaler.referenceResolution = new Vector2(Screen.width, Screen.height);
         }
 

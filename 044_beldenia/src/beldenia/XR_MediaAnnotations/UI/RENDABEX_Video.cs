@@ -523,7 +523,7 @@ namespace beldenia.XR_MediaAnnotations.UI
             tempTex.Create();
             videoSource.targetTexture = tempTex;
             imageComponent.texture = tempTex;
-            imageComponent.gameObject.GetComponent<AspectRatioFitter>().aspectRatio = (float)videoSource.targetTexture.width / (float)videoSource.targetTexture.height;
+            imageComponent.gameObject.GetComponent<AspectRatioFitter>().aspectRatio = (float)videoSource.targetTexture.width / videoSource.targetTexture.height;
             videoSource.Prepare();
             StartCoroutine(startVideo());
 
@@ -543,7 +543,7 @@ namespace beldenia.XR_MediaAnnotations.UI
             tempTex.Create();
             videoSource.targetTexture = tempTex;
             imageComponent.texture = tempTex;
-            imageComponent.gameObject.GetComponent<AspectRatioFitter>().aspectRatio = (float)videoSource.targetTexture.width / (float)videoSource.targetTexture.height;
+            imageComponent.gameObject.GetComponent<AspectRatioFitter>().aspectRatio = (float)videoSource.targetTexture.width / videoSource.targetTexture.height;
             // After a clip switch the controls are reset to 0 so the old clip's length and slider
             // position are not kept.
             if (changedReference)

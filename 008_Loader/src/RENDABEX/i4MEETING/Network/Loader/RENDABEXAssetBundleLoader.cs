@@ -217,7 +217,7 @@ namespace RENDABEX.i4MEETING.Network.Loader
                 {
                     for (int i = 0; i < gameObjects.Length; i++)
                     {
-                        ReadMetaData readMetaData = gameObjects[i].AddComponent<ReadMetaData>() as ReadMetaData;
+                        ReadMetaData readMetaData = gameObjects[i].AddComponent<ReadMetaData>();
                         readMetaData.GetObjectMetadata(gameObjects[i], "", false);
                     }
                 }
