@@ -105,7 +105,7 @@ public class QuarerexRENDABEXPlayerManager : MonoBehaviour
             if (RENDABEXPlayerController.isLocalPlayer && player.GetButtonDown("CHAT"))
             {
                 // Each CHAT press creates another input dialog.
-                var inputfield = Instantiate(ChatInputPrefab);
+                Instantiate(ChatInputPrefab);
             }
         }
         else

@@ -304,7 +304,6 @@ namespace beldenia.XR_MediaAnnotations.UI
                 else
                 {
                     RawImage componentImage = imageComponent.GetComponent<RawImage>();
-                    var test = DownloadHandlerTexture.GetContent(uwr);
                     componentImage.texture = DownloadHandlerTexture.GetContent(uwr);
 
                     componentImage.SetNativeSize();
