@@ -101,7 +101,7 @@ namespace RENDABEX.i4MEETING.Network.Core
                         Debug.LogWarning(string.Format("To many users for Meeting {0}! Connection refused for connection: {1} with playername: {2}", MeetingID, conn.connectionId, ClientConnectMessage.playername));
 
                         MeetingServerNetworkMessage MeetingServerMessage = new MeetingServerNetworkMessage();
-                        MeetingServerMessage.ReasonCode = 8;
+                        MeetingServerMessage.ReasonCode = (int)RENDABEXShortNetworkError.Refused;
                         MeetingServerMessage.Reason = "To many users";
                         conn.Send(MeetingServerMessage);
                     } 
