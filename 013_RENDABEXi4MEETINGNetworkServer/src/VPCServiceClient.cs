@@ -565,11 +565,11 @@ namespace RENDABEX.i4MEETING.Network.Server
 
                         if (PlayerTransfrom != null)
                         {
-                            var plauerSyc = PlayerTransfrom.gameObject.GetComponent<IPlayer>();
+                            var playerSync = PlayerTransfrom.gameObject.GetComponent<IPlayer>();
                             Vector3 playerhead = Vector3.zero;
-                            if (plauerSyc != null)
+                            if (playerSync != null)
                             {
-                                playerhead = plauerSyc.PlayerHeadRotationEuler;
+                                playerhead = playerSync.PlayerHeadRotationEuler;
                             }
                             else
                             {
@@ -584,7 +584,7 @@ namespace RENDABEX.i4MEETING.Network.Server
                             Vector3 playerRotation = new Vector3(playerhead.x, PlayerTransfrom.rotation.eulerAngles.y,0f);
                             playerRotation = playerRotation.Round(2);
 
-                            SpawnPoint PlayerPosition = new SpawnPoint(0, player.PlayerID, "null", plauerSyc.PlayerMeetingID, ApiConverter.Vector3ToDefVector(playerbody), ApiConverter.Vector3ToDefVector(playerRotation));
+                            SpawnPoint PlayerPosition = new SpawnPoint(0, player.PlayerID, "null", playerSync.PlayerMeetingID, ApiConverter.Vector3ToDefVector(playerbody), ApiConverter.Vector3ToDefVector(playerRotation));
 
                             Debug.Log("Transmitt message: PlayerPositon:" + PlayerPosition.ToJson());
                             TransmitWebsocketMessge("PlayerPositon:" + PlayerPosition.ToJson());

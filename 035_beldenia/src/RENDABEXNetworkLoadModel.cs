@@ -646,7 +646,7 @@ public class RENDABEXNetworkLoadModel : NetworkBehaviour, IProgressLoad
 
         var DTime1 = DateTime.Now;
         var byteArray = RENDABEXCryptData.AESEncryption(fileData, DeviceUniqueID);
-        TimeSpan DDDD = System.DateTime.Now.Subtract(DTime1);
+        TimeSpan elapsed = System.DateTime.Now.Subtract(DTime1);
         File.WriteAllBytes(ModelFilePath, byteArray);
 
         ModelCachingJson TempObject = new ModelCachingJson();

@@ -1163,13 +1163,13 @@ namespace RENDABEX.i4MEETING.MeetingInfo
 
         private bool isAOficellyUrl(string url)
         {
-            var fixedUrl = url.ToLower();
+            var lowerUrl = url.ToLower();
 
-            if (fixedUrl.Contains("openworld.i4meeting"))
+            if (lowerUrl.Contains("openworld.i4meeting"))
             {
                 return true;
             }
-            else if (fixedUrl.Contains("devworld"))
+            else if (lowerUrl.Contains("devworld"))
             {
                 return true;
             }
