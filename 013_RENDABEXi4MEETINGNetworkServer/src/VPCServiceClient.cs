@@ -1042,7 +1042,7 @@ namespace RENDABEX.i4MEETING.Network.Server
                             if (team.teamId == MeetingID)
                             {
                                 MeetingServerNetworkMessage msg = new MeetingServerNetworkMessage();
-                                msg.ReasonCode = 10;
+                                msg.ReasonCode = (int)RENDABEXShortNetworkError.MeetingShutdown;
                                 msg.Reason = "Meeting was stopped";
                                 connection.Value.Send(msg);
                             }
