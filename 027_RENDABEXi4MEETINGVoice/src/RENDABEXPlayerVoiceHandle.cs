@@ -205,7 +205,7 @@ namespace RENDABEX.i4MEETING.Voice
         {
             get
             {
-                return ((int)this.SyncVoiceMode);
+                return this.SyncVoiceMode;
             }
             set
             {
