@@ -279,6 +279,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Table_InFullScreen_ShowsEveryRow_AlsoOneHiddenInTheWorld()
+        {
+            string url = media.Put("parts.json", "[ { \"name\": \"Pump\", \"price\": 12.5 } ]");
+            JoinMeeting();
+            AddAnnotatedModel(("Store", Annotation("RENDABEX_Scrollable_Table", "Server", url + ";Name:Price")));
+            var table = Panel<RENDABEX_Scrollable_Table>("Store");
+            var rows = table.GetComponent<TableBehaviour>();
+            Assert.True(EngineLoop.RunUntil(() => rows.tableRowVisibility.Count == 2, 5));
+            var toScreen = table.objRange.GetComponent<RENDABEXWorldToScreenCanvas>();
+
+            Click(rows.tableRows[1].head.GetComponent<Button>());
+            toScreen.CanvasSpace();
+            toScreen.CanvasSpace();
+            Assert.False(rows.tableRows[1].gameObject.activeSelf);
+            toScreen.CanvasSpace();
+            Assert.True(rows.tableRows[1].gameObject.activeSelf);
+        }
+
+        [Fact]
         public void Image_SeveralPagedByItsButtons_AndTheChooserOfAMultiReference_ASingleImageAfterASet()
         {
             string a = media.Put("a.png", Png(40, 30)), b = media.Put("b.png", Png(50, 30)), c = media.Put("c.png", Png(60, 30));
@@ -314,6 +333,28 @@ namespace Tests
             Assert.True(EngineLoop.RunUntil(() => chosen.texture != null && chosen.texture.width == 60, 5));
             Assert.Equal(RenderMode.ScreenSpaceOverlay, chooser.Canvas.renderMode);
             Assert.False(chooser.Canvas.transform.Find("Content/PageButtons").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Image_TheChooserPicksASingleImageAfterASet_TheProgressCloses_PickedAgainItStays()
+        {
+            string a = media.Put("a.png", Png(40, 30)), b = media.Put("b.png", Png(50, 30)), c = media.Put("c.png", Png(60, 30));
+            string front = media.Put("front.png", Png(8, 8));
+            JoinMeeting();
+            AddAnnotatedModel(("Gallery", Annotation("RENDABEX_Image", "Server", a + ";" + b, references: new[] { a + ";" + b + ";" + front + ";Front", c + ";;Back" })));
+            var chooser = Panel<RENDABEX_Image>("Gallery");
+            RawImage chosen = chooser.GetComponentInChildren<RawImage>();
+            Assert.True(EngineLoop.RunUntil(() => chosen.texture != null && chosen.texture.width == 40 && chooser.annotMultiReference.annotRefereces[0].ImgTexture != null, 5));
+            EngineLoop.RunFor(0.2f);
+            var toScreen = chooser.objRange.GetComponent<RENDABEXWorldToScreenCanvas>();
+            for (int pick = 0; pick < 2; pick++)
+            {
+                toScreen.CanvasSpace();
+                Click(UnityEngine.Object.FindObjectOfType<RENDABEXButtonListDialog>().ButtonListContainer.GetComponentsInChildren<Button>()[1]);
+                Assert.True(EngineLoop.RunUntil(() => chosen.texture != null && chosen.texture.width == 60 && UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>() == null, 5));
+                toScreen.CanvasSpace();
+                EngineLoop.RunFrame();
+            }
         }
 
         [Fact]
@@ -439,6 +480,22 @@ namespace Tests
             Assert.Equal(pdf, File.ReadAllBytes(path));
             EngineLoop.RunFrame();
             Assert.Null(UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>());
+        }
+
+        [Fact]
+        public void Document_ThatCannotBeDownloaded_TheProgressCloses()
+        {
+            string preview = media.Put("manual.png", Png(30, 40));
+            JoinMeeting();
+            AddAnnotatedModel(("Manual", Annotation("RENDABEX_Document", "Server", media.Url + "missing.pdf;" + preview)));
+            var document = Panel<RENDABEX_Document>("Manual");
+            Assert.True(EngineLoop.RunUntil(() => document.GetComponentInChildren<RawImage>().texture != null, 5));
+
+            document.objRange.GetComponent<RENDABEXOpenDocument>().CanvasUpdate(document.DownloadFile);
+            EngineLoop.RunFrame();
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>());
+            Assert.True(EngineLoop.RunUntil(() => media.Count("missing.pdf") == 1 && UnityEngine.Object.FindObjectOfType<RENDABEXProgressBarDialog>() == null, 5));
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         }
 
         #endregion

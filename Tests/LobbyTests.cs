@@ -200,7 +200,7 @@ namespace Tests
             StartLobby("--meeting id=DEMO,port=7777");
             // Where the system sends a link opened while the program runs.
             GameObject deeplinking = GameObject.Find("Deeplinking");
-            TaltaRen link = deeplinking.GetComponent<TaltaRen>();
+            DeeplinkHandler link = deeplinking.GetComponent<DeeplinkHandler>();
             try
             {
                 deeplinking.SendMessage("Deeplink", "i4meeting://join?meetingid=abc1&username=Anna&webservice=127.0.0.1");
@@ -313,6 +313,20 @@ namespace Tests
             var texts = area.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToList();
             Assert.Contains("Starting client", texts);
             Assert.Contains("Connecting...", texts);
+        }
+
+        [Fact]
+        public void ConnectToast_ShownAgainWithinThreeSecondsOfItsHide_Stays()
+        {
+            StartLobby("");
+            RENDABEXFeedbackAreaSystemEvent.ConnectStatusChanged("Connecting...", true);
+            RENDABEXFeedbackAreaSystemEvent.ConnectStatusChanged("", false);
+            EngineLoop.RunFor(1f);
+            RENDABEXFeedbackAreaSystemEvent.ConnectStatusChanged("Connecting...", true);
+            EngineLoop.RunFor(3f);
+            var area = UnityEngine.Object.FindObjectOfType<RENDABEXFeedbackArea>();
+            Assert.NotNull(area);
+            Assert.Contains("Connecting...", area.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
         }
     }
 }

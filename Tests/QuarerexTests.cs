@@ -37,11 +37,11 @@ namespace Tests
             + " \"spawnPoints\": [ { \"id\": 0, \"name\": \"Entrance\", \"position\": { \"x\": 0, \"y\": 0, \"z\": 0 }, \"rotation\": { \"x\": 0, \"y\": 0, \"z\": 0 } },"
             + " { \"id\": 1, \"name\": \"Crater\", \"position\": { \"x\": 40, \"y\": 0, \"z\": 25 }, \"rotation\": { \"x\": 0, \"y\": 180, \"z\": 0 } } ] }";
 
-        private readonly TaltaRen link;
+        private readonly DeeplinkHandler link;
 
         public QuarerexTests()
         {
-            link = new GameObject("Deeplink").AddComponent<TaltaRen>();
+            link = new GameObject("Deeplink").AddComponent<DeeplinkHandler>();
         }
 
         public override void Dispose()
@@ -431,6 +431,25 @@ namespace Tests
             Assert.True(source.isPlaying);
             Assert.True(EngineLoop.RunUntil(() => !source.isPlaying, 2));
             Assert.Equal(0f, source.volume);
+        }
+
+        [Fact]
+        public void ZoneAudio_EnteredBeforeTheClipIsLoaded_StartsOnceItIs()
+        {
+            using var files = new MediaServer();
+            files.Put("audio/Birds", Encoding.ASCII.GetBytes("OggS"), 500);
+
+            GameObject player = JoinQuarerex();
+            LoadModels();
+            GameObject zone = World("Birds");
+            zone.GetComponent<QuarerexAudioPlayer>().Set("BaseURL", files.Url + "audio/").Set("FadeTimer", 0.5f);
+            MoveTo(player, zone.transform.position);
+            EngineLoop.RunFrame();
+            var source = zone.GetComponent<AudioSource>();
+            Assert.Null(source.clip);
+
+            Assert.True(EngineLoop.RunUntil(() => source.isPlaying, 10));
+            Assert.True(EngineLoop.RunUntil(() => source.volume == 1f, 2));
         }
 
         #endregion

@@ -205,6 +205,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Rig_AMakerWithoutItsOwnLayouts_EachHandTakesALayoutForThatHand()
+        {
+            CSGXROrigin origin = EnterInVR("Pico", "Pico");
+            Assert.Equal("OculusTouchLeft(Clone)", Model(origin.LeftController).name);
+            Assert.Equal("OculusTouchRight(Clone)", Model(origin.RightController).name);
+            Assert.Equal(XRNode.RightHand, Layout(origin.RightController).deviceType);
+        }
+
+        [Fact]
         public void Hands_GripOpensTheRadialMenuThere_StickAndTriggerChooseTheVisitPoints_TheTriggerAimsTheLaser_BTalks()
         {
             CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
@@ -278,10 +287,11 @@ namespace Tests
             Transform head = Camera.main.transform;
             Assert.True(Near(head.position + head.forward * 1.5f, menu.transform.position));
 
-            // Selecting a text field shows the keyboard hint after each of the menu's fields.
+            // Selecting a text field shows the keyboard hint after that field only.
             var fields = menu.GetComponentsInChildren<TMPro.TMP_InputField>(true);
             EventSystem.current.SetSelectedGameObject(fields[0].gameObject);
-            Assert.Equal(fields.Length, menu.GetComponentsInChildren<Transform>(true).Count(t => t.name == "KeyboardHint(Clone)"));
+            Transform hint = Assert.Single(menu.GetComponentsInChildren<Transform>(true), t => t.name == "KeyboardHint(Clone)");
+            Assert.Equal(fields[0].transform.parent.GetSiblingIndex() + 1, hint.GetSiblingIndex());
 
             // With no controller the help screen says so, and shows the maker's once one connects.
             InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.LeftHand));
@@ -303,6 +313,20 @@ namespace Tests
             Press(left.XButton, left.XButtonValue);
             EngineLoop.RunFrame();
             Assert.False(RENDABEXManueCanvas.MenuIsShown);
+        }
+
+        [Fact]
+        public void Help_WhileNoControllerIsFound_ItShowsOneNoControllerLayout()
+        {
+            CSGXROrigin origin = EnterInVR("Oculus", "Oculus");
+            RENDABEXControllerLayout left = Layout(origin.LeftController);
+            Press(left.XButton, left.XButtonValue);
+            EngineLoop.RunFrame();
+            InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.LeftHand));
+            InputDevices.Disconnect(InputDevices.GetDeviceAtXRNode(XRNode.RightHand));
+            Object.FindObjectOfType<RENDABEXManueCanvas>().transform.Find("Buttons/HelpButton").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFor(0.5f);
+            Assert.Single(Object.FindObjectOfType<RENDABEXHelpScreenLanguage>().GetComponentsInChildren<CSGVRHelpScreenGetController>());
         }
 
         #endregion

@@ -182,7 +182,7 @@ namespace RENDABEX.i4MEETING.Network.Player
                 {
                     RENDABEXHighligthStructsEvents.OnHighligthManager_Mark += UpdateMarker;
                     RENDABEXHighligthStructsEvents.OnHighligthInfoManager_Mark += UpdateMarker;
-                    RENDABEXHighligthStructsEvents.OnGetMarkedList += GetMarketList;
+                    RENDABEXHighligthStructsEvents.OnGetMarkedList += GetMarkedList;
                 }
             }
             catch (Exception e)
@@ -192,7 +192,7 @@ namespace RENDABEX.i4MEETING.Network.Player
         }
 
         // get all markedobjects form RENDABEXHighlighthStructsManager
-        private void GetMarketList()
+        private void GetMarkedList()
         {
             if (ManagerService<RENDABEXHighligthStructsManager>.TryGetManager(RENDABEXNetworkManager.RENDABEXSingelton.MeetingID, out var manager))
             {
@@ -404,9 +404,9 @@ namespace RENDABEX.i4MEETING.Network.Player
                         {
                             SetUpRENDABEXButton(current_res.gameObject);
                             button = current_res.gameObject.GetComponent<Button>();
-                            ((Selectable)button).OnPointerEnter(pointerData);
+                            button.OnPointerEnter(pointerData);
 
-                            mouseOverMe = ((Component)button).gameObject;
+                            mouseOverMe = button.gameObject;
 
                             if (Input.GetMouseButtonUp(0))
                             {
@@ -419,7 +419,7 @@ namespace RENDABEX.i4MEETING.Network.Player
                         {
                             scrollbar = current_res.gameObject.GetComponent<RENDABEXScrollHandle>().scrollBar;
 
-                            ((Selectable) scrollbar).OnPointerEnter(pointerData);
+                            scrollbar.OnPointerEnter(pointerData);
                             mouseOverMe = current_res.gameObject;
 
                             if (!FokusedUIElements.Any(item => item.gameObject == current_res.gameObject))
@@ -958,7 +958,7 @@ namespace RENDABEX.i4MEETING.Network.Player
 
                 RENDABEXHighligthStructsEvents.OnHighligthManager_Mark -= UpdateMarker;
                 RENDABEXHighligthStructsEvents.OnHighligthInfoManager_Mark -= UpdateMarker;
-                RENDABEXHighligthStructsEvents.OnGetMarkedList -= GetMarketList;
+                RENDABEXHighligthStructsEvents.OnGetMarkedList -= GetMarkedList;
             }
         }
 

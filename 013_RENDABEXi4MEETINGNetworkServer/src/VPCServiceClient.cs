@@ -65,6 +65,7 @@ namespace RENDABEX.i4MEETING.Network.Server
 
         private bool isConnected;
         private bool ReconnectRunning = false;
+        private bool stopRequested = false;
         private WrappedMessageManager wrappedMessageManager;
 
         private void Awake()
@@ -98,6 +99,7 @@ namespace RENDABEX.i4MEETING.Network.Server
         private void StartWebSocketConnection()
         {
             Debug.Log("Try to create Websocket Connection to : " + WebsocketServer);
+            stopRequested = false;
             try
             {
                 // Callbacks are assigned rather than added, so repeated attempts from Reconnect
@@ -148,6 +150,7 @@ namespace RENDABEX.i4MEETING.Network.Server
         }
         private void StopWebSocketConnection()
         {
+            stopRequested = true;
             websocketTransport.ClientDisconnect();
         }
 
@@ -562,11 +565,11 @@ namespace RENDABEX.i4MEETING.Network.Server
 
                         if (PlayerTransfrom != null)
                         {
-                            var plauerSyc = PlayerTransfrom.gameObject.GetComponent<IPlayer>();
+                            var playerSync = PlayerTransfrom.gameObject.GetComponent<IPlayer>();
                             Vector3 playerhead = Vector3.zero;
-                            if (plauerSyc != null)
+                            if (playerSync != null)
                             {
-                                playerhead = plauerSyc.PlayerHeadRotationEuler;
+                                playerhead = playerSync.PlayerHeadRotationEuler;
                             }
                             else
                             {
@@ -581,7 +584,7 @@ namespace RENDABEX.i4MEETING.Network.Server
                             Vector3 playerRotation = new Vector3(playerhead.x, PlayerTransfrom.rotation.eulerAngles.y,0f);
                             playerRotation = playerRotation.Round(2);
 
-                            SpawnPoint PlayerPosition = new SpawnPoint(0, player.PlayerID, "null", plauerSyc.PlayerMeetingID, ApiConverter.Vector3ToDefVector(playerbody), ApiConverter.Vector3ToDefVector(playerRotation));
+                            SpawnPoint PlayerPosition = new SpawnPoint(0, player.PlayerID, "null", playerSync.PlayerMeetingID, ApiConverter.Vector3ToDefVector(playerbody), ApiConverter.Vector3ToDefVector(playerRotation));
 
                             Debug.Log("Transmitt message: PlayerPositon:" + PlayerPosition.ToJson());
                             TransmitWebsocketMessge("PlayerPositon:" + PlayerPosition.ToJson());
@@ -726,10 +729,13 @@ namespace RENDABEX.i4MEETING.Network.Server
         {
 
             var connectionId = ClientInfo.Id;
-            // The indexer throws for an id with no live connection. The caller's try in
-            // ReceivedConfigurationChanged catches it, which also stops the remaining clients in
-            // that loop.
-            Transform PlayerTransfrom = RENDABEXNetworkManager.RENDABEXSingelton.getPlayerTransform(NetworkServer.connections[connectionId].identity);
+            // An id with no live connection is skipped, so the remaining clients in the caller's
+            // loop are still applied.
+            if (!NetworkServer.connections.TryGetValue(connectionId, out var clientConnection))
+            {
+                return;
+            }
+            Transform PlayerTransfrom = RENDABEXNetworkManager.RENDABEXSingelton.getPlayerTransform(clientConnection.identity);
 
             if (PlayerTransfrom != null)
             {
@@ -749,6 +755,7 @@ namespace RENDABEX.i4MEETING.Network.Server
         }
 
         SpawnPoint[] lastSpawnPointListAsArray;
+        private Dictionary<string, SpawnPoint[]> lastSpawnPointLists = new Dictionary<string, SpawnPoint[]>();
         
         IEnumerator MirrorClientSpawnPointNextFrame(List<SpawnPoint> SpawnPoints, string MeetingID)
         {
@@ -781,6 +788,7 @@ namespace RENDABEX.i4MEETING.Network.Server
             }
             // The cache starts as a one-element array holding null. The first real list, even an
             // empty one, then compares unequal and is applied.
+            lastSpawnPointLists.TryGetValue(MeetingID, out lastSpawnPointListAsArray);
             if (lastSpawnPointListAsArray == null)
             {
                 lastSpawnPointListAsArray = new SpawnPoint[1];
@@ -794,6 +802,7 @@ namespace RENDABEX.i4MEETING.Network.Server
                 // The cache keeps the same SpawnPoint instances that get auto-named below. Later
                 // comparisons therefore see the generated names.
                 lastSpawnPointListAsArray = SpawnPoints.ToArray(); 
+                lastSpawnPointLists[MeetingID] = lastSpawnPointListAsArray;
                 if (spawnPositionManager != null)
                 {
                     // Visit points are cleared and the spawn is reset to the origin first. An
@@ -933,10 +942,14 @@ namespace RENDABEX.i4MEETING.Network.Server
                 int tries = 0;
                 // Each pass starts a new connect attempt and waits 5 seconds. When tries reaches
                 // ReconnectTries, the application quits.
-                while (!isConnected)
+                while (!isConnected && !stopRequested)
                 {
                     StartWebSocketConnection();
                     yield return wait;
+                    if (stopRequested)
+                    {
+                        break;
+                    }
                     tries++;
                     if (tries >= ReconnectTries)
                     {
@@ -992,6 +1005,7 @@ namespace RENDABEX.i4MEETING.Network.Server
             if (MeetingsOnThisMirrorServer.Contains((MeetingID)))
             {
                 MeetingsOnThisMirrorServer.Remove(MeetingID);
+                lastSpawnPointLists.Remove(MeetingID);
                 Debug.Log("Remove Managers for Meeting: "+MeetingID);
 
                 ServerMeetingManager.Instance.RemoveTeleportManager(MeetingID);
@@ -1028,7 +1042,7 @@ namespace RENDABEX.i4MEETING.Network.Server
                             if (team.teamId == MeetingID)
                             {
                                 MeetingServerNetworkMessage msg = new MeetingServerNetworkMessage();
-                                msg.ReasonCode = 10;
+                                msg.ReasonCode = (int)RENDABEXShortNetworkError.MeetingShutdown;
                                 msg.Reason = "Meeting was stopped";
                                 connection.Value.Send(msg);
                             }

@@ -172,7 +172,7 @@ public class RENDABEXLineRenderer : NetworkBehaviour
             {
                 highligthManager.OnHighligthManager_Mark += UpdateMarker;
                 highligthManager.OnHighligthInfoManager_Mark += UpdateMarker;
-                highligthManager.OnGetMarketList += GetMarketList;
+                highligthManager.OnGetMarketList += GetMarkedList;
             }
         }
         catch (System.Exception e)
@@ -181,7 +181,7 @@ public class RENDABEXLineRenderer : NetworkBehaviour
         }
     }
 
-    void GetMarketList()
+    void GetMarkedList()
     {
         var liste = RENDABEXHighligthStructs.instance.localListe;
         if(liste.Count == 0)
@@ -661,9 +661,10 @@ public class RENDABEXLineRenderer : NetworkBehaviour
             {
                 lastInformationCanvas.transform.SetParent(hit.transform);
                 Destroy(lastInformationCanvas);
+                lastInformationCanvas = null;
             }
         }
-        else
+        if (lastInformationCanvas == null)
         {
             lastInformationCanvas = Instantiate(informationTable, hit.transform);
             lastInformationCanvas.layer = LayerMask.NameToLayer("UI");
@@ -758,8 +759,8 @@ public class RENDABEXLineRenderer : NetworkBehaviour
 
         checkInList.Name = this.game.name;
 
-        bool anyam = RENDABEXHighligthStructs.instance.markedObjects.Contains(checkInList);
-        if (!anyam)
+        bool isMarked = RENDABEXHighligthStructs.instance.markedObjects.Contains(checkInList);
+        if (!isMarked)
         {
             this.game.tag = "hightlighted";
 
@@ -785,8 +786,8 @@ public class RENDABEXLineRenderer : NetworkBehaviour
         checkInList.hitY = posi.y;
         checkInList.hitZ = posi.z;
 
-        bool anyam = RENDABEXHighligthStructs.instance.markedObjects.Any(n => n.Name == checkInList.Name);
-        if (!anyam)
+        bool isMarked = RENDABEXHighligthStructs.instance.markedObjects.Any(n => n.Name == checkInList.Name);
+        if (!isMarked)
         {
             this.game.tag = "hightlighted";
 
@@ -838,7 +839,7 @@ public class RENDABEXLineRenderer : NetworkBehaviour
         }
         if (highligthManager != null)
         {
-            highligthManager.OnGetMarketList -= GetMarketList;
+            highligthManager.OnGetMarketList -= GetMarkedList;
         }
     }
 

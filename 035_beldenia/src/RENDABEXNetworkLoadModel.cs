@@ -646,7 +646,7 @@ public class RENDABEXNetworkLoadModel : NetworkBehaviour, IProgressLoad
 
         var DTime1 = DateTime.Now;
         var byteArray = RENDABEXCryptData.AESEncryption(fileData, DeviceUniqueID);
-        TimeSpan DDDD = System.DateTime.Now.Subtract(DTime1);
+        TimeSpan elapsed = System.DateTime.Now.Subtract(DTime1);
         File.WriteAllBytes(ModelFilePath, byteArray);
 
         ModelCachingJson TempObject = new ModelCachingJson();
@@ -1091,14 +1091,14 @@ public class RENDABEXNetworkLoadModel : NetworkBehaviour, IProgressLoad
 
     private void onRENDABEXUpdateMarker(NetworkConnection conn, RENDABEXUpdateMarker message)
     {
-        Cmd_UpdateMarkedObject(message.markerObject);
+        marketObject = message.markerObject;
         if (message.markerObject == null)
         {
-            Cmd_UpdateHasBeenMarked(false);
+            hasBeenMarked = false;
         }
         else
         {
-            Cmd_UpdateHasBeenMarked(true);
+            hasBeenMarked = true;
         }
 
         UnityEngine.Debug.Log("Update über markierte Objecte erhalten " + (message.markerObject != null ? message.markerObject.name : "null"));

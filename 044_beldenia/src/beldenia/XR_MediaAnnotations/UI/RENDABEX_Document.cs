@@ -272,6 +272,8 @@ namespace beldenia.XR_MediaAnnotations.UI
                 {
                     abortingDownload = false;
                     closedDownload = false;
+                    RENDABEXDialogManager.Instance?.CloseProgressDialog();
+                    RENDABEXSingleton<RENDABEXCursorManager>.Instance?.fixCursor();
                     yield break;
                 }
 
@@ -284,6 +286,7 @@ namespace beldenia.XR_MediaAnnotations.UI
                 {
                     RENDABEXContentTools.OpenContent(Application.temporaryCachePath + nameDerFile);
                 }
+                abortingDownload = false;
             }
         }
 
@@ -301,7 +304,6 @@ namespace beldenia.XR_MediaAnnotations.UI
                 else
                 {
                     RawImage componentImage = imageComponent.GetComponent<RawImage>();
-                    var test = DownloadHandlerTexture.GetContent(uwr);
                     componentImage.texture = DownloadHandlerTexture.GetContent(uwr);
 
                     componentImage.SetNativeSize();
