@@ -235,6 +235,9 @@ namespace Tests
                 .Part("BUSH_1", new Vector3(5, 0, 1), Box)
                 .Part("FLOOR_1", Vector3.zero, Box).Part("Pipe_12", Vector3.zero, Box).Part("Glass", Vector3.zero, Box)
                 .Part("Poster", Vector3.zero, Box, ("ANAME", "Poster#VFT#logo"))
+                .Part("Crate", Vector3.zero, Box, ("ANAME", "Crate#VFM#steel"), ("VF_MATERIAL", "BRICK"))
+                .Part("Cart", Vector3.zero, Box, ("VFOBJMAP", "VF_BEHAVIOR;DEFAULT;Cart;BEHAVIOR;VF_SLOW"), ("VF_BEHAVIOR", "VF_FAST"))
+                .Part("Trolley", Vector3.zero, Box, ("VFOBJMAP", "VF_BEHAVIOR;DEFAULT;Trolley;BEHAVIOR"))
                 .Part("Sign_7", Vector3.zero, Box, ("VF_ROTATE", "30")).Bytes);
             Material Shown(string part) => Find(model, part).GetComponent<MeshRenderer>().sharedMaterial;
 
@@ -253,6 +256,8 @@ namespace Tests
             Assert.Same(parquet, Shown("FLOOR_1").mainTexture);
             Assert.Equal(new Color(1f, 0.5f, 0f, 1f), Shown("Pipe_12").color);
             Assert.Same(logo, Shown("Poster").mainTexture);
+            // A setting given by a marker and by its own key: the key after it wins, the parts after it are still mapped.
+            Assert.StartsWith("brick", Shown("Crate").name);
             Assert.Equal(30f, Find(model, "Sign_7").transform.localEulerAngles.y, 2);
 
             // A bundle added later maps the loaded models again: the part keeps its turn.
@@ -273,7 +278,7 @@ namespace Tests
             template.AddComponent<BoxCollider>().isTrigger = true;
             JoinMeetingWithBundle((prefab + ".prefab", template));
             GameObject model = AddModel(files, "hall.glb", new GlbModel()
-                .Part("Entrance", new Vector3(3, 0, 2), 30f, new Vector3(1, 2, 0.1f), ("VF_PREFAB", prefab.ToUpper()), ("VFP000", "1"), ("VFP001", parameters)).Bytes);
+                .Part("Entrance", new Vector3(3, 0, 2), 30f, new Vector3(1, 2, 0.1f), ("ANAME", "Entrance#VFP#" + prefab), ("VF_PREFAB", prefab.ToUpper()), ("VFP000", "1"), ("VFP001", parameters)).Bytes);
 
             Assert.Null(Find(model, "Entrance"));
             GameObject door = Find(model, prefab + "(Clone)");

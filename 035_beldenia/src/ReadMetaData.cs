@@ -89,12 +89,11 @@ public class ReadMetaData : MonoBehaviour
                                     objMappingDict.Add(metaKey.ToUpper(), tmp);
 
 
-                                    if (objMap.ToLower().Contains("vf_behavior"))
+                                    if (objMap.ToLower().Contains("vf_behavior") && objMap.Split(';').Length > 4)
                                     {
                                         // Expected layout is TYPE;PATTERN;PREFAB;COMMAND;PARAM, so
-                                        // index 4 is the first parameter. A value with
-                                        // "vf_behavior" but fewer than five fields makes tmp[4]
-                                        // throw.
+                                        // index 4 is the first parameter. A rule without a
+                                        // parameter sets no behaviour here.
                                         tmp = objMap.Split(';').ToList(); 
                                         //VF_BEHAVIOR;DEFAULT;Cube.*;BEHAVIOR;VF_BULLETSCALE,(0.5,0.5,0.5)
                                         List<string> strBeh = new List<string>() {tmp[4]}; // VF_BULLETSCALE,(0.5,0.5,0.5)
@@ -325,7 +324,7 @@ public class ReadMetaData : MonoBehaviour
                                 List<string> tmpList = new List<string> { };
 
                                 tmpList.Add(prefabString.ToUpper());
-                                metaDataDict.Add("VF_PREFAB", tmpList);
+                                metaDataDict["VF_PREFAB"] = tmpList;
                                 Debug.Log("  FOUND VF_PREFAB! " + prefabString.ToUpper());
                             }
                         }
@@ -339,7 +338,7 @@ public class ReadMetaData : MonoBehaviour
                                 List<string> tmpList = new List<string> { };
                                 tmpList.Add(behaviorString.ToUpper());
 
-                                metaDataDict.Add("VF_BEHAVIOR", tmpList);
+                                metaDataDict["VF_BEHAVIOR"] = tmpList;
                                 Debug.Log("  FOUND VF_BEHAVIOR! " + behaviorString.ToUpper());
                             }
                         }
@@ -395,7 +394,7 @@ public class ReadMetaData : MonoBehaviour
                                 List<string> tmpList = new List<string> { };
                                 tmpList.Add(materialString.ToUpper());
 
-                                metaDataDict.Add("VF_MATERIAL", tmpList);
+                                metaDataDict["VF_MATERIAL"] = tmpList;
                                 Debug.Log("  FOUND VF_MATERIAL! " + materialString.ToUpper());
                             }
                         }
