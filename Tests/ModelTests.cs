@@ -319,6 +319,31 @@ namespace Tests
         }
 
         [Fact]
+        public void Parts_OnAMobile_EachHidesBeyondItsOwnDistance_TheRootHandsItOnWithoutAnError()
+        {
+            Application.platform = RuntimePlatform.Android;
+            var errors = new List<string>();
+            Action<string, string, LogType> onLog = (message, stack, type) => { if (type == LogType.Exception) errors.Add(message + stack); };
+            Application.logMessageReceived += onLog;
+            try
+            {
+                JoinMeeting();
+                GameObject model = AddModel(files, "hall.glb", new GlbModel()
+                    .Part("WALL_A", Vector3.zero, Box).Part("WALL_B", new Vector3(0, 0, 6000), Box).Bytes);
+                EngineLoop.RunFor(0.1f);
+
+                Assert.Null(model.GetComponent<RENDABEXCheckDistance>());
+                Assert.True(Find(model, "WALL_A").GetComponent<MeshRenderer>().enabled);
+                Assert.False(Find(model, "WALL_B").GetComponent<MeshRenderer>().enabled);
+                Assert.Empty(errors);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+            }
+        }
+
+        [Fact]
         public void Parts_MoveAlongTheBezierPathOfAFile_OrOfTheirMetadata()
         {
             Directory.CreateDirectory(DataRoot);

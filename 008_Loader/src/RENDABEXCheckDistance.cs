@@ -33,7 +33,10 @@ public class RENDABEXCheckDistance : MonoBehaviour
                 }
             }
 
+            // Disabled too, so this frame's Update does not run before the deferred destroy.
+            enabled = false;
             Destroy(this);
+            return;
         }
 
         currentQualitySetting = PlayerPrefs.GetInt("Quality", QualitySettings.GetQualityLevel());
@@ -43,6 +46,11 @@ public class RENDABEXCheckDistance : MonoBehaviour
         }
         maxDistance = maxDistances[currentQualitySetting];
         RENDABEXSettingsEvents.OnQualitySettingsChanged += OnQualitySettingsChanged;
+    }
+
+    private void OnDestroy()
+    {
+        RENDABEXSettingsEvents.OnQualitySettingsChanged -= OnQualitySettingsChanged;
     }
 
     public void OnQualitySettingsChanged()
