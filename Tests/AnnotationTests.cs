@@ -363,7 +363,7 @@ namespace Tests
             string clip = media.Put("tour.mp4", new byte[] { 0, 0, 0, 24 });
             string jingle = media.Put("jingle.wav", new byte[] { 82, 73, 70, 70 });
             JoinMeeting();
-            AddAnnotatedModel(("Screen", Annotation("RENDABEX_Video", "Server", clip, "autostart:start;playmode:loop;fadetimer:0.3;volume:0.8;falloffsize:collider")),
+            AddAnnotatedModel(("Screen", Annotation("RENDABEX_Video", "Server", clip, "autostart:start;playmode:loop;fadetimer:0.3;volume:0.8;falloffsize:collider;falloff:false")),
                 ("Speaker", Annotation("RENDABEX_Header_Audio", "Server", jingle, "autostart:start;playmode:loop;fadetimer:0.3;volume:0.5")));
             var video = Panel<RENDABEX_Video>("Screen");
             VideoPlayer player = video.getVideoSource();
@@ -376,6 +376,7 @@ namespace Tests
             Assert.True(sound.volume < 0.8f);
             Assert.True(EngineLoop.RunUntil(() => sound.volume == 0.8f, 2));
             Assert.Equal(Mathf.Max(video.objRange.size.x, video.objRange.size.y) / 2, sound.maxDistance);
+            Assert.Equal(1f, sound.GetCustomCurve(AudioSourceCurveType.CustomRolloff).Evaluate(1f));
             video.VideoControls.SecondsTo();
             Assert.Equal(5, player.time);
             video.VideoControls.SecondsBack();

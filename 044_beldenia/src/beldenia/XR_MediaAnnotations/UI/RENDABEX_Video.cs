@@ -133,8 +133,10 @@ namespace beldenia.XR_MediaAnnotations.UI
         }
         public IEnumerator SetContentCoroutine(Content[] _contents, string[] _optionalParameters = null)
         {
-            // Parameters are parsed first so presenter mode, falloff and volume are known before
-            // the waits below.
+            // The default falloff curve is set first, so a "falloff" option given at setup
+            // overrides it. Parameters are parsed before the waits below, so presenter mode,
+            // falloff and volume are known then.
+            sourceElement.SetCustomCurve(AudioSourceCurveType.CustomRolloff, animationcurves[0]);
             parseOptionalParameters(_optionalParameters);
 
 
@@ -186,9 +188,6 @@ namespace beldenia.XR_MediaAnnotations.UI
             videoControl.OnVideoStopped += Stopped;
             videoControl.OnVideoStarted += Started;
 
-            // The default falloff curve is set here, after parsing, so it overrides a
-            // "falloff:false" option given at setup.
-            sourceElement.SetCustomCurve(AudioSourceCurveType.CustomRolloff, animationcurves[0]);
             if (annotationObj == null)
             {
                 getVideo(_contents, 0);
