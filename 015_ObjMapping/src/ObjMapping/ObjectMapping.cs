@@ -126,8 +126,9 @@ namespace ObjMapping {
             }
             result = webRequest.downloadHandler.text;
             if (result.Length > 0) {
-                // Uses the reader from an earlier local read; if none has run, reader is null
-                // here.
+                // Uses the reader from an earlier local read, or adds one if none has run.
+                if (reader == null)
+                    reader = gameObject.AddComponent<CSVReader>();
                 reader.ReadData(result);
                 mapping  = reader.ObjectMapping;
                 MapObjects(loadedObject, mapping);
