@@ -159,13 +159,14 @@ namespace RENDABEX.I4.UI.Dialogs {
 
         public void SetOnProgressCancel(UnityEngine.Events.UnityAction method) {
             // A null method hides the cancel button and its parent container. A non-null one
-            // reshows only the button.
+            // shows both again.
             if (method == null) {
                 CancelButton.gameObject.SetActive(false);
                 CancelButton.transform.parent.gameObject.SetActive(false);
                 return;
             }
             CancelButton.gameObject.SetActive(true);
+            CancelButton.transform.parent.gameObject.SetActive(true);
 
             CancelButton.onClick.RemoveAllListeners();
             CancelButton.onClick.AddListener(Cancel);
